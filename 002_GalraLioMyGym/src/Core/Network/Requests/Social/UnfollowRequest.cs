@@ -1,0 +1,27 @@
+using HttpMethods = BestHTTP.HTTPMethods;
+
+namespace GalraLio.MyGym.Core.Network.Requests.Social {
+	/// <summary>
+	/// Makes the current client stop following another player.
+	/// </summary>
+	public class UnfollowRequest : ApiRequest<GenericResponseStatus> {
+
+		#region Fields
+
+		private readonly string followeeId;
+
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Follower id comes first in the path, followee second.
+		/// </summary>
+		public override string Uri => "api/followers/unfollow/" + this.CurrentClientId + "/" + this.followeeId;
+		public override HttpMethods Method => HttpMethods.Post;
+		#endregion
+
+		public UnfollowRequest(string followeeId) {
+			this.followeeId = followeeId;
+		}
+	}
+}

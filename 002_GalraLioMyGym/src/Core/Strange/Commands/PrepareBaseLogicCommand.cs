@@ -1,0 +1,21 @@
+using Newtonsoft.Json.Linq;
+using GalraLio.MyGym.Core.PlayerSession;
+using GalraLio.MyGym.Core.Security.Dto;
+using GalraLio.MyGym.Logic.Core.Saves.Data;
+using GalraLio.MyGym.Logic.Core.Saves.Entries;
+using GalraLio.MyGym.Logic.Core.Saves.Facade;
+
+namespace GalraLio.MyGym.Core.Strange.Commands
+{
+    /// <summary>
+    /// Base logic preparation step that derived commands extend by calling base.Execute first.
+    /// </summary>
+    public class PrepareBaseLogicCommand : strange.extensions.command.impl.Command
+    {
+        
+        public override void Execute()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.View.UI.Windows;
+using GalraLio.MyGym.View.UI.WindowTypes;
+using strange.extensions.command.impl;
+using UnityEngine;
+
+using GalraLio.MyGym.Core.Strange.Signals;
+
+namespace GalraLio.MyGym.Core.Strange.Commands.Shop
+{
+  public class OpenIapSuccessfullWindowIfItDoesntExist : Command
+  {
+    [Inject]
+    public InAppItem Item { get; set; }
+
+    [Inject]
+    public WindowWithOptionsRequest WindowWithOptionsRequest { get; set; }
+
+    public override void Execute()
+    {
+      // Skips opening when a success window already exists, so a single purchase never stacks two.
+      if (Object.FindObjectOfType<InAppSuccessfulWindowViewModel>() != null)
+        return;
+
+      WindowWithOptionsRequest.Dispatch(new InApp(), new InAppWindowOptions { Item = Item });
+    }
+  }
+}

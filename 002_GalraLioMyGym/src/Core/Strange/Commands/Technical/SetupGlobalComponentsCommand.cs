@@ -1,0 +1,58 @@
+using strange.extensions.command.impl;
+using GalraLio.MyGym.Core.Network.Friends;
+using GalraLio.MyGym.Core.Social;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Logic.Core;
+using GalraLio.MyGym.View.UI;
+using UnityEngine;
+
+namespace GalraLio.MyGym.Core.Strange.Commands.Technical
+{
+    /// <summary>
+    /// Dispatches the switch to the Startup game state.
+    /// </summary>
+    public class SetupGlobalComponentsCommand : Command
+    {
+        [Inject]
+        public Game Game
+        {
+            get;
+            set;
+        }
+
+        [Inject]
+        public ISocialManager SocialManager
+        {
+            get;
+            set;
+        }
+
+        [Inject]
+        public IFriendsManager FriendsManager
+        {
+            get;
+            set;
+        }
+
+        [Inject]
+        public ISplash Splash
+        {
+            get;
+            set;
+        }
+
+        [Inject]
+        public SwitchGameState SwitchGameState
+        {
+            get;
+            set;
+        }
+
+        public override void Execute()
+        {
+            // Only the state switch runs here; the other injected members are not used in this
+            // method.
+            SwitchGameState.Dispatch(GameState.Startup);
+        }
+    }
+}

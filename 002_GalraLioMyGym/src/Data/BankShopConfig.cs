@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+using GalraLio.MyGym.Billing;
+using UnityEngine;
+
+namespace GalraLio.MyGym.Data
+{
+    /// <summary>
+    /// Bank shop setting read from JSON.
+    /// </summary>
+    [JsonObject]
+    public sealed class BankShopConfig
+    {
+        [JsonProperty("oneTimeOfferCoefficient")]
+        public float OneTimeOfferCoefficient { get; private set; }
+    }
+}

@@ -1,0 +1,32 @@
+using MyGym.Enums;
+using GalraLio.MyGym.Data.Estate.Info;
+using GalraLio.MyGym.Logic.Estate;
+using GalraLio.MyGym.Rooms;
+using GalraLio.MyGym.View.Visitors;
+
+namespace GalraLio.MyGym.Data.Room
+{
+	/// <summary>
+	/// Destination pointing at a piece of equipment by id, with an optional exercise tier.
+	/// </summary>
+	[System.Serializable]
+	public class EquipmentDestination : Destination
+	{
+		/// <summary>
+		/// An exerciseTier of -1 is the default when no tier is given.
+		/// </summary>
+		public EquipmentDestination(IEquipmentInfo equipmentInfo, int exerciseTier = -1, float distanceMultiplier = 0f) : base(distanceMultiplier)
+		{
+			EquipmentId = equipmentInfo.id;
+			ExerciseTier = exerciseTier;
+		}
+
+		public int ExerciseTier { get; }
+		public int EquipmentId { set; get; }
+
+		/// <summary>
+		/// Reported as dynamic, unlike fixed destinations.
+		/// </summary>
+		public override bool IsDynamic => true;
+	}
+}

@@ -1,0 +1,10 @@
+namespace GalraLio.MyGym.Logic.Facades
+{
+	/// <summary>
+	/// Sport item. Its Id is the key for stored resource counts.
+	/// </summary>
+	public class BottleOfWater : Storables.StorableType
+	{
+		public override string Id { get { return "Sport_01"; } }
+	}
+}

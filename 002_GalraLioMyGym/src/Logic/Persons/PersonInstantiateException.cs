@@ -1,0 +1,15 @@
+using System;
+
+namespace GalraLio.MyGym.Logic.Persons
+{
+	/// <summary>
+	/// Thrown when a person cannot be created.
+	/// </summary>
+	public class PersonInstantiateException : Exception
+	{
+		public PersonInstantiateException(string msg) : base(msg)
+		{
+
+		}
+	}
+}

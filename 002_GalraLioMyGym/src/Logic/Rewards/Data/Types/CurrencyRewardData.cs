@@ -1,0 +1,24 @@
+using GalraLio.MyGym.Core.Analytics;
+using GalraLio.MyGym.Logic.Currencies;
+
+namespace GalraLio.MyGym.Logic.Rewards.Data.Types
+{
+    public sealed class CurrencyRewardData : RewardData
+    {
+        public readonly ICurrency Currency;
+
+        public readonly SpendingInfo SpendingInfo;
+
+        public readonly bool IsInApp;
+
+        /// <summary>
+        /// Amount is not set here and stays 0. The value travels inside Currency.
+        /// </summary>
+        public CurrencyRewardData(ICurrency currency, SpendingInfo spendingInfo, bool isInApp)
+        {
+            Currency = currency;
+            IsInApp = isInApp;
+            SpendingInfo = spendingInfo;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using GalraLio.MyGym.Core.Analytics;
+
+namespace GalraLio.MyGym.Logic.Rewards.Data.Types
+{
+    /// <summary>
+    /// TypeId holds the resource id and is null when the reward had no resource.
+    /// </summary>
+    public sealed class ResourcesRewardData : RewardData
+    {
+        public string TypeId { get; }
+
+        public readonly SpendingInfo Info;
+
+        public readonly bool Force;
+
+        public ResourcesRewardData(string typeId, int amount, SpendingInfo info, bool force) : base(amount)
+        {
+            TypeId = typeId;
+            Info = info;
+            Force = force;
+        }
+    }
+}

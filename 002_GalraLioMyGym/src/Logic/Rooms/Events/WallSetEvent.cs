@@ -1,0 +1,12 @@
+using GalraLio.MyGym.Core.EventSystem;
+
+namespace GalraLio.MyGym.Logic.Rooms.Events
+{
+    /// <summary>
+    /// Carries the room name and the index of the wall that was chosen.
+    /// </summary>
+    public class WallSetEvent : StaticEvent<WallSetEvent.Delegate, string /*roomName*/, int /*idx */>
+    {
+        public delegate void Delegate(string roomName, int idx);
+    }
+}

@@ -1,0 +1,32 @@
+using System.Linq;
+using strange.extensions.mediation.impl;
+using GalraLio.MyGym.Modules.Xmas.Logic;
+using UnityEngine;
+
+namespace GalraLio.MyGym.Modules.Xmas.Gifts
+{
+    /// <summary>
+    /// Destroys the scene object of a gift box when the logic reports it opened.
+    /// </summary>
+    public class GiftRemover : View
+    {
+        [Inject] public GiftRemoved GiftRemoved { get; set; }
+        
+        protected override void Start()
+        {
+            base.Start();
+
+            GiftRemoved.AddListener(box =>
+            {
+                // Matches by exact world position against the saved box position, and includes
+                // this object's own transform in the search.
+                GameObject go = transform.GetComponentsInChildren<Transform>()
+                           .FirstOrDefault(transform1 => transform1.position == box.Position)
+                       ?.gameObject;
+                
+                if (go != null)
+                    Destroy(go);
+            });
+        }
+    }
+}

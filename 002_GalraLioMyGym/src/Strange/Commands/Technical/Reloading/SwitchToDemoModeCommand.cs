@@ -1,0 +1,17 @@
+using GalraLio.MyGym.Core.Network.RemoteConfig;
+using GalraLio.MyGym.Logic.Core;
+
+using strange.extensions.command.impl;
+
+namespace GalraLio.MyGym.Strange.Commands.Technical.Reloading {
+    /// <summary>
+    /// Switches the game to the demo level.
+    /// </summary>
+    public class SwitchToDemoModeCommand : Command {
+        [Inject] public Game Game { get; set; }
+
+        public override void Execute() {
+            Game.SwitchGameMode(GameMode.DemoLevel);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using strange.extensions.mediation.impl;
+
+namespace GalraLio.MyGym.View.UI.HUD.Elements
+{
+    /// <summary>
+    /// Holds a reference to its panel, set by HudPanel&lt;T&gt; in Start.
+    /// </summary>
+    public abstract class HudPanelViewModel : View
+    {
+        public HudPanel Panel { get; set; }
+    }
+}

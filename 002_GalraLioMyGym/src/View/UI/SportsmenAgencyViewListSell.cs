@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.View.UI.Base;
+using GalraLio.MyGym.View.UI.MessageBox;
+
+namespace GalraLio.MyGym.View.UI {
+	/// <summary>
+	/// Sale-slot list of the agency. All of its behaviour comes from UIViewList.
+	/// </summary>
+	public class SportsmenAgencyViewListSell : UIViewList<SportsmenAgencyViewItemSell> {
+
+	}
+}

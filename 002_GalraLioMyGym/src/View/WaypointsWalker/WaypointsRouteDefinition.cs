@@ -1,0 +1,13 @@
+using GalraLio.InspectorHelpers;
+using UnityEngine;
+
+namespace GalraLio.MyGym.View.WaypointsWalker {
+
+	[AddComponentMenu("Kingdom/View/Waypoints Walker/Waypoints Route Definition")]
+	public class WaypointsRouteDefinition : MonoBehaviour {
+		
+        [ReorderableList]
+        public Waypoint[] waypointsList;
+
+	}
+}
