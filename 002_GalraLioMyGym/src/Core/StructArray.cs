@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using System.Linq;
 using System.Reflection;
 using GalraLio;

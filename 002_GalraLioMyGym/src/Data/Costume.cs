@@ -1,5 +1,5 @@
 using GalraLio.MyGym.DataProcessing.CSV;
-using GalraLio.MyGym.Data.Person.PersonAppearance;
+using static GalraLio.MyGym.Data.Person.PersonAppearance;
 
 namespace GalraLio.MyGym.Data
 {

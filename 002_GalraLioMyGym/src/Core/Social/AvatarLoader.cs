@@ -10,7 +10,6 @@ using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Core;
-using DB;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.Utils;
 

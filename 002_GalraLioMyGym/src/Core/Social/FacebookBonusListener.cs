@@ -1,4 +1,3 @@
-using DB;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange.Signals;

@@ -4,7 +4,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using GalraLio.MyGym.DataProcessing.CSV;
-using GalraLio.MyGym.Logic.FileIO.Config.Parsing;
 using GalraLio.MyGym.Logic.Serialization.Converters;
 using GalraLio.MyGym.Logic.Shop.Items;
 

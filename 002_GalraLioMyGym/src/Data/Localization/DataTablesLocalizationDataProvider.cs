@@ -1,5 +1,3 @@
-using GalraLio.MyGym.DataProcessing.CSV.Loader;
-using GalraLio.MyGym.Logic.Managers.Localization;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data.Localization

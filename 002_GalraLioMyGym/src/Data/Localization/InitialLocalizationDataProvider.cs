@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Logic.Managers.Localization;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data.Localization

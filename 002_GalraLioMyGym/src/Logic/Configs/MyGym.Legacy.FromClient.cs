@@ -33,8 +33,6 @@ namespace GalraLio.MyGym.Logic.Configs
     using Newtonsoft.Json.Linq;
     using GalraLio.MyGym.View.UI;
     using GalraLio.MyGym.View.UI.WindowTypes;
-    using UniversalModules;
-    using UniversalModules.AbTesting;
     using Debug = GalraLio.Debug;
 
     public class FeatureConfigConverter: JsonConverter

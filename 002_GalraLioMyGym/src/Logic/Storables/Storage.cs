@@ -9,7 +9,7 @@ using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Utils;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.BalanceData.StorageBalance;
+using static GalraLio.MyGym.Data.BalanceData.StorageBalance;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Core;

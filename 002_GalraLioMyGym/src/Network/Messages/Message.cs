@@ -1,4 +1,3 @@
-using DB;
 using Newtonsoft.Json;
 using System;
 using GalraLio.MyGym.Core.Network;

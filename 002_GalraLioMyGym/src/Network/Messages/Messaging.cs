@@ -1,5 +1,4 @@
 using System;
-using DB;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.HelperClasses;
 using GalraLio.MyGym.Core.Network;

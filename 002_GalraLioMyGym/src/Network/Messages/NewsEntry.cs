@@ -1,4 +1,3 @@
-using DB;
 using System.Collections.Generic;
 using System;
 using UnityEngine;

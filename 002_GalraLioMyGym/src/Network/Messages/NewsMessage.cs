@@ -1,4 +1,3 @@
-using DB;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using GalraLio.MyGym.Logic.Providers;

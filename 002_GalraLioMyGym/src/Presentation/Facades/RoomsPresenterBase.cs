@@ -30,7 +30,6 @@ using GalraLio.MyGym.Logic.Equipment.Signals;
 using GalraLio.MyGym.Logic.MyGym.Signals;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Presentation.Tutorial.Steps;
-using AsyncTools;
 using GalraLio.MyGym.Presentation.Interaction;
 using GalraLio.MyGym.View.Assets;
 using GalraLio.MyGym.Logic.Aggregates;

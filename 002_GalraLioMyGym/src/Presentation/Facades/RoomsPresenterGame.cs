@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Boomers;
 using GalraLio.MyGym.Application;
 using GalraLio.MyGym.Core.Common;
 using GalraLio.MyGym.Core.Strange.Signals;

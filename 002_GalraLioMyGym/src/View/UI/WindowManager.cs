@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using HM.Logic.Helpers.Excel;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Controllers;

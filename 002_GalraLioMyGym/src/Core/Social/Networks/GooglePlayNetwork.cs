@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Core.Social.Networks

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FluentBehaviourTree;
 using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Core.PlatformSpecific;
 using GalraLio.MyGym.Core.Social;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using BestHTTP;
-using Strangelove;
 using GalraLio.InspectorHelpers;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.EventSystem;

@@ -18,7 +18,7 @@ using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.CharacterManager;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.BalanceData;
+using static GalraLio.MyGym.Data.BalanceData;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Data.Quests.Juicer;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityToolbag;
 
 namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters;
-using Firebase.Plugins;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using strange.extensions.command.api;

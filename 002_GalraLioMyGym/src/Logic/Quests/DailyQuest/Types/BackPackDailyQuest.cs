@@ -12,7 +12,7 @@ using GalraLio.MyGym.Data;
 using UnityEngine;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Data.Stats;
+using static GalraLio.MyGym.Data.Stats;
 using GalraLio.MyGym.Logic.Awards.Messages;
 using GalraLio.MyGym.Core.CVars;
 using GalraLio.MyGym.Core.Events;

@@ -25,7 +25,7 @@ using GalraLio.MyGym.Logic.Events;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.Logic.Shop.Signals;
-using GalraLio.MyGym.Data.Stats;
+using static GalraLio.MyGym.Data.Stats;
 using GalraLio.MyGym.Logic.Awards.Messages;
 using GalraLio.MyGym.Core.CVars;
 using GalraLio.MyGym.Core.Events;

@@ -7,7 +7,6 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
     using Data.Quests.DailyQuest;
     using Data.Quests.Visitor;
     using Estate;
-    using IoC;
     using Persons;
     using System.Collections.Generic;
     using System.Linq;

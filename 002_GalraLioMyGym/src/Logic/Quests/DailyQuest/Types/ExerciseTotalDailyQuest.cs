@@ -6,7 +6,6 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
     using Data.Person;
     using Data.Quests.DailyQuest;
     using Estate;
-    using IoC;
     using Persons;
     using System.Linq;
     using UnityEngine;

@@ -8,7 +8,6 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
     using Data.Quests.DailyQuest;
     using Estate;
     using Estate.Facade;
-    using IoC;
     using UnityEngine;
     using View.UI;
     using View.UI.Windows;

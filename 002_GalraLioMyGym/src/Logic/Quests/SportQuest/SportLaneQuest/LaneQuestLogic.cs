@@ -4,7 +4,7 @@ using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data.Achievements.Types.RankUnlock;
 using GalraLio.MyGym.Data.Currencies;
 using GalraLio.MyGym.Data.DataObjects;
-using GalraLio.MyGym.Data.DataTables;
+using static GalraLio.MyGym.Data.DataTables;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Achievements;

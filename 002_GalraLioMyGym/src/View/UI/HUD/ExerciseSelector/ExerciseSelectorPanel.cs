@@ -4,7 +4,7 @@ using GalraLio.MyGym.CustomAssets.Lists;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Estate.Upgrades;
-using GalraLio.MyGym.Data.Stats;
+using static GalraLio.MyGym.Data.Stats;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.UI.HUD.ExerciseSelector

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using OrbCreationExtensions;
 using GalraLio.MyGym;
 using GalraLio.MyGym.UI.Components.Badges;
 using GalraLio.UI.Templates.Button;

@@ -1,7 +1,6 @@
 using System;
 using GalraLio.MyGym.Core.ActivityMessaging;
 using GalraLio.MyGym.Core.Strange;
-using Beltator.StartupState.OrderConstraints;
 using strange.extensions.command.impl;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Lobby;

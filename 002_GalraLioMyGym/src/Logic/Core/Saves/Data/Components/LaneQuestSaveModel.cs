@@ -1,4 +1,3 @@
-using LumenWorks.Framework.IO.Csv;
 using Newtonsoft.Json;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Quests.SportQuest;

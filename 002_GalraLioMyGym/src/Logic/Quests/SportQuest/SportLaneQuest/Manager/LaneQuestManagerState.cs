@@ -5,7 +5,7 @@ using System.Linq;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.BalanceData.StorageBalance;
+using static GalraLio.MyGym.Data.BalanceData.StorageBalance;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;

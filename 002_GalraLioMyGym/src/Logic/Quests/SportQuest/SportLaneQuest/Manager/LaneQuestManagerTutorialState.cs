@@ -1,5 +1,5 @@
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.BalanceData.StorageBalance;
+using static GalraLio.MyGym.Data.BalanceData.StorageBalance;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Common.SkipLogic;

@@ -1,0 +1,30 @@
+namespace GalraLio.MyGym.Data.Room
+{
+    public enum RoomType
+    {
+        Unknown,
+        None,
+        UNDEFINED,
+        Default,
+        AnyRoom,
+        Club,
+        Gym,
+        Gym1,
+        GYM,
+        Reception,
+        Exercise,
+        EquipmentRoom,
+        FitnessRoom,
+        Training,
+        Style,
+        Sport,
+        SportClub,
+        Bench,
+        Pool,
+        JuiceBar,
+        JuiceCafe,
+        ChewingGumRoom,
+        PasserbyRoom,
+        City
+    }
+}

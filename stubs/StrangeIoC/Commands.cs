@@ -1,0 +1,290 @@
+// Stand-in for StrangeIoC (strange.extensions.command, strange.extensions.pool): commands bound to
+// signals (or any key), run together or in sequence; Retain holds a sequence until Release, Fail stops it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using strange.extensions.command.api;
+using strange.extensions.injector.api;
+using strange.extensions.injector.impl;
+using strange.extensions.pool.api;
+using strange.extensions.pool.impl;
+using strange.extensions.signal.api;
+
+namespace strange.extensions.pool.api
+{
+    public interface IPool
+    {
+        /// <summary>A returned instance to reuse, or null when there is none.</summary>
+        object GetInstance();
+        void ReturnInstance(object value);
+    }
+}
+
+namespace strange.extensions.pool.impl
+{
+    public class Pool : IPool
+    {
+        private readonly List<object> available = new List<object>();
+
+        public object GetInstance()
+        {
+            if (available.Count == 0) return null;
+            var value = available[available.Count - 1];
+            available.RemoveAt(available.Count - 1);
+            return value;
+        }
+
+        public void ReturnInstance(object value)
+        {
+            if (value != null && !available.Contains(value)) available.Add(value);
+        }
+    }
+}
+
+namespace strange.extensions.command.api
+{
+    public interface ICommand
+    {
+        void Execute();
+        void Retain();
+        void Release();
+        void Fail();
+        bool retain { get; }
+        bool failed { get; }
+        /// <summary>What the command was run with: the signal's arguments as object[] for signals.</summary>
+        object data { get; set; }
+        /// <summary>The command's place in its sequence.</summary>
+        int sequenceId { get; set; }
+        ICommandBinder commandBinder { get; set; }
+        void Restore();
+    }
+
+    public interface ICommandBinder
+    {
+        ICommandBinding Bind<T>();
+        ICommandBinding Bind(object key);
+        void Unbind<T>();
+        void Unbind(object key);
+        ICommandBinding GetBinding(object key);
+        void ReactTo(object key, object data = null);
+        void ReleaseCommand(ICommand command);
+        /// <summary>Ends the sequence the command runs in; later releases of it do not go on.</summary>
+        void Stop(ICommand command);
+        /// <summary>Unbinds everything and stops listening to signals (the context is gone).</summary>
+        void UnbindAll();
+    }
+
+    public interface ICommandBinding
+    {
+        object key { get; }
+        IList<Type> commands { get; }
+        bool isSequence { get; }
+        bool isOneOff { get; }
+        bool isPooled { get; }
+        ICommandBinding To<T>();
+        ICommandBinding To(Type command);
+        ICommandBinding InSequence();
+        ICommandBinding InParallel();
+        ICommandBinding Once();
+        ICommandBinding Pooled();
+    }
+}
+
+namespace strange.extensions.command.impl
+{
+    public abstract class Command : ICommand
+    {
+        public bool retain { get; private set; }
+        public bool failed { get; private set; }
+        public object data { get; set; }
+        public int sequenceId { get; set; }
+        public ICommandBinder commandBinder { get; set; }
+
+        [Inject]
+        public IInjectionBinder injectionBinder { get; set; }
+
+        public abstract void Execute();
+
+        public void Retain() { retain = true; }
+
+        public void Release()
+        {
+            retain = false;
+            commandBinder?.ReleaseCommand(this);
+        }
+
+        public void Fail()
+        {
+            failed = true;
+            commandBinder?.Stop(this);
+        }
+
+        public virtual void Restore()
+        {
+            retain = false;
+            failed = false;
+        }
+    }
+
+    public class CommandBinding : ICommandBinding
+    {
+        private readonly List<Type> list = new List<Type>();
+
+        public CommandBinding(object key) { this.key = key; }
+
+        public object key { get; }
+        public IList<Type> commands => list;
+        public bool isSequence { get; private set; }
+        public bool isOneOff { get; private set; }
+        public bool isPooled { get; private set; }
+
+        public ICommandBinding To<T>() => To(typeof(T));
+        public ICommandBinding To(Type command) { list.Add(command); return this; }
+        public ICommandBinding InSequence() { isSequence = true; return this; }
+        public ICommandBinding InParallel() { isSequence = false; return this; }
+        public ICommandBinding Once() { isOneOff = true; return this; }
+        public ICommandBinding Pooled() { isPooled = true; return this; }
+    }
+
+    /// <summary>Binds keys to commands. A key that is a signal type is taken from the injection binder
+    /// (bound there as a singleton if it is not bound yet) and each dispatch runs the commands.</summary>
+    public class CommandBinder : ICommandBinder
+    {
+        private readonly Dictionary<object, ICommandBinding> bindings = new Dictionary<object, ICommandBinding>();
+        private readonly Dictionary<object, (IBaseSignal signal, Action<IBaseSignal, object[]> listener)> hooks =
+            new Dictionary<object, (IBaseSignal, Action<IBaseSignal, object[]>)>();
+
+        protected readonly Dictionary<Type, IPool> pools = new Dictionary<Type, IPool>();
+        protected readonly HashSet<ICommand> activeCommands = new HashSet<ICommand>();
+        protected readonly Dictionary<ICommand, ICommandBinding> activeSequences = new Dictionary<ICommand, ICommandBinding>();
+        protected bool usePooling = true;
+
+        [Inject]
+        public IInjectionBinder injectionBinder { get; set; }
+
+        public ICommandBinding Bind<T>() => Bind(typeof(T));
+
+        public virtual ICommandBinding Bind(object key)
+        {
+            if (bindings.TryGetValue(key, out var existing)) return existing;
+            var binding = bindings[key] = new CommandBinding(key);
+            if (key is Type type && typeof(IBaseSignal).IsAssignableFrom(type))
+            {
+                if (injectionBinder.GetBinding(type) == null) injectionBinder.Bind(type).ToSingleton();
+                var signal = (IBaseSignal)injectionBinder.GetInstance(type);
+                Action<IBaseSignal, object[]> listener = (s, args) => ReactTo(key, args);
+                signal.AddSignalListener(listener);
+                hooks[key] = (signal, listener);
+            }
+            return binding;
+        }
+
+        public ICommandBinding GetBinding(object key) => bindings.TryGetValue(key, out var b) ? b : null;
+
+        public void Unbind<T>() => Unbind(typeof(T));
+
+        public virtual void Unbind(object key)
+        {
+            bindings.Remove(key);
+            if (hooks.TryGetValue(key, out var hook)) hook.signal.RemoveSignalListener(hook.listener);
+            hooks.Remove(key);
+        }
+
+        public void UnbindAll()
+        {
+            foreach (var key in bindings.Keys.ToList()) Unbind(key);
+        }
+
+        public virtual void ReactTo(object key, object data = null)
+        {
+            if (!bindings.TryGetValue(key, out var binding)) return;
+            if (binding.isSequence)
+            {
+                next(binding, data, 0);
+                return;
+            }
+            if (binding.isOneOff) Unbind(key);
+            foreach (var type in binding.commands.ToList())
+            {
+                var command = createCommand(type, binding, data, 0);
+                activeCommands.Add(command);
+                executeCommand(command);
+                ReleaseCommand(command);
+            }
+        }
+
+        /// <summary>Runs the sequence's command at <paramref name="depth"/>, or ends the sequence past its last one.</summary>
+        protected virtual void next(ICommandBinding binding, object data, int depth)
+        {
+            if (depth >= binding.commands.Count)
+            {
+                if (binding.isOneOff) Unbind(binding.key);
+                return;
+            }
+            var command = createCommand(binding.commands[depth], binding, data, depth);
+            activeSequences[command] = binding;
+            executeCommand(command);
+            ReleaseCommand(command);
+        }
+
+        protected virtual void executeCommand(ICommand command)
+        {
+            if (command == null) return;
+            command.Execute();
+        }
+
+        /// <summary>Called after every Execute and on Release: a command no longer retained goes back to
+        /// its pool and its sequence goes on with the next command.</summary>
+        public virtual void ReleaseCommand(ICommand command)
+        {
+            if (command.retain) return;
+            var type = command.GetType();
+            if (usePooling && pools.ContainsKey(type)) pools[type].ReturnInstance(command);
+            if (activeCommands.Remove(command)) return;
+            if (activeSequences.TryGetValue(command, out var binding))
+            {
+                activeSequences.Remove(command);
+                next(binding, command.data, command.sequenceId + 1);
+            }
+        }
+
+        public virtual void Stop(ICommand command)
+        {
+            activeSequences.Remove(command);
+            activeCommands.Remove(command);
+        }
+
+        /// <summary>A new (or pooled) command, injected with the signal's arguments by their types.</summary>
+        protected virtual ICommand createCommand(Type type, ICommandBinding binding, object data, int depth)
+        {
+            Dictionary<Type, object> extras = null;
+            if (data is object[] args && hooks.TryGetValue(binding.key, out var hook))
+            {
+                extras = new Dictionary<Type, object>();
+                var types = hook.signal.GetTypes();
+                for (int i = 0; i < types.Count && i < args.Length; i++)
+                    if (!extras.ContainsKey(types[i])) extras[types[i]] = args[i];
+            }
+            var injector = (Injector)injectionBinder.injector;
+            ICommand command = null;
+            if (usePooling && binding.isPooled)
+            {
+                if (!pools.TryGetValue(type, out var pool)) pools[type] = pool = new Pool();
+                command = (ICommand)pool.GetInstance();
+            }
+            if (command == null) command = (ICommand)injector.Instantiate(type, null, extras);
+            else
+            {
+                command.Restore();
+                injector.Inject(command, extras);
+            }
+            command.commandBinder = this;
+            command.data = data;
+            command.sequenceId = depth;
+            return command;
+        }
+    }
+
+    /// <summary>The command binder contexts use by default; signals are handled by <see cref="CommandBinder"/> itself.</summary>
+    public class SignalCommandBinder : CommandBinder { }
+}

@@ -1,0 +1,91 @@
+// Stand-in for the Unity engine's navigation (UnityEngine.AI). There is no navmesh: an agent
+// moves straight to its destination at its speed with the frame loop, so movement completes.
+namespace UnityEngine.AI
+{
+    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+
+    public struct NavMeshHit
+    {
+        public Vector3 position { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public bool hit { get; set; }
+        public int mask { get; set; }
+    }
+
+    public struct OffMeshLinkData
+    {
+        public bool valid { get; set; }
+        public bool activated { get; set; }
+        public Vector3 startPos { get; set; }
+        public Vector3 endPos { get; set; }
+    }
+
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        /// <summary>Every point is on the (flat, unbounded) navmesh.</summary>
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition, hit = true, mask = areaMask };
+            return true;
+        }
+    }
+
+    public class NavMeshObstacle : Behaviour { }
+
+    public class NavMeshAgent : Behaviour
+    {
+        private Vector3 destinationValue;
+
+        public float speed { get; set; } = 3.5f;
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public float baseOffset { get; set; }
+        public float stoppingDistance { get; set; }
+        public float angularSpeed { get; set; } = 120f;
+        public float acceleration { get; set; } = 8f;
+        public int avoidancePriority { get; set; } = 50;
+        public int areaMask { get; set; } = NavMesh.AllAreas;
+        public bool autoTraverseOffMeshLink { get; set; } = true;
+        public bool updatePosition { get; set; } = true;
+        public bool updateRotation { get; set; } = true;
+        public bool updateUpAxis { get; set; } = true;
+        public bool isStopped { get; set; }
+        public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
+        public bool isOnOffMeshLink => false;
+        public bool pathPending => false;
+        public bool hasPath { get; private set; }
+        public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
+        public OffMeshLinkData currentOffMeshLinkData => default;
+        public Vector3 velocity { get; set; }
+        public Vector3 nextPosition { get; set; }
+        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, destinationValue) : 0f;
+        public Vector3 destination { get => destinationValue; set => SetDestination(value); }
+
+        public bool SetDestination(Vector3 target)
+        {
+            destinationValue = target;
+            hasPath = true;
+            return true;
+        }
+
+        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
+        public bool Warp(Vector3 newPosition) { transform.position = newPosition; nextPosition = newPosition; ResetPath(); return true; }
+        public void CompleteOffMeshLink() { }
+        /// <summary>With no navmesh the path is a straight line, so the next corner is the destination.</summary>
+        public Vector3 steeringTarget => hasPath ? destinationValue : transform.position;
+
+        private void Update()
+        {
+            if (!hasPath || isStopped) { velocity = Vector3.zero; return; }
+            var position = transform.position;
+            var next = Vector3.MoveTowards(position, destinationValue, speed * Time.deltaTime);
+            velocity = Time.deltaTime > 0 ? (next - position) / Time.deltaTime : Vector3.zero;
+            nextPosition = next;
+            if (updatePosition) transform.position = next;
+            if (Vector3.Distance(next, destinationValue) <= Mathf.Max(stoppingDistance, 0.001f)) velocity = Vector3.zero;
+        }
+    }
+}

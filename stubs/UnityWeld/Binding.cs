@@ -1,0 +1,56 @@
+// Stand-in for UnityWeld (UnityWeld.Binding): the data-binding attribute, the observable list view models
+// expose to collection bindings, and the template component that carries a bound item's view model.
+// View models implement System.ComponentModel.INotifyPropertyChanged themselves.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+
+namespace UnityWeld.Binding
+{
+    /// <summary>Marks a view model class, property, method or event as visible to bindings.</summary>
+    [AttributeUsage(AttributeTargets.All, Inherited = true)]
+    public class BindingAttribute : Attribute { }
+
+    /// <summary>A list that notifies bindings of every change (CollectionChanged, and PropertyChanged for Count).</summary>
+    public class ObservableList<T> : ObservableCollection<T>
+    {
+        public ObservableList() { }
+        public ObservableList(IEnumerable<T> items) : base(items) { }
+
+        public void AddRange(IEnumerable<T> items)
+        {
+            foreach (var item in items) Add(item);
+        }
+    }
+
+    /// <summary>Named by a using alias in the tree; none of its members are called.</summary>
+    public class Observable { }
+
+    /// <summary>The root of a bound item created for one element of a collection; it holds that element's view model.</summary>
+    public class Template : MonoBehaviour
+    {
+        [SerializeField] private string viewModelTypeName;
+        private object viewModel;
+
+        /// <summary>Type name of the view model this template is made for (set in the scene, else taken from the bound model).</summary>
+        public string ViewModelTypeName { get => viewModelTypeName ?? viewModel?.GetType().FullName ?? string.Empty; set => viewModelTypeName = value; }
+
+        public object GetViewModel() => viewModel;
+
+        /// <summary>Binds the template to the view model of its collection element.</summary>
+        public void InitChildBindings(object model) => viewModel = model;
+    }
+}
+
+namespace UnityWeld.Binding.Internal
+{
+    /// <summary>The tree imports this namespace; nothing in it is called.</summary>
+    internal static class NamespaceMarker { }
+}
+
+namespace UnityWeld
+{
+    /// <summary>The tree imports this namespace; nothing in it is called.</summary>
+    internal static class NamespaceMarker { }
+}
