@@ -16,10 +16,11 @@ public enum LeanTweenType
 }
 
 /// <summary>One running tween (a pooled slot: toggle is true while it runs).</summary>
-public partial class LTDescr
+public class LTDescr
 {
     public bool toggle;
     public Transform trans;
+    public RectTransform rectTransform => trans as RectTransform;
     public int id { get; internal set; }
 
     internal float time, delay, passed;
@@ -114,7 +115,7 @@ public class LTSpline
     }
 }
 
-public partial class LeanTween
+public class LeanTween
 {
     private static LTDescr[] tweens;
     private static int counter;
@@ -175,6 +176,8 @@ public partial class LeanTween
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time) =>
         AddVector(gameObject, time, () => gameObject.transform.localScale, v => gameObject.transform.localScale = v, to);
 
+    public static LTDescr scale(RectTransform rectTrans, Vector3 to, float time) => scale(rectTrans.gameObject, to, time);
+
     /// <summary>Turns to the given euler angles.</summary>
     public static LTDescr rotate(GameObject gameObject, Vector3 to, float time) =>
         Add(gameObject, time, d =>
@@ -182,6 +185,13 @@ public partial class LeanTween
             var a = d.hasFrom ? Quaternion.Euler(d.from) : gameObject.transform.rotation;
             var b = Quaternion.Euler(to);
             return t => gameObject.transform.rotation = Quaternion.Lerp(a, b, t);
+        });
+
+    public static LTDescr alphaCanvas(CanvasGroup canvasGroup, float to, float time) =>
+        Add(canvasGroup.gameObject, time, d =>
+        {
+            var a = d.hasFrom ? d.from.x : canvasGroup.alpha;
+            return t => canvasGroup.alpha = Mathf.LerpUnclamped(a, to, t);
         });
 
     public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time) =>

@@ -203,7 +203,6 @@ namespace strange.extensions.command.impl
                 next(binding, data, 0);
                 return;
             }
-            if (binding.isOneOff) Unbind(key);
             foreach (var type in binding.commands.ToList())
             {
                 var command = createCommand(type, binding, data, 0);
@@ -211,6 +210,7 @@ namespace strange.extensions.command.impl
                 executeCommand(command);
                 ReleaseCommand(command);
             }
+            if (binding.isOneOff) Unbind(key);
         }
 
         /// <summary>Runs the sequence's command at <paramref name="depth"/>, or ends the sequence past its last one.</summary>

@@ -250,7 +250,8 @@ namespace strange.extensions.injector.impl
         }
 
         /// <summary>Makes an instance (through the constructor with the most parameters when there is no
-        /// parameterless one; a component gets its own GameObject), reports it, then injects it.</summary>
+        /// parameterless one; a component gets its own GameObject), reports it, then injects it unless
+        /// that already happened (a view registering itself on Awake).</summary>
         internal object Instantiate(Type type, Action<object> made, IDictionary<Type, object> extras)
         {
             object obj;
@@ -266,7 +267,7 @@ namespace strange.extensions.injector.impl
                 obj = ctor.Invoke(ctor.GetParameters().Select(p => Resolve(p.ParameterType, null, extras)).ToArray());
             }
             made?.Invoke(obj);
-            return Inject(obj, extras);
+            return WasInjected(obj) ? obj : Inject(obj, extras);
         }
 
         private object Resolve(Type type, object name, IDictionary<Type, object> extras)

@@ -34,7 +34,8 @@ namespace strange.extensions.signal.impl
 
         public void AddSignalListener(Action<IBaseSignal, object[]> listener) => Add(listener, false);
         public void RemoveSignalListener(Action<IBaseSignal, object[]> listener) => Remove(listener);
-        public void RemoveAllListeners() => entries.Clear();
+        /// <summary>Drops the typed listeners; the command binder's own listener stays.</summary>
+        public void RemoveAllListeners() => entries.RemoveAll(x => !(x.listener is Action<IBaseSignal, object[]>));
 
         protected void Add(Delegate listener, bool once)
         {

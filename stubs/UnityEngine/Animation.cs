@@ -43,19 +43,29 @@ namespace UnityEngine
         public float length { get; set; } = 1f;
     }
 
-    /// <summary>A controller asset: its parameters, the behaviours on its states and the length of a state's cycle.</summary>
+    /// <summary>A call to a method of the animated object's behaviours at a time of the state's cycle.</summary>
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
+
+    /// <summary>A controller asset: its parameters, the behaviours on its states, the length of a state's
+    /// cycle and the animation events each cycle sends to the animator's GameObject.</summary>
     public class RuntimeAnimatorController : Object
     {
         public List<AnimatorControllerParameter> parameters = new List<AnimatorControllerParameter>();
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        public List<AnimationEvent> events = new List<AnimationEvent>();
         public float stateLength = 1f;
         public bool loopStates = true;
         public AnimationClip[] animationClips => new AnimationClip[0];
 
-        internal override Object CloneObject(Transform parent)
+        internal override Object CloneObject(Transform parent, Placement placement = default)
         {
-            var clone = (RuntimeAnimatorController)base.CloneObject(parent);
+            var clone = (RuntimeAnimatorController)base.CloneObject(parent, placement);
             clone.parameters = new List<AnimatorControllerParameter>(parameters);
+            clone.events = new List<AnimationEvent>(events);
             clone.behaviours = behaviours.Select(b => (StateMachineBehaviour)b.CloneObject(null)).ToList();
             return clone;
         }
@@ -187,10 +197,25 @@ namespace UnityEngine
                 foreach (var b in Behaviours) b.OnStateEnter(this, state, 0);
                 return;
             }
-            var time = state.normalizedTime + deltaTime * speed / state.length;
+            var before = state.normalizedTime;
+            var time = before + deltaTime * speed / state.length;
             state.normalizedTime = state.loop ? time : Mathf.Min(time, 1f);
             state.speed = speed;
             foreach (var b in Behaviours) b.OnStateUpdate(this, state, 0);
+            SendEvents(before, state.normalizedTime);
+        }
+
+        /// <summary>Sends the events whose time (in cycles) lies in (from, to]; an event at 0 fires on the first step.</summary>
+        private void SendEvents(float from, float to)
+        {
+            if (to <= from) return;
+            if (from == 0f) from = -1e-6f;
+            foreach (var e in runtimeAnimatorController.events.ToArray())
+            {
+                var at = e.time / state.length;
+                var next = at + Mathf.Max(0f, Mathf.Floor(from - at) + 1f);
+                if (next <= to) PlayerLoop.Send(gameObject, e.functionName, null);
+            }
         }
 
         private void Update() => Update(Time.deltaTime);

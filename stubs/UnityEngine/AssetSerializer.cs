@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: reads a ScriptableObject asset from JSON the way the engine's
-// serializer fills it (public fields and [SerializeField] private fields).
+// serializer fills it (public fields and [SerializeField] private fields). A reference to another
+// asset (a field of an engine object type) is written as its Resources path and loaded from there.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -36,8 +37,23 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Reads an asset reference: a Resources path string, or null.</summary>
+        private sealed class AssetReferenceConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+            public override bool CanWrite => false;
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.String) return Resources.Load((string)reader.Value, objectType);
+                if (reader.TokenType != JsonToken.Null) Newtonsoft.Json.Linq.JToken.Load(reader);
+                return null;
+            }
+        }
+
         public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
+            Converters = { new AssetReferenceConverter() },
             ContractResolver = new FieldResolver(),
             ObjectCreationHandling = ObjectCreationHandling.Replace,
         };

@@ -23,6 +23,31 @@ namespace UnityEngine
             public int maxParticles { get => system.maxParticles; set => system.maxParticles = value; }
         }
 
+        /// <summary>A view of the system's emission settings; writes go through to the system.</summary>
+        public struct EmissionModule
+        {
+            private readonly ParticleSystem system;
+            internal EmissionModule(ParticleSystem system) { this.system = system; }
+            public bool enabled { get => system.emissionEnabled; set => system.emissionEnabled = value; }
+            public MinMaxCurve rateOverTime { get => system.rateOverTime; set => system.rateOverTime = value; }
+        }
+
+        /// <summary>A value that is a constant or a curve scaled by a multiplier.</summary>
+        [Serializable]
+        public struct MinMaxCurve
+        {
+            public MinMaxCurve(float constant) { this.constant = constant; curve = null; curveMultiplier = 1f; }
+            public MinMaxCurve(float multiplier, AnimationCurve curve) { constant = 0f; this.curve = curve; curveMultiplier = multiplier; }
+            public float constant { get; set; }
+            public AnimationCurve curve { get; set; }
+            public float curveMultiplier { get; set; }
+            public float Evaluate(float time) => curve == null ? constant : curve.Evaluate(time) * curveMultiplier;
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        private bool emissionEnabled = true;
+        private MinMaxCurve rateOverTime = new MinMaxCurve(10f);
+        public EmissionModule emission => new EmissionModule(this);
         public MainModule main => new MainModule(this);
         public bool isPlaying => !float.IsNaN(startedAt) && (looping || Time.time - startedAt < duration);
         public bool isStopped => !isPlaying;

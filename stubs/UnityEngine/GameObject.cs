@@ -130,14 +130,16 @@ namespace UnityEngine
             destroyed = true;
         }
 
-        internal override Object CloneObject(Transform parent) => CloneWith(parent, new Dictionary<Object, Object>());
+        internal override Object CloneObject(Transform parent, Placement placement = default) => CloneWith(parent, new Dictionary<Object, Object>(), placement);
 
         /// <summary>Copies this object, its children and their components; map receives original-to-copy pairs.</summary>
-        internal GameObject CloneWith(Transform parent, Dictionary<Object, Object> map, bool worldPositionStays = false)
+        internal GameObject CloneWith(Transform parent, Dictionary<Object, Object> map, Placement placement)
         {
             var clone = CloneTree(map);
             clone.name = name + "(Clone)";
-            if (parent != null) clone.transform.SetParent(parent, worldPositionStays);
+            if (parent != null) clone.transform.SetParent(parent, placement.worldPositionStays);
+            if (placement.position.HasValue) clone.transform.position = placement.position.Value;
+            if (placement.rotation.HasValue) clone.transform.rotation = placement.rotation.Value;
             foreach (var pair in map) if (pair.Key is Component c) Cloning.CopyFields(c, pair.Value, map);
             foreach (var pair in map.ToArray()) if (pair.Value is Behaviour b) PlayerLoop.OnAdded(b);
             return clone;
@@ -174,10 +176,10 @@ namespace UnityEngine
         public Transform transform => gameObject?.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
-        internal override Object CloneObject(Transform parent)
+        internal override Object CloneObject(Transform parent, Placement placement = default)
         {
             var map = new Dictionary<Object, Object>();
-            gameObject.CloneWith(parent, map);
+            gameObject.CloneWith(parent, map, placement);
             return map[this];
         }
 

@@ -47,17 +47,16 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)original.CloneObject(null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)original.CloneObject(parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)original.CloneObject(parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var clone = (T)original.CloneObject(null);
-            var t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
+            (T)original.CloneObject(parent, new Placement { worldPositionStays = worldPositionStays });
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)original.CloneObject(null, new Placement { position = position, rotation = rotation });
         public static Object Instantiate(Object original) => original.CloneObject(null);
 
-        internal virtual Object CloneObject(Transform parent)
+        /// <summary>Where Instantiate puts a copied GameObject before its behaviours awake.</summary>
+        internal struct Placement { public bool worldPositionStays; public Vector3? position; public Quaternion? rotation; }
+
+        internal virtual Object CloneObject(Transform parent, Placement placement = default)
         {
             var clone = (Object)MemberwiseClone();
             clone.AssignNewId();
@@ -108,7 +107,7 @@ namespace UnityEngine
 
         internal void Awaken() { PlayerLoop.Call(this, "Awake"); PlayerLoop.Call(this, "OnEnable"); }
 
-        internal override Object CloneObject(Transform parent)
+        internal override Object CloneObject(Transform parent, Placement placement = default)
         {
             var clone = CreateUnawoken(GetType());
             Cloning.CopyFields(this, clone, null);

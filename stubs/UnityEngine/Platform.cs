@@ -44,6 +44,8 @@ namespace UnityEngine
         public static void DeleteAll() => store = new Store();
         private static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
 
+        internal static void SaveIfLoaded() { if (store != null) Save(); }
+
         public static void Save()
         {
             Directory.CreateDirectory(Folder);

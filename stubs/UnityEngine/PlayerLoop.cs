@@ -28,22 +28,33 @@ namespace UnityEngine
 
         private sealed class InvokeEntry { public MonoBehaviour target; public string method; public float time; public float repeat; }
 
-        internal static void Call(Object target, string message, params object[] args)
+        private static readonly Dictionary<(Type, string, Type), MethodInfo> messageMethods = new Dictionary<(Type, string, Type), MethodInfo>();
+
+        /// <summary>The method a message calls on a type (the most derived one), or null; cached.</summary>
+        private static MethodInfo FindMessage(Type targetType, string message, object[] args)
         {
-            for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                var m = type.GetMethod(message, AnyInstance | BindingFlags.DeclaredOnly, null,
+            var key = (targetType, message, args.Length == 0 ? null : args[0]?.GetType() ?? typeof(object));
+            lock (messageMethods)
+                if (messageMethods.TryGetValue(key, out var cached)) return cached;
+            MethodInfo m = null;
+            for (var type = targetType; m == null && type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+                m = type.GetMethod(message, AnyInstance | BindingFlags.DeclaredOnly, null,
                     args.Select(a => a?.GetType() ?? typeof(object)).ToArray(), null)
                     ?? type.GetMethods(AnyInstance | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == message && x.GetParameters().Length == args.Length);
-                if (m == null) continue;
-                try
-                {
-                    var result = m.Invoke(target, args);
-                    if (result is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
-                }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-                return;
+            lock (messageMethods) messageMethods[key] = m;
+            return m;
+        }
+
+        internal static void Call(Object target, string message, params object[] args)
+        {
+            var m = FindMessage(target.GetType(), message, args);
+            if (m == null) return;
+            try
+            {
+                var result = m.Invoke(target, args);
+                if (result is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
             }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         internal static void Send(GameObject go, string method, object value)
@@ -70,7 +81,7 @@ namespace UnityEngine
             {
                 if (active ? !b.gameObject.activeInHierarchy : !ActiveBelow(b.gameObject, go)) continue;
                 if (active) { if (!awoken.Contains(b)) Awaken(b); else if (b.enabled) Call(b, "OnEnable"); }
-                else if (awoken.Contains(b) && b.enabled) { Call(b, "OnDisable"); StopAllCoroutines(b as MonoBehaviour); }
+                else if (awoken.Contains(b)) { if (b.enabled) Call(b, "OnDisable"); StopAllCoroutines(b as MonoBehaviour); }
             }
         }
 
@@ -108,27 +119,13 @@ namespace UnityEngine
         }
         private static readonly List<(float time, Object obj)> DelayedDestroy = new List<(float, Object)>();
 
-        /// <summary>Copies of a prefab's components get their references to other parts of the prefab
-        /// pointed at the matching parts of the copy, as the engine does on Instantiate.</summary>
-        internal static void RemapReferences(Component copy, Dictionary<Object, Object> map)
-        {
-            for (var type = copy.GetType(); type != null && type != typeof(Component); type = type.BaseType)
-                foreach (var f in type.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
-                {
-                    var value = f.GetValue(copy);
-                    if (value is Object o && map.TryGetValue(o, out var mapped)) f.SetValue(copy, mapped);
-                    else if (value is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
-                    {
-                        var clone = (Array)arr.Clone();
-                        for (int i = 0; i < clone.Length; i++)
-                            if (clone.GetValue(i) is Object e && map.TryGetValue(e, out var m)) clone.SetValue(m, i);
-                        f.SetValue(copy, clone);
-                    }
-                }
-        }
-
         public static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
+            if (owner is object && !owner.gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                return null;
+            }
             var co = new Coroutine(owner, routine);
             if (co.Step()) coroutines.Add(co);
             return co;
@@ -154,7 +151,9 @@ namespace UnityEngine
             if (SynchronizationContext.Current != syncContext) Install();
             Time.Advance(deltaTime);
             Input.NewFrame();
-            BeforeFrame?.Invoke();
+            if (BeforeFrame != null)
+                foreach (Action handler in BeforeFrame.GetInvocationList())
+                    try { handler(); } catch (Exception e) { Debug.LogException(e); }
             foreach (var b in behaviours.ToArray())
                 if (b && b.isActiveAndEnabled && started.Add(b)) Call(b, "Start");
             foreach (var b in behaviours.ToArray())
@@ -222,6 +221,7 @@ namespace UnityEngine
         internal bool waitsForEndOfFrame;
         internal bool done;
         internal int lastStepFrame = -1;
+        private float resumeAt;
         private object waiting;
         internal IEnumerator Root { get; }
 
@@ -245,8 +245,7 @@ namespace UnityEngine
                 var current = top.Current;
                 if (current is IEnumerator nested) { stack.Push(nested); continue; }
                 waiting = current;
-                if (current is WaitForSeconds wfs) wfs.StartAt(Time.time);
-                if (current is WaitForSecondsRealtime wfr) wfr.StartAt(Time.realtimeSinceStartup);
+                if (current is WaitForSeconds wfs) resumeAt = Time.time + wfs.seconds;
                 if (current is WaitForEndOfFrame) { waitsForEndOfFrame = true; waiting = null; }
                 if (!IsReady(waiting)) return true;
                 if (current == null || current is WaitForEndOfFrame || current is YieldInstruction) return true;
@@ -257,13 +256,12 @@ namespace UnityEngine
             return false;
         }
 
-        private static bool IsReady(object w)
+        private bool IsReady(object w)
         {
             switch (w)
             {
                 case null: return true;
-                case WaitForSeconds s: return s.Elapsed(Time.time);
-                case WaitForSecondsRealtime r: return r.Elapsed(Time.realtimeSinceStartup);
+                case WaitForSeconds _: return Time.time >= resumeAt;
                 case Coroutine c: return c.done || c.stopped;
                 case AsyncOperation op: return op.isDone;
                 case CustomYieldInstruction cy: return !cy.keepWaiting;
@@ -279,20 +277,27 @@ namespace UnityEngine
 
     public sealed class WaitForSeconds : YieldInstruction
     {
-        private readonly float seconds; private float start;
+        internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-        internal void StartAt(float t) => start = t;
-        internal bool Elapsed(float now) => now - start >= seconds;
     }
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        private float seconds; private float start;
-        public WaitForSecondsRealtime(float time) { seconds = time; start = Time.realtimeSinceStartup; }
-        public float waitTime { get => seconds; set => seconds = value; }
-        internal void StartAt(float t) => start = t;
-        internal bool Elapsed(float now) => now - start >= seconds;
-        public override bool keepWaiting => !Elapsed(Time.realtimeSinceStartup);
+        private float until = -1f;
+        public WaitForSecondsRealtime(float time) { waitTime = time; }
+        public float waitTime { get; set; }
+        /// <summary>The wait starts when first checked and rearms once over, so an instance can be yielded again.</summary>
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (until < 0f) until = Time.realtimeSinceStartup + waitTime;
+                var wait = Time.realtimeSinceStartup < until;
+                if (!wait) until = -1f;
+                return wait;
+            }
+        }
+        public override void Reset() => until = -1f;
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -330,7 +335,14 @@ namespace UnityEngine
             add { if (isDone) value?.Invoke(this); else completedHandlers += value; }
             remove => completedHandlers -= value;
         }
-        internal void Complete() { progress = 1f; isDone = true; var h = completedHandlers; completedHandlers = null; h?.Invoke(this); }
+        internal void Complete()
+        {
+            progress = 1f; isDone = true;
+            var handlers = completedHandlers; completedHandlers = null;
+            if (handlers != null)
+                foreach (Action<AsyncOperation> handler in handlers.GetInvocationList())
+                    try { handler(this); } catch (Exception e) { Debug.LogException(e); }
+        }
 
         /// <summary>Lets the game's code await an operation; the rest of the method runs when it completes.</summary>
         public Awaiter GetAwaiter() => new Awaiter(this);

@@ -99,6 +99,7 @@ namespace UnityEngine
             PlayerLoop.QuitRequested = true;
             PlayerLoop.SendApplicationMessage("OnApplicationQuit");
             quitting?.Invoke();
+            PlayerPrefs.SaveIfLoaded();
         }
         public static void Quit(int exitCode) => Quit();
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);

@@ -6,6 +6,7 @@ using UnityEngine;
 
 namespace GalraLio.MyGym.Core
 {
+    using View = strange.extensions.mediation.impl.View;
 	/// <summary>
 	/// DateTime that can be changed on scene, in editor only.
 	/// </summary>

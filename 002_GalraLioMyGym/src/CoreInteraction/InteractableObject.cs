@@ -2,6 +2,7 @@ using strange.extensions.mediation.impl;
 using UnityEngine.EventSystems;
 
 namespace GalraLio.MyGym.CoreInteraction{
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Forwards pointer clicks to the interaction hub as ClickInteractionEvent. Down and up are
     /// received but do nothing.

@@ -157,6 +157,7 @@ namespace GalraLio.MyGym.Data
             public class ResourceBalance
             {
                 public string category;
+                public bool availableAsSportLaneQuestReward;
             }
         }
 

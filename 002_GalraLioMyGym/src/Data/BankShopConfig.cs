@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using GalraLio.MyGym.Billing;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data

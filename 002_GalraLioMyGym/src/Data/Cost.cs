@@ -102,6 +102,14 @@ namespace GalraLio.MyGym.Data
 			? SingletonResource<GUICollections>.instance.GetSpriteCoins()
 			: SingletonResource<GUICollections>.instance.GetSpriteBucks();
 
+		/// <summary>
+		/// A resources-only cost shows its resource's icon; any other the coins or bucks icon.
+		/// </summary>
+		public Sprite GetSprite()
+		{
+			return type == CostType.ResourcesOnly ? resourceType.GetIcon() : Icon;
+		}
+
 		public override string ToString()
 		{
 			return PrintHelper.FormatCurrencyAmount(value);

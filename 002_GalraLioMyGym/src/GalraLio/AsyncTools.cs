@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace GalraLio
 {
@@ -9,7 +10,8 @@ namespace GalraLio
     /// thread at the first frame at which that much game time has passed; zero resumes at the next
     /// frame. ToMainThread resumes on the main thread at its next frame, from any thread. The main
     /// thread is the one whose synchronization context the frame loop runs (known from any earlier
-    /// await made on it); without one, the code continues on the calling thread.
+    /// await made on it); while none is known, the code continues on a pool thread after that much
+    /// real time (at least a millisecond, so a polling loop does not spin).
     /// </summary>
     public static class AsyncTools
     {
@@ -48,7 +50,8 @@ namespace GalraLio
                 var context = mainContext;
                 if (context == null)
                 {
-                    continuation();
+                    var delay = TimeSpan.FromSeconds(Math.Max(0.001, due - UnityEngine.Time.time));
+                    Task.Delay(delay).ContinueWith(_ => continuation());
                     return;
                 }
 

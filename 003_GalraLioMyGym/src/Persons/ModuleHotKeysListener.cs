@@ -14,6 +14,7 @@ using GalraLio.MyGym.View.UI.Windows.General;
 
 namespace GalraLio.MyGym.Persons
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Developer hotkeys polled every frame; each branch acts on the first careerist, so First()
     /// throws when none exist.

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's event system (UnityEngine.EventSystems): handler interfaces,
 // event data, ExecuteEvents, EventTrigger, raycasters and an input module that turns the
-// stand-in Input's mouse into pointer events sent to whatever the raycasters find.
+// stand-in Input's first touch or mouse into pointer events sent to whatever the raycasters find.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,7 +60,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -220,8 +219,6 @@ namespace UnityEngine.EventSystems
         }
 
         public int pixelDragThreshold { get; set; } = 10;
-        public bool sendNavigationEvents { get; set; } = true;
-        public GameObject firstSelectedGameObject { get; set; }
         public GameObject currentSelectedGameObject { get; private set; }
         public BaseInputModule currentInputModule { get; private set; }
         public bool alreadySelecting { get; private set; }
@@ -270,7 +267,9 @@ namespace UnityEngine.EventSystems
         public virtual bool IsPointerOverGameObject(int pointerId) => false;
     }
 
-    /// <summary>Turns the mouse (button 0) of the stand-in Input into enter/exit, down/up/click and drag events.</summary>
+    /// <summary>Turns the first touch, or else the mouse (button 0), of the stand-in Input into enter/exit,
+    /// down/up/click and drag events,
+    /// and the Submit and Cancel buttons into submit and cancel events to the selected object.</summary>
     public class StandaloneInputModule : BaseInputModule
     {
         private PointerEventData pointer;
@@ -283,7 +282,11 @@ namespace UnityEngine.EventSystems
             var es = eventSystem;
             if (es == null) return;
             pointer ??= new PointerEventData(es) { pointerId = -1 };
-            var position = (Vector2)Input.mousePosition;
+            var touch = Input.touchCount > 0 ? Input.GetTouch(0) : (Touch?)null;
+            var position = touch?.position ?? (Vector2)Input.mousePosition;
+            var pressed = touch != null ? touch.Value.phase == TouchPhase.Began : Input.GetMouseButtonDown(0);
+            var released = touch != null ? touch.Value.phase == TouchPhase.Ended || touch.Value.phase == TouchPhase.Canceled : Input.GetMouseButtonUp(0);
+            pointer.pointerId = touch?.fingerId ?? -1;
             pointer.Reset();
             pointer.delta = position - pointer.position;
             pointer.position = position;
@@ -292,9 +295,15 @@ namespace UnityEngine.EventSystems
             pointer.pointerCurrentRaycast = hit;
             HandleEnterExit(hit.gameObject);
 
-            if (Input.GetMouseButtonDown(0)) Press(es, hit);
+            if (pressed) Press(es, hit);
             if (pointer.pointerDrag != null) Drag(es);
-            if (Input.GetMouseButtonUp(0)) Release(hit);
+            if (released) Release(hit);
+            if (touch != null && released) HandleEnterExit(null);
+
+            var selected = es.currentSelectedGameObject;
+            if (selected == null) return;
+            if (Input.GetButtonDown("Submit")) ExecuteEvents.Execute(selected, new BaseEventData(es), ExecuteEvents.submitHandler);
+            if (Input.GetButtonDown("Cancel")) ExecuteEvents.Execute(selected, new BaseEventData(es), ExecuteEvents.cancelHandler);
         }
 
         private void HandleEnterExit(GameObject target)
@@ -324,6 +333,7 @@ namespace UnityEngine.EventSystems
             pointer.useDragThreshold = true;
             pointer.pressPosition = pointer.position;
             pointer.pointerPressRaycast = hit;
+            if (ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject) es.SetSelectedGameObject(null, pointer);
             var pressed = ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerDownHandler)
                 ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             if (pressed != null && pressed == pointer.lastPress && Time.unscaledTime - pointer.clickTime < 0.3f) pointer.clickCount++;
@@ -333,7 +343,6 @@ namespace UnityEngine.EventSystems
             pointer.rawPointerPress = go;
             pointer.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
             if (pointer.pointerDrag != null) ExecuteEvents.Execute(pointer.pointerDrag, pointer, ExecuteEvents.initializePotentialDrag);
-            if (go == null || ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject) es.SetSelectedGameObject(null, pointer);
         }
 
         private void Drag(EventSystem es)
@@ -377,7 +386,6 @@ namespace UnityEngine.EventSystems
         internal static readonly List<BaseRaycaster> All = new List<BaseRaycaster>();
         public abstract Camera eventCamera { get; }
         public virtual int sortOrderPriority => int.MinValue;
-        public virtual int renderOrderPriority => int.MinValue;
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         protected override void OnEnable() { All.Add(this); }
         protected override void OnDisable() { All.Remove(this); }

@@ -37,18 +37,10 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
-        public int depth => canvas == null ? -1 : canvas.GetComponentsInChildren<Graphic>().ToList().IndexOf(this);
 
         /// <summary>Nothing to rebuild: there is no mesh.</summary>
         public virtual void Rebuild(CanvasUpdate update) { }
-        public virtual void SetAllDirty() { }
-        public virtual void SetLayoutDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
-        public virtual void SetNativeSize() { }
         public virtual bool Raycast(Vector2 sp, Camera eventCamera) => isActiveAndEnabled;
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = targetColor;
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -59,46 +51,25 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic, ILayoutElement
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
 
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
-        private Sprite overrideSpriteValue;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => overrideSpriteValue ?? m_Sprite; set => overrideSpriteValue = value; }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public int fillOrigin { get; set; }
-        public bool fillClockwise { get; set; } = true;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool fillCenter { get; set; } = true;
         public bool preserveAspect { get; set; }
-        public float pixelsPerUnitMultiplier { get; set; } = 1f;
 
         public float minWidth => 0f;
         public float minHeight => 0f;
-        public float preferredWidth => overrideSprite == null ? 0f : overrideSprite.rect.width;
-        public float preferredHeight => overrideSprite == null ? 0f : overrideSprite.rect.height;
-
-        public override void SetNativeSize()
-        {
-            if (overrideSprite != null && rectTransform != null)
-            {
-                rectTransform.anchorMax = rectTransform.anchorMin;
-                rectTransform.sizeDelta = new Vector2(preferredWidth, preferredHeight);
-            }
-        }
+        public float preferredWidth => m_Sprite == null ? 0f : m_Sprite.rect.width;
+        public float preferredHeight => m_Sprite == null ? 0f : m_Sprite.rect.height;
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
         public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
-        public override void SetNativeSize()
-        {
-            if (texture != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(texture.width * uvRect.width, texture.height * uvRect.height);
-        }
     }
 
     /// <summary>A label. Without font metrics its preferred size is an estimate: half the font size per
@@ -110,16 +81,9 @@ namespace UnityEngine.UI
         public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
         public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
         public float lineSpacing { get; set; } = 1f;
-        public bool alignByGeometry { get; set; }
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
 
         private string[] Lines => System.Text.RegularExpressions.Regex.Replace(m_Text, supportRichText ? "<[^>]+>" : "(?!)", string.Empty).Split('\n');
         public float minWidth => 0f;
@@ -206,16 +170,12 @@ namespace UnityEngine.UI
     /// <summary>Lays the children out in cells from the upper left corner, row by row.</summary>
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
         public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
 
         [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
         [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
         public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
         public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-        public Corner startCorner { get; set; }
-        public Axis startAxis { get; set; }
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
 

@@ -1,22 +1,34 @@
 // Stand-in for the Unity engine's UI-side core types (UnityEngine namespace): RectTransform,
-// RectTransformUtility, Canvas, CanvasGroup, CanvasRenderer, Sprite, Font and text enums.
+// RectTransformUtility, Canvas, CanvasGroup, CanvasRenderer, Sprite, Font, TextAnchor and RectOffset.
 // Nothing is drawn; rectangles are computed from anchors, pivot and the parent's rectangle.
 using System;
 using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>A Transform with a rectangle. localPosition stays the stored value; anchoredPosition
-    /// is derived from it and the anchors' reference point inside the parent's rectangle.</summary>
+    /// <summary>A Transform with a rectangle. localPosition is the stored value; anchoredPosition is
+    /// derived from it and the anchors' reference point inside the parent's rectangle. Changing anchors,
+    /// pivot or size keeps the anchoredPosition of this and of every RectTransform below it, so their
+    /// localPosition follows, as in the engine.</summary>
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        private Vector2 anchorMinValue = new Vector2(0.5f, 0.5f), anchorMaxValue = new Vector2(0.5f, 0.5f);
+        private Vector2 sizeDeltaValue = new Vector2(100f, 100f), pivotValue = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchorMin { get => anchorMinValue; set { if (value != anchorMinValue) Change(() => anchorMinValue = value); } }
+        public Vector2 anchorMax { get => anchorMaxValue; set { if (value != anchorMaxValue) Change(() => anchorMaxValue = value); } }
+        public Vector2 sizeDelta { get => sizeDeltaValue; set { if (value != sizeDeltaValue) Change(() => sizeDeltaValue = value); } }
+        public Vector2 pivot { get => pivotValue; set { if (value != pivotValue) Change(() => pivotValue = value); } }
+
+        private void Change(Action apply)
+        {
+            var kept = gameObject == null ? new[] { this } : gameObject.GetComponentsInChildren<RectTransform>(true);
+            var anchored = kept.Select(r => r.anchoredPosition).ToArray();
+            apply();
+            for (int i = 0; i < kept.Length; i++) kept[i].anchoredPosition = anchored[i];
+        }
 
         private Rect ParentRect => parent is RectTransform p ? p.rect : Rect.zero;
 
@@ -130,7 +142,6 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
-        public bool pixelPerfect { get; set; }
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
         public Canvas rootCanvas => isRootCanvas ? this : transform.parent.GetComponentsInParent<Canvas>().Last();
         public static void ForceUpdateCanvases() { foreach (var c in Object.FindObjectsOfType<Canvas>()) c.Place(); }
@@ -172,26 +183,19 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         private float alpha = 1f;
-        public Color color { get; set; } = Color.white;
-        public bool cull { get; set; }
         public float GetAlpha() => alpha;
         public void SetAlpha(float value) => alpha = value;
-        public void SetColor(Color value) => color = value;
-        public Color GetColor() => color;
     }
 
     public enum SpriteAlignment { Center, TopLeft, TopCenter, TopRight, LeftCenter, RightCenter, BottomLeft, BottomCenter, BottomRight, Custom }
-    public enum SpriteMeshType { FullRect, Tight }
 
     /// <summary>A rectangle of a texture. pivot is in pixels from the rectangle's bottom-left corner.</summary>
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
 
         /// <summary>Local bounds in world units, centred according to the pivot.</summary>
         public Bounds bounds
@@ -205,26 +209,20 @@ namespace UnityEngine
         }
 
         /// <summary>pivot is given normalized (0..1 of the rectangle), as callers pass it.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0,
-            SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default) =>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
             new Sprite
             {
                 texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit, border = border, name = texture != null ? texture.name : string.Empty,
+                pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : string.Empty,
             };
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public class Font : Object
     {
         public Font() { }
         public Font(string name) { this.name = name; }
-        public int fontSize { get; set; }
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size };
     }
 
     [Serializable]

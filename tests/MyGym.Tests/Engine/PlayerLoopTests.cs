@@ -8,7 +8,12 @@ using Xunit;
 
 namespace MyGym.Tests.Engine
 {
-    /// <summary>The frame loop rules the game rests on. The loop is static, so these share one collection.</summary>
+    /// <summary>Every test that runs the static frame loop joins this collection; it runs apart from all
+    /// others, so no other test advances the loop meanwhile.</summary>
+    [CollectionDefinition("PlayerLoop", DisableParallelization = true)]
+    public class PlayerLoopCollection { }
+
+    /// <summary>The frame loop rules the game rests on.</summary>
     [Collection("PlayerLoop")]
     public class PlayerLoopTests
     {

@@ -10,28 +10,37 @@ namespace MyGym.Tests.EngineUi
     public class ButtonClickTests
     {
         [Fact]
-        public void ClickOnButtonLabelReachesOnClickListenersOnlyWhileInteractable()
+        public void MouseClickOnButtonLabelReachesOnClickListener()
         {
-            var buttonGo = new GameObject("button");
-            var button = buttonGo.AddComponent<Button>();
-            var label = new GameObject("label");
+            var eventSystem = new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
+            var buttonGo = new GameObject("Button", typeof(RectTransform), typeof(Image), typeof(Button));
+            buttonGo.transform.SetParent(canvas.transform, false);
+            ((RectTransform)buttonGo.transform).sizeDelta = new Vector2(200, 100);
+            var label = new GameObject("Label", typeof(RectTransform), typeof(Text));
             label.transform.SetParent(buttonGo.transform, false);
-            label.AddComponent<Text>().text = "OK";
             int clicks = 0;
-            button.onClick.AddListener(() => clicks++);
+            buttonGo.GetComponent<Button>().onClick.AddListener(() => clicks++);
+            PlayerLoop.RunFrame(0.02f);
 
-            // As the input module does: the click goes to the nearest click handler above what was hit.
-            var target = ExecuteEvents.GetEventHandler<IPointerClickHandler>(label);
-            Assert.Same(buttonGo, target);
-            var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            Assert.True(ExecuteEvents.Execute(target, click, ExecuteEvents.pointerClickHandler));
+            // The overlay canvas covers the screen, so the button sits at its centre; the label on top
+            // is hit and the click goes up to the button, the nearest click handler.
+            Click(new Vector2(Screen.width / 2f + 30, Screen.height / 2f + 20));
+            Assert.Equal(1, clicks);
+            Click(new Vector2(10, 10));
             Assert.Equal(1, clicks);
 
-            button.interactable = false;
-            ExecuteEvents.Execute(target, click, ExecuteEvents.pointerClickHandler);
-            Assert.Equal(1, clicks);
+            Object.DestroyImmediate(eventSystem);
+            Object.DestroyImmediate(canvas);
+        }
 
-            Object.DestroyImmediate(buttonGo);
+        private static void Click(Vector2 screenPoint)
+        {
+            Input.mousePosition = screenPoint;
+            Input.PressMouseButton(0);
+            PlayerLoop.RunFrame(0.02f);
+            Input.ReleaseMouseButton(0);
+            PlayerLoop.RunFrame(0.02f);
         }
     }
 }

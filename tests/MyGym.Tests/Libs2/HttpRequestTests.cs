@@ -11,6 +11,7 @@ using Xunit;
 
 namespace MyGym.Tests.Libs2
 {
+    [Collection("PlayerLoop")]
     public class HttpRequestTests
     {
         [Fact]

@@ -7,6 +7,7 @@ using strange.extensions.mediation.impl;
 
 namespace GalraLio.MyGym.Core.Strange
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Turns Unity application lifecycle callbacks into injected signals and drives the user-report
     /// service every frame.

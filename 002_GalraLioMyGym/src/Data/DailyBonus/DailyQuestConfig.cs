@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using GalraLio.MyGym.Core.Loadables;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Logic.Storables;
 using UnityEngine;
@@ -16,7 +15,7 @@ namespace GalraLio.MyGym.Data.DailyBonus
     public class DailyQuestConfig
     {
         [JsonConverter(typeof(StringEnumConverter))]
-        public DailyQuest.DailyQuestType Type;
+        public Quests.DailyQuest.DailyQuestType Type;
 
         public int Level;
 
@@ -67,7 +66,7 @@ namespace GalraLio.MyGym.Data.DailyBonus
     /// </summary>
     public class DailyQuestGradeConfig
     {
-        public DailyQuest.DailyQuestType Type;
+        public Quests.DailyQuest.DailyQuestType Type;
 
         public int Level;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json;
-using GalraLio.MyGym.Core.Loadables;
 using GalraLio.MyGym.Data.Quests;
 
 namespace GalraLio.MyGym.Data.DailyBonus
@@ -27,7 +26,7 @@ namespace GalraLio.MyGym.Data.DailyBonus
         /// Returns the first config of the given type, or null when none matches. QuestConfigs must
         /// not be null.
         /// </summary>
-        public DailyQuestConfig GetConfig(DailyQuest.DailyQuestType type) {
+        public DailyQuestConfig GetConfig(Quests.DailyQuest.DailyQuestType type) {
             return QuestConfigs.FirstOrDefault(config => config.Type.Equals(type));
         }
     }

@@ -192,7 +192,13 @@ namespace GalraLio.MyGym.Data.Estate
             Chair,
             Door,
             AdvertisingTV,
-            Sport
+            Sport,
+
+            // Older names of Training still used by the code: training equipment is sold as
+            // "Equipment", is strength equipment, and shows the exercise selector as a "Dummy".
+            Equipment = Training,
+            Strength = Training,
+            Dummy = Training,
         }
     }
 }

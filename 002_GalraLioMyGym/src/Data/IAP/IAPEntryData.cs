@@ -1,5 +1,4 @@
 using GalraLio.MyGym.DataProcessing.CSV;
-using GalraLio.MyGym.Logic.Resources;
 using UnityEngine.Purchasing;
 
 namespace GalraLio.MyGym.Data.IAP

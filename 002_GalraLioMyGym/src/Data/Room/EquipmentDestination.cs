@@ -25,6 +25,12 @@ namespace GalraLio.MyGym.Data.Room
 		public int EquipmentId { set; get; }
 
 		/// <summary>
+		/// When set, the character goes to the equipment's closest navigation point with this name
+		/// prefix instead of its approach point for the exercise tier.
+		/// </summary>
+		public string NavPointNamePrefix { get; set; }
+
+		/// <summary>
 		/// Reported as dynamic, unlike fixed destinations.
 		/// </summary>
 		public override bool IsDynamic => true;

@@ -75,7 +75,7 @@ namespace GalraLio.MyGym.Data.Room
             return Position.IsValid;
         }
 
-        public EquipmentPlacement(RoomCoordinates position, int heading)
+        public EquipmentPlacement(RoomCoordinates position, int heading = 0)
         {
             Position = position;
 

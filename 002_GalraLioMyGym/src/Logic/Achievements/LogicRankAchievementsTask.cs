@@ -2,6 +2,7 @@ using System;
 using StrangeIoC.scripts.strange.extensions.injection.impl;
 using GalraLio;
 using GalraLio.MyGym.Data;
+using RankAchievement = GalraLio.MyGym.Data.RankAchievement;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Estate.Static;
 using GalraLio.MyGym.Logic.Estate.Facade;

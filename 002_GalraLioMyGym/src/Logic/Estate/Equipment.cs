@@ -32,7 +32,6 @@ using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
-using GalraLio.MyGym.Logic.Shop.Items.Physical;
 using GalraLio.MyGym.Network.Messages;
 using GalraLio.Utils;
 using UnityEngine;
@@ -387,7 +386,7 @@ namespace GalraLio.MyGym.Logic.Estate
 				ChangeState(EquipmentState.Working);
 				data.occupantCharacterId = PersonData.InvalidId;
 			
-				if (data.estateType.itemType == ItemType.Equipment)
+				if (data.estateType.itemType == EstateType.Subtype.Equipment)
 				{
 					var tier = data.estateType.GetExerciseTier(currentExercise);	
 					var equipmentsUseHPCosts = EquipmentManager.useHPCosts;

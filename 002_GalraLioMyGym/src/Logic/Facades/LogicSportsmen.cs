@@ -13,7 +13,6 @@ using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
-using GalraLio.MyGym.Data.PersonAI;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.Sport;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using Logic.FacadesBase;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Logic.Achievements.EarnCoins;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.Rewards.Data;

@@ -1,5 +1,5 @@
 using System;
-using GalraLio.MyGym.Core.Network.Friends;
+using Friends = GalraLio.MyGym.Core.Network.Friends;
 
 namespace GalraLio.MyGym.Logic.Rooms
 {
@@ -11,7 +11,7 @@ namespace GalraLio.MyGym.Logic.Rooms
         [Inject]
         public Logic.Core.Game Game { get; set; }
 
-        Player currentOwner;
+        Friends.Player currentOwner;
 
         /// <summary>
         /// HasOwner is true exactly in main mode, yet Owner throws in that mode. An owner can only
@@ -19,7 +19,7 @@ namespace GalraLio.MyGym.Logic.Rooms
         /// </summary>
         public bool HasOwner { get { return Game.IsInMainMode; } }
 
-        public Player Owner
+        public Friends.Player Owner
         {
             get
             {

@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Scenarios
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// A scene script spawned by ScenarioRunner. It finds itself again through Id.
     /// </summary>

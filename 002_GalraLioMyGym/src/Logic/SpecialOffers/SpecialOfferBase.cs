@@ -56,13 +56,13 @@ namespace GalraLio.MyGym.Logic.SpecialOffers
                 var appVersion = new ExtendedVersion(Application.version).ToVersion();
 
                 if (MaxVersion != null &&
-                    appVersion > new Utils.ExtendedVersion(MaxVersion).ToVersion())
+                    appVersion > new ExtendedVersion(MaxVersion).ToVersion())
                 {
                     return false;
                 }
 
                 if (MinVersion != null &&
-                    appVersion < new Utils.ExtendedVersion(MinVersion).ToVersion())
+                    appVersion < new ExtendedVersion(MinVersion).ToVersion())
                 {
                     return false;
                 }

@@ -81,8 +81,8 @@ namespace GalraLio.MyGym.Presentation.Facades
             // logic state.
             view.OnUpdateContentOnShow_Callback = UpdateTrainersView;
             gui.windows.OnWindowCloseEvent += OnWindowClose;
-            EventSystem.StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event += CharacterLevelUpEvent;
-            EventSystem.StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event += OnCharacterStateChangedEvent;
+            Core.EventSystem.StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event += CharacterLevelUpEvent;
+            Core.EventSystem.StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event += OnCharacterStateChangedEvent;
             TrainerChangedNameSignal.AddListener(OnNameChanged);
         }
 
@@ -91,9 +91,9 @@ namespace GalraLio.MyGym.Presentation.Facades
             base.OnDestroy();
             // The selection handler is added in Start, not Awake, but it is still removed here
             // with the others.
-            EventSystem.StaticEvent<SetSelectionEvent.Delegate, Person, bool, bool>.Event -= OnSetSelectionEvent;
-            EventSystem.StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event -= CharacterLevelUpEvent;
-            EventSystem.StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event -= OnCharacterStateChangedEvent;
+            Core.EventSystem.StaticEvent<SetSelectionEvent.Delegate, Person, bool, bool>.Event -= OnSetSelectionEvent;
+            Core.EventSystem.StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event -= CharacterLevelUpEvent;
+            Core.EventSystem.StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event -= OnCharacterStateChangedEvent;
             gui.windows.OnWindowCloseEvent -= OnWindowClose;
             TrainerChangedNameSignal.RemoveListener(OnNameChanged);
         }
@@ -121,7 +121,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             }
             // Subscribed after the portraits exist, so a selection event can never reach a
             // half-built presenter.
-            EventSystem.StaticEvent<SetSelectionEvent.Delegate, Person, bool, bool>.Event += OnSetSelectionEvent;
+            Core.EventSystem.StaticEvent<SetSelectionEvent.Delegate, Person, bool, bool>.Event += OnSetSelectionEvent;
         }
 
         /// <summary>

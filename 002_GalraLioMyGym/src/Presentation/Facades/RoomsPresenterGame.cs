@@ -107,7 +107,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			var data = new GymUnlockViewData(roomName, title, message, skippable);
 
-			WindowWithOptionsRequest.Dispatch(new Unlock(), new UnlockWindow.UnlockWindowOptions()
+			WindowWithOptionsRequest.Dispatch(new Unlock(), new UnlockWindowOptions()
 			{
 				GymUnlockViewData = data,
 				OnUnlockPressed = OnGymUnlockPressed
@@ -118,7 +118,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			var data = new GymUnlockViewData(roomName, title, message, cost, playerProfileInteractionProvider);
             
-			WindowWithOptionsRequest.Dispatch(new Unlock(), new UnlockWindow.UnlockWindowOptions()
+			WindowWithOptionsRequest.Dispatch(new Unlock(), new UnlockWindowOptions()
 			{
 				GymUnlockViewData = data,
 				OnUnlockPressed = OnGymUnlockPressed

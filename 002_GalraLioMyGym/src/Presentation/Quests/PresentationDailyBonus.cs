@@ -31,7 +31,7 @@ using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.DailyBonus;
 using GalraLio.MyGym.View.UI.Events;
 using GalraLio.MyGym.View.UI.Hints;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.OverheadUI.Components.Juice;
 using GalraLio.MyGym.View.UI.QuestIcons;
 using GalraLio.MyGym.View.ViewLogicDependecies.Characters;

@@ -245,7 +245,7 @@ namespace GalraLio.MyGym.Presentation.Quests
                     // Tier is reset for each slot, so a non-exercise objective does not keep the
                     // tier from an earlier exercise.
                     panel.tasks[i].tier = 0;
-                    if (objective.Type == VisitorQuestObjectiveLogicType.Exercise)
+                    if (objective.Type == GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestType.Exercise)
                     {
                         panel.tasks[i].exerciseSprite = SingletonResource<GUICollections>.instance.exerciseSpritesList.array[objective.Exercise.icon];
                         panel.tasks[i].tier = objective.Exercise.tier;

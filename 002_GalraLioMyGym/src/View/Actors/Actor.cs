@@ -103,7 +103,7 @@ namespace GalraLio.MyGym.View.Actors
 		}
 
 		protected void Init(IActorSharedDataProvider sharedDataProvider, IDType id, [NotNull] RoomConductor roomConductor,
-			DisplayMode displayMode, bool worldPositionStays)
+			DisplayMode displayMode, bool worldPositionStays = true)
 		{
 			this.id = id;
 			this.sharedDataProvider = sharedDataProvider;

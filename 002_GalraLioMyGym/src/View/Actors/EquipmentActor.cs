@@ -644,7 +644,7 @@ namespace GalraLio.MyGym.View.Actors
                         // While editing, the item stays off the map, so this only tests the new
                         // spot. Material and marker colour are updated only when the result
                         // changes, which avoids redundant swaps on every drag step.
-                        placementState = roomConductor.CheckOccupationMap(this, considerCurrentPlacementValid : true);
+                        placementState = roomConductor.CheckOccupationMap(this, alsoCheckConstraints: true);
 
                         if (oldPlacementResult != placementState)
                         {
@@ -704,7 +704,7 @@ namespace GalraLio.MyGym.View.Actors
                 UpdateLocalTransform(this.placement);
                 if (editingThisEquipment)
                 {
-                    placementState = roomConductor.CheckOccupationMap(this, considerCurrentPlacementValid : true);
+                    placementState = roomConductor.CheckOccupationMap(this, alsoCheckConstraints: true);
                     SetWrongPlacementMaterials(!placementState.IsValid);
                 }
             }
@@ -1306,7 +1306,7 @@ namespace GalraLio.MyGym.View.Actors
                         marker.gameObject.SetActive(true);
                     }
                 }
-                placementState = roomConductor.CheckOccupationMap(this, considerCurrentPlacementValid : true);
+                placementState = roomConductor.CheckOccupationMap(this, alsoCheckConstraints: true);
                 SetWrongPlacementMaterials(!placementState.IsValid);
                 pendingPlacement = placement;
             }
@@ -1327,7 +1327,7 @@ namespace GalraLio.MyGym.View.Actors
             {
                 // Only a valid pending spot is committed. Otherwise the item returns to its last
                 // committed placement.
-                if (roomConductor.CheckOccupationMap(this, considerCurrentPlacementValid : true).IsValid)
+                if (roomConductor.CheckOccupationMap(this, alsoCheckConstraints: true).IsValid)
                 {
                     placement = pendingPlacement;
                 }

@@ -7,7 +7,7 @@ using GalraLio.MyGym.Logic.Providers;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.MemoryScoreboard;
 using GalraLio.MyGym.View.Rooms;
-using GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon;
+using static GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
 

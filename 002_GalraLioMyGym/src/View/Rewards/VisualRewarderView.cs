@@ -7,7 +7,7 @@ using GalraLio.InspectorHelpers;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Serialization;
@@ -15,6 +15,7 @@ using Random = UnityEngine.Random;
 
 namespace GalraLio.MyGym.View.Rewards
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Scene view that spawns flying icons, popups and particle bursts; goals are split into
     /// visible and hidden at Start.

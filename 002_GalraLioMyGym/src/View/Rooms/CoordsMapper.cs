@@ -31,7 +31,7 @@ namespace GalraLio.MyGym.View.Rooms
         /// Must run before any conversion, since the scales start at zero and every result would be
         /// zero until then.
         /// </summary>
-        public void Update(bool force)
+        public void Update(bool forceUpdate = false)
         {
             // A serialized size of zero or less falls back to 0.1 instead of producing a zero
             // scale.
@@ -42,7 +42,7 @@ namespace GalraLio.MyGym.View.Rooms
 
             // Without force, the scales are computed only the first time, so a later change to
             // cellSize needs force.
-            if (force || roomCoordsScale == Vector3.zero)
+            if (forceUpdate || roomCoordsScale == Vector3.zero)
             {
                 // With cellSize 0.1, logic 25 maps to world 2.5 and world 2.5 maps back to 25.
                 roomCoordsScale = new Vector3(cellSize * 1.0f, 1.0f, cellSize * 1.0f);

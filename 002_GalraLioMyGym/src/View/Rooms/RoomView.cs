@@ -19,9 +19,9 @@ using GalraLio.MyGym.View.EventHelpers;
 using GalraLio.MyGym.View.Rooms.BlockGridRoom;
 using GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.HUD.TimerIcon;
+using static GalraLio.MyGym.View.UI.HUD.TimerIcon;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 
 namespace GalraLio.MyGym.View.Rooms
 {

@@ -8,6 +8,8 @@ using UnityEngine;
 
 namespace GalraLio.MyGym.Core.Analytics.Platforms
 {
+    using Analytics = DevToDev.Analytics;
+
     public sealed class DevtodevPlatform : IAnalyticsPlatform
     {
         /// <summary>

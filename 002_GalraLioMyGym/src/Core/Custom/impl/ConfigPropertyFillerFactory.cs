@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Newtonsoft.Json;
 using GalraLio.MyGym.Data.RemoteConfiguration;
 using GalraLio.MyGym.DataProcessing.CSV;
@@ -10,10 +11,11 @@ using GalraLio.MyGym.DataProcessing.CSV;
 namespace GalraLio.MyGym.Core.Custom.impl
 {
     /// <summary>
-    /// Makes the action that fills one config property: the value under the attribute's key is
-    /// taken as is (string), parsed as JSON ([ConfigJsonProperty]) or as CSV rows ([ConfigProperty])
-    /// into the property's type. CSV goes to an array or list of rows, or to a dictionary keyed by a column (a key
-    /// type with its own columns is a composite key).
+    /// Makes the action that fills one config property from the value under the attribute's key:
+    /// a string property takes the text as is; [ConfigJsonProperty] reads JSON (through the
+    /// property's [JsonConverter] when it has one); [ConfigProperty] reads CSV rows into an array
+    /// or list, or into a dictionary keyed by the first column, or by a composite key type with
+    /// its own columns.
     /// </summary>
     public class ConfigPropertyFillerFactory
     {
@@ -24,15 +26,14 @@ namespace GalraLio.MyGym.Core.Custom.impl
         public Action<object> Create(PropertyInfo property, ConfigPropertyAttribute attribute)
         {
             var type = property.PropertyType;
-            Func<string, object> parse;
             var converter = property.GetCustomAttribute<JsonConverterAttribute>();
+            Func<string, object> parse;
             if (type == typeof(string))
             {
                 parse = value => value;
             }
             else if (attribute is ConfigJsonPropertyAttribute && converter != null)
             {
-                // A converter on the property applies to the value or to its items.
                 var settings = new JsonSerializerSettings
                 {
                     Converters = { (JsonConverter) Activator.CreateInstance(converter.ConverterType) },
@@ -47,14 +48,12 @@ namespace GalraLio.MyGym.Core.Custom.impl
             {
                 var args = type.GetGenericArguments();
                 var composite = !(args[0].IsPrimitive || args[0].IsEnum || args[0] == typeof(string));
-                parse = value => Convert(Call(composite
-                    ? "ParseStringToDictionaryWithCompositeKey"
-                    : "ParseStringToDictionary", value, args), type);
+                parse = value => Call(composite ? "ParseStringToDictionaryWithCompositeKey" : "ParseStringToDictionary", value, args);
             }
             else
             {
                 var row = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                parse = value => Convert(Call("ParseStringToObjects", value, row), type);
+                parse = value => ToArrayIfNeeded((IList) Call("ParseStringToObjects", value, row), type);
             }
 
             return container => ConfigApplier.Apply(attribute.Key, value => property.SetValue(container, parse(value)));
@@ -62,61 +61,27 @@ namespace GalraLio.MyGym.Core.Custom.impl
 
         private object Call(string method, string value, params Type[] typeArguments)
         {
-            var generic = typeof(Parser).GetMethods()
-                .First(m => m.Name == method && m.IsGenericMethodDefinition
-                    && m.GetGenericArguments().Length == typeArguments.Length);
-            var parameters = generic.GetParameters();
-            var arguments = parameters.Select((p, i) => i == 0 ? value : p.DefaultValue).ToArray();
             try
             {
-                return generic.MakeGenericMethod(typeArguments).Invoke(Parser, arguments);
+                return typeof(Parser).GetMethod(method).MakeGenericMethod(typeArguments).Invoke(Parser, new object[] { value });
             }
-            catch (TargetInvocationException e)
+            catch (TargetInvocationException e) when (e.InnerException != null)
             {
-                throw e.InnerException ?? e;
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
             }
         }
 
-        /// <summary>
-        /// Turns the parser's result into the property's collection type.
-        /// </summary>
-        private static object Convert(object parsed, Type type)
+        private static object ToArrayIfNeeded(IList rows, Type type)
         {
-            if (parsed == null || type.IsInstanceOfType(parsed))
+            if (!type.IsArray)
             {
-                return parsed;
+                return rows;
             }
 
-            var items = ((IEnumerable) parsed).Cast<object>().ToList();
-            if (type.IsArray)
-            {
-                var array = Array.CreateInstance(type.GetElementType(), items.Count);
-                for (var i = 0; i < items.Count; i++)
-                {
-                    array.SetValue(items[i], i);
-                }
-
-                return array;
-            }
-
-            var collection = Activator.CreateInstance(type);
-            if (collection is IDictionary dictionary)
-            {
-                foreach (var item in items)
-                {
-                    var itemType = item.GetType();
-                    dictionary[itemType.GetProperty("Key").GetValue(item)] = itemType.GetProperty("Value").GetValue(item);
-                }
-            }
-            else
-            {
-                foreach (var item in items)
-                {
-                    ((IList) collection).Add(item);
-                }
-            }
-
-            return collection;
+            var array = Array.CreateInstance(type.GetElementType(), rows.Count);
+            rows.CopyTo(array, 0);
+            return array;
         }
     }
 }

@@ -4,12 +4,10 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using GalraLio.MyGym.Core.Network.Core;
 using GalraLio.MyGym.Core.Network.Requests;
-using GalraLio.MyGym.Core.Network.Requests.Common;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using UnityEngine;
-using GenericNetworkStatus = GalraLio.MyGym.Core.Network.Requests.Common.NetworkStatus;
 
 namespace GalraLio.MyGym.Core.Network.Core
 {

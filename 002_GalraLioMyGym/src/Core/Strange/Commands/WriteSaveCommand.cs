@@ -76,7 +76,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands
         }
         
         [Inject]
-        public Game Game
+        public Logic.Core.Game Game
         {
             get;
             set;

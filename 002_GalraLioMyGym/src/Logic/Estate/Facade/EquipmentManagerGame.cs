@@ -403,7 +403,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
             {
                 SendAnalytic(eq.estateType);
                 // Equipment keeps its own spending label. Other item types get "Sell <itemType>".
-                if(eq.estateType.itemType == ShopItemType.Equipment)
+                if(eq.estateType.itemType == EstateType.Subtype.Equipment)
                 {
                     Rewarder.GiveReward(new CurrencyReward(amount, new SpendingInfo("Sell Equipment", eq.estateType.locNameId)));
                 }
@@ -424,7 +424,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
             }
 
             // Coins are preferred; FitBucks are used only when the price has no coins.
-            var price = estateType.price.Coins() ?? estateType.price.FitBucks();
+            var price = (ICurrency) estateType.price.Coins() ?? estateType.price.FitBucks();
             Analytics.GameEvent($"Sell {estateType.itemType}",
                 new GameEventParam("Level", PlayerProfile.level),
                 new GameEventParam($"{estateType.itemType} Name", estateType.locNameId),

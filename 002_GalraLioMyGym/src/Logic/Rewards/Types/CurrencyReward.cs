@@ -2,7 +2,6 @@ using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.EventRouters;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Logic.Achievements.EarnCoins;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Player.Wallet;
 

@@ -11,7 +11,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
     /// Shop base for the gym store: fills one catalogue from the data tables, restoring purchased
     /// floors and walls and appending special offers.
     /// </summary>
-    public abstract class BaseShop : global::Shop
+    public abstract class BaseShop : Shop
     {
         [Inject]
         public IOffersProvider SpecialOffersProvider { private get; set; }

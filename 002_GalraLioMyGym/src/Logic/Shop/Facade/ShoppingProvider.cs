@@ -42,21 +42,21 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
             get { return Priority.Simple; }
         }
 
-        private readonly List<global::Shop> shops = new List<global::Shop>()
+        private readonly List<Shop> shops = new List<Shop>()
         {
             new DefaultShop(),
             new OneTimeOfferShop()
         };
 
-        public global::Shop DefaultShop
+        public Shop DefaultShop
         {
             get
             {
-                return GetShop(global::Shop.Default);
+                return GetShop(Shop.Default);
             }
         }
 
-        public global::Shop InAppShop
+        public Shop InAppShop
         {
             get
             {
@@ -66,7 +66,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
                 if (!userDidInApps)
                 {
                     //lead user to OneTimeOffer shop
-                    return GetShop(global::Shop.OneTimeOffer);
+                    return GetShop(Shop.OneTimeOffer);
                 }
                 else
                 {
@@ -76,23 +76,23 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
             }
         }
 
-        public void RegisterShop(global::Shop shop)
+        public void RegisterShop(Shop shop)
         {
             shops.Add(shop);
         }
 
-        public global::Shop GetShop(string name)
+        public Shop GetShop(string name)
         {
             // First throws if no shop has this id.
             return shops.First(shop => shop.Id == name);
         }
 
-        public global::Shop Get<T>() where T : global::Shop
+        public Shop Get<T>() where T : Shop
         {
             return shops.OfType<T>().FirstOrDefault();
         }
 
-        public global::Shop GetShopForRoom(RoomType type)
+        public Shop GetShopForRoom(RoomType type)
         {
             if (type == RoomType.Default)
             {
@@ -104,7 +104,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
             return this.GetShop(type.ToString());
         }
 
-        public List<global::Shop> AllShops
+        public List<Shop> AllShops
         {
             get
             {

@@ -9,7 +9,7 @@ using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.SpecialOffers;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.Locks;
 using UnityEngine;

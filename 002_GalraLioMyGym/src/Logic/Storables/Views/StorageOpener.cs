@@ -3,7 +3,7 @@ using GalraLio.MyGym.Presentation.Openers;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.UI.OverheadUI.Data;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;

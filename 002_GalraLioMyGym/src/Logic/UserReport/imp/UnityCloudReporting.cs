@@ -12,6 +12,8 @@ using UnityEngine.Events;
 
 namespace GalraLio.MyGym.Logic.UserReport.imp
 {
+    using UserReport = Unity.Cloud.UserReporting.UserReport;
+
     public class UnityCloudReporting : IUserReporting
     {
         [Inject("Global")]
@@ -77,12 +79,12 @@ namespace GalraLio.MyGym.Logic.UserReport.imp
             {
                 // The reporting UI needs an EventSystem to get input; one is created only while
                 // playing and only if none exists.
-                var eventSystem = UnityEngine.Object.FindObjectOfType<EventSystem>();
+                var eventSystem = UnityEngine.Object.FindObjectOfType<UnityEngine.EventSystems.EventSystem>();
 
                 if (eventSystem == null)
                 {
                     var go = new GameObject("EventSystem");
-                    go.AddComponent<EventSystem>();
+                    go.AddComponent<UnityEngine.EventSystems.EventSystem>();
                     go.AddComponent<StandaloneInputModule>();
                 }
             }

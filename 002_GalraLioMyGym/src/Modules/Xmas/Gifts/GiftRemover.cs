@@ -5,6 +5,7 @@ using UnityEngine;
 
 namespace GalraLio.MyGym.Modules.Xmas.Gifts
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Destroys the scene object of a gift box when the logic reports it opened.
     /// </summary>

@@ -256,6 +256,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom {
             // and shows the current set.
             roofObjects =
                 transform.FindDeepChildsWithTag(roomRoofTag)
+                .Select(roof => roof.gameObject)
                 .ToArray();
             Debug.Log(name + " constructed!");
             isConstructed = true;
@@ -385,7 +386,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom {
             //forbid whole block
             RoomConductor.ChangeSectorAvailability(
                 new RoomCoordinates(blockCoords.x * blockSize, blockCoords.y * blockSize),
-                new RoomCoordinates(blockSize, blockSize), forbidden: true);
+                new RoomCoordinates(blockSize, blockSize), isLocked: true);
 
             var wasNearBlock = false;
 
@@ -781,7 +782,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom {
             // Example with multiplier 1 and modulus 3: seed 307 becomes 307 % 3 = 1, so
             // Rotation.Angles[1] is used. The final modulo by the array length keeps the index in
             // range when the modulus is 0 or larger than the table.
-            return Rotation.Angles[inputIndex%Rotation.Angles.Length];
+            return GalraLio.Utils.Rotation.Angles[inputIndex%GalraLio.Utils.Rotation.Angles.Length];
         }
 
         public override RoomCoordinates GetFloorCoordinates(Vector3 worldPoint) {

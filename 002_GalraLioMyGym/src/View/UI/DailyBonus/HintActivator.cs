@@ -8,6 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace GalraLio.MyGym.View.UI.DailyBonus
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Activates content-help
     /// </summary>

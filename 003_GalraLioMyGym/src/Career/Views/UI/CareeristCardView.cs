@@ -10,6 +10,7 @@ using GalraLio.MyGym.Persons;
 
 namespace GalraLio.MyGym.Career.Views.UI
 {
+    using View = strange.extensions.mediation.impl.View;
     public class CareeristCardView : View
     {
         private CareeristCardViewModel cardViewModel;

@@ -1,7 +1,6 @@
 using JetBrains.Annotations;
 using GalraLio.Input.Main.Logic;
 using GalraLio.MyGym.BonusGameRollTheBall.Logic;
-using GalraLio.MyGym.BusinessLogic.RemoteConfig.Impl;
 using GalraLio.MyGym.Core.Input;
 using GalraLio.MyGym.Core.Input.Signals;
 using GalraLio.MyGym.Core.Logic;

@@ -1,7 +1,6 @@
 using GalraLio.MyGym.Core.Advertisements;
 using GalraLio.MyGym.View.UI.Windows.Brand;
 using UnityEngine;
-using GalraLio.MyGym.Core.DynamicConfigs;
 using strange.extensions.command.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;

@@ -13,7 +13,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
 		public IOfferWallManager OfferWallManager { get; set; }
 
 		[Inject]
-		public Game Game { get; set; }
+		public Logic.Core.Game Game { get; set; }
 
 		public override void Execute()
 		{

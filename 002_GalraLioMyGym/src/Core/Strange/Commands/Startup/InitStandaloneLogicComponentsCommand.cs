@@ -28,7 +28,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
 		public IInjectionBinder Binder { get; set; }
 
 		[Inject]
-		public Game Game { get; set; }
+		public Logic.Core.Game Game { get; set; }
 		
 		[Inject]
 		public LogicGuard LogicGuard { get; set; }

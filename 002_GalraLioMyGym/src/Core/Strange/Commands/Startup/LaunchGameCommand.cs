@@ -44,7 +44,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
     public ISaver Saver { get; set; }
 
     [Inject]
-    public Game Game { get; set; }
+    public Logic.Core.Game Game { get; set; }
 
     [Inject]
     public Messaging Messaging { get; set; }

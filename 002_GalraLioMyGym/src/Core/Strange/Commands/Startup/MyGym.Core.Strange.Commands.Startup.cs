@@ -27,7 +27,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
         [Inject] public IInjectionBinder Binder { get; set; }
         [Inject] public SaveHolder SaveHolder { get; set; }
         [Inject] public ISaver Saver { get; set; }
-        [Inject] public Game Game { get; set; }
+        [Inject] public Logic.Core.Game Game { get; set; }
         [Inject] public Messaging Messaging { get; set; }
         [Inject] public PerformingLoadingStep PerformingLoadingStep { get; set; }
         [Inject] public IAnalytics Analytics { get; set; }

@@ -11,7 +11,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
   public class ShowSpecialOffersCommand : Command
   {
     [Inject]
-    public Game Game { get; set; }
+    public Logic.Core.Game Game { get; set; }
 
     [Inject]
     public IOffersProvider SpecialOffers { get; set; }

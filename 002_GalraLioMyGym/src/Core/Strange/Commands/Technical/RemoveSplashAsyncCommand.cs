@@ -27,7 +27,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Technical
         public IAnalytics Analytics { private get; set; }
 
         [Inject]
-        public Game Game { get; set; }
+        public Logic.Core.Game Game { get; set; }
 
         public override void Execute()
         {

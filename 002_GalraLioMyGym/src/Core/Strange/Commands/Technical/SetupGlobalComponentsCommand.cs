@@ -14,7 +14,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Technical
     public class SetupGlobalComponentsCommand : Command
     {
         [Inject]
-        public Game Game
+        public Logic.Core.Game Game
         {
             get;
             set;

@@ -6,7 +6,7 @@ using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Logic.Extensions;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Shop.Items;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.Windows;
 using UnityWeld.Binding;
 using UnityEngine;

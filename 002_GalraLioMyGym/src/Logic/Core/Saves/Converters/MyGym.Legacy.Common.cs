@@ -3,7 +3,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Converters
     using System.Collections.Generic;
     using System.Linq;
     using Newtonsoft.Json.Linq;
-    using Rooms;
+    using GalraLio.MyGym.Rooms;
     using Utils;
 
     /// <summary>

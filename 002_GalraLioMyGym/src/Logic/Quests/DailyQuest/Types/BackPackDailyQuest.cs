@@ -5,7 +5,7 @@ using GalraLio.MyGym.Logic.Quests.Utils;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.Windows.Overlay;
 using GalraLio.MyGym.Data;

@@ -51,7 +51,7 @@ using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Currencies.Signals;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Logic.Shop;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Strange.Signals;
 
@@ -104,7 +104,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
                 Category = ShopItemType.Equipment,
                 ShowEstateType = data.equipment
             };
-            WindowWithOptionsRequest.Dispatch(new WindowTypes.XShop(), options);
+            WindowWithOptionsRequest.Dispatch(new View.UI.WindowTypes.XShop(), options);
             return QuestHintResult.Ok;
         }
     }

@@ -12,7 +12,7 @@ using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Core.Content;
 using UnityEngine;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.Logic.Quests.Visitor.Modifiers;
 using GalraLio.MyGym.Core.Strange.Signals;
 
@@ -60,7 +60,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
                 return QuestHintResult.Error;
             }
 
-            WindowRequestSignal.Dispatch(new WindowTypes.DailyBonus());
+            WindowRequestSignal.Dispatch(new View.UI.WindowTypes.DailyBonus());
             return QuestHintResult.Ok;
         }
     }

@@ -42,7 +42,7 @@ using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Shop;
 using GalraLio.MyGym.Logic.Shop.Packs;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.Windows.Overlay.Exercise;
 using UnityEngine.SocialPlatforms;
 using GalraLio.MyGym.View.UI.Windows.General;

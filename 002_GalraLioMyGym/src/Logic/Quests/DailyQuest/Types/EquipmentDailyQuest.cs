@@ -43,7 +43,7 @@ using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Shop;
 using GalraLio.MyGym.Logic.Shop.Packs;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.Windows.Overlay.Exercise;
 using UnityEngine.SocialPlatforms;
 using GalraLio.MyGym.View.UI.Windows.General;
@@ -137,7 +137,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
                     Category = ShopItemType.Equipment,
                     ShowEstateType = data.equipment
                 };
-                WindowWithOptionsRequest.Dispatch(new WindowTypes.XShop(), options);
+                WindowWithOptionsRequest.Dispatch(new View.UI.WindowTypes.XShop(), options);
                 return QuestHintResult.Ok;
             }
         }

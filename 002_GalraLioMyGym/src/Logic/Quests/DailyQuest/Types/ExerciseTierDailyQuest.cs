@@ -1,7 +1,7 @@
 namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
 {
-    using Core.Assets;
-    using Core.Strange.Signals;
+    using GalraLio.MyGym.Core.Assets;
+    using GalraLio.MyGym.Core.Strange.Signals;
     using Data;
     using Data.Person;
     using Data.Quests.DailyQuest;

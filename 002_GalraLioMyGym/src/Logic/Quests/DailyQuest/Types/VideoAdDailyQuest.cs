@@ -1,7 +1,7 @@
 namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
 {
-    using Core.Advertisements;
-    using Core.Strange.Signals;
+    using GalraLio.MyGym.Core.Advertisements;
+    using GalraLio.MyGym.Core.Strange.Signals;
     using Data;
     using Data.Estate;
     using Data.Estate.Static;

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using GalraLio.MyGym.Logic.Currencies;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using UnityEngine;
 using UnityWeld.Binding;
 

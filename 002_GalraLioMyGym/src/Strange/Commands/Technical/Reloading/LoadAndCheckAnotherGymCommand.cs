@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Core.Network.Friends;
-using GalraLio.MyGym.Core.Network.RemoteConfig;
 using GalraLio.MyGym.Core.PlatformSpecific;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Core.Network.RemoteConfig;
 using GalraLio.MyGym.Logic.Core;
 
 using strange.extensions.command.impl;

@@ -2,6 +2,7 @@ using strange.extensions.mediation.impl;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Panels start hidden and are shown only on request.
     /// </summary>

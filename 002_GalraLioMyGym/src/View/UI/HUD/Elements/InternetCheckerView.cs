@@ -12,6 +12,7 @@ using UnityEngine.UI;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements
 {
+    using View = strange.extensions.mediation.impl.View;
     // ReSharper disable once ClassNeverInstantiated.Global
     public class InternetCheckerView : View
     {

@@ -8,6 +8,7 @@ using UnityWeld.Binding;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements
 {
+    using View = strange.extensions.mediation.impl.View;
     /// <summary>
     /// Binds the like panel: loads the current like state once on start and only sends a change to
     /// the server when the panel is destroyed.

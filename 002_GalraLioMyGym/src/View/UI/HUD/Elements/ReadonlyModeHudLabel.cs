@@ -5,6 +5,7 @@ using UnityEngine;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements
 {
+    using View = strange.extensions.mediation.impl.View;
     // ReSharper disable once ClassNeverInstantiated.Global
     public class ReadonlyModeHudLabel : View
     {

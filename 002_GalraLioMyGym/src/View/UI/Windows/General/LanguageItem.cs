@@ -2,7 +2,7 @@ namespace GalraLio.MyGym.View.UI.Windows.General
 {
     using System;
     using System.ComponentModel;
-    using Data.Loc;
+    using static Data.Loc;
     using UnityEngine;
     using UnityWeld.Binding;
     

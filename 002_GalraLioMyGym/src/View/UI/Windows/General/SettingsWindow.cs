@@ -6,7 +6,7 @@ namespace GalraLio.MyGym.View.UI.Windows.General
     using Core.Legal;
     using Core.Network;
     using Core.Strange.Signals;
-    using Data.Loc;
+    using static Data.Loc;
     using Data.Localization;
     using Logic.Core.Saves;
     using UI.WindowTypes;

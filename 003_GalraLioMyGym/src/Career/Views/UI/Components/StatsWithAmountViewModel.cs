@@ -4,7 +4,7 @@ using System.Linq;
 using GalraLio.MyGym.Career.Content;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Modules.Career.Persons;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.UnlockWindow;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;

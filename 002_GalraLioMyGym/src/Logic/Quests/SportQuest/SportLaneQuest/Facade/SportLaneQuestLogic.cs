@@ -9,7 +9,7 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Data.Sport;
-using GalraLio.MyGym.Logic.Achievements.CompleteLaneQuest;
+using CompleteLaneQuestEvent = GalraLio.MyGym.Logic.Achievements.CompleteLaneQuest;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;

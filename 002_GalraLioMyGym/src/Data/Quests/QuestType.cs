@@ -1,0 +1,10 @@
+namespace GalraLio.MyGym.Data.Quests
+{
+    public enum QuestType
+    {
+        Visitor,
+        Daily,
+        Juice,
+        Sport,
+    }
+}

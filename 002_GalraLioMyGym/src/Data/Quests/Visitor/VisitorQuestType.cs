@@ -1,0 +1,9 @@
+namespace GalraLio.MyGym.Data.Quests.Visitor
+{
+    public enum VisitorQuestType
+    {
+        None,
+        Exercise,
+        Stats,
+    }
+}

@@ -1,0 +1,15 @@
+namespace GalraLio.MyGym.Logic.Core
+{
+    /// <summary>
+    /// MainGame is the player's own gym, DemoLevel a friend's gym opened for a visit. HUD elements
+    /// keep the modes they show in as flags, under the names Main and Room.
+    /// </summary>
+    [System.Flags]
+    public enum GameMode
+    {
+        MainGame = 1,
+        DemoLevel = 2,
+        Main = MainGame,
+        Room = DemoLevel,
+    }
+}

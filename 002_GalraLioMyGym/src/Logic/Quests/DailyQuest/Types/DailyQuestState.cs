@@ -1,0 +1,10 @@
+namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
+{
+    public enum DailyQuestState
+    {
+        New,
+        InProgress,
+        ReadyToClaim,
+        Cooldown,
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalraLio.MyGym.Logic.Rewards.Lootboxes
+{
+    public enum LootboxType
+    {
+        Small,
+        Medium,
+        Big,
+    }
+}

@@ -1,0 +1,11 @@
+namespace GalraLio.MyGym.Logic.Rewards
+{
+    public enum RewardType
+    {
+        Currency,
+        Exp,
+        Resources,
+        Style,
+        CareerExp,
+    }
+}

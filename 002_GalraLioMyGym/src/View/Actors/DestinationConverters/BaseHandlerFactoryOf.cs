@@ -1,0 +1,37 @@
+using System;
+using GalraLio.MyGym.Rooms;
+
+namespace GalraLio.MyGym.View.Actors.DestinationConverters {
+	/// <summary>
+	/// A handler for one Destination subtype.
+	/// </summary>
+	public interface ICanHandle<out T> {
+		Type CanHandleType { get; }
+		T Self { get; }
+	}
+
+	/// <summary>
+	/// Picks the handler for a destination by its type: the handler of the exact type, else of
+	/// its nearest base type.
+	/// </summary>
+	public abstract class BaseHandlerFactoryOf<T> {
+		protected abstract ICanHandle<T>[] Handlers { get; }
+
+		public T GetterFor(Destination destination) {
+			if (TryGetterFor(destination, out var getter))
+				return getter;
+			throw new ArgumentException($"No {typeof(T).Name} for destination {destination}.");
+		}
+
+		public bool TryGetterFor(Destination destination, out T getter) {
+			for (var type = destination.GetType(); type != null && type != typeof(object); type = type.BaseType)
+				foreach (var handler in Handlers)
+					if (handler.CanHandleType == type) {
+						getter = handler.Self;
+						return true;
+					}
+			getter = default;
+			return false;
+		}
+	}
+}
