@@ -115,7 +115,7 @@ namespace GalraLio.MyGym.Logic.Facades
 				}
 
 				var skippable = roomSportClub.Skippable;
-				if (null != skippable && ESkipMode.None != skippable.SkipMode)
+				if (null != skippable && SkipMode.None != skippable.SkipMode)
 				{
 					return new CanUseFeatureResult(CanUseFeatureResult.ResultType.Pending);
 				}

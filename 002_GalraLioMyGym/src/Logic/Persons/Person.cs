@@ -14,7 +14,6 @@ using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Persons.Characters;
 using GalraLio.MyGym.Logic.Persons.Events;
-using GalraLio.MyGym.Logic.Persons.Facade;
 using GalraLio.MyGym.Logic.Persons.Tasks;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.CharacterManager;
@@ -78,7 +77,7 @@ namespace GalraLio.MyGym.Logic.Persons
 
         public ISkipSettings SkipSettings
         {
-            get => customSkipSettings ?? (PersonManager as ILogicPersonManager)?.ExerciseSkipSettings;
+            get => customSkipSettings ?? PersonManager?.ExerciseSkipSettings;
             set => customSkipSettings = value;
         }
 
@@ -133,7 +132,6 @@ namespace GalraLio.MyGym.Logic.Persons
         public virtual void OnCreated(IPresentationCharacterManager presenter, string spawnZoneName = null)
         {
             this.presenter = presenter;
-            data.state = PersonState.Spawning;
             presenter?.CreateCharacterRequest(
                 this, new ZoneDestination(spawnZoneName ?? spawnRoomZoneName, roomType));
         }
@@ -514,6 +512,10 @@ namespace GalraLio.MyGym.Logic.Persons
             }
         }
 
+        /// <summary>
+        /// Drops the booked or running exercise without finishing it: nothing is counted and no
+        /// exercise event is sent (quests listen to those).
+        /// </summary>
         protected void AbortExercise()
         {
             workoutEquipment?.AbortExercise();
@@ -525,6 +527,28 @@ namespace GalraLio.MyGym.Logic.Persons
             workoutEquipment = null;
             data.workoutEquipmentId = EquipmentData.InvalidId;
             data.exerciseEndTime = System.DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// Puts the person on equipment for an exercise that began earlier (while the game was
+        /// closed) and ends at endTime on the game clock; it goes on live from here.
+        /// </summary>
+        protected bool ResumeExercise(Equipment equipment, Exercise exercise, ExerciseInitiator initiator,
+            DateTime endTime, ExerciseFlags flags)
+        {
+            if (isTraining || !equipment.SchedulePendingExercise())
+                return false;
+            workoutEquipment = equipment;
+            data.workoutEquipmentId = equipment.id;
+            data.workoutExercise = exercise;
+            data.exerciseInitiator = initiator;
+            data.exerciseTotalTime = (float)exercise.duration.TotalSeconds;
+            data.exerciseEndTime = endTime;
+            equipment.StartPendingExercise(this, 1f, exercise);
+            ChangeState(PersonState.Workout);
+            SetTask(new TaskExercise(this, equipment, DateTime));
+            CharacterStartExerciseEvent.Send(this, equipment, exercise, initiator, endTime - Now, flags, 1f);
+            return true;
         }
 
         /// <summary>

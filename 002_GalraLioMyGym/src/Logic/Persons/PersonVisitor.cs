@@ -155,8 +155,9 @@ namespace GalraLio.MyGym.Logic.Persons
                     : o.Type == VisitorQuestType.Stats && exercise.stats != null && exercise.stats.Get(o.ExerciseType) > 0));
 
         /// <summary>
-        /// Runs one whole exercise in the past (while the game was closed): the quest advances
-        /// as if it had been trained live. dead is set when the visitor can no longer train.
+        /// Runs an exercise that began while the game was closed: one that ended before the load
+        /// counts for the quest as if trained live; one still running at load goes on live.
+        /// dead is set when the visitor can no longer train.
         /// </summary>
         public bool DoOfflineExercise(out bool dead, Equipment equipment, Exercise exercise,
             DateTime startTime, DateTime loadTimeUTC, ExerciseInitiator initiator)
@@ -164,11 +165,11 @@ namespace GalraLio.MyGym.Logic.Persons
             dead = !isNotLeavingOrDead || visitorQuest == null || visitorQuest.Completed;
             if (dead || equipment == null || exercise == null)
                 return dead;
-            var flags = ExerciseFlags.StartsInOffline;
-            if (startTime + exercise.duration <= loadTimeUTC)
-                flags |= ExerciseFlags.EndsInOffline;
+            var endTime = startTime + exercise.duration;
+            if (endTime > loadTimeUTC)
+                return ResumeExercise(equipment, exercise, initiator, endTime, ExerciseFlags.StartsInOffline);
             StaticEvent<Characters.CharacterFinishingExerciseEvent.Delegate, Person, Equipment, Exercise, ExerciseInitiator, ExerciseFlags>
-                .Send(this, equipment, exercise, initiator, flags);
+                .Send(this, equipment, exercise, initiator, ExerciseFlags.StartsInOffline | ExerciseFlags.EndsInOffline);
             return true;
         }
 

@@ -29,7 +29,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile
         ItemPrice GetAvailableAmounts(ItemPrice price);
         bool SpendMoney(ItemPrice price, SpendingInfo info, out int convertedFitBucks, bool spendBucksIfNecessary, bool sendConversionEvent = true);
         bool SpendMoney(ItemPrice price, SpendingInfo info);
-        void BuyCurrenciesForBucks(List<ICurrency> currencies, SpendingInfo info, Action onSuccess, Action onCancel = null);
+        void BuyCurrenciesForBucks(List<ICurrency> currencies, SpendingInfo info, Action onBought, Action onCancel = null);
         Task<bool> PurchaseInAppTransactionAsync(InAppItem item);
         void SendNotEnoughMoneyEvent(ItemPrice price, bool useFitbucks);
     }

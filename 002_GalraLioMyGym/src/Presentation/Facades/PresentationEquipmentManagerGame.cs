@@ -171,9 +171,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 
             // The once flag means these icons are created a single time and then reused for every
             // edit.
-            spinningWheelOverheadIcon.Instantiate(this, instantiateOnceFlag: true);
+            spinningWheelOverheadIcon.Instantiate(this, persistent: true);
 
-            equipmentPlacementIcon.Instantiate(this, instantiateOnceFlag: true);
+            equipmentPlacementIcon.Instantiate(this, persistent: true);
 
             gui.windows.OnWindowOpened_Callback += OnWindowOpened;
 

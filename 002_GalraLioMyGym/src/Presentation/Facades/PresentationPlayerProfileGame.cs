@@ -8,7 +8,7 @@ using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Presentation.Helpers;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.UI;
-using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using GalraLio.MyGym.View.UI.OverheadUI.Components;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.Presentation.Base;
 using UnityEngine;

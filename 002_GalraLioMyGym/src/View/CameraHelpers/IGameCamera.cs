@@ -33,6 +33,7 @@ namespace GalraLio.MyGym.View.CameraHelpers
 
         Sequence Animate(CameraMovement movement, bool forceInterrupt = false);
         void CenterCameraOn(Vector3 point, Action<bool> onComplete = null, bool ignoreOldCallback = false, bool interruptable = false);
+        void LimitCameraZoom(float min, float max);
         void ResetZoomLimits();
         void StashCameraTransformAndMoveTo(Vector3 pos, Vector3 rotEuler, float time, float timeOut);
         void UnstashIfStashed();

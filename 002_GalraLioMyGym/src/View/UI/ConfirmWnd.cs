@@ -9,7 +9,6 @@ using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.View.Rooms;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Shop;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.Utils;
 using System;
-using GalraLio.MyGym.View.UI.Shop;
 using GalraLio.MyGym.Logic.Shop.Items;
 using System.Threading.Tasks;
 

@@ -24,7 +24,7 @@ namespace GalraLio.MyGym.View.UI
             {PlayMakerWindowType.Welcome, new Welcome()},
             {PlayMakerWindowType.Bank, new Bank()},
             {PlayMakerWindowType.HQ, new HQ()},
-            {PlayMakerWindowType.Trainers, new Trainers()},
+            {PlayMakerWindowType.Trainers, new WindowTypes.Trainers()},
             {PlayMakerWindowType.BuyWithResources, new BuyWithResources()},
             {PlayMakerWindowType.LootboxOpening, new LootboxOpeningWindowType()},
         };

@@ -15,7 +15,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
         int experience { get; }
         ExperienceLevels expLevels { get; }
         Cost levelUpReward { get; }
-        bool alreadyRateUs { get; }
+        bool alreadyRateUs { get; set; }
         void GiveLevelUpReward();
         void GiveMultiplierLevelUpReward();
     }

@@ -187,7 +187,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
 			}
 		}
 
-		public virtual bool alreadyRateUs { get { return false; } }
+		public virtual bool alreadyRateUs { get { return false; } set { } }
 
 		public bool wasFBConnected {
 			get { return this.persistentData.data.wasConnectToFacebook; }
@@ -453,8 +453,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
 				data.experience, 
 				data.experienceFract, 
 				data.level, 
-				DataTables.instance.experienceLevels,
-				valueCorrectByBoost:true
+				DataTables.instance.experienceLevels
 			);
 			this.ExpLevel.ExperienceUpdated	+= this.ExpLevelOnExperienceUpdated;
 			this.ExpLevel.LeveledUp			+= this.ExpLevelOnLeveledUp;

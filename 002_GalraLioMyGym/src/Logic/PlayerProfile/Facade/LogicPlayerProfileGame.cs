@@ -162,6 +162,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
         public override bool alreadyRateUs
         {
             get { return persistentData.data.alreadyRateUs; }
+            set { persistentData.data.alreadyRateUs = value; }
         }
         
         protected override void PreStart()

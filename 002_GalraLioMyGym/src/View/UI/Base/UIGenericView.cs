@@ -133,6 +133,41 @@ namespace GalraLio.MyGym.View.UI.Base
             GetComponent<Button>(itemName)?.onClick.RemoveAllListeners();
         }
 
+        /// <summary>Every part of this view by its name, built afresh on each access.</summary>
+        public Dictionary<string, Transform> itemsDic
+        {
+            get
+            {
+                var parts = new Dictionary<string, Transform>();
+                Collect(transform, parts);
+                return parts;
+            }
+        }
+
+        /// <summary>Hides every aliased item (UIGenericViewItem) of this view.</summary>
+        public void HideItems()
+        {
+            foreach (var part in itemsDic.Values)
+                if (part.GetComponent<UIGenericViewItem>() != null)
+                    part.gameObject.SetActive(false);
+        }
+
+        private static void Collect(Transform scope, Dictionary<string, Transform> parts)
+        {
+            for (int i = 0; i < scope.childCount; i++)
+            {
+                var child = scope.GetChild(i);
+                var subView = child.GetComponent<UIGenericView>();
+                var item = child.GetComponent<UIGenericViewItem>();
+                var partAlias = subView != null ? subView.alias : item != null ? item.alias : null;
+                var key = string.IsNullOrEmpty(partAlias) ? child.name : partAlias;
+                if (!parts.ContainsKey(key))
+                    parts.Add(key, child);
+                if (subView == null)
+                    Collect(child, parts);
+            }
+        }
+
         private static Transform Find(Transform scope, string itemName)
         {
             for (int i = 0; i < scope.childCount; i++)

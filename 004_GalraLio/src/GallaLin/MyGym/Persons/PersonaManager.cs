@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
-using GalraLio.MyGym.Data.Person;
-using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Persons;
 using GalraLio.MyGym.Persons.Views;
-using strange.extensions.signal.impl;
 using UnityEngine;
 
 namespace GallaLin.MyGym.Persons
@@ -104,37 +100,4 @@ namespace GallaLin.MyGym.Persons
 
 		#endregion
 	}
-
-	/// <summary>
-	/// Save component of the personas.
-	/// </summary>
-	[SaveComponent("Personas")]
-	public class PersonasSaveModel : IComponentSave
-	{
-		[JsonProperty("personas")]
-		public List<PersonaSaveEntry> Personas { get; set; } = new List<PersonaSaveEntry>();
-	}
-
-	public class PersonaSaveEntry
-	{
-		[JsonProperty("type")]
-		public string Type { get; set; }
-
-		[JsonProperty("name")]
-		public string Name { get; set; }
-
-		[JsonProperty("appearance")]
-		public PersonAppearance Appearance { get; set; }
-
-		[JsonProperty("spawnZone")]
-		public string SpawnZoneName { get; set; } = "visitor_lobby";
-
-		[JsonProperty("data", TypeNameHandling = TypeNameHandling.Auto)]
-		public IApplicableToPersonType Data { get; set; }
-	}
-
-	/// <summary>
-	/// Sent with the loaded personas save; runs LoadPersonasFromSaveCommand.
-	/// </summary>
-	public class PersonasSaveLoaded : Signal<PersonasSaveModel> { }
 }

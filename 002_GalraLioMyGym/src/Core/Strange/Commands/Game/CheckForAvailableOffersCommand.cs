@@ -29,7 +29,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
             Retain();
             // AddOnce so the release runs only for this window's close.
             OffersWindowClosed.AddOnce(OnWindowClosed);
-            WindowWithOptionsRequest.Dispatch(new WindowTypes.SpecialOffers(),
+            WindowWithOptionsRequest.Dispatch(new View.UI.WindowTypes.SpecialOffers(),
                 new SpecialOffersWindowOptions
                 {
                     Offers = pendingOffers.ToArray(),

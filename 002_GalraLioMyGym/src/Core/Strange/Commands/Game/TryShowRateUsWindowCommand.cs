@@ -45,7 +45,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
             if (PlayerProfile.level >= balanceData.Constants.showRateUsLevel &&
                 !LogicTutorial.IsAnyTutorialRunning && Game.HasStarted && !PlayerProfile.alreadyRateUs)
             {
-                WindowRequestSignal.Dispatch(new WindowTypes.RateUs());
+                WindowRequestSignal.Dispatch(new View.UI.WindowTypes.RateUs());
             }
             else
             {
@@ -56,7 +56,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
         private void OnWindowClosed(WindowType windowTypes)
         {
             // Closes of other windows are ignored; only the rate-us window ends the wait.
-            if (windowTypes is WindowTypes.RateUs)
+            if (windowTypes is View.UI.WindowTypes.RateUs)
             {
                 WindowClosed.RemoveListener(OnWindowClosed);
                 Release();

@@ -11,7 +11,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
             var view = WindowManager?.CurrentWindow;
             // Waits only while the purchase window is on top; with no GUI root or no current
             // window the command ends at once.
-            if (view != null && view.Type is WindowTypes.InApp)
+            if (view != null && view.Type is View.UI.WindowTypes.InApp)
             {
                 Retain();
                 WindowManager.OnWindowCloseEvent += WindowManagerOnOnWindowCloseEvent;
@@ -25,7 +25,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
         private void WindowManagerOnOnWindowCloseEvent(WindowType type)
         {
             // Closes of other window types keep the command retained.
-            if(!(type is WindowTypes.InApp)) return;
+            if(!(type is View.UI.WindowTypes.InApp)) return;
             WindowManager.OnWindowCloseEvent -= WindowManagerOnOnWindowCloseEvent;
             Release();
         }

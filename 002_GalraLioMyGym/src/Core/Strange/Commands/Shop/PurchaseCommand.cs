@@ -95,7 +95,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Shop
                         {
                             viewItem.ForceShowSkip = false;
                             viewItem.SkipAvailable = true;
-                            WindowWithOptionsRequest.Dispatch(new WindowTypes.XShop(), new ShopWindowOptions
+                            WindowWithOptionsRequest.Dispatch(new View.UI.WindowTypes.XShop(), new ShopWindowOptions
                             {
                                 ShowResource = item.StorableType
                             });

@@ -1,4 +1,4 @@
-using GalraLio.MyGym.Logic.Common;
+using SkipLogic = GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.Locks;
 

@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using UnityEngine;
 
 namespace GalraLio.Shared.Views.UI
@@ -13,6 +15,13 @@ namespace GalraLio.Shared.Views.UI
         public bool AnimateSelf { get; set; } = true;
         public bool Enabled { get; set; } = true;
         public bool CanBeDraggged { get; set; } = true;
+        public bool IsNew { get; set; }
+
+        /// <summary>Loads the row's picture (the row shows a placeholder until it arrives).</summary>
+        public Func<Task<Sprite>> Sprite { get; set; }
+
+        /// <summary>Called when a row shows these options, to mark the item as seen.</summary>
+        public Action OnItemSeen { get; set; }
 
         public TypedDraggable Draggable
         {

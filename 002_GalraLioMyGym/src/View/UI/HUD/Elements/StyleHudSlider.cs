@@ -1,6 +1,7 @@
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Rooms.Facade;
+using Room = GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Core.Strange.Signals;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements

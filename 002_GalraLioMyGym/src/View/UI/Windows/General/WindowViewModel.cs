@@ -151,7 +151,7 @@ namespace GalraLio.MyGym.View.UI.Windows.General
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public virtual void OnPropertyChanged(string propertyName)
+        public virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             var tmpPropertyChanged = PropertyChanged;
             if (tmpPropertyChanged != null) tmpPropertyChanged(this, new PropertyChangedEventArgs(propertyName));

@@ -9,7 +9,6 @@ using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.SpecialOffers;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.View.UI.Windows.Shop;
 using UnityEngine;
 using UnityWeld.Binding;
 
@@ -199,7 +198,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Offers
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
-		public virtual void OnPropertyChanged(string propertyName)
+		public virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
 		{
 			var handler = PropertyChanged;
 			if (handler != null)

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Quests.SportQuest;
+using SportLaneQuest = GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest;
 using GalraLio.MyGym.Core.Timer;
 
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
@@ -76,7 +77,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Manager
         /// </summary>
         private List<List<SportObjectiveData>> GenerateObjectives()
         {
-            var kinds = DataTables.instance.sportsmen?.Keys.ToList() ?? new List<Data.Person.SportsmanType>();
+            var kinds = DataTables.instance.sportsmen?.Keys.ToList() ?? new List<SportsmanType>();
             var questsCount = Math.Max(1, Math.Min(QuestTypeIds.Length, kinds.Count));
             var result = new List<List<SportObjectiveData>>();
             for (var i = 0; i < questsCount; i++)
@@ -85,7 +86,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Manager
                 {
                     new SportObjectiveData
                     {
-                        sportsmanType = kinds.Count > 0 ? kinds[UnityEngine.Random.Range(0, kinds.Count)] : default(Data.Person.SportsmanType),
+                        sportsmanType = kinds.Count > 0 ? kinds[UnityEngine.Random.Range(0, kinds.Count)] : default(SportsmanType),
                         iterationsGoal = i + 1,
                     },
                 });

@@ -13,7 +13,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 
         public override WindowType Type
         {
-            get { return new DailyBonus(); }
+            get { return new WindowTypes.DailyBonus(); }
         }
 
         protected override bool CanBeEnabled

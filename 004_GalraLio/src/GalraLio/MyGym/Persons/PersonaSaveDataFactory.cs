@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using strange.extensions.command.impl;
 using strange.extensions.injector.api;
-using GalraLio.MyGym.Persons;
+using strange.extensions.signal.impl;
+using Newtonsoft.Json;
+using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 
-namespace GallaLin.MyGym.Persons
+namespace GalraLio.MyGym.Persons
 {
 	/// <summary>
 	/// The save-data creators of the persona types (each module registers its own).
@@ -61,4 +64,37 @@ namespace GallaLin.MyGym.Persons
 			}
 		}
 	}
+
+	/// <summary>
+	/// Save component of the personas.
+	/// </summary>
+	[SaveComponent("Personas")]
+	public class PersonasSaveModel : IComponentSave
+	{
+		[JsonProperty("personas")]
+		public List<PersonaSaveEntry> Personas { get; set; } = new List<PersonaSaveEntry>();
+	}
+
+	public class PersonaSaveEntry
+	{
+		[JsonProperty("type")]
+		public string Type { get; set; }
+
+		[JsonProperty("name")]
+		public string Name { get; set; }
+
+		[JsonProperty("appearance")]
+		public PersonAppearance Appearance { get; set; }
+
+		[JsonProperty("spawnZone")]
+		public string SpawnZoneName { get; set; } = "visitor_lobby";
+
+		[JsonProperty("data", TypeNameHandling = TypeNameHandling.Auto)]
+		public IApplicableToPersonType Data { get; set; }
+	}
+
+	/// <summary>
+	/// Sent with the loaded personas save; runs LoadPersonasFromSaveCommand.
+	/// </summary>
+	public class PersonasSaveLoaded : Signal<PersonasSaveModel> { }
 }
