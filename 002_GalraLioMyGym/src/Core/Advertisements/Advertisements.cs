@@ -4,20 +4,17 @@ using JetBrains.Annotations;
 using Newtonsoft.Json;
 using strange.extensions.injector.api;
 using strange.extensions.mediation.impl;
-using GalraLio.MyGym.Core.Achievements.Events;
 using GalraLio.MyGym.Core.Advertisements.Networks;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Optimization;
 using GalraLio.MyGym.View;
 using UnityEngine.Advertisements;
 using Time = GalraLio.Time;
 using Debug = GalraLio.Debug;
 using System.Threading.Tasks;
-using GalraLio.Utils.Extensions;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Core.Advertisements

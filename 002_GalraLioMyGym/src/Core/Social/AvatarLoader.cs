@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using GalraLio.MyGym.Core.Network.Friends;
-using GalraLio.MyGym.Core.Social.Impl;
 using UnityEngine;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Core.Strange.Signals;

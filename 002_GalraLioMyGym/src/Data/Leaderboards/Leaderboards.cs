@@ -2,7 +2,6 @@ using System;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Data.PlayerProfile;
-using GalraLio.MyGym.DataProcessing.Scene;
 using GalraLio.MyGym.Logic.PlayerProfile;
 
 namespace GalraLio.MyGym.Data.Leaderboards

@@ -17,6 +17,10 @@ namespace GalraLio.MyGym.Data.Person
         /// </summary>
         public int numRetries = -1;
         public float retryDelay = 1f;
+        /// <summary>
+        /// Change of the walker's jump (off-mesh link) priority; carried along, read by nothing yet.
+        /// </summary>
+        public int jumpDelta;
 
         MovementMode IMovementSettingsInfo.mode => mode;
         bool IMovementSettingsInfo.blendAnimations => blendAnimations;
@@ -26,8 +30,9 @@ namespace GalraLio.MyGym.Data.Person
 
         public MovementSettings() { }
 
-		public MovementSettings(MovementMode mode, bool blendAnimations = false, int priorityDelta = 0, int numRetries = -1, float retryDelay = 1f)
+		public MovementSettings(MovementMode mode, bool blendAnimations = false, int priorityDelta = 0, int numRetries = -1, float retryDelay = 1f, int jumpDelta = 0)
 		{
+            this.jumpDelta = jumpDelta;
             this.mode = mode;
             this.blendAnimations = blendAnimations;
 			this.priorityDelta = priorityDelta;
@@ -46,6 +51,7 @@ namespace GalraLio.MyGym.Data.Person
 			priorityDelta = other.priorityDelta;
             numRetries = other.numRetries;
             retryDelay = other.retryDelay;
+            jumpDelta = other.jumpDelta;
         }
 
 		public MovementSettings(IMovementSettingsInfo info)

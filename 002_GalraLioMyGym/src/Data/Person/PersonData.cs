@@ -66,14 +66,14 @@ namespace GalraLio.MyGym.Data.Person
 		public PersonData(
 			int id,
 			int level,
-			RoomType roomName)
+			RoomType roomType)
 		{
 			this.id = id;
 			// New persons always start in Entering, which none of the state checks above include.
 			this.state = PersonState.Entering;
 			this.level = level;
 			this.appearance = new PersonAppearance();
-			this.roomName = roomName;
+			this.roomName = roomType;
 			this.workoutEquipmentId = EquipmentData.InvalidId;
 			this.workoutExercise = null;
 			this.exerciseInitiator = ExerciseInitiator.Player;
@@ -121,8 +121,8 @@ namespace GalraLio.MyGym.Data.Person
 	{
 		[JsonProperty] public JuiceQuestData juiceQuestData;
 
-		public PersonJuicerData(int id, int level, RoomType roomName, JuiceQuestData juiceQuestData)
-			: base(id, level, roomName)
+		public PersonJuicerData(int id, int level, RoomType roomType, JuiceQuestData juiceQuestData)
+			: base(id, level, roomType)
 		{
 			this.juiceQuestData = juiceQuestData;
 		}
@@ -155,10 +155,10 @@ namespace GalraLio.MyGym.Data.Person
         [JsonProperty]
         public int currentSportExerciseId;
 
-		public PersonSportsmanData(int id, int level, RoomType roomName, SportsmanType sportsmenType)
-			: base(id, level, roomName)
+		public PersonSportsmanData(int id, int level, RoomType roomType, SportsmanType sportsmanType)
+			: base(id, level, roomType)
 		{
-			this.sportsmanType = sportsmenType;
+			this.sportsmanType = sportsmanType;
 			currentSportExerciseId = -1;
         }
 
@@ -202,8 +202,8 @@ namespace GalraLio.MyGym.Data.Person
 		[JsonProperty]
 		public int manualLevel;
 
-		public PersonTrainerData(int id, int level, RoomType roomName)
-			: base(id, level, roomName)
+		public PersonTrainerData(int id, int level, RoomType roomType)
+			: base(id, level, roomType)
 		{
 			clientIds = new int[maxClients];
 			for (var i = 0; i < clientIds.Length; i++)
@@ -229,9 +229,9 @@ namespace GalraLio.MyGym.Data.Person
 		public PersonVisitorData(
 			int id, 
 			int level, 
-			RoomType roomName, 
+			RoomType roomType, 
 			VisitorQuestData visitorQuestData)
-			: base(id, level, roomName)
+			: base(id, level, roomType)
 		{
 			this.visitorQuestData = visitorQuestData;
 		}

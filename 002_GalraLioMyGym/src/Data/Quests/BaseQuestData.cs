@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using GalraLio.MyGym.Core.Timer;
-using GalraLio.MyGym.Logic.Players;
 using GalraLio.MyGym.View;
 
 namespace GalraLio.MyGym.Data.Quests

@@ -1,8 +1,6 @@
-using MyGym.Enums;
 using GalraLio.MyGym.Data.Estate.Info;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Rooms;
-using GalraLio.MyGym.View.Visitors;
 
 namespace GalraLio.MyGym.Data.Room
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using GalraLio.MyGym.Core.Content;
-using GalraLio.MyGym.Logic.World;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls;
 using UnityEngine;

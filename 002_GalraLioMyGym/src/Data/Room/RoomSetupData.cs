@@ -1,5 +1,4 @@
 using System;
-using GalraLio.MyGym.Logic.World;
 using GalraLio.MyGym.Rooms;
 using UnityEngine;
 

@@ -1,13 +1,10 @@
 using JetBrains.Annotations;
-using GalraLio.MyGym.Core.Artefacts;
 using GalraLio.MyGym.Core.Extensions;
-using GalraLio.MyGym.Core.Sound;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Utils;
 using GalraLio.MyGym.Logic.Achievements;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Rewards;
-using GalraLio.MyGym.Logic.Room;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.UI.Windows;
 using UnityEngine;

@@ -95,7 +95,7 @@ namespace GalraLio.MyGym.Logic.Facades
 				sportman = LogicSportsmen.GetMember(preferedCharacterId);
 				if (null != sportman)
 				{
-					if ((PersonState.Idle != sportman.idleType) || (sportman.sportsmanType != sportExercise.trainFrom))
+					if ((Person.IdleType.Idle != sportman.idleType) || (sportman.sportsmanType != sportExercise.trainFrom))
 						sportman = null;
 				}
 			}

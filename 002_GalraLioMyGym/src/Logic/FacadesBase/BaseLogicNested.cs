@@ -1,9 +1,7 @@
-using Logic.FacadesBase;
 using strange.extensions.context.api;
 using strange.extensions.context.impl;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Strange;
-using GalraLio.MyGym.Core.Scope;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.FacadesBase

@@ -58,7 +58,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar
         public IAnalytics Analytics { get; set; }
 
         [Inject]
-        public GalraLio.IDateTime DateTime { get; set; }
+        public GalraLio.MyGym.IDateTime DateTime { get; set; }
 
         public FruitTreeDefinition Definition { get; }
 

@@ -7,7 +7,10 @@ using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
+using GalraLio.MyGym.Logic.Common.SkipLogic.Strategies;
+using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Estate;
@@ -27,7 +30,7 @@ namespace GalraLio.MyGym.Logic.Persons
     /// a tree of tasks run by UpdateTask. State changes and exercise steps are announced through
     /// the static person events, which the person manager forwards to the presentation.
     /// </summary>
-    public abstract class Person : IPersonInfo
+    public abstract class Person : IPersonInfo, ISkippable
     {
         public enum EntranceMode { ImmediateEntrance, ImmediateEntranceFast, GoToQueue, NoMove }
 
@@ -39,6 +42,8 @@ namespace GalraLio.MyGym.Logic.Persons
         [Inject] public SaveRequested SaveRequested { get; set; }
         [Inject] public IDateTime DateTime { get; set; }
         [Inject] public IEquipmentManager EquipmentManager { get; set; }
+        [Inject] public ExerciseSpeededUp ExerciseSpeededUp { get; set; }
+        [Inject] public ISkipStrategy SkipStrategy { get; set; }
 
         protected PersonData data;
         protected IPresentationCharacterManager presenter;
@@ -88,6 +93,44 @@ namespace GalraLio.MyGym.Logic.Persons
             : data.exerciseEndTime == System.DateTime.MaxValue ? float.MaxValue
             : Math.Max(0f, (float)(data.exerciseEndTime - Now).TotalSeconds);
 
+        #region ISkippable (the running exercise)
+
+        /// <summary>
+        /// The running exercise as something the player can skip; null when not exercising.
+        /// </summary>
+        public ISkippable Skippable => state == PersonState.Workout ? this : null;
+
+        public DateTime EndTime => data.exerciseEndTime;
+        public float TotalTime => data.exerciseEndTime == System.DateTime.MaxValue ? float.MaxValue : data.exerciseTotalTime;
+
+        public SkipMode SkipMode => state == PersonState.Workout && data.exerciseEndTime != System.DateTime.MaxValue && SkipStrategy != null
+            ? SkipStrategy.GetSkipMode(SkipSettings, TimeLeft)
+            : SkipMode.Disabled;
+
+        public ItemPrice SkipCost => state == PersonState.Workout && data.exerciseEndTime != System.DateTime.MaxValue && SkipStrategy != null
+            ? SkipStrategy.GetSkipCost(SkipSettings, TimeLeft)
+            : null;
+
+        /// <summary>
+        /// Skipped: the exercise ends now; time reduced: it ends earlier by the skip ratio.
+        /// </summary>
+        public async System.Threading.Tasks.Task<SkipResult> TrySkipAsync(ISkipSettings customSettings = null)
+        {
+            if (state != PersonState.Workout || SkipStrategy == null)
+                return SkipResult.Failed;
+            var settings = customSettings ?? SkipSettings;
+            var timeLeft = TimeLeft;
+            var result = await SkipStrategy.TrySkipAsync(settings, timeLeft, "Exercise");
+            if (result == SkipResult.Skipped)
+                DoSkipExercise();
+            else if (result == SkipResult.TimeReduced && state == PersonState.Workout)
+                data.exerciseEndTime -= TimeSpan.FromSeconds(settings.SkipRatio * timeLeft);
+            SaveRequested?.Dispatch(SaveType.OnThisFrame);
+            return result;
+        }
+
+        #endregion
+
         protected DateTime Now => DateTime?.UtcNow ?? System.DateTime.UtcNow;
 
         public abstract string spawnRoomZoneName { get; }
@@ -132,8 +175,9 @@ namespace GalraLio.MyGym.Logic.Persons
         public virtual void OnCreated(IPresentationCharacterManager presenter, string spawnZoneName = null)
         {
             this.presenter = presenter;
-            presenter?.CreateCharacterRequest(
-                this, new ZoneDestination(spawnZoneName ?? spawnRoomZoneName, roomType));
+            var destination = new ZoneDestination(spawnZoneName ?? spawnRoomZoneName, roomType);
+            presenter?.CreateCharacterRequest(this, destination);
+            StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Destination>.Send(this, false, destination);
         }
 
         public virtual void OnPostCreate(EntranceMode entranceMode)
@@ -147,7 +191,9 @@ namespace GalraLio.MyGym.Logic.Persons
         public void OnRestored(IPresentationCharacterManager presenter)
         {
             this.presenter = presenter;
-            presenter?.CreateCharacterRequest(this, new CoordinatesDestination(data.position, data.heading));
+            var destination = new CoordinatesDestination(data.position, data.heading);
+            presenter?.CreateCharacterRequest(this, destination);
+            StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Destination>.Send(this, true, destination);
         }
 
         /// <summary>
@@ -295,6 +341,17 @@ namespace GalraLio.MyGym.Logic.Persons
                 return false;
             LeaveRoom(true);
             return true;
+        }
+
+        /// <summary>
+        /// A queued person steps to its (new) place in the queue.
+        /// </summary>
+        public void MoveInQueue(string queueZoneName)
+        {
+            if (state != PersonState.InQueue)
+                return;
+            SetTask(new TaskGoto(new ZoneDestination(queueZoneName),
+                DataTables.instance.balanceData.Characters.Movement.MoveInQueue));
         }
 
         public bool MoveRequest(Destination destination)
@@ -497,6 +554,20 @@ namespace GalraLio.MyGym.Logic.Persons
             workoutEquipment = null;
             SaveRequested?.Dispatch(SaveType.OnThisFrame);
             return true;
+        }
+
+        /// <summary>
+        /// Animated skip: the running exercise ends two seconds from now on the game clock (or
+        /// sooner, as planned) and the presentation plays it faster meanwhile.
+        /// </summary>
+        public void SpeedUpExercise(float speed)
+        {
+            if (state != PersonState.Workout)
+                return;
+            var end = Now + TimeSpan.FromSeconds(2);
+            if (data.exerciseEndTime > end)
+                data.exerciseEndTime = end;
+            ExerciseSpeededUp?.Dispatch(this, workoutEquipment);
         }
 
         /// <summary>

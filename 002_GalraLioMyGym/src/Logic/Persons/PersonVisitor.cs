@@ -11,7 +11,6 @@ using GalraLio.MyGym.Data.Quests.Juicer;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Estate;
-using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.Quests.Facade;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 
@@ -61,7 +60,10 @@ namespace GalraLio.MyGym.Logic.Persons
             set => quest = value;
         }
 
-        public bool HaveVisitorCard => visitorQuest != null && !visitorQuest.Claimed;
+        /// <summary>
+        /// Whether selecting the visitor shows its quest card (a tutorial may hide it).
+        /// </summary>
+        public bool HaveVisitorCard { get; set; } = true;
 
         public bool CanSkipAll => isTraining && state == PersonState.Workout && TimeLeft > 0f && TimeLeft < float.MaxValue;
 
@@ -119,6 +121,25 @@ namespace GalraLio.MyGym.Logic.Persons
             base.CanUseEquipment(equipment) && (visitorQuest == null || visitorQuest.CanUseEquipment(equipment.estateType));
 
         /// <summary>
+        /// A plain visitor with unfinished work can be handed to a trainer.
+        /// </summary>
+        public bool canAssignTrainer =>
+            GetType() == typeof(PersonVisitor) && CanSetTask && visitorQuest != null && !visitorQuest.Completed;
+
+        /// <summary>
+        /// The first of the given equipment this visitor's quest can use that also passes fits.
+        /// </summary>
+        public Equipment SelectSuitableEquipment(IEnumerable<Equipment> equipments, Func<Equipment, bool> fits) =>
+            equipments.FirstOrDefault(e => e != null && e.roomName == roomType && e.estateType.isUsable &&
+                                           visitorQuest != null && visitorQuest.CanUseEquipment(e.estateType) && fits(e));
+
+        /// <summary>
+        /// The given estate types this visitor's quest can use.
+        /// </summary>
+        public List<EstateType> SelectSuitableEstateType(List<EstateType> estateTypes) =>
+            estateTypes.Where(t => visitorQuest != null && visitorQuest.CanUseEquipment(t)).ToList();
+
+        /// <summary>
         /// Picks, among the given equipment, a free piece this visitor can use and an exercise on it
         /// that advances its quest (the lowest tier first). Null when there is none.
         /// </summary>
@@ -174,12 +195,12 @@ namespace GalraLio.MyGym.Logic.Persons
         }
 
         /// <summary>
-        /// While idle with work left, the visitor counts how long no equipment it could use was
-        /// free; past its patience it leaves unserved.
+        /// While idle (or done with an exercise) with work left, the visitor counts how long no
+        /// equipment it could use was free; past its patience it leaves unserved.
         /// </summary>
         public void UpdatePatience(float dt)
         {
-            if (state != PersonState.Idle || GetType() != typeof(PersonVisitor) ||
+            if ((state != PersonState.Idle && state != PersonState.ExerciseComplete) || GetType() != typeof(PersonVisitor) ||
                 visitorQuest == null || visitorQuest.Completed || EquipmentManager == null)
             {
                 unservedTime = 0f;
@@ -201,7 +222,7 @@ namespace GalraLio.MyGym.Logic.Persons
         public override void OnStateChanged(PersonState oldState, PersonState newState)
         {
             base.OnStateChanged(oldState, newState);
-            if (newState != PersonState.Idle)
+            if (newState != PersonState.Idle && newState != PersonState.ExerciseComplete)
                 unservedTime = 0f;
         }
 

@@ -14,7 +14,7 @@ namespace GalraLio.MyGym.Logic.Rooms
         [Inject] public PlayerProfile.IPlayerProfileManager PlayerProfile { get; set; }
         [Inject] public Persons.IPersonManager PersonManager { get; set; }
         [Inject] public Core.Strange.ICoroutineProvider Coroutiner { get; set; }
-        [Inject] public Core.Analytics.IAnalytics Analytics { get; set; }
+        [Inject] public global::GalraLio.MyGym.Core.Analytics.IAnalytics Analytics { get; set; }
         [Inject] public Common.SkipLogic.Strategies.ISkipStrategy SkipStrategy { get; set; }
         [Inject] public Facade.IRoomManager RoomManager { get; set; }
         [Inject] public IDateTime DateTime { get; set; }
@@ -302,7 +302,7 @@ namespace GalraLio.MyGym.Logic.Rooms
                 }
 
                 if (!PlayerProfile.SpendMoney(expandCost.ToItemPrice(),
-                    new Core.Analytics.SpendingInfo("Expand", $"ExpandLevel {ExpandLevel}"), out _, true))
+                    new global::GalraLio.MyGym.Core.Analytics.SpendingInfo("Expand", $"ExpandLevel {ExpandLevel}"), out _, true))
                     return false;
 
                 // Not awaited: the call returns true while block resources still load, and Blocks,
@@ -352,7 +352,7 @@ namespace GalraLio.MyGym.Logic.Rooms
                 return false;
             }
             
-            if (!PlayerProfile.SpendMoney(unlockCost.ToItemPrice(), new Core.Analytics.SpendingInfo(Name, "Unlock " + ExpandLevel), out _, true))
+            if (!PlayerProfile.SpendMoney(unlockCost.ToItemPrice(), new global::GalraLio.MyGym.Core.Analytics.SpendingInfo(Name, "Unlock " + ExpandLevel), out _, true))
                 return false;
                 
             // An unlock with a duration only starts the timer; the level rises when it is skipped.

@@ -4,7 +4,6 @@ using System.Linq;
 using Logic.FacadesBase;
 using GalraLio.MyGym.Core.Advertisements;
 using GalraLio.MyGym.Core.Analytics;
-using GalraLio.MyGym.Core.Analytics.Model;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Strange.Signals.Tutorial;
 using GalraLio.MyGym.Logic.Core;
@@ -17,7 +16,6 @@ using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Logic.Scenarios;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Presentation.Facades;
-using GalraLio.MyGym.Presentation.LocalizationLogic;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Tutorial

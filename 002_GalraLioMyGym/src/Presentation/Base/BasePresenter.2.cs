@@ -12,6 +12,7 @@ using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.SportAgency.Facade;
 using GalraLio.MyGym.View.UI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.View.UI.Windows;
@@ -38,7 +39,7 @@ namespace GalraLio.MyGym.Presentation.Base
         /// <summary>
         /// Convenience overload: asks to confirm buying exactly one sportsman of the given type.
         /// </summary>
-        public void EvaluateSportsmenPurchase(SportsmanType type, Action<Cost> onSuccess, Action<Cost> onFail, Action onCancel)
+        public void EvaluateSportsmenPurchase(SportsmanType type, Action<Cost> onSuccess, Action<Cost> onFail, Action onCancel = null)
         {
             SportsmanCostUnit[] list = new[]
             {

@@ -9,7 +9,6 @@ using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.WindowTypes;
-using GalraLio.MyGym.Presentation.Events;
 namespace GalraLio.MyGym.Presentation.Facades
 {
     public class PresentationAdvertisements : BasePresenter<PresentationAdvertisements,LogicAdvertisements>, IAdsInteractionProvider

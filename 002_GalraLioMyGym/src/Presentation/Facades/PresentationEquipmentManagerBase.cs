@@ -14,8 +14,6 @@ using GalraLio.MyGym.Data.Estate.Static;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Rooms;
-using GalraLio.MyGym.Interaction;
-using GalraLio.MyGym.Legacy.Presentation.Events.Choices;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Presentation.Providers;
@@ -31,7 +29,6 @@ using GalraLio.MyGym.View.Actors.Helpers;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.Rooms;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.CoreGame.Gui;
 
 namespace GalraLio.MyGym.Presentation.Facades
 {

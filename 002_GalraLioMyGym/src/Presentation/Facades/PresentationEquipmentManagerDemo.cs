@@ -80,7 +80,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             {
                 case EquipmentState.BrokenHelpRequested:
                     // Only the icon type differs between the two broken states.
-                    var equipmentOverheadIcon = new OverheadIconInstanceHolder<SingleActionIcon>(equipmentOverheadIconPrefab, null, instantiateNearest: false);
+                    var equipmentOverheadIcon = new OverheadIconInstanceHolder<SingleActionIcon>(equipmentOverheadIconPrefab, null, persistent: false);
                     OverheadUIDataEquipment data = new OverheadUIDataEquipment()
                     {
                         state = OverheadUIDataEquipment.State.HelpRequested
@@ -97,7 +97,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     {
                         return;
                     }
-                    var equipmentOverheadIcon2 = new OverheadIconInstanceHolder<FixedEquipIcon>(fixedEquipIconPrefab, null, instantiateNearest: false);
+                    var equipmentOverheadIcon2 = new OverheadIconInstanceHolder<FixedEquipIcon>(fixedEquipIconPrefab, null, persistent: false);
                     actor.SetOverheadUIIcon(equipmentOverheadIcon2);
                     EquipmentFixedMessage fixedMessage = actor.equipmentInfo.LatestFixedMessage;
                     Sprite avatar = await AvatarLoader.GetAvatarAsync(fixedMessage.SocialNetworkType, fixedMessage.SocialId);

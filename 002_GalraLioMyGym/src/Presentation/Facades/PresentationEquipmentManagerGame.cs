@@ -1271,13 +1271,13 @@ namespace GalraLio.MyGym.Presentation.Facades
                         = new OverheadUIDataEquipmentPlacement(
                             // pendingEquipment != null means buy-equipment
                             pendingEquipment != null
-                                ? OverheadUIDataEquipmentPlacement.Mode.BUY
+                                ? OverheadUIDataEquipmentPlacement.Mode.InitialPlacement
                                 : canSellOrStore 
-                                    ? OverheadUIDataEquipmentPlacement.Mode.SELL_OR_STORE
+                                    ? OverheadUIDataEquipmentPlacement.Mode.MovementSellAllowed
                                         // Seems like sometimes we can't do anything with this equipment. 
-                                        : OverheadUIDataEquipmentPlacement.Mode.EMPTY,
-                            showRotateButton: editingCandidate.editable && !editingCandidate.wallMounted,
-                            confirmButtonActive: true
+                                        : OverheadUIDataEquipmentPlacement.Mode.MovementNoSellOrStore,
+                            allowRotate: editingCandidate.editable && !editingCandidate.wallMounted,
+                            allowConfirm: true
                             );
                     ediPlaceIconData.ApplyData(equipmentPlacementIcon.instance);
 
@@ -1424,9 +1424,8 @@ namespace GalraLio.MyGym.Presentation.Facades
             if (skippable != null)
             {
                 var eqId = equipmentInfo.id;
-                // The panel's applicability check stays true while this item is not the one
-                // selected in logic.
-                gui.hud.skipPanel.Display(skippable, animatedButton, isApplicable: () => logic.selectedEquipmentId != eqId, actionName: actionName);
+                // The panel hides itself once this item is no longer the one selected in logic.
+                gui.hud.skipPanel.Display(skippable, animatedButton, onHideCheck: () => logic.selectedEquipmentId != eqId, skipName: actionName);
             }
         }
 

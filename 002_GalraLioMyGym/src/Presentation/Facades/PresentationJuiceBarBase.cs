@@ -30,7 +30,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         {
             base.Awake();
 
-            juiceBarRoomView = clubInteractionProvider.GetRoomOfType(Room.RoomType.JuiceBar);
+            juiceBarRoomView = clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.JuiceBar);
 
             // Without the room or its object, actors and juiceTraysRoot stay null; the tree
             // methods check actors, but the consume handlers use juiceTraysRoot directly.

@@ -6,52 +6,34 @@ using System.Linq;
 using DG.Tweening;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Common;
-using GalraLio.MyGym.Data.Currencies;
 using GalraLio.MyGym.Data.Estate.Info;
-using GalraLio.MyGym.Data.Icons;
 using GalraLio.MyGym.Data.JuiceBar;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
-using GalraLio.MyGym.Data.Plugins;
-using GalraLio.MyGym.Data.Plugins.AnalyticsHelpers;
-using GalraLio.MyGym.Data.Plugins.TextHelpers;
-using GalraLio.MyGym.Data.Synchronizers;
-using GalraLio.MyGym.Data.User.Services;
-using GalraLio.MyGym.GameSystem;
-using GalraLio.MyGym.GameSystem.Timing;
-using GalraLio.MyGym.Legacy.Data.Plugins.AudioManager;
 using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Currencies;
-using GalraLio.MyGym.Logic.Estate.Data;
-using GalraLio.MyGym.Logic.Events;
 using GalraLio.MyGym.Logic.JuiceBar;
 using GalraLio.MyGym.Logic.JuiceBar.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Presentation.Conversion;
 using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.Actors.OverheadUI;
 using GalraLio.MyGym.View.CameraHelpers;
-using GalraLio.MyGym.View.Data;
 using GalraLio.MyGym.View.Tools;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.HUD;
 using GalraLio.MyGym.View.UI.HUD.Elements;
 using GalraLio.MyGym.View.UI.HUD.Elements.Actions;
 using GalraLio.MyGym.View.UI.HUD.Elements.Buttons;
-using GalraLio.MyGym.View.UI.HUD.Elements.Skips;
-using GalraLio.MyGym.View.UI.InteractionWindows.Generic;
 using GalraLio.MyGym.View.UI.Juice;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;
 using GalraLio.MyGym.View.UI.OverheadUI.Components.Juice;
-using GalraLio.MyGym.View.UI.Tutorial.UI;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.WindowTypes;
@@ -60,8 +42,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Debug = GalraLio.Debug;
 using Action = System.Action;
-using GalraLio.MyGym.Logic.Licences.GuideForPlayers;
-using Analytics = GalraLio.MyGym.Data.Plugins.AnalyticsHelpers.Analytics;
 using GalraLio.MyGym.Presentation.Utils;
 
 namespace GalraLio.MyGym.Presentation.Facades
@@ -1001,7 +981,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         private void OnCameraUnstash()
         {
-            WindowRequestSignal.Dispatch( new Storage() );
+            WindowRequestSignal.Dispatch( new GalraLio.MyGym.View.UI.WindowTypes.Storage() );
             CameraController.instance.onTransformUnstashComplete -= OnCameraUnstash;
         }
     }

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Invocables;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Presentation.Facades

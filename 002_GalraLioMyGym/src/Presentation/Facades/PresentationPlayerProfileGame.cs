@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Invocables;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;

@@ -82,7 +82,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             view.OnUpdateContentOnShow_Callback = UpdateTrainersView;
             gui.windows.OnWindowCloseEvent += OnWindowClose;
             Core.EventSystem.StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event += CharacterLevelUpEvent;
-            Core.EventSystem.StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event += OnCharacterStateChangedEvent;
+            Core.EventSystem.StaticEvent<Logic.Persons.Events.CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event += OnCharacterStateChangedEvent;
             TrainerChangedNameSignal.AddListener(OnNameChanged);
         }
 
@@ -93,7 +93,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             // with the others.
             Core.EventSystem.StaticEvent<SetSelectionEvent.Delegate, Person, bool, bool>.Event -= OnSetSelectionEvent;
             Core.EventSystem.StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event -= CharacterLevelUpEvent;
-            Core.EventSystem.StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event -= OnCharacterStateChangedEvent;
+            Core.EventSystem.StaticEvent<Logic.Persons.Events.CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event -= OnCharacterStateChangedEvent;
             gui.windows.OnWindowCloseEvent -= OnWindowClose;
             TrainerChangedNameSignal.RemoveListener(OnNameChanged);
         }
@@ -177,7 +177,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                                     // inline, since this runs from inside an item callback of the
                                     // list it rebuilds.
                                     DelayedInvoke(UpdateTrainersView, 0f);
-                                    view.Show(isOn: false);
+                                    view.Show(show: false);
                                 }
                             };
                         }

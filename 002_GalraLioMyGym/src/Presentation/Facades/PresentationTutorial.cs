@@ -5,7 +5,6 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate.Info;
 using GalraLio.MyGym.Data.Person.Info;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.Invocables;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI;

@@ -1,10 +1,8 @@
 using System;
 using GalraLio.MyGym.CustomAssets.Lists;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Cook;
 using GalraLio.MyGym.Data.RankAchievement;
 using GalraLio.MyGym.Logic.Achievements;
-using GalraLio.MyGym.Logic.Achievements.Events;
 using GalraLio.MyGym.Logic.Achievements.Facade;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Presentation.Base;

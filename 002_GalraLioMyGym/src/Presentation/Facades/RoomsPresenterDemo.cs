@@ -6,7 +6,6 @@ using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Rooms;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.Managers;
 
 namespace GalraLio.MyGym.Presentation.Facades
 {

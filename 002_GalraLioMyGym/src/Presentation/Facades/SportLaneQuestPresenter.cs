@@ -546,7 +546,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
                 if (isQuestAvailable)
                 {
-                    OverheadUIDataBuildings.State state = LaneQuest.State == LaneQuestState.WaitForNewQuests ? OverheadUIDataBuildings.State.SportLaneTimerAllCompleted : OverheadUIDataBuildings.State.SportLane;
+                    OverheadUIDataBuildings.State state = LaneQuest.State == LaneQuestState.WaitForNewQuests ? OverheadUIDataBuildings.State.SportLaneQuestBoardCooldown : OverheadUIDataBuildings.State.SportLaneQuestBoard;
                     new OverheadUIDataBuildings()
                     {
                         state = state

@@ -120,7 +120,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             {
                 // Only sportsmen who are entering, idle or done with an exercise count as free;
                 // busy ones cannot start this training.
-                var freeSportsmen = LogicSportsmen.GetSportsmanCount(exercise.trainFrom, state: new[]
+                var freeSportsmen = LogicSportsmen.GetSportsmanCount(exercise.trainFrom, states: new[]
                 {
                     PersonState.Entering,
                     PersonState.Idle,
@@ -178,7 +178,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                         out needMoreBucks, true, false))
                         return;
                             
-                    Logic.Rewards.Rewarder.GiveReward(new Logic.Rewards.Types.ResourcesReward(exercise.needResource, 1,
+                    Rewarder.GiveReward(new Logic.Rewards.Types.ResourcesReward(exercise.needResource, 1,
                         new Core.Analytics.SpendingInfo("SportClub", exercise.needResource.ToString())));
                         
                     // Selecting again reruns every check, so a further shortage opens the next

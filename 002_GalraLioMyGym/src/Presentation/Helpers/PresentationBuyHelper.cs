@@ -4,8 +4,6 @@ using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Components.Controls;
-using GalraLio.MyGym.View.UI.ItemViews;
 using GalraLio.MyGym.View.UI.Windows;
 using UnityEngine;
 

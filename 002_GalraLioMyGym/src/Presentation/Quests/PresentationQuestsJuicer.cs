@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Logic.Core.Levels;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
 using GalraLio.MyGym.Logic.Quests.Juicer;

@@ -420,7 +420,7 @@ namespace GalraLio.MyGym.Presentation.Quests
             {
                 foreach (VisitorQuestsViewItem viewItem in view.items)
                 {
-                    if (viewItem.itemType == VisitorQuestsViewItem.ItemType.NormalMode && viewItem.idx == personId)
+                    if (viewItem.itemType == VisitorQuestsViewItem.ItemType.Normal && viewItem.idx == personId)
                     {
                         viewItem.selected = selected;
                         var quest = logic.GetVisitorQuest(personId);
@@ -446,7 +446,7 @@ namespace GalraLio.MyGym.Presentation.Quests
             {
                 foreach (VisitorQuestsViewItem viewItem in view.items)
                 {
-                    if (viewItem.itemType == VisitorQuestsViewItem.ItemType.NormalMode && viewItem.idx == parent.characterInteractionProvider.selectedCharacterId)
+                    if (viewItem.itemType == VisitorQuestsViewItem.ItemType.Normal && viewItem.idx == parent.characterInteractionProvider.selectedCharacterId)
                     {
                         var quest = logic.GetVisitorQuest(viewItem.idx);
                         if (quest != null)

@@ -20,7 +20,7 @@ namespace GalraLio.MyGym.View.Actors
     /// The on-screen character of a person, as the character presenter drives it: it walks,
     /// exercises and emotes in the order requested.
     /// </summary>
-    public interface ICharacterActor : IActor<int>
+    public interface ICharacterActor : IActor<int>, IPersonView
     {
         IPersonInfo personInfo { get; }
 

@@ -3,8 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Logic.Core;
-using GalraLio.MyGym.Logic.Core.Repositories.Proxy;
-using GalraLio.MyGym.Logic.Legacy.Meta;
 using GalraLio.Utils;
 
 namespace GalraLio.MyGym.View.CameraHelpers

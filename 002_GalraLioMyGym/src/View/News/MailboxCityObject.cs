@@ -5,7 +5,6 @@ using GalraLio.MyGym.Core.Strange.Signals.Tutorial;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Providers;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.View.MemoryScoreboard;
 using GalraLio.MyGym.View.Rooms;
 using static GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon;
 using GalraLio.MyGym.View.UI.OverheadUI;

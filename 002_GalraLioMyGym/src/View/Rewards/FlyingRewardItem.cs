@@ -1,7 +1,6 @@
 using System;
 using InspectorHelpers;
 using JetBrains.Annotations;
-using GalraLio.MyGym.functor;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.Utils;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using JetBrains.Annotations;
-using GalraLio.MyGym.functor;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.Rewards

@@ -7,7 +7,6 @@ using strange.extensions.mediation.impl;
 using GalraLio.InspectorHelpers;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
-using GalraLio.MyGym.Logic.Core.Timers;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.Rooms;

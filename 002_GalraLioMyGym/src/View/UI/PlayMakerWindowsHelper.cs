@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalraLio.MyGym.Logic.Rewards.Lootboxes.Windows;
-using GalraLio.MyGym.Logic.RoomsExt;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.Utils;
 

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.MessageBox;
 
 namespace GalraLio.MyGym.View.UI {
 	/// <summary>

@@ -1,6 +1,5 @@
 using strange.extensions.injector.api;
 using strange.extensions.command.api;
-using GalraLio.MyGym.Core.Strange.Extentions;
 using GalraLio.MyGym.Core.Strange.Commands.Technical;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Modules.Career.Events;

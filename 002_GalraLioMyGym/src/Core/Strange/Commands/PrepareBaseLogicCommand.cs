@@ -1,9 +1,5 @@
 using Newtonsoft.Json.Linq;
-using GalraLio.MyGym.Core.PlayerSession;
-using GalraLio.MyGym.Core.Security.Dto;
 using GalraLio.MyGym.Logic.Core.Saves.Data;
-using GalraLio.MyGym.Logic.Core.Saves.Entries;
-using GalraLio.MyGym.Logic.Core.Saves.Facade;
 
 namespace GalraLio.MyGym.Core.Strange.Commands
 {

@@ -19,6 +19,7 @@ namespace GalraLio.MyGym.Data.Person.Info
 		bool canBeTrainedByPlayer { get; }
 		bool useExtendedIdleAnimation { get; }
 		int stoppedAvoidanceDelta { get; }
+		GalraLio.MyGym.Logic.Common.SkipLogic.ISkippable Skippable { get; }
 	}
 
 	public interface IPersonVisitorInfo : IPersonInfo { }

@@ -1,13 +1,9 @@
 using Newtonsoft.Json;
 using GalraLio.MyGym.Data.Estate.Info;
 using GalraLio.MyGym.Data.Estate;
-using MyGym.Enums;
-using GalraLio.MyGym.View.GameField;
 using GalraLio.MyGym.DataProcessing;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Logic;
-using GalraLio.MyGym.Logic.Improvements;
-using GalraLio.MyGym.View.Improvements;
 using GalraLio.MyGym.DataProcessing.CSV;
 using GalraLio.MyGym.Logic.Storables;
 

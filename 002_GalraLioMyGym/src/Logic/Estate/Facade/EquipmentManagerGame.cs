@@ -31,7 +31,6 @@ using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.Utils;
 using UnityEngine;
-using GalraLio.MyGym.Logic.DailyTasks;
 namespace GalraLio.MyGym.Logic.Estate.Facade
 {
     /// <summary>

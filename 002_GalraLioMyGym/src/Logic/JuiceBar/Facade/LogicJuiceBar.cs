@@ -11,7 +11,6 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.JuiceBar;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Achievements;
-using GalraLio.MyGym.Logic.Assets;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;

@@ -13,4 +13,12 @@ namespace GalraLio.MyGym.Logic.Persons.Characters
     {
         public delegate void Delegate(Person person, Equipment equipment, Exercise exercise, ExerciseInitiator initiator, ExerciseFlags flags);
     }
+
+    /// <summary>
+    /// Sent when the player collects a visitor's quest, while the visitor is still there.
+    /// </summary>
+    public class VisitorQuestClaimedRequest : StaticEvent<VisitorQuestClaimedRequest.Delegate, Person>
+    {
+        public delegate void Delegate(Person person);
+    }
 }

@@ -18,6 +18,19 @@ namespace GalraLio.MyGym.Logic.Persons.Events
     public class CharacterStateChangedEvent : StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>
     { public delegate void Delegate(Person person, PersonState oldState, PersonState newState); }
 
+    /// <summary>
+    /// A person's character appeared at destination: newly created, or restored from a save.
+    /// </summary>
+    public class CharacterBirthEvent : StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Destination>
+    { public delegate void Delegate(Person person, bool restored, Destination destination); }
+
+    /// <summary>
+    /// A person could not move to newRoom as newPersonType (such as a visitor turning sportsman
+    /// with no room left for sportsmen).
+    /// </summary>
+    public class CharacterCannotTransferEvent : StaticEvent<CharacterCannotTransferEvent.Delegate, Person, string, Type>
+    { public delegate void Delegate(Person person, string newRoom, Type newPersonType); }
+
     public class CharacterDeathEvent : StaticEvent<CharacterDeathEvent.Delegate, int>
     { public delegate void Delegate(int id); }
 

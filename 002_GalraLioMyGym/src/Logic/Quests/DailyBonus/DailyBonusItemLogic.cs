@@ -7,7 +7,6 @@ using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.DailyBonus;
-using GalraLio.MyGym.Data.Reward;
 using GalraLio.MyGym.Logic.Achievements;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;

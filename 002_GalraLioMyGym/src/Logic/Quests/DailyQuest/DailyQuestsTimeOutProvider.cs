@@ -14,8 +14,6 @@ using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.View.UI.Windows.Overlay;
-using GalraLio.MyGym.View.UI.Windows.Overlay.Exercise;
 using GalraLio.MyGym.Core.Content;
 using UnityEngine;
 using strange.extensions.injector.api;

@@ -1,7 +1,6 @@
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest;
-using GalraLio.MyGym.Logic.Quests.SportQuest.SportQuestOld;
 
 namespace GalraLio.MyGym.Logic.Quests.Events {
     /// <summary>

@@ -16,7 +16,6 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Trainers;
-using GalraLio.MyGym.Logic.Trainers.DreamModuleStates;
 using GalraLio.MyGym.View;
 using UnityEngine;
 

@@ -12,7 +12,6 @@ using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Analytics;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Facade;
-using GalraLio.MyGym.Logic.Quests.Analytics;
 using GalraLio.MyGym.Logic.Rooms.Events;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Shop.Facade;

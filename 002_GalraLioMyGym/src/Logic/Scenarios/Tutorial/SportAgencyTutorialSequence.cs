@@ -4,7 +4,6 @@ using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Rooms.Types;
-using GalraLio.MyGym.Presentation.Rooms.Types;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Scenarios.Tutorial

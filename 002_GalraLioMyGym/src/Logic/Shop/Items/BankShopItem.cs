@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Core.IAP;
-using GalraLio.MyGym.Core.Permission;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Player.Wallet;

@@ -22,7 +22,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 			set;
 		}
 		[Inject]
-		public Core.Analytics.EventRouters.UserGainedSomething UserGainedSomething
+		public global::GalraLio.MyGym.Core.Analytics.EventRouters.UserGainedSomething UserGainedSomething
 		{
 			protected get;
 			set;

@@ -49,7 +49,7 @@ namespace GalraLio.MyGym.Logic.Storables.Views
 		public IRewarder Rewarder { get; set; }
 
 		[Inject] 
-		public Core.Analytics.EventRouters.UserGainedSomething UserGainedSomething { get; set; }
+		public global::GalraLio.MyGym.Core.Analytics.EventRouters.UserGainedSomething UserGainedSomething { get; set; }
 		
 		[Binding] public float CapacityRatio => Storage.CapacityRatio;
 
@@ -170,7 +170,7 @@ namespace GalraLio.MyGym.Logic.Storables.Views
 		{
 			// The coin reward is given even if the spend fails, because SpendResource's result is
 			// not checked.
-			Storage.SpendResource(resource.Type, new Core.Analytics.SpendingInfo("Sell", Storable.Name(resource.Type)));
+			Storage.SpendResource(resource.Type, new global::GalraLio.MyGym.Core.Analytics.SpendingInfo("Sell", Storable.Name(resource.Type)));
 
 			var inFitbucks = CurrencyExchange.PriceInFitbucks(resource.Type).Of<Currencies.Coins>();
 			// Example: a price of 100 at an exchange rate of 0.5 gives 200 coin value; 7.5% of
@@ -178,7 +178,7 @@ namespace GalraLio.MyGym.Logic.Storables.Views
 			int coinReward = (int) (inFitbucks.Amount/inFitbucks.BucksExchangeRate*0.075f);
 			Rewarder.GiveReward(new CurrencyReward(coinReward.Of<Currencies.Coins>()));
 			
-			UserGainedSomething.Dispatch("Coins", coinReward, new Core.Analytics.SpendingInfo("Sell From Storage",
+			UserGainedSomething.Dispatch("Coins", coinReward, new global::GalraLio.MyGym.Core.Analytics.SpendingInfo("Sell From Storage",
 				resource.Type.ToString().Split('.').Last()));
 
 			ForceUpdateProperties();

@@ -15,16 +15,13 @@ using GalraLio.MyGym.Logic.Persons.Tasks;
 using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Estate;
-using GalraLio.MyGym.Logic.Estate.Data;
 using GalraLio.MyGym.Logic.Estate.Facade;
-using GalraLio.MyGym.Logic.Estate.Info;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Strange.Signals;
 using CoreLib;
-using GalraLio.MyGym.Logic.Exercises;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.Estate.Events;
 using GalraLio.MyGym.Logic.Rooms.Facade;
@@ -115,7 +112,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
 
             // open board
             AddStep().DebugName("Show board")
-                .AnimateCamera(boardPos, 25f, moveBoardCameraTime, clampToBounds: true)
+                .AnimateCamera(boardPos, 25f, moveBoardCameraTime)
                 .LockCameraForStep()
                 .ShowRect(() => { return laneQuestBoard.GetComponent<IWorldPositionProvider>(); }, new Vector2(325, 310), new Vector2(0, -180))
                 .ShowTutorialMessage(Loc.Get("sportClubTutorialShowBoard"), false)

@@ -17,7 +17,6 @@ using GalraLio.MyGym.Logic.Scenarios.CutScenes;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Trainers.Facade;
 using GalraLio.MyGym.Rooms;
-using GalraLio.MyGym.View.UI.Messages.Show;
 using GalraLio.MyGym.View.UI.Trainers;
 using UnityEngine;
 

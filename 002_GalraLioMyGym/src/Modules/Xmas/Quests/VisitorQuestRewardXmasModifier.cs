@@ -1,6 +1,5 @@
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Quests.Base;
-using GalraLio.MyGym.Logic.Quests.Daily;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Modules.Xmas.Currencies;

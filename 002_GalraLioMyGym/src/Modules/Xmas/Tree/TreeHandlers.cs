@@ -2,6 +2,7 @@ using System;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.View.UI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;
 

@@ -12,6 +12,7 @@ using GalraLio.MyGym.Modules.Xmas.Santa;
 using GalraLio.MyGym.Modules.Xmas.Tree;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
+using static UnityEngine.Object;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Debug = GalraLio.Debug;

@@ -3,12 +3,15 @@ using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Utils.Serialization;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Modules.Xmas.Santa;
 using GalraLio.MyGym.Modules.Xmas.Tree;
 using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.View.UI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
+using static UnityEngine.Object;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

@@ -1,17 +1,10 @@
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
-using GalraLio.MyGym.Core.ErrorHandling;
 using GalraLio.MyGym.Core.Social.Networks;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Data.Remote;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
-using GalraLio.MyGym.Logic.Core.Services;
-using GalraLio.MyGym.Logic.PlayerProfile.GameCenter;
-using GalraLio.MyGym.Logic.PlayerProfile.GooglePlay;
-using GalraLio.MyGym.Logic.PlayerProfile.Network;
 using GalraLio.MyGym.Network.Messages;
-using GalraLio.MyGym.Strange.Commands.General;
 
 using UnityEngine;
 
@@ -35,13 +28,8 @@ using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Utils.Extensions;
 using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.View.UI.Windows;
-using GalraLio.MyGym.Core.Strange.ModelView;
-using GalraLio.MyGym.Logic.Core.Levels;
 using GalraLio.MyGym.View.UI.WindowTypes;
-using GalraLio.MyGym.Data.PersistentStats;
 using GalraLio.MyGym.Logic.Rooms;
-using GalraLio.MyGym.Rooms.HQ;
-using GalraLio.MyGym.Rooms.SysAdmin;
 
 namespace GalraLio.MyGym.Strange.Commands.Technical
 {

@@ -5,9 +5,13 @@ namespace GalraLio.MyGym.View.Actors.DestinationConverters {
 	/// <summary>
 	/// A handler for one Destination subtype.
 	/// </summary>
+	/// <remarks>
+	/// The getter interfaces extend this, so a getter that handles no particular type (such as
+	/// the WorldPositionGetter front) gets the defaults: no type, itself.
+	/// </remarks>
 	public interface ICanHandle<out T> {
-		Type CanHandleType { get; }
-		T Self { get; }
+		Type CanHandleType => null;
+		T Self => (T)this;
 	}
 
 	/// <summary>

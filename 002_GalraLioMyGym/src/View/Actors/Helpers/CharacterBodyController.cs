@@ -11,11 +11,10 @@ namespace GalraLio.MyGym.View.Actors.Helpers
 	/// </summary>
 	public class CharacterBodyController : MonoBehaviour
 	{
-		public static readonly string[] Categories = { "Idle", "Walking", "Equipment", "Social", "Interaction" };
 
 		public PersonAppearance Appearance { get; private set; }
 		public RuntimeCharacterSetupData SetupData { get; private set; }
-		public string CategoryName { get; private set; } = "Idle";
+		public string CategoryName { get; private set; } = CharacterCategory.IdlePassive;
 		public int AnimationIdx { get; private set; }
 		public float Speed { get; private set; } = 1f;
 
@@ -39,9 +38,9 @@ namespace GalraLio.MyGym.View.Actors.Helpers
 		public bool IsAnimation(int categoryIdx, int animationIdx) => GetAnimation() == categoryIdx && AnimationIdx == animationIdx;
 
 		/// <summary>
-		/// Index of the current category in Categories (-1 for a category not listed there).
+		/// Index of the current category (its AnimationState value; -1 for an unknown category).
 		/// </summary>
-		public int GetAnimation() => Array.IndexOf(Categories, CategoryName);
+		public int GetAnimation() => Enum.TryParse(CategoryName, out AnimationState category) ? (int)category : -1;
 
 		public int GetAnimation(out int animationIdx)
 		{

@@ -18,5 +18,10 @@ namespace GalraLio.MyGym.View.Actors.Helpers
 			transform.SetParent(holder, false);
 			gameObject.SetActive(true);
 		}
+
+		public void Hide()
+		{
+			gameObject.SetActive(false);
+		}
 	}
 }

@@ -1,14 +1,19 @@
+using System;
+
 namespace GalraLio.MyGym.View.UI.Base
 {
     /// <summary>
     /// A list window with tabs. tabsGenericAliases names the tab buttons in tab order; a button
-    /// "prefix_name" switches to the sub-view "name", which is shown alone among its siblings.
+    /// "prefix_name" switches to the sub-view "name", which is shown alone among its siblings,
+    /// and tells onTabSwitchedCallback the new tab.
     /// </summary>
     public abstract class UITabControlledList<T> : UIBaseViewList<T> where T : UIBaseViewListItem
     {
         protected string[] tabsGenericAliases = new string[0];
 
-        public int currentTab { get; private set; }
+        public int activeTab { get; private set; }
+
+        public Action<int> onTabSwitchedCallback;
 
         protected override void Awake()
         {
@@ -24,8 +29,9 @@ namespace GalraLio.MyGym.View.UI.Base
         {
             if (tab < 0 || tab >= tabsGenericAliases.Length)
                 return;
-            currentTab = tab;
+            activeTab = tab;
             genericView.IsolateSubView(TabContentAlias(tabsGenericAliases[tab]));
+            onTabSwitchedCallback?.Invoke(tab);
         }
 
         private static string TabContentAlias(string tabAlias) => tabAlias.Substring(tabAlias.IndexOf('_') + 1);

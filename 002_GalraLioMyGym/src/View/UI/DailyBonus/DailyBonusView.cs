@@ -1,7 +1,5 @@
 using strange.extensions.signal.impl;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.EventArg;
-using GalraLio.MyGym.Data.Managers;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.Core.Strange.Signals;

@@ -2,7 +2,6 @@ using GalraLio.MyGym;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using GalraLio.MyGym.View.Animations;
 
 namespace GalraLio.MyGym.View.UI.HintWindow
 {

@@ -2,15 +2,12 @@ using GalraLio.MyGym;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using GalraLio.MyGym.View.Animations;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Logic.Economy;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI.HUD;
 using GalraLio.MyGym.View.UI.Windows;
-using GalraLio.MyGym.View.UI.Windows.Clients;
 using GalraLio.MyGym.Data.Person;
 
 namespace GalraLio.MyGym.View.UI.HintWindow

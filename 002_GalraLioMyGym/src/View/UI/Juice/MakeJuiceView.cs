@@ -8,6 +8,7 @@ using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.WindowTypes;
+using GalraLio.MyGym.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

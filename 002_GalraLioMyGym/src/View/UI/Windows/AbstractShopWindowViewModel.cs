@@ -11,7 +11,6 @@ using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.View.UI.Windows.Customize;
-using GalraLio.MyGym.View.UI.Windows.Customize.Models;
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;

@@ -5,7 +5,6 @@ using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Configuration;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;

@@ -9,7 +9,6 @@ using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Shop.Facade;
-using GalraLio.MyGym.View.UI.Overlay;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
 using UnityWeld.Binding;

@@ -15,7 +15,6 @@ using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityWeld.Binding;
 using GalraLio.MyGym.Presentation.Base;
-using GalraLio.MyGym.Presentation.Model;
 using GalraLio.MyGym.Presentation.Providers;
 using UnityEngine;
 

@@ -157,7 +157,7 @@ namespace GalraLio.MyGym.Modules.Career.MiniGames
             var gender = Options.Careerist.Person.Appearance.gender;
             // Three names, one for each of the other three places, excluding the player's own name
             // so it is not repeated.
-            var names = PersonaSpawner.GenerateUniqueNamesFor<Persons.Careerist>(gender, 3, careeristName).ToList();
+            var names = PersonaSpawner.GenerateUniqueNamesFor<Persons.Careerist>(gender, 3, new[] { careeristName }).ToList();
 
             // The reward is saved before the window opens so a restart before collecting can
             // restore it; names are stored so the restored table shows the same rivals.

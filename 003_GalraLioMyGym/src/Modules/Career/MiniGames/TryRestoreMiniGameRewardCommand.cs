@@ -49,7 +49,7 @@ namespace GalraLio.MyGym.Modules.Career.MiniGames
             }
 
             //в случае с javascript-ной версии структура JSON объекта отличается и десериализуется в пустышку
-            if (resultVo == null) return;
+            if (resultVo.names == null) return;
 
             var careerEvent = CareerEventProvider.AvailableEvents.FirstOrDefault(entry => entry.Id.Equals(resultVo.EventId));
             // If the event is no longer available the save is left in place rather than deleted.

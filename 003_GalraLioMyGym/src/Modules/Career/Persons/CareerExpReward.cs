@@ -2,7 +2,7 @@ using GalraLio.MyGym.Logic.Rewards;
 
 namespace GalraLio.MyGym.Modules.Career.Persons
 {
-    public class CareerExpReward : Reward
+    public class CareerExpReward : Logic.Rewards.Reward
     {
         /// <summary>
         /// Passes zero to the base constructor because this reward carries no amount.

@@ -107,7 +107,7 @@ namespace GalraLio.MyGym.Modules.Career.Persons {
                 if (!careerist.ExpLevel.CanLevelUp) return;
                 careerist.ExpLevel.LevelUpManually();
                 Rewarder.GiveReward(new RewardOptions {
-                                        Reward = new CareerExpReward(),
+                                        Reward = new Reward.CareerExpReward(),
                                         Particles = OptionalPosition.Empty,
                                         Explosion = OptionalPosition.MouseWorldPosition
                                     });
@@ -131,20 +131,20 @@ namespace GalraLio.MyGym.Modules.Career.Persons {
             if (clickOnFloorHandler == null) {
                 clickOnFloorHandler = InteractionHub.Handle<FloorClickedInteractionEvent>()
                                                     .WhenSelected<Persona>(View.Person)
-                                                    .With<FloorClickedInteractionEvent, Persona>(ClickedOnFloor);
+                                                    .With(ClickedOnFloor);
             }
 
             if (clickOnExerciseHandler == null) {
                 clickOnExerciseHandler = InteractionHub.Handle<ExerciseSelectorClickInteractionEvent>()
                                                        .WhenSelected<Persona>(View.Person)
-                                                       .With<ExerciseSelectorClickInteractionEvent, Persona>(OnExerciseSelected);
+                                                       .With(OnExerciseSelected);
             }
         }
 
         private void AddSelectHandler() {
             if (clickHandler == null) {
                 clickHandler = InteractionHub.Handle<ClickInteractionEvent<PersonView>>()
-                                             .With<ClickInteractionEvent<PersonView>>(OnPersonClicked);
+                                             .With(OnPersonClicked);
             }
         }
 
@@ -205,7 +205,7 @@ namespace GalraLio.MyGym.Modules.Career.Persons {
             RemoveHandlers();
 
             // The equipment is booked before the careerist walks to it.
-            equip.SchedulePendingExercise(force: false);
+            equip.SchedulePendingExercise(ignoreState: false);
             persona.TryToGoTo(
                 new EquipmentDestination(
                     equip,
@@ -408,7 +408,7 @@ namespace GalraLio.MyGym.Modules.Career.Persons {
         /// </summary>
         private void DoWhenExerciseBecomesAvailable(IEquipmentInfo equipmentInfo) {
             var equip = (Equipment) equipmentInfo;
-            bool success = equip.SchedulePendingExercise(force: false);
+            bool success = equip.SchedulePendingExercise(ignoreState: false);
             if (!success) return;
             // When the part starts immediately, there is no walk.
             if (!shouldStartExerciseImmediately) {
@@ -471,8 +471,8 @@ namespace GalraLio.MyGym.Modules.Career.Persons {
             careerist.Energy.Pause();
             RemoveHandlers();
 
-            // Unlike a new exercise, this booking uses force: true.
-            exerciseEquip.SchedulePendingExercise(force: true);
+            // Unlike a new exercise, this booking uses ignoreState: true.
+            exerciseEquip.SchedulePendingExercise(ignoreState: true);
             // Tier is one less than exercise.tier. For example, tier 2 gives Tier 1.
             int exerciseTier = exercise.tier - 1;
             currentExerciseTask = CreateUseEquipmentTask(exerciseEquip, exerciseTier, duration, startedAt);

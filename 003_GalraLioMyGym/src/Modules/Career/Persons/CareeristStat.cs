@@ -28,7 +28,7 @@ namespace GalraLio.MyGym.Modules.Career.Persons
 		/// Progress is the position inside the current level bounds. For example, value 15 with
 		/// bounds 10..30 gives (15-10)/20 = 0.25.
 		/// </summary>
-		public CareeristStat(ExerciseType type, int value, int[] levels)
+		public CareeristStat(ExerciseType type, int value, params int[] levels)
 		{
 			Type = type;
 			LeveledValue = new LeveledValue(value, levels) { StripOnLevelUp = true };

@@ -1,26 +1,7 @@
 using JetBrains.Annotations;
-using GalraLio.Input.Main.Logic;
-using GalraLio.MyGym.BonusGameRollTheBall.Logic;
-using GalraLio.MyGym.Core.Input;
-using GalraLio.MyGym.Core.Input.Signals;
-using GalraLio.MyGym.Core.Logic;
-using GalraLio.MyGym.Core.Logic.Settings;
-using GalraLio.MyGym.Core.Logic.UnityImpl;
-using GalraLio.MyGym.Core.Settings;
-using GalraLio.MyGym.Core.Settings.LocalData;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.GameLogic;
 using GalraLio.MyGym.Logic.Core;
-using GalraLio.MyGym.Logic.Core.Serialization;
-using GalraLio.MyGym.Logic.Hub.Inventory;
-using GalraLio.MyGym.Logic.Hub.Misc;
 using GalraLio.MyGym.Logic.Rewards;
-using GalraLio.MyGym.Logic.RewardSteps;
-using GalraLio.MyGym.Logic.Sound;
-using GalraLio.MyGym.Logic.Task;
-using GalraLio.MyGym.Logic.World;
-using GalraLio.MyGym.MiniGames.SkillTraining;
-using GalraLio.MyGym.Services.RemoteConfigs;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Core.Strange

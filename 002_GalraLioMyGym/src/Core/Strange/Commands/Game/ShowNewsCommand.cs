@@ -3,11 +3,11 @@ using System.Linq;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Providers;
-using GalraLio.MyGym.Logic.Storages.Config;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.News;
 using GalraLio.MyGym.View.UI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.View.UI.Windows.News;
 using UnityEngine;
 

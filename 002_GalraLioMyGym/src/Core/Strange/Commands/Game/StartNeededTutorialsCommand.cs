@@ -2,7 +2,6 @@ using strange.extensions.command.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.Windows.Runes;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Core.Strange.Commands.Game {

@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Core.Advertisements;
-using GalraLio.MyGym.View.UI.Windows.Brand;
 using UnityEngine;
 using strange.extensions.command.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
@@ -9,7 +8,6 @@ using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows;
-using GalraLio.MyGym.View.UI.Windows.RateUs;
 
 namespace GalraLio.MyGym.Core.Strange.Commands.Game
 {

@@ -4,6 +4,7 @@ using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.EventRouters;

@@ -7,6 +7,7 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
 namespace GalraLio.MyGym.Core.Strange.Commands.Shop
 {

@@ -2,7 +2,6 @@ using strange.extensions.command.impl;
 using strange.extensions.injector.api;
 using strange.extensions.signal.impl;
 using GalraLio;
-using GalraLio.MyGym.Core.Network.MultipleRequests;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Logic.Core.Saves;
 

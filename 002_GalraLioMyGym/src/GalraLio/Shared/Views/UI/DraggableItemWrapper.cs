@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using GalraLio.Shared.Views.Drag;
 using UnityEngine;
 
 namespace GalraLio.Shared.Views.UI

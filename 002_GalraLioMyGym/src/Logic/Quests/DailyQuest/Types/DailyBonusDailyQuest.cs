@@ -2,18 +2,14 @@ using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.Utils;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.Core.Operations.Requests;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
-using GalraLio.MyGym.Logic.Economy;
 using GalraLio.MyGym.Logic.Quests.Facade;
-using GalraLio.MyGym.Logic.Quests.Facade.Factories;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Core.Content;
 using UnityEngine;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
 using static GalraLio.MyGym.View.UI.Icons;
-using GalraLio.MyGym.Logic.Quests.Visitor.Modifiers;
 using GalraLio.MyGym.Core.Strange.Signals;
 
 namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types

@@ -1,25 +1,15 @@
 using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.Utils;
-using GalraLio.MyGym.Logic.Loc.Signals;
-using GalraLio.MyGym.Logic.Operations.Services.Account;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.View.UI.Extensions;
 using GalraLio.MyGym.Logic.Estate;
-using GalraLio.MyGym.Logic.Events.Facade;
 using GalraLio.MyGym.Logic.Quests.Facade;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Logic.Persons.Visitor.PersonStates;
-using GalraLio.MyGym.View.UI.Windows.Overlay.Exercise;
-using GalraLio.MyGym.View.UI.Windows.Overlay;
 using GalraLio.MyGym.Core.Analytics;
-using GalraLio.MyGym.Core.Operations;
-using GalraLio.MyGym.Core.Operations.Requests;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
-using GalraLio.MyGym.Logic.Estate.Visitor.ResourceState;
-using GalraLio.MyGym.Logic.Events;
-using GalraLio.MyGym.Logic.Rooms.RoomState;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
@@ -28,7 +18,6 @@ using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.View.UI.Windows.Overlay.Exercise;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types

@@ -1,14 +1,10 @@
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Timer;
-using GalraLio.MyGym.Data.Achievements.Types.RankUnlock;
-using GalraLio.MyGym.Data.Currencies;
-using GalraLio.MyGym.Data.DataObjects;
 using static GalraLio.MyGym.Data.DataTables;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Achievements;
-using GalraLio.MyGym.Logic.Lanes;
 using GalraLio.MyGym.Logic.Quests.Base;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Strange.Signals;

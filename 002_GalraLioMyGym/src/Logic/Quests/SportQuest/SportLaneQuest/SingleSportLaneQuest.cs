@@ -5,7 +5,6 @@ using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Quests.Base;
-using GalraLio.MyGym.Logic.Sports.AccumulatedTime;
 
 namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest
 {

@@ -22,7 +22,7 @@ namespace GalraLio.MyGym.Modules.Xmas.UI.Windows
         /// </summary>
         public ChristmasOfferItemViewModel(CurrencyType currencyType, int count)
         {
-            Icon = Currencies.IconByType(currencyType);
+            Icon = View.UI.Icons.Currencies.IconByType(currencyType);
             Count = count;
         }
 

@@ -3,10 +3,8 @@ using GalraLio.MyGym.Core.PlatformSpecific;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Core;
-using GalraLio.MyGym.Logic.Core.Services;
 using GalraLio.MyGym.Logic.Core.Saves.Data;
 using GalraLio.MyGym.Logic.Rooms;
-using GalraLio.MyGym.Logic.Core.Levels;
 using GalraLio.MyGym.Logic.Core.Saves;
 
 using strange.extensions.command.impl;

@@ -5,12 +5,8 @@ using GalraLio.MyGym.Logic.Core.Saves.Data;
 
 using strange.extensions.command.impl;
 using UnityEngine;
-using GalraLio.MyGym.Logic.Legacy;
 
-using GalraLio.MyGym.Logic.Core.Services;
 using GalraLio.MyGym.Logic.Rooms;
-using GalraLio.MyGym.Logic.Core.Levels;
-using GalraLio.MyGym.Logic.Serialization.Messages.Data;
 
 namespace GalraLio.MyGym.Strange.Commands.Technical.Reloading {
     /// <summary>

@@ -77,7 +77,7 @@ namespace GalraLio.MyGym.View.UI.GlobalView.Zones
         public override void OnSignClicked()
         {
             // Does nothing when no PresentationJuiceBarGame exists in the scene.
-            FindObjectOfType<PresentationJuiceBarGame>()?.CityClickLocker();
+            GameObject.FindObjectOfType<PresentationJuiceBarGame>()?.CityClickLocker();
         }
     }
 }

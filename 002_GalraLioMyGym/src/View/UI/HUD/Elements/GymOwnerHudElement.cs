@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Core.PopupSystem;
 using GalraLio.MyGym.Logic.Rooms;
 using UnityEngine;
 using UnityEngine.UI;

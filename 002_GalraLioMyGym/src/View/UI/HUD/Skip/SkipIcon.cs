@@ -2,6 +2,7 @@ using System;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
+using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;

@@ -1,14 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GalraLio.MyGym;
-using GalraLio.MyGym.UI.Components.Badges;
-using GalraLio.UI.Templates.Button;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.UI.Windows.BucksWindow.Components;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Currencies;
-using GalraLio.MyGym.Logic.Items;
 using GalraLio.MyGym.Core.Strange.Commands;
 
 namespace GalraLio.MyGym.View.UI.Windows.Dialogs

@@ -1,5 +1,6 @@
 namespace GalraLio.MyGym.View.UI.Windows.Friends
 {
+    using Core.Network.Friends;
     using General;
     using UI.WindowTypes;
 

@@ -2,7 +2,8 @@ namespace GalraLio.MyGym.View.UI.Windows.General
 {
     using System;
     using System.ComponentModel;
-    using static Data.Loc;
+    using GalraLio.MyGym.Data;
+    using static GalraLio.MyGym.Data.Loc;
     using UnityEngine;
     using UnityWeld.Binding;
     

@@ -6,7 +6,8 @@ namespace GalraLio.MyGym.View.UI.Windows.General
     using Core.Legal;
     using Core.Network;
     using Core.Strange.Signals;
-    using static Data.Loc;
+    using GalraLio.MyGym.Data;
+    using static GalraLio.MyGym.Data.Loc;
     using Data.Localization;
     using Logic.Core.Saves;
     using UI.WindowTypes;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Data.PlayerProfile.Resources;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Shop.Items;

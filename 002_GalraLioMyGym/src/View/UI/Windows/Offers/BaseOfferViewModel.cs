@@ -3,7 +3,6 @@ using System.ComponentModel;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.PlayerProfile.Resources;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.Shop.Items;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using GalraLio.MyGym.Career.Content;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Modules.Career.Persons;
 using static GalraLio.MyGym.View.UI.Icons;

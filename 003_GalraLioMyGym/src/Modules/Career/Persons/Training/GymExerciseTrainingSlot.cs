@@ -3,7 +3,6 @@ using System.Linq;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Modules.Career.Config;
-using GalraLio.MyGym.Modules.Career.Data;
 
 namespace GalraLio.MyGym.Modules.Career.Persons.Training
 {

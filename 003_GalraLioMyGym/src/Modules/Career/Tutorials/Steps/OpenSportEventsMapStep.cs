@@ -1,6 +1,5 @@
 using HutongGames.PlayMaker;
 using strange.extensions.signal.impl;
-using GalraLio.MyGym.Career.Actions;
 using GalraLio.MyGym.Career.Views.UI.Windows;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial;

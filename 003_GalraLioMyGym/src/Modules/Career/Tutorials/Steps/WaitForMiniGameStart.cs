@@ -1,3 +1,4 @@
+using HutongGames.PlayMaker;
 using GalraLio.MyGym.Modules.Career.MiniGames;
 using GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions;

@@ -1,3 +1,4 @@
+using HutongGames.PlayMaker;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Modules.Career.Persons;
 using GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial;

@@ -1,3 +1,4 @@
+using HutongGames.PlayMaker;
 using GalraLio.MyGym.CoreInteraction;
 using GalraLio.MyGym.Modules.Career.Persons.Training;
 using GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial;

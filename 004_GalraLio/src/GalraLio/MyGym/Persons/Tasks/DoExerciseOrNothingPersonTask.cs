@@ -51,7 +51,7 @@ namespace GalraLio.MyGym.Persons.Tasks
             // The exercise is scheduled and started together on the chosen machine, which then
             // counts as occupied for later searches.
             Equipment.SchedulePendingExercise(false);
-            Equipment.StartPendingExercise(PersonData.NewPersonaId, Exercise, onPointPercent: 1.0f);
+            Equipment.StartPendingExercise(PersonData.NewPersonaId, Exercise, speed: 1.0f);
             
             var navPoint = EquipmentActor.StartUsingEquipment(PersonView.transform, Tier);
             PersonView.NavigationController.StopMovement();

@@ -63,7 +63,7 @@ namespace GalraLio.MyGym.Persons.Tasks
             }
 
             EquipmentActor = EquipmentInteractionProvider.ActorOf(Equipment);
-            Equipment.StartPendingExercise(PersonData.NewPersonaId, Exercise, onPointPercent: 1.0f);
+            Equipment.StartPendingExercise(PersonData.NewPersonaId, Exercise, speed: 1.0f);
             
             var navPoint = EquipmentActor.StartUsingEquipment(PersonView.transform, Tier);
             PersonView.NavigationController.StopMovement();

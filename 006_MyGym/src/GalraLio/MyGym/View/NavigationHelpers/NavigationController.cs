@@ -16,7 +16,11 @@ namespace GalraLio.MyGym.View.NavigationHelpers
         {
             Automatic,
             Manual,
-            None
+            None,
+            // Names the character code uses for the same modes.
+            OffMeshLink = Automatic,
+            WallPointType = Manual,
+            SwitchAnimation = Manual
         }
 
         public enum NavigationResult
@@ -24,7 +28,11 @@ namespace GalraLio.MyGym.View.NavigationHelpers
             Complete,
             Failed,
             Stuck,
-            NoNavMesh
+            NoNavMesh,
+            AlreadyAtDestination,
+            // Names the character code uses for the same results.
+            Success = Complete,
+            Failure = Failed
         }
         
         [Tooltip("Multiplier for agent's height to use as 'max distance' limiter to use in a call to NavMesh.SamplePosition().")]

@@ -1,5 +1,4 @@
 using strange.extensions.command.impl;
-using GalraLio.MyGym.Core.Strange.Signals.Person;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Persons;
 

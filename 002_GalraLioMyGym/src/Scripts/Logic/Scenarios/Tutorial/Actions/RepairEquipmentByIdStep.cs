@@ -26,7 +26,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
                 if (equip.estateType.id == Id.Value)
                 {
                     var price = new ItemPrice();
-                    price.Resources.Add(new PlayerProfile.Resource(new Wrench()));
+                    price.Resources.Add(new Data.PlayerProfile.Resource(new Wrench(), 1));
                     // Only the first matching equipment is repaired.
                     equip.RepairEquipmentRequest(price, 0, 0, true);
                     Finish();

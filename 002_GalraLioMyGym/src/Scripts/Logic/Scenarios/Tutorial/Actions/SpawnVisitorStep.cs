@@ -16,7 +16,6 @@ using GalraLio.MyGym.Logic.Tutorial.CutScenes;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.Logic.Rooms.Facade;
-using GalraLio.MyGym.Rooms.Navigation.Waypoints;
 using GalraLio.MyGym.View.Actors;
 using UnityEngine;
 

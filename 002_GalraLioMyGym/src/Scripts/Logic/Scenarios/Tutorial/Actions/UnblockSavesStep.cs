@@ -1,7 +1,6 @@
 using strange.extensions.injector.api;
 using strange.extensions.injector.impl;
 using GalraLio.MyGym.Core;
-using GalraLio.MyGym.Core.Storage;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Logic.Tutorial.CutScenes;

@@ -4,7 +4,6 @@ using GalraLio.MyGym.Logic.Achievements.Facade;
 using GalraLio.MyGym.Core.Strange.Signals;
 using UnityEngine;
 using UnityEngine.UI;
-using GalraLio.MyGym.Core.Base;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 {

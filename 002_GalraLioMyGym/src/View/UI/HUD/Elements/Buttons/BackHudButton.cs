@@ -2,13 +2,11 @@ using strange.extensions.mediation.api;
 using strange.extensions.mediation.impl;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Network;
-using GalraLio.MyGym.Core.Strange.Controllers;
 using UnityEngine;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Legacy.DataTypes.Extensions;
 using UnityEngine.UI;
-using GalraLio.MyGym.Core.Base;
 using GalraLio.MyGym.Logic.Core;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons

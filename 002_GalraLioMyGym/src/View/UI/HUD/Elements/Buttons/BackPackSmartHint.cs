@@ -7,7 +7,6 @@ using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.Quests.Facade;
 using GalraLio.MyGym.Logic.Rewards.Lootboxes;
-using GalraLio.MyGym.View.Views;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons

@@ -5,7 +5,6 @@ using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
 using UnityEngine.UI;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.Base;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Logic.SpecialOffers;
-using GalraLio.MyGym.Logic.StateMachines.CommandMacro;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.View.UI.Windows.Offers;

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.View.UI.Windows.Storage;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Logic.Trainers.Facade;
-using GalraLio.MyGym.View.UI.Windows.Trainers;
 
 // ReSharper disable once CheckNamespace
 

@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.View.Club;
 using GalraLio.MyGym.View.Rooms;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI.OverheadUI;

@@ -1,4 +1,6 @@
-namespace GalraLio.MyGym.View.Actors.Settings
+using GalraLio.MyGym.View.Actors.Settings;
+
+namespace GalraLio.MyGym.Data.Person
 {
 	/// <summary>
 	/// Read-only movement options; numRetries -1 retries without limit.

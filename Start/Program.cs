@@ -1,0 +1,133 @@
+// The start program: it plays the engine's part for the game and no more. It names the folders the
+// engine stand-in reads and writes, creates the boot scene's objects that the game looks up, runs
+// the frame loop, and builds scene "City1"'s objects when the game loads it. Engine scenes are not
+// rebuilt here: only the objects the code finds by type, name or tag.
+//
+// Usage: Start [--frames N] [--data DIR] [--resources DIR] [--keys FRAME:KEY,...] [--stdin]
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace MyGym.Start
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var options = Options.Parse(args);
+            Run(options, Console.Out);
+            return 0;
+        }
+
+        /// <summary>Runs the game until it quits or the frame count is reached.</summary>
+        public static void Run(Options options, TextWriter log)
+        {
+            Debug.MessageLogged += (type, text) => { lock (log) log.WriteLine($"[{type}] {text}"); };
+            PlayerLoop.Install();
+            Directory.CreateDirectory(options.DataFolder);
+            Application.persistentDataPath = Path.Combine(options.DataFolder, "persistent");
+            Application.temporaryCachePath = Path.Combine(options.DataFolder, "cache");
+            Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(Application.temporaryCachePath);
+            PlayerPrefs.Folder = Application.persistentDataPath;
+            Resources.Root = options.ResourcesFolder;
+
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name == "City1") Scenes.BuildCity1();
+            };
+            Scenes.BuildBoot();
+
+            var keys = new KeyFeed(options);
+            for (var frame = 0; frame < options.Frames && !PlayerLoop.QuitRequested; frame++)
+            {
+                keys.Feed(frame);
+                PlayerLoop.RunFrame(1f / 30f);
+                if (options.RealTime) Thread.Sleep(5);
+            }
+            if (!PlayerLoop.QuitRequested) Application.Quit();
+            log.WriteLine(PlayerLoop.QuitRequested ? "[Start] quit" : "[Start] frame limit reached");
+        }
+    }
+
+    public sealed class Options
+    {
+        public int Frames = 3000;
+        public string DataFolder = "run-data";
+        public string ResourcesFolder = FindResources();
+        public readonly List<(int frame, string key)> Keys = new List<(int, string)>();
+        public bool Stdin;
+        public bool RealTime = true;
+
+        public static Options Parse(string[] args)
+        {
+            var o = new Options();
+            for (var i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--frames": o.Frames = int.Parse(args[++i]); break;
+                    case "--data": o.DataFolder = args[++i]; break;
+                    case "--resources": o.ResourcesFolder = args[++i]; break;
+                    case "--stdin": o.Stdin = true; break;
+                    case "--keys":
+                        foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            var kv = part.Split(':');
+                            o.Keys.Add((int.Parse(kv[0]), kv[1]));
+                        }
+                        break;
+                }
+            }
+            return o;
+        }
+
+        /// <summary>The game's Resources folder, found upward from the working folder.</summary>
+        private static string FindResources()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                var candidate = Path.Combine(dir.FullName, "002_GalraLioMyGym", "Resources");
+                if (Directory.Exists(candidate)) return candidate;
+            }
+            return "Resources";
+        }
+    }
+
+    /// <summary>Presses keys at given frames, or as lines arrive on standard input.</summary>
+    internal sealed class KeyFeed
+    {
+        private readonly Options options;
+        private readonly Queue<string> typed = new Queue<string>();
+
+        public KeyFeed(Options options)
+        {
+            this.options = options;
+            if (!options.Stdin) return;
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null)
+                    lock (typed) typed.Enqueue(line.Trim());
+            }) { IsBackground = true };
+            reader.Start();
+        }
+
+        public void Feed(int frame)
+        {
+            foreach (var (_, key) in options.Keys.Where(k => k.frame == frame)) Press(key);
+            lock (typed)
+                while (typed.Count > 0) Press(typed.Dequeue());
+        }
+
+        private static void Press(string key)
+        {
+            if (Enum.TryParse<KeyCode>(key, true, out var code)) Input.PressKey(code);
+            else Input.PressButton(key);
+        }
+    }
+}
