@@ -55,9 +55,9 @@ namespace GalraLio
             return transform.Descendants().Where(child => child.name == childName);
         }
 
-        public static IEnumerable<Transform> FindDeepChildsWithTag(this Transform transform, string tag)
+        public static IEnumerable<GameObject> FindDeepChildsWithTag(this Transform transform, string tag)
         {
-            return transform.Descendants().Where(child => child.CompareTag(tag));
+            return transform.Descendants().Where(child => child.CompareTag(tag)).Select(child => child.gameObject);
         }
 
         public static IEnumerable<Transform> GetChildsWithNamePrefix(this Transform transform, string prefix)

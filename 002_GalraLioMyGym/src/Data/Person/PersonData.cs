@@ -18,7 +18,7 @@ namespace GalraLio.MyGym.Data.Person
 		/// <summary>
 		/// Sentinel ids: -1 means no person and -2 marks a person not yet assigned an id.
 		/// </summary>
-		public static readonly int InvalidId = -1;
+		public const int InvalidId = -1;
 		public static readonly int NewPersonaId = -2;
 
 		[JsonProperty] public int id;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Strange.Extensions.Injector;
 
 using Debug = GalraLio.Debug;
 

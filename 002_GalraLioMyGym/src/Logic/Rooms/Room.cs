@@ -13,17 +13,17 @@ namespace GalraLio.MyGym.Logic.Rooms
     {
         [Inject] public PlayerProfile.IPlayerProfileManager PlayerProfile { get; set; }
         [Inject] public Persons.IPersonManager PersonManager { get; set; }
-        [Inject] public Core.Strange.ICoroutineProvider Coroutiner { get; set; }
+        [Inject] public global::GalraLio.MyGym.Core.Strange.ICoroutineProvider Coroutiner { get; set; }
         [Inject] public global::GalraLio.MyGym.Core.Analytics.IAnalytics Analytics { get; set; }
         [Inject] public Common.SkipLogic.Strategies.ISkipStrategy SkipStrategy { get; set; }
         [Inject] public Facade.IRoomManager RoomManager { get; set; }
         [Inject] public IDateTime DateTime { get; set; }
-        [Inject] public Core.Content.IResourcesProvider ResourcesProvider { get; set; }
+        [Inject] public global::GalraLio.MyGym.Core.Content.IResourcesProvider ResourcesProvider { get; set; }
 
 		[Inject] public PlayerProfile.IPlayerProfileManager ProfileManager { private get; set; }
         public event Action<Room> OnExpandOrUnlockComplete;
 
-        Core.Timer.TimerFloat expandUnlockTimer;
+        global::GalraLio.MyGym.Core.Timer.TimerFloat expandUnlockTimer;
         SkipLogic.Settings.ISkipSettings customSkipSettings;
 
         public Data.Room.IRoomSetupDataInfo SetupData { get; }
@@ -108,7 +108,7 @@ namespace GalraLio.MyGym.Logic.Rooms
         public ItemPrice SkipCost =>
             ExpandUnlockTimer == null ? null : SkipStrategy.GetSkipCost(SkipSettings, TimeLeft);
 
-        Core.Timer.TimerFloat ExpandUnlockTimer => expandUnlockTimer;
+        global::GalraLio.MyGym.Core.Timer.TimerFloat ExpandUnlockTimer => expandUnlockTimer;
 
         public bool IsBlockUnlocked(RoomCoordinates coordinates)
         {
@@ -359,7 +359,7 @@ namespace GalraLio.MyGym.Logic.Rooms
             // A zero duration completes at once.
             if (roomExpandData.duration > TimeSpan.Zero)
             {
-                expandUnlockTimer = new Core.Timer.TimerFloat((float)roomExpandData.duration.TotalSeconds);
+                expandUnlockTimer = new global::GalraLio.MyGym.Core.Timer.TimerFloat((float)roomExpandData.duration.TotalSeconds);
 				
 				Analytics.GameEvent("Start Unlock " + Name, "Player Level", ProfileManager.level);
 

@@ -265,10 +265,10 @@ namespace GalraLio.MyGym.Logic.Tutorial
             return this;
         }
 
-        public TutorStepLogic Subscribe(Action subscribeAction, Action unsubscribeAction)
+        public TutorStepLogic Subscribe(Action subscribe, Action unsubscribe)
         {
-            subscribeActions += subscribeAction;
-            unsubscribeActions += unsubscribeAction;
+            subscribeActions += subscribe;
+            unsubscribeActions += unsubscribe;
 
             return this;
         }
@@ -410,11 +410,11 @@ namespace GalraLio.MyGym.Logic.Tutorial
 			return this;
 		}
 
-        public TutorStepLogic ShowRect(Func<IWorldPositionProvider> targetGetter, Vector2 rectSize, Vector2 rectOffset, bool isRectVisible = true)
+        public TutorStepLogic ShowRect(Func<IWorldPositionProvider> targetGetter, Vector2 rectSize, Vector2 offset, bool isRectVisible = true)
         {
             Do(() =>
             {
-                Presenter.ShowRectAt(targetGetter(), rectSize, rectOffset, isRectVisible);
+                Presenter.ShowRectAt(targetGetter(), rectSize, offset, isRectVisible);
             });
             DoAtFinish(() =>
             {

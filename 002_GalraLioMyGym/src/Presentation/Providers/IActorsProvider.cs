@@ -10,6 +10,3 @@ namespace GalraLio.MyGym.Presentation.Providers
         ICharacterActor GetCharacterActorBy(int id);
     }
 }
-
-// Imported by the destination converters although nothing they use lives there.
-namespace GalraLio.MyGym.Views.Navigation { }

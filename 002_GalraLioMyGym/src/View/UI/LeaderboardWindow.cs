@@ -1,7 +1,6 @@
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityWeld.Binding;
-using WindowOpenAnimation = GalraLio.MyGym.View.UI.Base.WindowOpenAnimation;
 
 namespace GalraLio.MyGym.View.UI
 {

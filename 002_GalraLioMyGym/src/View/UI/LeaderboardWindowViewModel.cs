@@ -12,7 +12,6 @@ using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;
 using UnityWeld.Binding;
-using WindowOpenAnimation = GalraLio.MyGym.View.UI.Base.WindowOpenAnimation;
 using Debug = GalraLio.Debug;
 
 namespace GalraLio.MyGym.View.UI

@@ -6,7 +6,6 @@ using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.UI.Facade;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;

@@ -26,7 +26,6 @@ using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Network.Messages;
-using GalraLio.MyGym.Numerics;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.EquipmentManager;
 using GalraLio.MyGym.Core.EventSystem;
@@ -35,7 +34,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 {
     public abstract class EquipmentManagerBase: 
         LogicComponent<IPresentationEquipmentManager, IEquipmentManager>, 
-        IEquipmentManager
+        IEquipmentManager, IPersistent<EquipmentSaveModel>
     {
         [Inject]
         public IPlayerProfileManager PlayerProfile { get; set; }

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.PlayerProfile;
-using Logic.FacadesBase;
+using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.PlayerProfile;
 
 namespace GalraLio.MyGym.Logic.PlayerProfile.Facade

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
-using GalraLio.Debugging;
-using GalraLio.Localization;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.EventRouters;
 using GalraLio.MyGym.Core.Advertisements;
@@ -13,8 +11,6 @@ using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.PlayerProfile;
-using GalraLio.MyGym.Data.PlayerProfile.Level;
-using GalraLio.MyGym.Logic.Bag;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
@@ -483,8 +479,8 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
             foreach (var resource in resources)
             {
                 Storage.SpendResource(resource.Type, SpendingInfo.Empty, resource.Amount,
-                    spendBucksIfNecessary: spendBucksIfNecessary, 
-                    disposeIfOver: bucksResources.ContainsKey(resource.Type));
+                    buyWithConvertion: spendBucksIfNecessary, 
+                    force: bucksResources.ContainsKey(resource.Type));
             }
 
             ScheduleSave(ScheduledSaveType.SaveOnThisFrame);

@@ -72,7 +72,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 			}
 		}
 
-		public bool IsRewardedVideoAvailable(string placement, bool noLimits = false)
+		public bool IsRewardedVideoAvailable(string placement, bool useFallbackToReward = false)
 		{
 			// The TV-box placement has its own higher level gate on top of the global
 			// rewarded-video start level.
@@ -87,7 +87,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 			{
 				return false;
 			}
-			return Advertisements.instance.IsRewardedVideoAvailable(placement, noLimits);
+			return Advertisements.instance.IsRewardedVideoAvailable(placement, useFallbackToReward);
 		}
 
 		public void RequestRewardedVideo()

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalraLio.Utils;
-using GalraLio.MyGym.Common.Analytics;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.IAP;
 using GalraLio.MyGym.Logic.Currencies;

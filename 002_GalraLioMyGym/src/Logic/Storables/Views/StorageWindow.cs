@@ -10,7 +10,6 @@ using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.View.UI.Windows.Sports.Views;
 using GalraLio.Utils;
 using UnityEngine;
 using UnityEngine.UI;
@@ -179,7 +178,7 @@ namespace GalraLio.MyGym.Logic.Storables.Views
 			Rewarder.GiveReward(new CurrencyReward(coinReward.Of<Currencies.Coins>()));
 			
 			UserGainedSomething.Dispatch("Coins", coinReward, new global::GalraLio.MyGym.Core.Analytics.SpendingInfo("Sell From Storage",
-				resource.Type.ToString().Split('.').Last()));
+				resource.Type.ToString().Split('.').Last()), false);
 
 			ForceUpdateProperties();
 			UpdateItems();

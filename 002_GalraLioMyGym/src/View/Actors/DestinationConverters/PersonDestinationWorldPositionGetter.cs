@@ -1,6 +1,5 @@
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Presentation.Providers;
-using GalraLio.MyGym.Views.Navigation;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.Actors.DestinationConverters {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.View.Data;
 using GalraLio.MyGym.View.Actors.Helpers;
 using GalraLio.MyGym.View.UI.Base;
 

@@ -195,7 +195,7 @@ namespace GalraLio.MyGym.View.UI.UnlockWindow
 		    }
 	    }
 
-		private global::View.Actions.LazyImageContainer BackSpriteLoader
+		private GalraLio.MyGym.View.Actions.LazyImageContainer BackSpriteLoader
 		{
 			get
 			{
@@ -254,7 +254,7 @@ namespace GalraLio.MyGym.View.UI.UnlockWindow
 	    private bool priceTextActive;
 	    private bool buttonBucksIconActive;
 	    private bool unlockTextActive;
-	    private global::View.Actions.LazyImageContainer backSpriteLoader;
+	    private GalraLio.MyGym.View.Actions.LazyImageContainer backSpriteLoader;
 
 		/// <summary>
 		/// Data must not be null: the cost, text and room name are read from it without a check.

@@ -8,7 +8,6 @@ using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Advertisements.Offerwall.impl;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.EventRouters;
-using GalraLio.MyGym.Core.Analytics.Sources;
 using GalraLio.MyGym.Core.Legal;
 using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Strange.Commands;
@@ -86,7 +85,6 @@ using GalraLio.MyGym.View.UI.GlobalView.Zones;
 using GalraLio.MyGym.View.UI.Quests;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.Dialogs;
-using GalraLio.Shared.Strange;
 using GalraLio.MyGym.View.UI.HUD.Repair;
 
 namespace GalraLio.MyGym.Core.Strange
@@ -234,6 +232,7 @@ namespace GalraLio.MyGym.Core.Strange
                 .To<TryUnblockSavesCommand>()
                 .To<WaitForSceneBuildCompletionCommand>()
                 .To<RemoveSplashAsyncCommand>()
+                .To<CheckLegalIssuesCommand>()
                 .To<CheckPendingProductCommand>()
                 .To<ShowSpecialOffersCommand>()
                 .To<WaitForInAppWindowClosedCommand>()

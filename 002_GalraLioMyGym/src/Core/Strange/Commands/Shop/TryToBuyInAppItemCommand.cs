@@ -86,9 +86,9 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Shop
             else
             {
                 // When preview fails, either button of the confirm window runs Callback.
-                guiRoot.confirmWnd.OnCustom(path: null,
+                guiRoot.confirmWnd.OnCustom(customIcon: null,
                     header: Loc.Get("inAppPurchaseNotAvailableHeader"),
-                    message: Loc.Get("inAppPurchaseNotAvailableMessage"));
+                    text: Loc.Get("inAppPurchaseNotAvailableMessage"));
 
                 guiRoot.confirmWnd.OnCancel = Callback;
                 guiRoot.confirmWnd.OnConfirm = Callback;

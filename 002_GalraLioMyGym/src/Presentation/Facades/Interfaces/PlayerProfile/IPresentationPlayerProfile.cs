@@ -1,4 +1,5 @@
 using Logic.FacadesBase;
+using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 
 namespace GalraLio.MyGym.Presentation.Facades.Interfaces.PlayerProfile

@@ -2,7 +2,6 @@ using GalraLio.MyGym.CoreInteraction;
 using GalraLio.MyGym.Modules.Career.Persons.Views;
 using GalraLio.MyGym.Persons.Tasks;
 using GalraLio.MyGym.Persons.Views;
-using GalraLio.MyGym.Views;
 
 namespace GalraLio.MyGym.Modules.Career.Persons.Tasks
 {
