@@ -160,6 +160,9 @@ public class LeanTween
     public static LTDescr move(GameObject gameObject, Vector3 to, float time) =>
         AddVector(gameObject, time, () => gameObject.transform.position, v => gameObject.transform.position = v, to);
 
+    public static LTDescr move(GameObject gameObject, Transform to, float time) =>
+        Add(gameObject, time, d => { var a = gameObject.transform.position; return t => gameObject.transform.position = Vector3.LerpUnclamped(a, to.position, t); });
+
     public static LTDescr move(GameObject gameObject, LTSpline to, float time) =>
         Add(gameObject, time, d => t => gameObject.transform.position = to.point(t));
 

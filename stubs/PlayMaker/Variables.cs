@@ -11,11 +11,14 @@ namespace HutongGames.PlayMaker
     public abstract class NamedVariable
     {
         public string Name { get; set; }
+        /// <summary>True while no value was given, as for a field left at "None" in the editor.</summary>
+        public bool IsNone { get; set; } = true;
     }
 
     public class FsmVar<T> : NamedVariable
     {
-        public T Value { get; set; }
+        private T value;
+        public T Value { get => value; set { this.value = value; IsNone = false; } }
     }
 
     public class FsmFloat : FsmVar<float> { }

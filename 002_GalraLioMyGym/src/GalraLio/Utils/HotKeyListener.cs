@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using GalraLio.MyGym.Core.Extensions;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Utils;
 using GalraLio.MyGym.Logic.Achievements;

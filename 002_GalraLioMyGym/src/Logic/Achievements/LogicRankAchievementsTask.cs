@@ -1,5 +1,4 @@
 using System;
-using StrangeIoC.scripts.strange.extensions.injection.impl;
 using GalraLio;
 using GalraLio.MyGym.Data;
 using RankAchievement = GalraLio.MyGym.Data.RankAchievement;

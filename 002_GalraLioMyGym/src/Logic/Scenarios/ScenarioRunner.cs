@@ -2,7 +2,6 @@ using System;
 using strange.extensions.injector.api;
 using System.Collections.Generic;
 using System.Linq;
-using GalraLio.MyGym.Core.Logging;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Scenarios

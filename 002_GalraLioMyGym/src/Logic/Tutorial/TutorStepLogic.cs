@@ -410,7 +410,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
 			return this;
 		}
 
-        public TutorStepLogic ShowRect(Func<IWorldPositionProvider> targetGetter, Vector2 rectSize, Vector2 offset, bool isRectVisible = true)
+        public TutorStepLogic ShowRect(Func<IWorldPositionProvider> targetGetter, Vector2 rectSize, Vector2 offset, bool isRectVisible = true, bool useCircle = false)
         {
             Do(() =>
             {
@@ -424,7 +424,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
             return this;
 		}
 
-        public TutorStepLogic ShowRect(Func<RectTransform> targetGetter, bool isShadowVisible = true)
+        public TutorStepLogic ShowRect(Func<RectTransform> targetGetter, bool isShadowVisible = true, bool useCircle = false)
         {
             Do(() =>
             {

@@ -1,6 +1,5 @@
 using System;
 using strange.extensions.injector.api;
-using GalraLio.MyGym.Core.HelperClasses;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Strange.Entities;
 using GalraLio.MyGym.Core.Strange.Signals;

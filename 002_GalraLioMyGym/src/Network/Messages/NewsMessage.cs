@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using GalraLio.MyGym.Logic.Providers;
-using GalraLio.MyGym.Logic.Providers.Impl;
 using UnityEngine;
 
 	namespace GalraLio.MyGym.Network.Messages

@@ -16,7 +16,6 @@ using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;
 using GalraLio.MyGym.View.UI.OverheadUI.Data;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.View.UI.Windows.Menu.Shop.Items;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -311,9 +310,9 @@ namespace GalraLio.MyGym.Presentation.Facades
                                 equipmentInfo,
                                 place.RoomConductor,
                                 place.ActorsDisplayMode,
-                                onActorInitializationComplete: null,
-                                onActorInitializationComplete2: null,
-                                settings: actorSettings);
+                                genericDeliveryImpostorPrefab: null,
+                                genericRepairOrLockedMarkerPrefab: null,
+                                actorSettings: actorSettings);
 
                             // The item is placed at the first free spot the room offers. If there
                             // is none, it is destroyed at once and the player sees a no-space
@@ -801,7 +800,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                         var equipmentOverheadIconData = new OverheadUIDataEquipment { state = OverheadUIDataEquipment.State.Complete };
                         equipmentOverheadIconData.ApplyData(equipmentOverheadIcon.instance);
                         equipmentOverheadIcon.instance.onClick.AddListener(() => OnOverheadUIClickConfirmAssembly(actorId));
-                        actor.SetOverheadUIIcon(equipmentOverheadIcon, strongSwitch: true);
+                        actor.SetOverheadUIIcon(equipmentOverheadIcon, useActorWorldPositionProvider: true);
                     }
                     break;
 
@@ -812,7 +811,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                         equipmentOverheadIconData.ApplyData(equipmentOverheadIcon.instance);
 
                         equipmentOverheadIcon.instance.onClick.AddListener(() => OnOverheadUIClickBroken(actorId));
-                        actor.SetOverheadUIIcon(equipmentOverheadIcon, strongSwitch: true);
+                        actor.SetOverheadUIIcon(equipmentOverheadIcon, useActorWorldPositionProvider: true);
                     }
                     break;
 
@@ -823,7 +822,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                         equipmentOverheadIconData.ApplyData(equipmentOverheadIcon.instance);
 
                         equipmentOverheadIcon.instance.onClick.AddListener(() => OnOverheadUIClickBroken(actorId));
-                        actor.SetOverheadUIIcon(equipmentOverheadIcon, strongSwitch: true);
+                        actor.SetOverheadUIIcon(equipmentOverheadIcon, useActorWorldPositionProvider: true);
                     }
                     break;
 
@@ -832,7 +831,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                         var equipmentOverheadIcon = new OverheadIconInstanceHolder<FixedEquipIcon>(fixedEquipIconPrefab);
                         // The icon is attached before the avatar load, so it appears at once and
                         // the avatar fills in later.
-                        actor.SetOverheadUIIcon(equipmentOverheadIcon, strongSwitch: true);
+                        actor.SetOverheadUIIcon(equipmentOverheadIcon, useActorWorldPositionProvider: true);
                         equipmentOverheadIcon.instance.OnClick.AddListener(() => OnOverheadUIClickHelpReceived(actorId));
 
                         if (actor.equipmentInfo.LatestFixedMessage == null)
@@ -939,7 +938,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                         equipmentOverheadIcon.instance.interactable = false;
                         equipmentOverheadIcon.icon.autoHideDelay = 1;
 
-                        equipmentActor.SetOverheadUIIcon(equipmentOverheadIcon, strongSwitch: true);
+                        equipmentActor.SetOverheadUIIcon(equipmentOverheadIcon, useActorWorldPositionProvider: true);
                     }
                     else if (equipmentActor.selectable)
                     {
@@ -1286,7 +1285,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     equipmentPlacementIcon.instance.confirmActive = editingCandidate.placementState.IsValid;
                     {
 
-                        editingCandidate.SetOverheadUIIcon(equipmentPlacementIcon, strongSwitch: true);
+                        editingCandidate.SetOverheadUIIcon(equipmentPlacementIcon, useActorWorldPositionProvider: true);
                     }
 
                     // The overhead UI switches out of its default display mode. Only the placement

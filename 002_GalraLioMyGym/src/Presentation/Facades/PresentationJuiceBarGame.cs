@@ -22,9 +22,7 @@ using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Actors;
-using GalraLio.MyGym.View.Actors.OverheadUI;
 using GalraLio.MyGym.View.CameraHelpers;
-using GalraLio.MyGym.View.Tools;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.HUD;
 using GalraLio.MyGym.View.UI.HUD.Elements;
@@ -42,7 +40,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Debug = GalraLio.Debug;
 using Action = System.Action;
-using GalraLio.MyGym.Presentation.Utils;
 
 namespace GalraLio.MyGym.Presentation.Facades
 {

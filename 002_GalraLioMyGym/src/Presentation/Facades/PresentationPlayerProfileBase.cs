@@ -1,6 +1,5 @@
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Invocables;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;

@@ -2,7 +2,6 @@ using System;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
-using GalraLio.MyGym.Invocables;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;

@@ -22,13 +22,6 @@ using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.UnlockWindow;
 using GalraLio.MyGym.View.UI.WindowTypes;
-using GalraLio.TheArtOfBlatant.Extension;
-using GalraLio.TheArtOfCSharp;
-using GalraLio.TheArtOfCSharp.Collection;
-using GalraLio.TheArtOfCSharp.Extension;
-using GalraLio.TheArtOfUnity;
-using GalraLio.TheArtOfUnity.Extensions;
-using GalraLio.TheArtOfUnity.Extensions.Found;
 
 namespace GalraLio.MyGym.Presentation.Facades
 {

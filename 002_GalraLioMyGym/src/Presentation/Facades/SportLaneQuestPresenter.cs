@@ -1,4 +1,3 @@
-using MyGym.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;

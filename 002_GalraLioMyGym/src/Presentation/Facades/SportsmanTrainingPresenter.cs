@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Cook;
-using GalraLio.MyGym.Data.DrinkTree;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Persons;
@@ -258,7 +256,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             // Only completed sport equipment opens this view; other selections leave the previous
             // one in place.
             if (equipmentInfo.estateType.itemType == Data.Estate.EstateType.Subtype.Sport &&
-                equipmentInfo.state == Data.Estate.EstateState.Completed)
+                equipmentInfo.state == Data.Estate.EquipmentState.Idle)
             {
                 selectedEquipment = equipmentInfo;
                 UpdateView();

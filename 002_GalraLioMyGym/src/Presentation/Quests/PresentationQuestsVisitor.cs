@@ -27,7 +27,6 @@ using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Common;
 using GalraLio.MyGym.View.UI.HUD.PersonPanel;
 using GalraLio.MyGym.View.UI.Quests;
 using GalraLio.MyGym.View.UI.WindowTypes;

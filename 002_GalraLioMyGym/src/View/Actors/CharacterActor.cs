@@ -6,10 +6,8 @@ using DG.Tweening;
 using DG.Tweening.Core;
 using JetBrains.Annotations;
 
-using MyGym.Utils.LeanTweenExt;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
-using GalraLio.MyGym.Data.Timelines;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.Rooms;

@@ -10,7 +10,6 @@ using UnityEngine.Events;
 
 using DG.Tweening;
 
-using GalraLio.Tools.Logging;
 
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;

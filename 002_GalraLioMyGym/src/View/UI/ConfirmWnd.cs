@@ -3,7 +3,6 @@ using GalraLio;
 using Newtonsoft.Json;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Extensions;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;

@@ -7,7 +7,6 @@ using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;
 using UnityEngine.UI;
-using GalraLio.Tools;
 using GalraLio.MyGym.View.UI.WindowTypes;
 
 namespace GalraLio.MyGym.View.UI

@@ -1,6 +1,5 @@
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Core.Messages;
 using GalraLio.MyGym.View.UI.WindowTypes;
 
 namespace GalraLio.MyGym.View.UI {

@@ -1,4 +1,3 @@
-using MyGym.Lib.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GalraLio.MyGym.Core.Tools;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.Quests.Juicer;

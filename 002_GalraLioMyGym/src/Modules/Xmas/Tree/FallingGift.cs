@@ -16,8 +16,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tree
             if (gift == null)
                 return;
             
-            var holder = new OverheadIconInstanceHolder<GiftMessageView>(gift.IsDailyGift ? dailyGiftPrefab : friendGiftPrefab,
-                useHider:false)
+            var holder = new OverheadIconInstanceHolder<GiftMessageView>(gift.IsDailyGift ? dailyGiftPrefab : friendGiftPrefab)
             {
                 icon = { worldPositionProvider = new DynamicWorldPositionProvider(transform)}
             };

@@ -1,12 +1,9 @@
-using strange.extensions.promise.api;
 using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Analytics;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Legacy.Persons.Instances;
-using GalraLio.MyGym.Modules.Utils.WindowsController;
 using GalraLio.MyGym.Modules.Xmas.Logic;
 using GalraLio.MyGym.Modules.Xmas.Tree;
 using GalraLio.MyGym.Modules.Xmas.UI.Windows;

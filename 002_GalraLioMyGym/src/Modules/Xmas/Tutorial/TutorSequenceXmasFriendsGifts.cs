@@ -1,5 +1,4 @@
 using System.Linq;
-using strange.extensions.promise.api;
 using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
@@ -14,7 +13,6 @@ using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.View.UI.HUD.Elements.Buttons;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.Friends;
-using GalraLio.MyGym.Modules.Utils.WindowsController;
 using UnityEngine;
 using static UnityEngine.Object;
 using UnityEngine.Events;

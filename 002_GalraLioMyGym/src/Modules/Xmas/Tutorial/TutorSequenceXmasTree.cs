@@ -1,7 +1,6 @@
 using JetBrains.Annotations;
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.Utils.Serialization;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Logic.PlayerProfile;

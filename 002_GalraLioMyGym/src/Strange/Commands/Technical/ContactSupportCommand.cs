@@ -25,7 +25,6 @@ using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Logic;
-using GalraLio.MyGym.Utils.Extensions;
 using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.WindowTypes;

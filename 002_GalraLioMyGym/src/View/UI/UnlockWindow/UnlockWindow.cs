@@ -3,7 +3,6 @@ using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
-using GalraLio.MyGym.View.UI.QuestMapScreen;
 using GalraLio.MyGym.View.UI.Quests;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;

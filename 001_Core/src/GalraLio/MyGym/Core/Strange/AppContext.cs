@@ -79,6 +79,7 @@ namespace GalraLio.MyGym.Core.Strange {
             ShouldInstall( new WheelOfFortuneInstaller() );
             ShouldInstall( new CareerInstaller() );
             ShouldInstall( new TrainerInstaller() );
+            ShouldInstall( new Modules.Xmas.XmasInstaller() );
         }
 
         protected override void addCoreComponents() {

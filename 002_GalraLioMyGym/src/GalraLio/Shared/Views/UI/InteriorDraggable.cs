@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Logic;
-using GalraLio.MyGym.Logic.Extensions;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Shop.Items;
 using static GalraLio.MyGym.View.UI.Icons;

@@ -6,7 +6,6 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
 using UnityEngine;
-using StrangeIoC.scripts.strange.extensions.injection.impl;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 
 namespace GalraLio.MyGym.Logic.Common.SkipLogic.Strategies

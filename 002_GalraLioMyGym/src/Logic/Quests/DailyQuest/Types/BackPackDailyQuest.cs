@@ -1,7 +1,5 @@
 using GalraLio.MyGym.Logic.Estate;
-using GalraLio.MyGym.Logic.Persons.Visitor.PersonStates;
 using GalraLio.MyGym.Logic.Quests.Base;
-using GalraLio.MyGym.Logic.Quests.Utils;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.View.UI;
@@ -21,7 +19,6 @@ using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.Core.Content;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.Estate.Facade;
-using GalraLio.MyGym.Logic.Persons.Visitor.PersonStates.PersonBestState;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Logic.Currencies;

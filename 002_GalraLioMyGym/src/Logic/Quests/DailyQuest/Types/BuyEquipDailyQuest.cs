@@ -1,12 +1,10 @@
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Quests.Base;
-using GalraLio.MyGym.Logic.Quests.Utils;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.Extensions;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Logic.Quests.Base;
-using GalraLio.MyGym.Logic.Quests.Utils;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.Logic.Core.Saves;

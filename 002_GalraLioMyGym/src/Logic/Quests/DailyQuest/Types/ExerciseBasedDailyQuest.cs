@@ -1,12 +1,9 @@
 using GalraLio.MyGym.Logic.Quests.Base;
-using GalraLio.MyGym.Logic.Quests.Utils;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;
-using GalraLio.MyGym.View.UI.Extensions;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Quests.Facade;
 using GalraLio.MyGym.Logic.Quests.Visitor;
-using GalraLio.MyGym.Logic.Persons.Visitor.PersonStates;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.Quests.DailyQuest;

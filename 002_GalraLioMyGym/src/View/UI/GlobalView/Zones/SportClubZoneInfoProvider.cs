@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Collections;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Logic.Core;
-using GalraLio.MyGym.Params.Settings;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.HUD.Elements;
 using UnityEngine;

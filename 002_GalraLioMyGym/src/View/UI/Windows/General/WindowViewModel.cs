@@ -4,7 +4,6 @@ namespace GalraLio.MyGym.View.UI.Windows.General
     using System.ComponentModel;
     using Core.Network;
     using Core.Strange.Signals;
-    using global::MyGym.View.UI;
 
     /// <summary>
     /// Base view model for windows: carries StrangeIoC injection plus property-change notification

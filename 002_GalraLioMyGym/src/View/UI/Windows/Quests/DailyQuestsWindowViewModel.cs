@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.Utils.Commands.CommandExecutioner;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Logic;

@@ -1,9 +1,7 @@
 using System;
-using GalraLio.MyGym.Core.ActivityMessaging;
 using GalraLio.MyGym.Core.Strange;
 using strange.extensions.command.impl;
 using GalraLio.MyGym.Data.Person;
-using GalraLio.MyGym.Lobby;
 using GalraLio.MyGym.Persons.Tasks;
 using GalraLio.MyGym.Persons.Views;
 using GalraLio.MyGym.Rooms;

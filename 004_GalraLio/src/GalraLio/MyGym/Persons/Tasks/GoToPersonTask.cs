@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using GalraLio.MyGym.Core.Extensions;
-using GalraLio.MyGym.Core.StateMachine;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.Actors.DestinationConverters;
 using GalraLio.MyGym.View.Actors.Settings;
@@ -10,8 +8,6 @@ using GalraLio.MyGym.View.Actors.Setup;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.NavigationHelpers;
-using GalraLio.MyGym.Core.ActivityMessaging;
-using GalraLio.MyGym.Messages;
 using UnityEngine;
 using UnityEngine.AI;
 

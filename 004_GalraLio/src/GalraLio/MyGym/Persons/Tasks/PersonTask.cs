@@ -1,7 +1,4 @@
 using DG.Tweening;
-using GalraLio.MyGym.Core.ActivityMessaging;
-using GalraLio.MyGym.Core.Messages.Activity;
-using GalraLio.MyGym.Core.Messages.Commands;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Persons.Views;
 using GalraLio.MyGym.View.NavigationHelpers;

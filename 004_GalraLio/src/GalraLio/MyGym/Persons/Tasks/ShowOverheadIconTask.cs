@@ -1,10 +1,5 @@
 using System;
-using MyGym.Logic.Common;
-using MyGym.Logic.Person;
 using JetBrains.Annotations;
-using MyGym.Streaming;
-using MyGym.View.Actors;
-using MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.CoreInteraction;
 using GalraLio.MyGym.Persons.Views;
 using GalraLio.MyGym.View.UI.OverheadUI;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MyGym.Logic.Common;
-using MyGym.Logic.Person;
 using System.Linq;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Strange;

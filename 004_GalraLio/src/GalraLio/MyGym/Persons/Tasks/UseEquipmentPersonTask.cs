@@ -1,10 +1,7 @@
 using System;
-using MyGym.Logic.Common;
-using MyGym.Logic.Person;
 using strange.extensions.signal.impl;
 using DG.Tweening;
 using UnityEngine;
-using MyGym.Streaming;
 using GalraLio.MyGym.CoreInteraction;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate.Info;

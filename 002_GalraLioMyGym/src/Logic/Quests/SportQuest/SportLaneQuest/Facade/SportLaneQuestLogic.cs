@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Core.Tools;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;

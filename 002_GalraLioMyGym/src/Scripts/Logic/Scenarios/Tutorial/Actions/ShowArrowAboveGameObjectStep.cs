@@ -4,7 +4,6 @@ using GalraLio.MyGym.Logic.Tutorial.CutScenes;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.Utils;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

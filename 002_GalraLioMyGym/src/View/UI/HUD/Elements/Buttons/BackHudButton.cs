@@ -5,7 +5,6 @@ using GalraLio.MyGym.Core.Network;
 using UnityEngine;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Legacy.DataTypes.Extensions;
 using UnityEngine.UI;
 using GalraLio.MyGym.Logic.Core;
 
