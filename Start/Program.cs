@@ -49,8 +49,10 @@ namespace MyGym.Start
                 PlayerLoop.RunFrame(1f / 30f);
                 if (options.RealTime) Thread.Sleep(5);
             }
-            if (!PlayerLoop.QuitRequested) Application.Quit();
-            log.WriteLine(PlayerLoop.QuitRequested ? "[Start] quit" : "[Start] frame limit reached");
+            var quitByGame = PlayerLoop.QuitRequested;
+            if (!quitByGame) Application.Quit();
+            log.WriteLine(quitByGame ? "[Start] the game quit" : "[Start] frame limit reached");
+
         }
     }
 

@@ -118,7 +118,8 @@ namespace UnityEngine
     }
 
     /// <summary>Loads assets from one folder that the start program names (Resources.Root):
-    /// text assets from files, ScriptableObjects from a JSON file per asset.</summary>
+    /// text assets from files, ScriptableObjects from a JSON file per asset, prefabs from a
+    /// ".prefab.json" file per prefab (see Prefabs).</summary>
     public static class Resources
     {
         public static string Root { get; set; }
@@ -145,9 +146,11 @@ namespace UnityEngine
                 if (o != null) return o;
             }
             if (Root == null) return null;
+            var prefab = Path.Combine(Root, path + Prefabs.Extension);
+            if (Prefabs.IsPrefabType(type) && File.Exists(prefab)) return Prefabs.Load(prefab, type);
             var dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? string.Empty);
             if (!Directory.Exists(dir)) return null;
-            var file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault();
+            var file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").Where(f => !f.EndsWith(Prefabs.Extension)).OrderBy(f => f).FirstOrDefault();
             if (file == null) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(type) && file.EndsWith(".json"))
                 return AssetSerializer.LoadScriptableObject(File.ReadAllText(file), type, Path.GetFileName(path));
@@ -163,7 +166,8 @@ namespace UnityEngine
             if (Root == null) return Array.Empty<Object>();
             var dir = Path.Combine(Root, path);
             if (!Directory.Exists(dir)) return Array.Empty<Object>();
-            return Directory.GetFiles(dir).Select(Path.GetFileNameWithoutExtension).Distinct()
+            return Directory.GetFiles(dir).Select(Path.GetFileName)
+                .Select(f => f.EndsWith(Prefabs.Extension) ? f.Substring(0, f.Length - Prefabs.Extension.Length) : Path.GetFileNameWithoutExtension(f)).Distinct()
                 .Select(n => Load(string.IsNullOrEmpty(path) ? n : path.TrimEnd('/') + "/" + n, type))
                 .Where(o => o != null).ToArray();
         }

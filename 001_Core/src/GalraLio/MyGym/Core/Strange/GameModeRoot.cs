@@ -20,6 +20,9 @@ namespace GalraLio.MyGym.Core.Strange
         [Inject]
         public Game Game { get; set; }
 
+        [Inject]
+        public GameSceneLoaded GameSceneLoaded { get; set; }
+
         [UsedImplicitly]
         public void Awake()
         {
@@ -35,6 +38,7 @@ namespace GalraLio.MyGym.Core.Strange
         [UsedImplicitly]
         public void Start()
         {
+            GameSceneLoaded.Dispatch();
         }
 
         protected override void OnDestroy()
