@@ -3,12 +3,13 @@
 // the frame loop, and builds scene "City1"'s objects when the game loads it. Engine scenes are not
 // rebuilt here: only the objects the code finds by type, name or tag.
 //
-// Usage: Start [--frames N] [--data DIR] [--resources DIR] [--keys FRAME:KEY,...] [--stdin]
+// Usage: Start [--frames N] [--data DIR] [--resources DIR] [--server URL] [--keys FRAME:KEY,...] [--stdin]
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using GalraLio.MyGym.Core.Network.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -35,6 +36,8 @@ namespace MyGym.Start
             Directory.CreateDirectory(Application.temporaryCachePath);
             PlayerPrefs.Folder = Application.persistentDataPath;
             Resources.Root = options.ResourcesFolder;
+            if (options.Server != null)
+                Resources.Load<NetworkCoreSettings>("Settings/NetworkCoreSettings").hosts = new List<string> { options.Server };
 
             SceneManager.sceneLoaded += (scene, mode) =>
             {
@@ -63,6 +66,8 @@ namespace MyGym.Start
         public string ResourcesFolder = FindResources();
         public readonly List<(int frame, string key)> Keys = new List<(int, string)>();
         public bool Stdin;
+        /// <summary>The game-server stand-in's address, in place of the one in the shipped settings.</summary>
+        public string Server;
         public bool RealTime = true;
 
         public static Options Parse(string[] args)
@@ -76,6 +81,7 @@ namespace MyGym.Start
                     case "--data": o.DataFolder = args[++i]; break;
                     case "--resources": o.ResourcesFolder = args[++i]; break;
                     case "--stdin": o.Stdin = true; break;
+                    case "--server": o.Server = args[++i]; break;
                     case "--keys":
                         foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
                         {

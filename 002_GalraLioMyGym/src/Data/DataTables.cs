@@ -108,6 +108,12 @@ namespace GalraLio.MyGym.Data
         [ConfigProperty(Key = "dailyBonusDays")]
         public DailyBonusDay[] dailyBonusDays { get; private set; }
 
+        /// <summary>
+        /// The same rows read as the rewards they carry (boxId, dropRate, reward, countMin, countMax).
+        /// </summary>
+        [ConfigProperty(Key = "dailyBonusDays")]
+        public DailyBonusReward[] dailyBonusRewards { get; private set; }
+
         [ConfigProperty(Key = "personFirstNamesMale")]
         public Dictionary<int, PersonName> personFirstNamesMale { get; private set; }
 
@@ -203,7 +209,7 @@ namespace GalraLio.MyGym.Data
         /// (missing ids are logged and left out), each exercise its equipment, each estate type the
         /// per-stat maximum of its exercises (main stat also on a 0..4 scale against the strongest
         /// estate type) and the prices of its shop entry; configured prices
-        /// get their currency objects.
+        /// get their currency objects; each daily bonus day gets the box its row names.
         /// </summary>
         public void Link()
         {
@@ -267,6 +273,13 @@ namespace GalraLio.MyGym.Data
             foreach (var news in PublicNews ?? new PublicNewsConfig[0])
             {
                 news.PostDeserialize(create);
+            }
+
+            // Each day row names its box by boxId; the box holds the rewards of every row with that id.
+            for (var i = 0; i < Math.Min(dailyBonusDays?.Length ?? 0, dailyBonusRewards?.Length ?? 0); i++)
+            {
+                var rewards = dailyBonusRewards.Where(reward => reward.boxId == dailyBonusRewards[i].boxId).ToList();
+                dailyBonusDays[i].boxes = new List<DailyBonusBox> { new DailyBonusBox { rewards = rewards } };
             }
         }
 

@@ -50,6 +50,7 @@ namespace MyGym.Tests.Data
                 Assert.Equal(100, treadmill.price.Currencies.Single(c => c.Type == CurrencyType.Coins).Amount);
                 Assert.Equal(tables.playerLevels.Select(l => l.exp).ToArray(), tables.experienceLevels);
                 Assert.Equal(30, tables.experienceLevels[1]);
+                Assert.All(tables.dailyBonusDays, d => Assert.NotEmpty(d.boxes));
             }
             finally
             {

@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using GalraLio.MyGym.Core.Analytics;
+using GalraLio.MyGym.Core.Analytics.EventRouters;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Rooms.Types;
+using GalraLio.MyGym.Logic.Shop;
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Rooms;
+using GalraLio.MyGym.View.UI.Windows;
+using GalraLio.MyGym.View.UI.Windows.Dialogs;
+using GalraLio.MyGym.View.UI.Windows.Locks;
+using Xunit;
+
+namespace MyGym.Tests.Estate
+{
+    /// <summary>
+    /// The rules the estate rests on, through the game's own classes. They share the data tables,
+    /// so they live in one class and run one after another.
+    /// </summary>
+    [Collection("DataTables")]
+    public class EstateRulesTests
+    {
+        private static void SetTable(string name, object value)
+        {
+            typeof(DataTables).GetProperty(name).SetValue(DataTables.instance, value);
+        }
+
+        [Fact]
+        public void FullStorageRefusesResourcesUntilSomeAreSpent()
+        {
+            var brick = new Brick();
+            var balance = new BalanceData();
+            balance.Storage.Resources[brick] = new BalanceData.StorageBalance.ResourceBalance { category = "Expand" };
+            SetTable(nameof(DataTables.balanceData), balance);
+            SetTable(nameof(DataTables.storageCapacity), new[] { new StorageCapacity { capacity = 10 } });
+            var storage = new Storage
+            {
+                SaveRequested = new SaveRequested(),
+                UserGainedSomething = new UserGainedSomething(),
+                UserSpentSomething = new UserSpentSomething(),
+                StorageUpdated = new StorageUpdatedSignal(),
+            };
+            storage.Deserialize(new StorageSaveModel());
+
+            Assert.True(storage.AddResource(brick, 10, false, SpendingInfo.Empty));
+            Assert.True(storage.IsFull);
+            Assert.False(storage.AddResource(brick, 1, false, SpendingInfo.Empty));
+            Assert.Equal(10, storage.GetResourcesCount(brick));
+
+            Assert.True(storage.SpendResource(brick, SpendingInfo.Empty, 4));
+            Assert.Equal(6, storage.CountTotal);
+            Assert.True(storage.AddResource(brick, 1, false, SpendingInfo.Empty));
+            Assert.Equal(7, storage.GetResourcesCount(brick));
+        }
+
+        [Fact]
+        public void ExpansionWaitsForItsUnlockLevelThenSpendsTheTablePrice()
+        {
+            SetTable(nameof(DataTables.expand), new Dictionary<RoomExpandInfo.Key, RoomExpandInfo>
+            {
+                [RoomExpandInfo.CreateKey(1, "Club")] = new RoomExpandInfo { cost = 100, unlockLevel = 5 },
+            });
+            var level = 2;
+            var spent = new List<ItemPrice>();
+            var profile = Fake<IPlayerProfileManager>.With((name, args) =>
+            {
+                if (name == "get_level") return level;
+                if (name == nameof(IPlayerProfileManager.SpendMoney)) { spent.Add((ItemPrice) args[0]); return true; }
+                return null;
+            });
+            var setup = Fake<IRoomSetupDataInfo>.With((name, args) =>
+            {
+                switch (name)
+                {
+                    case "get_name": return "Club";
+                    case "get_roomType": return RoomType.Club;
+                    case "get_roomExpandMode": return RoomExpandMode.BlockGrid;
+                    case "get_maxSizeInBlocks": return new RoomCoordinates(3, 3);
+                    case "get_FloorTilesCount": return 4;
+                    default: return null;
+                }
+            });
+            var room = new ClubRoom(setup, new RoomData { expandLevel = 1, currentSize = new RoomCoordinates(8, 8) })
+            {
+                PlayerProfile = profile,
+            };
+            var block = new RoomCoordinates(1, 0).ToInt();
+
+            // Below the unlock level there is no price: the club presenter tells the player the
+            // next stage needs level 5 (MaxExpandLevelReached), and nothing is charged.
+            Assert.Null(room.GetExpandCost());
+            Assert.Equal(5, room.GetNextExpandLevel());
+            Assert.False(room.TryExpandRequest(block));
+            Assert.Empty(spent);
+
+            level = 5;
+            Assert.True(room.TryExpandRequest(block));
+            Assert.Equal(100, Assert.Single(spent).Coins().Amount);
+        }
+
+        [Fact]
+        public async Task PurchaseShortOfCoinsIsCoveredWithBucksOnceThePlayerAgrees()
+        {
+            var balance = new BalanceData();
+            balance.Costs.coinsToBucksRate = 0.01f;
+            SetTable(nameof(DataTables.balanceData), balance);
+            var spent = new List<ItemPrice>();
+            var profile = Fake<IPlayerProfileManager>.With((name, args) =>
+            {
+                switch (name)
+                {
+                    case nameof(IPlayerProfileManager.CanSpend): return false;
+                    case nameof(IPlayerProfileManager.GetPriceShortage): return new ItemPrice(new Coins(150));
+                    case nameof(IPlayerProfileManager.GetAvailableAmounts): return new ItemPrice(new Coins(150));
+                    case nameof(IPlayerProfileManager.SpendMoney): spent.Add((ItemPrice) args[0]); return true;
+                    default: return null;
+                }
+            });
+            var offeredBucks = -1;
+            var dialog = Fake<IModalDialog>.With((name, args) =>
+            {
+                if (name != nameof(IModalDialog.ProposeToBuyWithBucks)) return null;
+                offeredBucks = (int) args[1];
+                return Task.FromResult(true);
+            });
+            var cashier = new Cashier { PlayerProfile = profile, ModalDialog = dialog, ItemBought = new ItemBought() };
+            var item = new TestItem(new ItemPrice(new Coins(300)));
+
+            Assert.True(await cashier.TryToBuy(item, allowBuyForFitbucks: true));
+
+            // 150 missing coins at 0.01 cost 2 bucks (rounded up); the bucks are spent first,
+            // then the coins the player has.
+            Assert.Equal(2, offeredBucks);
+            Assert.Equal(2, spent.Count);
+            Assert.Equal(2, spent[0].FitBucks().Amount);
+            Assert.Equal(150, spent[1].Coins().Amount);
+            Assert.True(item.Bought);
+        }
+
+        private class TestItem : ShopItem
+        {
+            public bool Bought { get; private set; }
+
+            public TestItem(ItemPrice price)
+            {
+                Price = price;
+            }
+
+            public override ShopItemType Type => ShopItemType.Equipment;
+            public override string Category => "Test";
+            public override bool AvailableToBuy => true;
+            public override Lock GetLock() => null;
+            public override void OnItemBought() => Bought = true;
+        }
+    }
+}
