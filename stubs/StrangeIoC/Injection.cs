@@ -123,7 +123,7 @@ namespace strange.extensions.injector.impl
         {
             var binding = (InjectionBinding)GetBinding(key, name)
                 ?? throw new InjectionException($"No binding for {key}{(name == null ? "" : $" named '{name}'")}.");
-            return binding.GetInstance();
+            return binding.GetInstance(this);
         }
     }
 
@@ -178,8 +178,11 @@ namespace strange.extensions.injector.impl
         }
 
         /// <summary>The bound value (injected the first time it is handed out, unless already injected),
-        /// the singleton made once, or a new instance each call. Made by the binder the binding belongs to.</summary>
-        internal object GetInstance()
+        /// the singleton made once, or a new instance each call. Made by the binder the binding belongs to,
+        /// except a new instance of a cross-context binding asked for through another context's binder:
+        /// that one is injected from the asking binder first (its own and the cross-context bindings),
+        /// then from the owning one.</summary>
+        internal object GetInstance(InjectionBinder requester = null)
         {
             var inj = (Injector)binder.injector;
             if (hasValue)
@@ -192,7 +195,8 @@ namespace strange.extensions.injector.impl
                 return value;
             }
             var type = implementation ?? keys[0];
-            if (!isSingleton) return inj.Instantiate(type, null, null);
+            if (!isSingleton)
+                return (requester == null || requester == binder ? inj : new Injector(requester) { fallback = binder }).Instantiate(type, null, null);
             return inj.Instantiate(type, made => { value = made; hasValue = true; valueChecked = true; }, null);
         }
     }
@@ -212,6 +216,9 @@ namespace strange.extensions.injector.impl
         public Injector(IInjectionBinder binder) { this.binder = binder; }
 
         public IInjectionBinder binder { get; set; }
+
+        /// <summary>The binder asked for keys <see cref="binder"/> has no binding of (see InjectionBinding.GetInstance).</summary>
+        internal IInjectionBinder fallback;
 
         internal static bool WasInjected(object target) => injected.TryGetValue(target, out _);
 
@@ -275,6 +282,7 @@ namespace strange.extensions.injector.impl
             if (name == null && extras != null && extras.TryGetValue(type, out var extra)) return extra;
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(LazyInject<>))
                 return Activator.CreateInstance(type, (Func<object>)(() => binder.GetInstance(type.GetGenericArguments()[0], name)));
+            if (fallback != null && binder.GetBinding(type, name) == null) return fallback.GetInstance(type, name);
             return binder.GetInstance(type, name);
         }
 

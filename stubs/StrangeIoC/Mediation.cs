@@ -64,12 +64,13 @@ namespace strange.extensions.mediation.impl
         }
 
         /// <summary>Registers with the nearest ContextView's context; without one, with the first context.
-        /// A ContextView whose context is not made yet is waited for until Start.</summary>
+        /// Until Start (the last chance) a missing ContextView or context is waited for, as the view may
+        /// yet be moved under one.</summary>
         protected void bubbleToContext(bool lastChance)
         {
             var holder = GetComponentInParent<ContextView>();
             var found = holder != null ? holder.context : null;
-            if (found == null && holder != null && !lastChance) return;
+            if (found == null && !lastChance) return;
             found = found ?? Context.firstContext;
             if (found == null) return;
             registeredWithContext = true;

@@ -53,11 +53,17 @@ namespace BridgeBinder
                 AddPresenter(type);
         }
 
-        /// <summary>A presenter already on the object (placed in the scene) is kept, not doubled.</summary>
+        /// <summary>
+        /// A presenter already on the object (placed in the scene, with its serialized settings) is kept, not
+        /// doubled; one placed disabled is enabled here, so it starts with the others.
+        /// </summary>
         private void AddPresenter(Type type)
         {
-            if (gameObject.GetComponent(type) == null)
+            var placed = (UnityEngine.Behaviour)gameObject.GetComponent(type);
+            if (placed == null)
                 gameObject.AddComponent(type);
+            else
+                placed.enabled = true;
         }
     }
 }

@@ -19,8 +19,8 @@ namespace GalraLio.MyGym.Logic.Core.Saves
 
     /// <summary>
     /// Each IPersistent&lt;T&gt; gives one component of type T. Loading goes through the
-    /// persistents in the provider's order (highest priority first); one without its component in
-    /// the save, or any for an empty save, gets its defaults and OnLoadSkipped.
+    /// persistents in the provider's order (highest priority first); each is first cleared (OnPreLoad), and one
+    /// without its component in the save, or any for an empty save, gets its defaults and OnLoadSkipped.
     /// </summary>
     public class Saver : ISaver
     {
@@ -55,6 +55,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves
             {
                 var type = ComponentTypes(persistent).FirstOrDefault();
                 var component = save.IsEmpty || type == null ? null : save.Result.Components.FirstOrDefault(type.IsInstanceOfType);
+                persistent.OnPreLoad();
                 if (component == null)
                 {
                     persistent.InitDefaultData();
@@ -62,7 +63,6 @@ namespace GalraLio.MyGym.Logic.Core.Saves
                     continue;
                 }
 
-                persistent.OnPreLoad();
                 bool success;
                 try
                 {

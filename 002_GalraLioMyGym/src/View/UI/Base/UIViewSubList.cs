@@ -29,7 +29,8 @@ namespace GalraLio.MyGym.View.UI.Base
         {
             CollectPlacedItems();
             while (itemsAll.Count < count)
-                CreateNewItem();
+                if (!CreateNewItem())
+                    break; // no prefab and no placed item to copy: the list stays short
 
             items.Clear();
             for (var i = 0; i < itemsAll.Count; i++)
@@ -62,15 +63,16 @@ namespace GalraLio.MyGym.View.UI.Base
 
         private Transform Root => itemsRoot != null ? itemsRoot : transform;
 
-        private void CreateNewItem()
+        private bool CreateNewItem()
         {
             var template = itemPrefab != null ? itemPrefab : itemsAll.Count > 0 ? itemsAll[0].gameObject : null;
             if (template == null)
             {
                 Debug.LogError($"{GetType().Name}: no item prefab to make list items from");
-                return;
+                return false;
             }
             Register(UIBaseView.InstantiatePrefab<T>(template, Root, "item_" + itemsAll.Count));
+            return true;
         }
 
         private void Register(T item)
