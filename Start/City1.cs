@@ -50,6 +50,7 @@ namespace MyGym.Start
             globalUi.AddComponent<Canvas>();
             UiObject(globalUi, "Windows");
             var context = Make<GameModeRoot>("Game Context").gameObject;
+            Child<GalraLio.MyGym.View.Actions.KeyListener>(context, "KeyListener"); // the back button and hot keys
 
             var pivot = new GameObject("Camera Setup");
             pivot.transform.SetParent(context.transform, false);
@@ -74,6 +75,7 @@ namespace MyGym.Start
             BuildRooms(context);
             BuildGui(context);
             BuildPresenters(context);
+            Child<GalraLio.MyGym.View.UI.Utils.CancelButtonHandler>(context, "CancelButtonHandler"); // after GUIRoot, whose windows it reads
         }
 
         /// <summary>

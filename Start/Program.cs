@@ -3,7 +3,8 @@
 // the frame loop, and builds scene "City1"'s objects when the game loads it. Engine scenes are not
 // rebuilt here: only the objects the code finds by type, name or tag.
 //
-// Usage: Start [--frames N] [--data DIR] [--resources DIR] [--server URL] [--keys FRAME:KEY,...] [--stdin]
+// Usage: Start [--frames N] [--data DIR] [--resources DIR] [--server URL] [--keys FRAME:KEY,...]
+//              [--click FRAME:PATH,...] [--stdin]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +12,7 @@ using System.Linq;
 using System.Threading;
 using GalraLio.MyGym.Core.Network.Core;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace MyGym.Start
@@ -65,6 +67,7 @@ namespace MyGym.Start
         public string DataFolder = "run-data";
         public string ResourcesFolder = FindResources();
         public readonly List<(int frame, string key)> Keys = new List<(int, string)>();
+        public readonly List<(int frame, string path)> Clicks = new List<(int, string)>();
         public bool Stdin;
         /// <summary>The game-server stand-in's address, in place of the one in the shipped settings.</summary>
         public string Server;
@@ -82,6 +85,13 @@ namespace MyGym.Start
                     case "--resources": o.ResourcesFolder = args[++i]; break;
                     case "--stdin": o.Stdin = true; break;
                     case "--server": o.Server = args[++i]; break;
+                    case "--click":
+                        foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            var kv = part.Split(':', 2);
+                            o.Clicks.Add((int.Parse(kv[0]), kv[1]));
+                        }
+                        break;
                     case "--keys":
                         foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
                         {
@@ -128,9 +138,20 @@ namespace MyGym.Start
         public void Feed(int frame)
         {
             foreach (var (_, key) in options.Keys.Where(k => k.frame == frame)) Press(key);
+            foreach (var (_, path) in options.Clicks.Where(c => c.frame == frame)) Click(path);
             lock (typed)
                 while (typed.Count > 0) Press(typed.Dequeue());
         }
+
+        /// <summary>Clicks the active object whose hierarchy path ends with the given path, as a tap would.</summary>
+        private static void Click(string path)
+        {
+            var target = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + path));
+            if (target == null) { Debug.LogWarning("[Start] nothing to click at " + path); return; }
+            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
+        private static string PathOf(Transform t) => t == null ? string.Empty : PathOf(t.parent) + "/" + t.name;
 
         private static void Press(string key)
         {

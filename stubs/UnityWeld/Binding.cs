@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using UnityEngine;
 
 namespace UnityWeld.Binding
@@ -27,6 +28,34 @@ namespace UnityWeld.Binding
     /// <summary>Named by a using alias in the tree; none of its members are called.</summary>
     public class Observable { }
 
+    /// <summary>
+    /// Calls a view-model method when an event of a view component fires, as a button's onClick.
+    /// viewModelMethodName is "Full.ViewModel.Type.Method"; viewEventName is "Full.Component.Type.eventMember".
+    /// The view model is the component of that type on this object or its parents.
+    /// </summary>
+    public class EventBinding : MonoBehaviour
+    {
+        [SerializeField] private string viewModelMethodName;
+        [SerializeField] private string viewEventName;
+
+        private void Start()
+        {
+            var split = viewModelMethodName.LastIndexOf('.');
+            var viewModel = GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().FullName == viewModelMethodName.Substring(0, split));
+            var method = viewModel?.GetType().GetMethod(viewModelMethodName.Substring(split + 1), Type.EmptyTypes);
+            var eventSplit = viewEventName.LastIndexOf('.');
+            var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewEventName.Substring(0, eventSplit));
+            var member = viewEventName.Substring(eventSplit + 1);
+            var unityEvent = (view?.GetType().GetProperty(member)?.GetValue(view) ?? view?.GetType().GetField(member)?.GetValue(view)) as UnityEngine.Events.UnityEvent;
+            if (method == null || unityEvent == null)
+            {
+                Debug.LogError($"EventBinding on {name}: cannot bind {viewEventName} to {viewModelMethodName}");
+                return;
+            }
+            unityEvent.AddListener(() => method.Invoke(viewModel, null));
+        }
+    }
+
     /// <summary>The root of a bound item created for one element of a collection; it holds that element's view model.</summary>
     public class Template : MonoBehaviour
     {
@@ -41,16 +70,4 @@ namespace UnityWeld.Binding
         /// <summary>Binds the template to the view model of its collection element.</summary>
         public void InitChildBindings(object model) => viewModel = model;
     }
-}
-
-namespace UnityWeld.Binding.Internal
-{
-    /// <summary>The tree imports this namespace; nothing in it is called.</summary>
-    internal static class NamespaceMarker { }
-}
-
-namespace UnityWeld
-{
-    /// <summary>The tree imports this namespace; nothing in it is called.</summary>
-    internal static class NamespaceMarker { }
 }

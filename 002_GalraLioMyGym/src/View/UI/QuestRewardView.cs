@@ -6,7 +6,6 @@ using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.View.UI.Base;
 using UnityEngine;
 using UnityWeld.Binding;
-using UnityWeld.Binding.Internal;
 
 namespace GalraLio.MyGym.View.UI
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityWeld.Binding;
-using UnityWeld.Binding.Internal;
 
 namespace GalraLio.MyGym.View.UI
 {

@@ -14,7 +14,6 @@ using GalraLio.MyGym.View.UI.Windows.Customize;
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
-using UnityWeld;
 using UnityWeld.Binding;
 using Object = UnityEngine.Object;
 

@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using GalraLio.MyGym.View.UI.WindowTypes;
-using UnityWeld;
 
 namespace GalraLio.MyGym.View.UI.Windows
 {

@@ -5,7 +5,6 @@ using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityWeld;
 using UnityWeld.Binding;
 
 namespace GalraLio.MyGym.Logic.Rewards.Lootboxes.Windows

@@ -5,7 +5,6 @@ using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.Utils;
 using UnityWeld.Binding;
-using UnityWeld;
 
 namespace GalraLio.MyGym.View.UI.Storables.Views
 {
