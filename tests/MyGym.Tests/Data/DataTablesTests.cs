@@ -23,8 +23,9 @@ namespace MyGym.Tests.Data
             Storable.StorablesFactory = new StorablesFactory();
             try
             {
-                // Wired as AppContext.BindRemoteConfiguration does with remote configs off.
-                var primary = new ConfigFetcher { ServiceWrapper = new ResourcesConfigWrapper() };
+                // Wired as AppContext.BindRemoteConfiguration does with remote configs on: the remote
+                // service answers no values, so every table falls back to the local copy.
+                var primary = new ConfigFetcher { ServiceWrapper = new FirebaseRemoteConfigWrapper() };
                 var local = new ConfigFetcher { ServiceWrapper = new ResourcesConfigWrapper() };
                 primary.StartFetching();
                 local.StartFetching();
