@@ -76,6 +76,10 @@ namespace MyGym.Start
             BuildGui(context);
             BuildPresenters(context);
             Child<GalraLio.MyGym.View.UI.Utils.CancelButtonHandler>(context, "CancelButtonHandler"); // after GUIRoot, whose windows it reads
+            // HUD buttons of the window jobs:
+            Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(), "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName); // opens Settings
+            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text"); var b = Part<HudElement>(hud, "dailyQuests"); Set(b, "questsCount", Part<Text>(b, "badge/count")); }
+            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
         }
 
         /// <summary>

@@ -77,8 +77,8 @@ namespace MyGym.Tests.Presentation
             foreach (var signal in new[] { typeof(SwitchGameState), typeof(ReloadGym), typeof(ReloadGameCompletely), typeof(ApplicationPausedSignal) })
                 binder.Bind(signal).ToSingleton();
             binder.Bind<Game>().ToSingleton();
-            binder.Bind<IAnalytics>().ToValue(Estate.Fake<IAnalytics>.With((name, args) => null));
-            binder.Bind<IPlayerProfileManager>().ToValue(Estate.Fake<IPlayerProfileManager>.With((name, args) => null));
+            binder.Bind<IAnalytics>().ToValue(Fake<IAnalytics>.With((name, args) => null));
+            binder.Bind<IPlayerProfileManager>().ToValue(Fake<IPlayerProfileManager>.With((name, args) => null));
             binder.Bind<IAbTester>().ToValue(new NoAbTests());
             var prefabProvider = new WindowPrefabProvider();
             binder.injector.Inject(prefabProvider);

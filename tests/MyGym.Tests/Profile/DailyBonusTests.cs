@@ -32,8 +32,8 @@ namespace MyGym.Tests.Profile
             {
                 PlayerProfile = Fake<IPlayerProfileManager>.With((method, args) =>
                 {
-                    if (method.Name == nameof(IPlayerProfileManager.AddPriceAsReward)) paid++;
-                    return method.Name == "get_level" ? (object) 1 : null;
+                    if (method == nameof(IPlayerProfileManager.AddPriceAsReward)) paid++;
+                    return method == "get_level" ? (object) 1 : null;
                 }),
                 Storage = Fake<IStorage>.With((method, args) => true),
                 Analytics = Fake<IAnalytics>.With((method, args) => null),
