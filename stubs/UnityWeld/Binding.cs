@@ -41,7 +41,8 @@ namespace UnityWeld.Binding
         private void Start()
         {
             var split = viewModelMethodName.LastIndexOf('.');
-            var viewModel = GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().FullName == viewModelMethodName.Substring(0, split));
+            var viewModel = GetComponentsInParent<MonoBehaviour>().Cast<object>().Concat(GetComponentsInParent<Template>().Select(t => t.GetViewModel()))
+                .FirstOrDefault(m => m?.GetType().FullName == viewModelMethodName.Substring(0, split)); // a template's element counts too
             var method = viewModel?.GetType().GetMethod(viewModelMethodName.Substring(split + 1), Type.EmptyTypes);
             var eventSplit = viewEventName.LastIndexOf('.');
             var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewEventName.Substring(0, eventSplit));
