@@ -180,7 +180,8 @@ namespace MyGym.Start
             var confirm = Ui<ConfirmWnd>(g, "ConfirmWnd", "BucksIcon", "Bucks_Text:Text", "adIcon", "btnCancel:Button", "btnCancelText:Text",
                 "btnConfirm:Button", "btnConfirmText:Text", "bucksIcon", "coinsIcon", "customIcon:Image", "description:Text",
                 "expandIcon", "genericIcon", "header:Text", "icons", "levelInfo", "levelInfoText:Text", "needResources:UIGenericView",
-                "object3d", "sellIcon", "sportsmenCoins", "storageIcon", "wallFloorIcon");
+                "object3d", "sellIcon", "sportsmenCoins", "storageIcon", "wallFloorIcon", "currencies:CurrenciesListView");
+            Set(confirm, "currencies", Part<GalraLio.MyGym.View.UI.Components.CurrenciesListView>(confirm, "currencies"));
             confirm.wallFloorPrefab = Prefab("WallFloor", "ShopScrollViewItemWallFloor");
             Ui<ConfirmWithBucks>(g, "ConfirmWithBucks", "btnCancel:Button", "btnConfirm:Button", "btnShop:Button", "bucksPrice:Text",
                 "header:Text", "res:Image+Text");
@@ -194,7 +195,7 @@ namespace MyGym.Start
             visitorQuests.itemPrefab = Prefab("VisitorQuest", "UIGenericView+VisitorQuestsViewItem", "NextVisitorState", "NextVisitorStyleText:Text",
                 "NormalReward:UIGenericView+QuestRewardView", "NormalSelected", "NormalState", "NormalTask:Image", "NormalVisitorNameText:Text",
                 "TimeSkipButton:Button", "TimeSkipButtonAmountText:Text", "TimeSkipButtonIcon", "TimeState", "TimeTimerText:Text");
-            Ui<BuyWithResourcesView>(g, "BuyWithResourcesView", "actionButtonPrefix:Text", "extraPrice", "header:Text", "priceTotal:Text");
+            Ui<BuyWithResourcesView>(g, "BuyWithResourcesView", "actionButtonPrefix:Text", "extraPrice", "header:Text", "priceTotal:Text", "btnBuy:Button", "expandStorage:UIGenericView", "expandStorage/from:Text", "expandStorage/to:Text", "expandStorage/diff:Text", "expandStorage/description:Text", "costView:UIGenericView+CostViewSubList", "costView/timerPanel", "costView/timeText:Text", "costView/resourcesPanel", "costView/resourcesPanel/item:UIGenericView+CostViewSubListItem", "costView/resourcesPanel/item/itemIcon:Image", "costView/resourcesPanel/item/itemCount:Outline+Text", "costView/resourcesPanel/item/goalReachedPanel", "costView/resourcesPanel/item/fitbucksCostPanel", "costView/resourcesPanel/item/fitbucksCostText:Text");
             Ui<SportsmenView>(g, "SportsmenView", "count:Text", "btnIncCapacity:Button", "btnSell:Button", "scroll:ScrollRect", "scroll/items:GridLayoutGroup");
             Ui<SportLaneQuestView>(g, "SportLaneQuestView", "btnClose:Button", "buttonsPlaceholder", "characterTextBubble:Text",
                 "claimButton:Button+LeanTweenTransform", "completeLabel", "cooldownQuestViewPanel",

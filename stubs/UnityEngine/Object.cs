@@ -12,7 +12,13 @@ namespace UnityEngine
         private int instanceId = nextInstanceId++;
         internal bool destroyed;
 
-        public string name { get; set; }
+        private string objectName;
+        /// <summary>A component's name is its game object's, so renaming the object renames its components too.</summary>
+        public string name
+        {
+            get => this is Component c && !ReferenceEquals(c.gameObject, null) ? c.gameObject.name : objectName;
+            set { if (this is Component c && !ReferenceEquals(c.gameObject, null)) c.gameObject.name = value; else objectName = value; }
+        }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;

@@ -22,7 +22,7 @@ namespace UnityWeld.Binding
 
         private void Start()
         {
-            Debug.Log("DBG start"); var split = viewModelPropertyName.LastIndexOf('.');
+            var split = viewModelPropertyName.LastIndexOf('.');
             var viewModel = GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().FullName == viewModelPropertyName.Substring(0, split));
             items = viewModel?.GetType().GetProperty(viewModelPropertyName.Substring(split + 1))?.GetValue(viewModel) as IEnumerable;
             if (items == null || templatesRoot == null)
@@ -38,7 +38,7 @@ namespace UnityWeld.Binding
         {
             foreach (var copy in copies) Destroy(copy);
             copies.Clear();
-            var template = templatesRoot.GetComponentInChildren<Template>(true); Debug.Log("DBG rebuild " + template + " " + items.Cast<object>().Count());
+            var template = templatesRoot.GetComponentInChildren<Template>(true);
             var index = 0;
             foreach (var item in items)
             {
@@ -46,7 +46,7 @@ namespace UnityWeld.Binding
                 copy.name = template.name + index++;
                 copy.GetComponent<Template>().InitChildBindings(item);
                 copy.SetActive(true);
-                copies.Add(copy); Debug.Log("DBG copy " + copy.activeInHierarchy + " " + copy.transform.parent.name + " " + copy.name + " " + (Object.FindObjectsOfType<Transform>().Any(t => t == copy.transform)));
+                copies.Add(copy);
             }
         }
     }
