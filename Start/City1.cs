@@ -80,6 +80,19 @@ namespace MyGym.Start
             Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(), "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName); // opens Settings
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text"); var b = Part<HudElement>(hud, "dailyQuests"); Set(b, "questsCount", Part<Text>(b, "badge/count")); }
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
+            // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
+            // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                foreach (var (name, minLevel) in new[] { ("settings", 0), ("storage", 0), ("dailyQuests", 3) })
+                {
+                    var element = Part<HudElement>(hud, name);
+                    Set(element, "gameModes", GameMode.Main);
+                    Set(element, "hudModes", HUDMode.Club);
+                    Set(element, "minLevel", minLevel);
+                }
+                Set(hud, "elements", hud.GetComponentsInChildren<HudElement>(true).ToList());
+            }
         }
 
         /// <summary>
