@@ -77,6 +77,11 @@ namespace MyGym.Start
             BuildPresenters(context);
             Child<GalraLio.MyGym.View.UI.Utils.CancelButtonHandler>(context, "CancelButtonHandler"); // after GUIRoot, whose windows it reads
             // HUD buttons of the window jobs:
+            { var list = ScriptableObject.CreateInstance<GameObjectsList>(); var actor = Prefab("Equipment", "DefaultEquipmentActor"); actor.GetComponent<EquipmentActor>().size = new RoomCoordinates(1, 1); list.array = Enumerable.Repeat(actor, 256).ToArray(); context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>().prefabsList = Enumerable.Repeat(list, 7).ToArray(); } // one blank actor for each bought equipment or decor (art absent)
+            ((MVCSContext)context.GetComponent<GameModeRoot>().context).injectionBinder.GetInstance<GalraLio.MyGym.Core.Strange.Signals.GameStarted>().AddOnce(_ => UnityEngine.Object.FindObjectsOfType<RoomView>().First(r => r.name == "Club").RoomZoneTriggerEnter()); // the camera starts in the Club's zone trigger (physics' part): the shop's purchases transfer to the active Club
+            { var w = UnityEngine.Object.FindObjectOfType<ShopWindow>(); const string vm = "GalraLio.MyGym.View.UI.Windows."; Parts(w.gameObject, "btnEquipment:Button+EventBinding", "items:CollectionBinding", "templates/item:Template", "templates/item/btnBuy:Button+EventBinding"); Set(Part<UnityWeld.Binding.EventBinding>(w, "btnEquipment"), "viewModelMethodName", vm + "ShopWindowViewModel.ShowEquipment"); Set(Part<UnityWeld.Binding.EventBinding>(w, "templates/item/btnBuy"), "viewModelMethodName", vm + "EquipmentShopItemViewModel.OnBuyClicked"); foreach (var e in w.GetComponentsInChildren<UnityWeld.Binding.EventBinding>(true)) Set(e, "viewEventName", "UnityEngine.UI.Button.onClick"); var c = Part<UnityWeld.Binding.CollectionBinding>(w, "items"); Set(c, "viewModelPropertyName", vm + "ShopWindowViewModel.CurrentItems"); Set(c, "templatesRoot", w.transform.Find("templates").gameObject); w.transform.Find("templates").gameObject.SetActive(false); } // the shop's equipment tab and item list
+            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "bank:Button+CurrencyHudButton"); Set(Part<HudElement>(hud, "bank"), "currency", GalraLio.MyGym.Logic.Currencies.CurrencyType.FitBucks); }
+            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "shop:Button+ShopHudButton", "shop/newItems"); var b = Part<HudElement>(hud, "shop"); Set(b, "newItemsObject", b.transform.Find("newItems").gameObject); }
             Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(), "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName); // opens Settings
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text"); var b = Part<HudElement>(hud, "dailyQuests"); Set(b, "questsCount", Part<Text>(b, "badge/count")); }
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
@@ -84,7 +89,7 @@ namespace MyGym.Start
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
-                foreach (var (name, minLevel) in new[] { ("settings", 0), ("storage", 0), ("dailyQuests", 3) })
+                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0) })
                 {
                     var element = Part<HudElement>(hud, name);
                     Set(element, "gameModes", GameMode.Main);

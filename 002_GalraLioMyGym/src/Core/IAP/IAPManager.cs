@@ -74,11 +74,18 @@ namespace GalraLio.MyGym.Core.IAP
         }
 
         /// <summary>
-        /// Takes effect at the next Init.
+        /// Takes effect at the next Init. The purchase processor calls this before its first purchase
+        /// (its TryInit): a store whose start failed, as at startup when it starts before the tables with
+        /// its products are filled, starts again here.
         /// </summary>
         public void SetFakeStoreUiMode(FakeStoreUIMode mode)
         {
             fakeStoreUiMode = mode;
+            if (CompletedInit && !IsInitialized)
+            {
+                initStarted = false;
+                Init();
+            }
         }
 
         public bool GetProductInfo(string productId, out ProductInfo info)
@@ -266,9 +273,12 @@ namespace GalraLio.MyGym.Core.IAP
 
         private void CompleteInit(bool success)
         {
+            // InitializeComplete is raised once, at the first start's end; a later start does not raise it.
+            var first = !CompletedInit;
             CompletedInit = true;
             FetchCompleted = true;
-            InitializeComplete?.Invoke(success);
+            if (first)
+                InitializeComplete?.Invoke(success);
             IapStoreInitComplete?.Dispatch(success);
         }
     }
