@@ -318,7 +318,6 @@ namespace GalraLio.MyGym.Presentation.Facades
                             // is none, it is destroyed at once and the player sees a no-space
                             // message.
                             var placement = place.FindFreeSpaceForEquipment(actor, GalraLio.MyGym.View.Rooms.FindPlacementOptions.None);
-                            Debug.Log("TMPDBG placement " + placement + " size " + actor.size);
                             if (placement.Position.IsValid)
                             {
                                 actor.SetPlacement(placement);

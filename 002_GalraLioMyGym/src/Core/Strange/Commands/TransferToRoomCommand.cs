@@ -41,7 +41,6 @@ namespace GalraLio.MyGym.Core.Strange.Commands
             clubInteractionProvider.TransitionToRoomRequest(room);
 
             //так как клуб может не загружен доджидаемся его загрузки
-            Debug.Log("TMPDBG active room '" + clubInteractionProvider.activeRoomName + "'");
             if (clubInteractionProvider.activeRoomName != room)
             {
                 // Waits with no timeout, so the command never completes if the room never becomes
