@@ -4,7 +4,7 @@
 // rebuilt here: only the objects the code finds by type, name or tag.
 //
 // Usage: Start [--frames N] [--data DIR] [--resources DIR] [--server URL] [--keys FRAME:KEY,...]
-//              [--click FRAME:PATH,...] [--stdin]
+//              [--click FRAME:PATH,...] [--stdin] [--report]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,6 +55,7 @@ namespace MyGym.Start
                 if (options.RealTime) Thread.Sleep(5);
             }
             var quitByGame = PlayerLoop.QuitRequested;
+            if (options.Report) Report.Print(log);
             if (!quitByGame) Application.Quit();
             log.WriteLine(quitByGame ? "[Start] the game quit" : "[Start] frame limit reached");
 
@@ -72,6 +73,8 @@ namespace MyGym.Start
         /// <summary>The game-server stand-in's address, in place of the one in the shipped settings.</summary>
         public string Server;
         public bool RealTime = true;
+        /// <summary>Prints the player's state when the run ends.</summary>
+        public bool Report;
 
         public static Options Parse(string[] args)
         {
@@ -84,6 +87,7 @@ namespace MyGym.Start
                     case "--data": o.DataFolder = args[++i]; break;
                     case "--resources": o.ResourcesFolder = args[++i]; break;
                     case "--stdin": o.Stdin = true; break;
+                    case "--report": o.Report = true; break;
                     case "--server": o.Server = args[++i]; break;
                     case "--click":
                         foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
