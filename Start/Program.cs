@@ -4,7 +4,7 @@
 // rebuilt here: only the objects the code finds by type, name or tag.
 //
 // Usage: Start [--frames N] [--data DIR] [--resources DIR] [--server URL] [--keys FRAME:KEY,...]
-//              [--click FRAME:PATH,...] [--stdin] [--report]
+//              [--click FRAME:PATH,...] [--pause FRAME:SECONDS,...] [--touches FRAME:XxY;XxY,...] [--stdin] [--report]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +51,7 @@ namespace MyGym.Start
             for (var frame = 0; frame < options.Frames && !PlayerLoop.QuitRequested; frame++)
             {
                 keys.Feed(frame);
+                foreach (var (_, seconds) in options.Pauses.Where(p => p.frame == frame)) PlayerLoop.PauseApplication(seconds);
                 PlayerLoop.RunFrame(1f / 30f);
                 if (options.RealTime) Thread.Sleep(5);
             }
@@ -69,6 +70,10 @@ namespace MyGym.Start
         public string ResourcesFolder = FindResources();
         public readonly List<(int frame, string key)> Keys = new List<(int, string)>();
         public readonly List<(int frame, string path)> Clicks = new List<(int, string)>();
+        /// <summary>The fingers on the screen (pixels) from a frame on; none: all lifted.</summary>
+        public readonly List<(int frame, Vector2[] fingers)> Touches = new List<(int, Vector2[])>();
+        /// <summary>The app is sent to the background at a frame for some seconds, then comes back.</summary>
+        public readonly List<(int frame, float seconds)> Pauses = new List<(int, float)>();
         public bool Stdin;
         /// <summary>The game-server stand-in's address, in place of the one in the shipped settings.</summary>
         public string Server;
@@ -94,6 +99,21 @@ namespace MyGym.Start
                         {
                             var kv = part.Split(':', 2);
                             o.Clicks.Add((int.Parse(kv[0]), kv[1]));
+                        }
+                        break;
+                    case "--pause":
+                        foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            var kv = part.Split(':');
+                            o.Pauses.Add((int.Parse(kv[0]), float.Parse(kv[1], System.Globalization.CultureInfo.InvariantCulture)));
+                        }
+                        break;
+                    case "--touches":
+                        foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            var kv = part.Split(':');
+                            o.Touches.Add((int.Parse(kv[0]), kv[1].Split(';', StringSplitOptions.RemoveEmptyEntries)
+                                .Select(f => f.Split('x')).Select(xy => new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture))).ToArray()));
                         }
                         break;
                     case "--keys":
@@ -125,6 +145,7 @@ namespace MyGym.Start
     {
         private readonly Options options;
         private readonly Queue<string> typed = new Queue<string>();
+        private Vector2[] fingers = new Vector2[0];
 
         public KeyFeed(Options options)
         {
@@ -143,6 +164,7 @@ namespace MyGym.Start
         {
             foreach (var (_, key) in options.Keys.Where(k => k.frame == frame)) Press(key);
             foreach (var (_, path) in options.Clicks.Where(c => c.frame == frame)) Click(path);
+            foreach (var (_, now) in options.Touches.Where(t => t.frame == frame)) PutFingers(now);
             lock (typed)
                 while (typed.Count > 0) Press(typed.Dequeue());
         }
@@ -153,6 +175,15 @@ namespace MyGym.Start
             var target = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + path));
             if (target == null) { Debug.LogWarning("[Start] nothing to click at " + path); return; }
             ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>Puts the fingers on the screen; a finger already down moves from where it was.</summary>
+        private void PutFingers(Vector2[] now)
+        {
+            var before = fingers;
+            Input.SetTouches(now.Select((p, id) => new Touch { fingerId = id, position = p, deltaPosition = id < before.Length ? p - before[id] : Vector2.zero,
+                phase = id < before.Length ? TouchPhase.Moved : TouchPhase.Began }).ToArray());
+            fingers = now;
         }
 
         private static string PathOf(Transform t) => t == null ? string.Empty : PathOf(t.parent) + "/" + t.name;

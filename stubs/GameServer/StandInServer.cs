@@ -205,7 +205,11 @@ namespace GameServer
 
         #region Handlers
 
-        private Reply Boot(Request r) => Answer(200, new
+        /// <summary>The boot file: the data folder's boot.json as it is when there is one (e.g. a maintenance
+        /// answer), else one with no maintenance that every version passes.</summary>
+        private Reply Boot(Request r) => File.Exists(Path.Combine(dataDir, "boot.json"))
+            ? new Reply(200, File.ReadAllText(Path.Combine(dataDir, "boot.json")))
+            : Answer(200, new
         {
             maintenance = false,
             message = "",
@@ -266,19 +270,20 @@ namespace GameServer
             return new Reply(200);
         });
 
-        /// <summary>Leaderboard of the profiles with a linked network (416 for a player without one), ordered by
-        /// profile id as no scores are known; places count from 1 and a page holds 20.</summary>
+        /// <summary>Leaderboard of the profiles with a save, ordered by profile id as no scores are known; the
+        /// friends-only board needs a linked network (416 for a player without one). Places count from 1 and a page
+        /// holds 20.</summary>
         private Reply Leaderboard(Request r) => WithClient(r, p =>
         {
-            if (p.Networks.Count == 0) return new Reply(416);
             var friendsOnly = r.Json?["friendsOnly"]?.GetValue<bool>() ?? false;
+            if (friendsOnly && p.Networks.Count == 0) return new Reply(416);
             var start = Math.Max(1, r.Json?["startIndex"]?.GetValue<int>() ?? 1);
-            var board = profiles.Values.Where(q => q.Networks.Count > 0 && (!friendsOnly || q == p || IsFriend(p, q) || p.Followees.Contains(q.Id)))
+            var board = profiles.Values.Where(q => !string.IsNullOrEmpty(q.Save) && (!friendsOnly || q == p || IsFriend(p, q) || p.Followees.Contains(q.Id)))
                 .OrderBy(q => q.Id, StringComparer.Ordinal).ToList();
             object Record(Profile q) => new
             {
-                index = board.IndexOf(q) + 1, name = q.Networks[0].Name, profileId = q.Id, isFriend = IsFriend(p, q),
-                isFollowee = p.Followees.Contains(q.Id), SocialNetwork = q.Networks[0].Network, networkId = q.Networks[0].Id
+                index = board.IndexOf(q) + 1, name = q.Networks.FirstOrDefault()?.Name, profileId = q.Id, isFriend = IsFriend(p, q),
+                isFollowee = p.Followees.Contains(q.Id), SocialNetwork = q.Networks.FirstOrDefault()?.Network ?? "Error", networkId = q.Networks.FirstOrDefault()?.Id
             };
             return Answer(200, new
             {

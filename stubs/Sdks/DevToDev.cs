@@ -1,5 +1,5 @@
-// Stand-in for the DevToDev analytics SDK (DevToDev): every call is accepted and dropped; no push
-// notification ever arrives.
+// Stand-in for the DevToDev analytics SDK (DevToDev): every call is accepted and dropped (custom events are
+// logged as received); no push notification ever arrives.
 using System;
 using System.Collections.Generic;
 
@@ -15,10 +15,12 @@ namespace DevToDev
 
     public class CustomEventParams
     {
-        public void AddParam(string name, string value) { }
-        public void AddParam(string name, int value) { }
-        public void AddParam(string name, long value) { }
-        public void AddParam(string name, double value) { }
+        private readonly List<string> parameters = new List<string>();
+        public void AddParam(string name, string value) => parameters.Add(name + "=" + value);
+        public void AddParam(string name, int value) => parameters.Add(name + "=" + value);
+        public void AddParam(string name, long value) => parameters.Add(name + "=" + value);
+        public void AddParam(string name, double value) => parameters.Add(name + "=" + value);
+        public override string ToString() => string.Join(", ", parameters);
     }
 
     public class PushMessage
@@ -49,8 +51,8 @@ namespace DevToDev
         public static void RealPayment(string transactionId, float inAppPrice, string inAppName, string inAppCurrencyISOCode) { }
         public static void InAppPurchase(string purchaseId, string purchaseType, int purchaseAmount, int purchasePrice, string purchaseCurrency) { }
         public static void CurrencyAccrual(int amount, string currencyName, AccrualType accrualType) { }
-        public static void CustomEvent(string eventName) { }
-        public static void CustomEvent(string eventName, CustomEventParams eventParams) { }
+        public static void CustomEvent(string eventName) => UnityEngine.Debug.Log($"[DevToDev] event {eventName}");
+        public static void CustomEvent(string eventName, CustomEventParams eventParams) => UnityEngine.Debug.Log($"[DevToDev] event {eventName} ({eventParams})");
         public static void Tutorial(int step) { }
     }
 }

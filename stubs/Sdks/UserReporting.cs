@@ -91,6 +91,7 @@ namespace Unity.Cloud.UserReporting.Client
         /// <summary>Nothing is uploaded: progress stays at zero and the report comes back unsent.</summary>
         public void SendUserReport(UserReport report, Action<float, float> progressCallback, Action<bool, UserReport> callback)
         {
+            UnityEngine.Debug.Log($"[UserReporting] report '{report.Summary}' with {report.Attachments.Count} attachment(s) not sent: no reporting service");
             progressCallback?.Invoke(0f, 0f);
             callback?.Invoke(false, report);
         }

@@ -192,6 +192,15 @@ namespace UnityEngine
             foreach (var b in behaviours.ToArray()) if (b) Call(b, message, args);
         }
 
+        /// <summary>The app goes to the background for the given seconds and comes back (the host's part): every
+        /// behaviour gets OnApplicationPause(true), the real-time clock runs on by the pause, then OnApplicationPause(false).</summary>
+        public static void PauseApplication(float seconds)
+        {
+            SendApplicationMessage("OnApplicationPause", true);
+            Time.AdvanceRealtime(seconds);
+            SendApplicationMessage("OnApplicationPause", false);
+        }
+
         private sealed class LoopSynchronizationContext : SynchronizationContext
         {
             private readonly Queue<(SendOrPostCallback, object)> queue = new Queue<(SendOrPostCallback, object)>();

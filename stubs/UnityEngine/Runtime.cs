@@ -53,7 +53,10 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float timeSinceLevelLoad => time;
-        public static float realtimeSinceStartup => (float)(DateTime.UtcNow - startup).TotalSeconds;
+        public static float realtimeSinceStartup => (float)((DateTime.UtcNow - startup).TotalSeconds + backgroundSeconds);
+        /// <summary>Seconds the app spent in the background (PlayerLoop.PauseApplication): real time that ran on.</summary>
+        private static double backgroundSeconds;
+        internal static void AdvanceRealtime(float seconds) => backgroundSeconds += seconds;
 
         internal static void Advance(float dt)
         {

@@ -1,8 +1,10 @@
 // Stand-in for UnityWeld (UnityWeld.Binding): the collection binding that shows a view model's list as
-// one copy of a template per element, each copy holding its element as view model (see Template).
+// one copy of a template per element, each copy holding its element as view model (see Template); a new list set
+// by the view model (PropertyChanged) is bound in place of the old one.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using UnityEngine;
 
@@ -24,14 +26,25 @@ namespace UnityWeld.Binding
         {
             var split = viewModelPropertyName.LastIndexOf('.');
             var viewModel = GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().FullName == viewModelPropertyName.Substring(0, split));
-            items = viewModel?.GetType().GetProperty(viewModelPropertyName.Substring(split + 1))?.GetValue(viewModel) as IEnumerable;
+            var property = viewModelPropertyName.Substring(split + 1);
+            if (!Bind(viewModel, property)) return;
+            // A view model that sets a new list in place of the old one is followed to it.
+            if (viewModel is INotifyPropertyChanged changing)
+                changing.PropertyChanged += (sender, args) => { if (args.PropertyName == property) Bind(viewModel, property); };
+        }
+
+        private bool Bind(object viewModel, string property)
+        {
+            items = viewModel?.GetType().GetProperty(property)?.GetValue(viewModel) as IEnumerable;
             if (items == null || templatesRoot == null)
             {
                 Debug.LogError($"CollectionBinding on {name}: cannot bind {viewModelPropertyName}");
-                return;
+                return false;
             }
-            if (items is INotifyCollectionChanged notifying) notifying.CollectionChanged += (sender, args) => Rebuild();
+            var bound = items;
+            if (items is INotifyCollectionChanged notifying) notifying.CollectionChanged += (sender, args) => { if (items == bound) Rebuild(); };
             Rebuild();
+            return true;
         }
 
         private void Rebuild()

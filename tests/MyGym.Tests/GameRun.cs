@@ -31,11 +31,12 @@ namespace MyGym.Tests
 
         public string Client => Path.Combine(Root, "client");
 
-        /// <summary>Runs the start program with the given arguments (frames, clicks, keys...) and --report.</summary>
-        public string Run(string args)
+        /// <summary>Runs the start program with the given arguments (frames, clicks, keys...) and --report; a
+        /// client folder other than Client runs another player against the same server.</summary>
+        public string Run(string args, string client = null)
         {
             var start = typeof(MyGym.Start.Program).Assembly.Location;
-            var info = new ProcessStartInfo("dotnet", $"\"{start}\" --data \"{Client}\" --server http://127.0.0.1:{Port} --report {args}")
+            var info = new ProcessStartInfo("dotnet", $"\"{start}\" --data \"{client ?? Client}\" --server http://127.0.0.1:{Port} --report {args}")
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false,

@@ -1,12 +1,16 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.EventRouters;
+using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Types;
 using GalraLio.MyGym.Logic.Shop;
@@ -142,6 +146,52 @@ namespace MyGym.Tests.Estate
             Assert.Equal(2, spent[0].FitBucks().Amount);
             Assert.Equal(150, spent[1].Coins().Amount);
             Assert.True(item.Bought);
+        }
+
+        [Fact]
+        public void BrokenEquipmentRepairSpendsAWrenchOrElseTheWrenchsBucksPrice()
+        {
+            SetTable(nameof(DataTables.resourceShop), new Dictionary<string, ResourceShopInfo>
+            {
+                ["Equip_01"] = new ResourceShopInfo { id = "Equip_01", bucks = 2 },
+            });
+            var spent = new List<ItemPrice>();
+            var profile = Fake<IPlayerProfileManager>.With((name, args) =>
+            {
+                if (name == nameof(IPlayerProfileManager.SpendMoney)) { spent.Add((ItemPrice) args[0]); return true; }
+                return null;
+            });
+            Equipment Equipment(EquipmentState state)
+            {
+                var equipment = new Equipment
+                {
+                    PlayerProfile = profile,
+                    Coroutiner = Fake<ICoroutineProvider>.With((name, args) => null),
+                    SaveRequested = new SaveRequested(),
+                    DateTime = new RealDateTime(),
+                    Analytics = Fake<IAnalytics>.With((name, args) => null),
+                    EquipmentManager = Fake<GalraLio.MyGym.Logic.Estate.Facade.IEquipmentManager>.With((name, args) => null),
+                    EquipmentStateChanged = new EquipmentStateChanged(),
+                };
+                equipment.Init(new EquipmentData(1, new EstateType(), RoomType.Club, 0) { state = state });
+                return equipment;
+            }
+            var repairCost = new ItemPrice { Resources = { new Resource(new Wrench(), 1) } };
+
+            // Only broken equipment is repaired; with a wrench in storage the wrench is spent.
+            Assert.False(Equipment(EquipmentState.Idle).RepairEquipmentRequest(repairCost, 1, 60));
+            Assert.Empty(spent);
+            var withWrench = Equipment(EquipmentState.Broken);
+            Assert.True(withWrench.RepairEquipmentRequest(repairCost, 1, 60));
+            Assert.Equal(EquipmentState.Repairing, withWrench.state);
+            Assert.Same(repairCost, spent[0]);
+
+            // With none in storage, the wrench's price in bucks (resourceShop) is spent instead.
+            var withoutWrench = Equipment(EquipmentState.Broken);
+            Assert.True(withoutWrench.RepairEquipmentRequest(repairCost, 0, 60));
+            Assert.Equal(EquipmentState.Repairing, withoutWrench.state);
+            Assert.Equal(2, spent[1].FitBucks().Amount);
+            Assert.Empty(spent[1].Resources);
         }
 
         private class TestItem : ShopItem

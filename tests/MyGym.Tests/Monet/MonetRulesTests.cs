@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using AppodealAds.Unity.Api;
+using GalraLio.MyGym.Core.Advertisements.Networks;
 using GalraLio.MyGym.Core.IAP;
 using GalraLio.MyGym.Core.Legal;
 using GalraLio.MyGym.Core.Legal.Views;
@@ -110,6 +112,21 @@ namespace MyGym.Tests.Monet
             Assert.False(legal.HasGivenConsentToProcessPersonalData);
             Assert.Equal(SocialNetworkState.LoggedOut, network.State);
             Assert.False(signedIn);
+        }
+
+        [Fact]
+        public void RewardedVideoWithNoFillIsNotShownAndPaysNothing()
+        {
+            Appodeal.ResetTest();
+            var network = new AppodealExtension { KeyProvider = new AndroidPlatform() };
+            network.Init(false);
+            var results = 0;
+
+            var shown = network.ShowRewardedVideo((result, amount, currency, ecpm) => results++, "TVBox");
+
+            Assert.False(network.IsRewardedVideoAvailable("TVBox"));
+            Assert.False(shown);
+            Assert.Equal(0, results);
         }
     }
 }

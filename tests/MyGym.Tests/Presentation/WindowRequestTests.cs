@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -12,6 +13,7 @@ using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.HUD;
+using GalraLio.MyGym.View.UI.HUD.Elements.Buttons;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;
@@ -19,7 +21,9 @@ using strange.extensions.injector.api;
 using strange.extensions.injector.impl;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
 namespace MyGym.Tests.Presentation
@@ -27,10 +31,11 @@ namespace MyGym.Tests.Presentation
     /// <summary>
     /// A window asked for through WindowRequestSignal is found among the "Windows" resources,
     /// instantiated under GUIRoot's windows parent, shown and reported open; hiding it closes and
-    /// destroys it and reports it closed.
+    /// destroys it and reports it closed. A HUD button's click reaches its window through
+    /// WindowWithOptionsRequest, unless the button is disabled.
     /// </summary>
     [Collection("PlayerLoop")]
-    public class WindowRequestTests
+    public class WindowRequestTests : IDisposable
     {
         private class TestRateUsWindow : Window
         {
@@ -44,8 +49,18 @@ namespace MyGym.Tests.Presentation
             public string GetWindowKey(WindowType id) => null;
         }
 
-        [Fact]
-        public void RequestedWindowOpensAndClosesThroughSignals()
+        private readonly System.Func<string, System.Type, Object> loader;
+        private readonly InjectionBinder binder = new InjectionBinder();
+        private readonly WindowRequestSignal request = new WindowRequestSignal();
+        private readonly List<WindowType> openedTypes = new List<WindowType>();
+        private readonly List<WindowType> closedTypes = new List<WindowType>();
+        private readonly GameObject[] objects;
+        private readonly GUIRoot gui;
+        private readonly Transform windowsParent;
+        private readonly SimpleHudWindowOpener rateUsButton;
+
+        /// <summary>The GUI as the gameplay context holds it, with a HUD button that opens RateUs.</summary>
+        public WindowRequestTests()
         {
             var resourcesRoot = Directory.CreateTempSubdirectory().FullName;
             Directory.CreateDirectory(Path.Combine(resourcesRoot, "Windows"));
@@ -53,13 +68,11 @@ namespace MyGym.Tests.Presentation
             var prefab = GameObject.CreatePrefab("RateUsWindow");
             prefab.AddComponent<RectTransform>();
             prefab.AddComponent<TestRateUsWindow>();
-            System.Func<string, System.Type, Object> loader = (path, type) =>
+            loader = (path, type) =>
                 path == "Windows/RateUsWindow" && type.IsAssignableFrom(typeof(TestRateUsWindow)) ? prefab.GetComponent<TestRateUsWindow>() : null;
             Resources.Root = resourcesRoot;
             Resources.Loaders.Add(loader);
 
-            var binder = new InjectionBinder();
-            var request = new WindowRequestSignal();
             var opened = new WindowOpened();
             var closed = new WindowClosed();
             binder.Bind<IInjectionBinder>().ToValue(binder);
@@ -101,24 +114,31 @@ namespace MyGym.Tests.Presentation
                 new GameObject(part, typeof(RectTransform), typeof(EventTrigger)).transform.SetParent(hud.transform);
             var hudView = hud.AddComponent<HUD>();
             new GameObject("Tooltip", typeof(RectTransform), typeof(CanvasGroup), typeof(UIGenericView), typeof(TooltipView)).transform.SetParent(root.transform);
-            var windowsParent = new GameObject("Windows", typeof(RectTransform)).transform;
+            rateUsButton = new GameObject("rateUs", typeof(RectTransform), typeof(Button), typeof(SimpleHudWindowOpener)).GetComponent<SimpleHudWindowOpener>();
+            rateUsButton.transform.SetParent(hud.transform);
+            typeof(SimpleHudWindowOpener).GetField("windowType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(rateUsButton, typeof(WindowTypes.RateUs).FullName);
+            windowsParent = new GameObject("Windows", typeof(RectTransform)).transform;
             windowsParent.SetParent(root.transform);
-            var gui = root.AddComponent<GUIRoot>();
+            gui = root.AddComponent<GUIRoot>();
             typeof(GUIRoot).GetField("windowsParent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gui, windowsParent);
             typeof(GUIRoot).GetField("popupsParent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gui, windowsParent);
             gui.windowOpeningType = LeanTweenType.notUsed;
             // Injected here as their context would, so they don't register with a context another test left.
             binder.injector.Inject(gui);
             binder.injector.Inject(hudView);
-            gui.registeredWithContext = hudView.registeredWithContext = true;
+            binder.injector.Inject(rateUsButton);
+            gui.registeredWithContext = hudView.registeredWithContext = rateUsButton.registeredWithContext = true;
             root.SetActive(true);
             PlayerLoop.RunFrame(0.1f);
 
-            var openedTypes = new List<WindowType>();
-            var closedTypes = new List<WindowType>();
             opened.AddListener(openedTypes.Add);
             closed.AddListener(closedTypes.Add);
+            objects = new[] { root, overhead, sound, camera, prefab, appRoot };
+        }
 
+        [Fact]
+        public void RequestedWindowOpensAndClosesThroughSignals()
+        {
             request.Dispatch(new WindowTypes.RateUs());
             for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(0.1f);
 
@@ -134,10 +154,30 @@ namespace MyGym.Tests.Presentation
             Assert.Null(windowsParent.GetComponentInChildren<TestRateUsWindow>(true));
             Assert.Equal(new WindowTypes.NoWindow(), gui.windows.GetCurrentType());
             Assert.Equal(new WindowType[] { new WindowTypes.RateUs() }, closedTypes);
+        }
 
+        [Fact]
+        public void HudButtonClickReachesItsWindowUnlessDisabled()
+        {
+            rateUsButton.enabled = false;
+            ExecuteEvents.Execute(rateUsButton.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(0.1f);
+            Assert.Empty(openedTypes);
+
+            rateUsButton.enabled = true;
+            ExecuteEvents.Execute(rateUsButton.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(0.1f);
+
+            Assert.NotNull(windowsParent.GetComponentInChildren<TestRateUsWindow>(true));
+            Assert.Equal(new WindowTypes.RateUs(), gui.windows.GetCurrentType());
+            Assert.Equal(new WindowType[] { new WindowTypes.RateUs() }, openedTypes);
+        }
+
+        public void Dispose()
+        {
             Resources.Loaders.Remove(loader);
             Resources.Root = null;
-            foreach (var go in new[] { root, overhead, sound, camera, prefab, appRoot })
+            foreach (var go in objects)
                 Object.DestroyImmediate(go);
         }
     }

@@ -12,6 +12,7 @@ using Xunit;
 
 namespace MyGym.Tests.Profile
 {
+    [Collection("DataTables")]
     public class DailyBonusTests
     {
         [Fact]
@@ -38,6 +39,7 @@ namespace MyGym.Tests.Profile
                 Storage = Fake<IStorage>.With((method, args) => true),
                 Analytics = Fake<IAnalytics>.With((method, args) => null),
                 SaveRequested = new SaveRequested(),
+                NewDayStarted = new NewDayStarted(),
             };
             var persistent = (IPersistent) bonus;
             persistent.InitDefaultData();
@@ -49,6 +51,7 @@ namespace MyGym.Tests.Profile
 
             Assert.Equal(1, paid);
             Assert.False(bonus.IsAvailable());
+            bonus.Destroy(); // leaves the static level-up event
         }
     }
 }

@@ -81,7 +81,10 @@ namespace GalraLio.MyGym.DataProcessing.CSV
         public T ParseJson<T>(string data)
         {
             if (data == null) throw new ArgumentNullException(nameof(data));
-            return JsonConvert.DeserializeObject<T>(data);
+            // Triggers in the tables (offer and offerwall conditions) are named by "$type" as in saves.
+            var serializer = JsonSerializer.Create(new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+            serializer.Binder = new Logic.Serialization.SaveGameSerializationBinder(serializer.Binder, Data.Serialization.saveGameTypeMapping);
+            return serializer.Deserialize<T>(new JsonTextReader(new System.IO.StringReader(data)));
         }
 
         /// <summary>

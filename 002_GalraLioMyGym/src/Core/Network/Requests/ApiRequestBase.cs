@@ -141,13 +141,14 @@ namespace GalraLio.MyGym.Core.Network.Requests {
 		}
 
 		/// <summary>
-		/// OK when the server answered; LocalConnectionError when it could not be reached (error,
-		/// abort or timeout), BadRequest for a 400.
+		/// OK when the server answered; ConnectionFailed (the status the callers branch on, e.g.
+		/// InitNetworkCommand and LoginStatus) when it could not be reached (error, abort or timeout),
+		/// BadRequest for a 400.
 		/// </summary>
 		public virtual GenericNetworkStatus ProcessResponse(HTTPRequest request) {
 			if (request.State != HTTPRequestStates.Finished || request.Response == null) {
 				GalraLio.Debug.LogWarning($"REST request {request} failed: {request.State}, {request.Exception?.Message}");
-				return GenericNetworkStatus.LocalConnectionError;
+				return GenericNetworkStatus.ConnectionFailed;
 			}
 			if (request.Response.StatusCode == (int) HttpStatusCode.BadRequest) {
 				GalraLio.Debug.LogError($"REST request {request}. Server refused our request: '{request.Response.Message}'.");

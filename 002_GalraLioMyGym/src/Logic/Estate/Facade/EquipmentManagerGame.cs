@@ -647,7 +647,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
             }
             else
             {
-                var lockedSequipment = FindAvailableLockedStaticEquipment(RoomType.Gym, item.Id);
+                var lockedSequipment = FindAvailableLockedStaticEquipment(RoomType.SportClub, item.Id);
                 if(lockedSequipment != null)
                 {
                     int eqId = FindStaticEquipmentInRoom(lockedSequipment.Value);

@@ -62,8 +62,10 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 		{
 			base.Start();
 			// Registers this object as the store's purchase handler so completed transactions come
-			// back through ProcessInAppPurchase; CleanUp clears it again.
+			// back through ProcessInAppPurchase; CleanUp clears it again. The fake store mode is pushed
+			// at once, so a store whose start found no products yet has them before offers are read.
 			IapStore.PurchaseProcessor = this;
+			TryInit();
 		}
 		
 		protected override void CleanUp()

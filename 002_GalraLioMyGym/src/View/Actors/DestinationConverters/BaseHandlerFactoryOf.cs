@@ -21,6 +21,19 @@ namespace GalraLio.MyGym.View.Actors.DestinationConverters {
 	public abstract class BaseHandlerFactoryOf<T> {
 		protected abstract ICanHandle<T>[] Handlers { get; }
 
+		[Inject]
+		public strange.extensions.injector.api.IInjectionBinder Binder { get; set; }
+
+		/// <summary>
+		/// The handlers are made by the factory itself; their injected members come from the
+		/// factory's context.
+		/// </summary>
+		[PostConstruct]
+		public void InjectHandlers() {
+			foreach (var handler in Handlers)
+				Binder.injector.Inject(handler, false);
+		}
+
 		public T GetterFor(Destination destination) {
 			if (TryGetterFor(destination, out var getter))
 				return getter;

@@ -221,12 +221,12 @@ namespace GalraLio.MyGym.View.UI.Juice
 
         public void SubscribeOnDrop(Action val)
         {
-            GetComponentInChildren<JuiceDropHandler>().OnDropCallback = val;
+            GetComponentInChildren<JuiceDropHandler>(true).OnDropCallback = val;
         }
 
         public void SubscribeOnDrag(Action begin, Action end)
         {
-            foreach (var i in GetComponentsInChildren<JuiceDragHandler>()) {
+            foreach (var i in GetComponentsInChildren<JuiceDragHandler>(true)) {
                 i.OnDragBeginCallback = begin;
                 i.OnDragEndCallback = end;
             }

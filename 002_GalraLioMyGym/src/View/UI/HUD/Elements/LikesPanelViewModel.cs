@@ -83,7 +83,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
         [Binding]
         public void Like()
         {
-          
+            AlreadyLiked = !AlreadyLiked;
         }
 
         private bool _LikesAvailable;

@@ -1,0 +1,81 @@
+using Xunit;
+
+namespace MyGym.Tests.Estate
+{
+    /// <summary>
+    /// The estate's jobs run from the game's start, as the player taps: the shop, the equipment in the
+    /// Club, the storage and the sport club's unlock. A first run starts with 200 coins and 10 bucks.
+    /// </summary>
+    public class EstateJobTests
+    {
+        private const string BuyTreadmill = GameRun.AcceptLegal + ",900:shop,1000:btnEquipment,1100:item0/btnBuy,1200:placementConfirm";
+        private const string UnlockSportClub = GameRun.AcceptLegal + ",900:HUD/sportClub,1000:btnUnlock,1100:btnUnlock";
+
+        private static string Run(string args)
+        {
+            using var game = new GameRun();
+            return game.Run(args);
+        }
+
+        [Fact]
+        public void Job11_ShopChargesTheTreadmillAndPlacesItInTheClub()
+        {
+            var log = Run("--frames 1250 --click " + BuyTreadmill);
+            Assert.Contains("Equipment buy clicked", log);
+            Assert.Contains("coins 100, bucks 10", log);
+            Assert.Contains("equipment 2 equipTreadmill in Club at 1:1: Assembling, tier 0", log);
+        }
+
+        [Fact]
+        public void Job14_TappedEquipmentIsSelectedAndItsAssemblySkippedAndConfirmed()
+        {
+            var log = Run($"--frames 1400 --click \"{BuyTreadmill},1300:E:2 equipTreadmill,1350:skipPanel/SkipBtn\"");
+            Assert.Contains("equipment 2 equipTreadmill in Club at 1:1: Idle, tier 0", log);
+        }
+
+        [Fact]
+        public void Job15_UpgradeFromTheExerciseSelectorPaysAndRaisesTheTier()
+        {
+            var log = Run($"--frames 1500 --click \"{BuyTreadmill},1300:E:2 equipTreadmill,1350:skipPanel/SkipBtn," +
+                          "1400:exerciseSelector/UpgradeButton/Button,1450:UpgradeEquipmentView/btnUpgrade\"");
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.UpgradeEquipment", log);
+            Assert.Contains("coins 0, bucks 10", log);
+            Assert.Contains("equipment 2 equipTreadmill in Club at 1:1: Idle, tier 1", log);
+        }
+
+        [Fact]
+        public void Job28_SportClubUnlocksThroughTheUnlockWindowAndItsTimerIsSkipped()
+        {
+            var log = Run("--frames 1200 --click " + UnlockSportClub);
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.Unlock", log);
+            Assert.Contains("Set unlock timer of 10 for expand level 0 (Room name: SportClub).", log);
+            Assert.Contains("coins 100, bucks 10", log);
+            Assert.Contains("room SportClub: expand level 1", log);
+        }
+
+        [Fact]
+        public void Job12_SportEquipmentBoughtUnlocksTheSportClubsRowingMachine()
+        {
+            var log = Run("--frames 1550 --click " + UnlockSportClub + ",1200:shop,1300:btnSportEquipment,1400:item0/btnBuySport,1500:placementConfirm");
+            Assert.Contains("coins 50, bucks 10", log);
+            Assert.Contains("equipment 1 sportRowingMachine in SportClub at 0:0: Assembling", log);
+        }
+
+        [Fact]
+        public void Job13_SportResourceBoughtAndItsDeliverySkippedLandsInStorage()
+        {
+            var log = Run("--frames 1550 --click " + UnlockSportClub + ",1200:shop,1300:btnSportResources,1400:item0/btnBuyResource,1500:item0/btnSkipResource");
+            Assert.Contains("coins 50, bucks 9", log);
+            Assert.Contains("storage 1/50: BottleOfWater=1", log);
+        }
+
+        [Fact]
+        public void Job30_StorageUpgradePaysTheMissingResourcesInBucks()
+        {
+            var log = Run("--frames 1050 --click " + GameRun.AcceptLegal + ",900:storage,950:btnUpgrade,1000:btnBuy");
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.BuyWithResources", log);
+            Assert.Contains("coins 200, bucks 3", log);
+            Assert.Contains("storage 0/70", log);
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using Xunit;
+
+namespace MyGym.Tests.Modules
+{
+    /// <summary>
+    /// The jobs of the tutorials, news, juice bar and the add-on modules (Career, Xmas, wheel of fortune),
+    /// run from the program's start. The jobs a first run shows without input share one run.
+    /// </summary>
+    public class ModulesJobTests : IClassFixture<ModulesJobTests.FirstRun>
+    {
+        /// <summary>A first run that accepts the legal windows and then only lets the game go on.</summary>
+        public sealed class FirstRun : IDisposable
+        {
+            private readonly GameRun game = new GameRun();
+            public readonly string Log;
+            public FirstRun() => Log = game.Run("--frames 850 --click " + GameRun.AcceptLegal);
+            public void Dispose() => game.Dispose();
+        }
+
+        private readonly string firstRun;
+
+        public ModulesJobTests(FirstRun run) => firstRun = run.Log;
+
+        [Fact]
+        public void FirstRunStartsTheInitialTutorialUnderTheActiveScenarios()
+        {
+            Assert.Contains("[Report] scenarios running: TutorSequenceVisitorQuest", firstRun);
+        }
+
+        [Fact]
+        public void XmasEventStaysOffOutsideItsDates()
+        {
+            Assert.Contains("[Report] Xmas event 2018-12-15..2019-01-15: tree and Santa False, quest bonuses False, tree handler WhenEventIsOverHandler", firstRun);
+        }
+
+        [Fact]
+        public void WheelOfFortuneWindowAndVideoPlacementAreInstalled()
+        {
+            Assert.Contains("[Report] wheel of fortune: WheelOfFortuneWindowType, video placement WheelOfFortune", firstRun);
+        }
+
+        [Fact]
+        public void MailboxTapOpensTheNews()
+        {
+            using var game = new GameRun();
+            var log = game.Run("--frames 950 --click " + GameRun.AcceptLegal + ",900:mailbox");
+
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.NewsWindowType", log);
+        }
+
+        [Fact]
+        public void JuiceBarTapBelowItsLevelShowsItsLockedWindow()
+        {
+            using var game = new GameRun();
+            var log = game.Run("--frames 950 --click " + GameRun.AcceptLegal + ",900:juiceBarCity");
+
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.JuiceBarLocked", log);
+            Assert.Contains("[Report] juice bar: LockedNeededLevel", log);
+        }
+
+        [Fact]
+        public void HotKeysSpawnACareeristTrainItAndShowTheMiniGameResult()
+        {
+            using var game = new GameRun();
+            var log = game.Run("--frames 1000 --click " + GameRun.AcceptLegal + " --keys 850:KeypadEnter,900:Keypad0,950:Space");
+
+            Assert.Matches(@"\[Report\] careerist \w+: level 1, experience 25, energy 5/5", log);
+            Assert.Contains("Showing GalraLio.MyGym.Modules.Career.MiniGames.MiniGameResultWindowType", log);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace MyGym.Tests.Persons
+{
+    /// <summary>
+    /// The persons' jobs run from the program's start, as the player plays them (see GameRun).
+    /// </summary>
+    public class PersonsJobsTests
+    {
+        /// <summary>
+        /// Job 17: a visitor comes with a quest from the tables; the player buys the equipment it
+        /// wants (shop order: treadmill, bench, dumbbells), confirms the assembly, taps the visitor and
+        /// the equipment and its exercise; after the exercise's time the visitor's tap pays coins and
+        /// experience and it leaves.
+        /// </summary>
+        [Fact]
+        public void VisitorTrainsOnBoughtEquipmentAndPaysWhenCollected()
+        {
+            using var game = new GameRun();
+            var first = game.Run("--frames 900 --click " + GameRun.AcceptLegal);
+            var wanted = Regex.Match(first, @"\[Report\] person PersonVisitor \d+ '.*' \[Idle\] in Club: quest New wanting \w+ on (\w+)");
+            Assert.True(wanted.Success, first);
+            var item = System.Array.IndexOf(new[] { "equipTreadmill", "equipBench", "equipDumbbells" }, wanted.Groups[1].Value);
+            Assert.True(item >= 0, first);
+
+            var bought = game.Run($"--frames 3300 --click 600:shop,650:btnEquipment,700:item{item}/btnBuy,750:placementConfirm,2000:btnAction,2400:btnAction,2800:btnAction,3200:btnAction");
+            var equipment = Regex.Match(bought, @"\[Report\] equipment (\d+) " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Idle");
+            Assert.True(equipment.Success, bought);
+
+            var trained = game.Run($"--frames 3900 --click \"600:btnVisitorIcon,650:E:{equipment.Groups[1].Value} {wanted.Groups[1].Value},700:exerciseSelector/Exercise1/Button,2600:btnVisitorIcon,3000:btnVisitorIcon,3400:btnVisitorIcon,3800:btnVisitorIcon\"");
+            Assert.Contains(">>> VisitorQuestsManager.OnQuestCompleted", trained);
+            var coins = Regex.Match(bought, @"\[Report\] level 1, experience 0, coins (\d+)");
+            Assert.True(coins.Success, bought);
+            var paid = Regex.Match(trained, @"\[Report\] level \d+, experience (\d+), coins (\d+)");
+            Assert.True(paid.Success && int.Parse(paid.Groups[1].Value) > 0 && int.Parse(paid.Groups[2].Value) > int.Parse(coins.Groups[1].Value), trained);
+        }
+
+        /// <summary>
+        /// Job 27 (as far as the tree goes): the trainers' HUD button opens the roster and its hire slot
+        /// pays the first trainer's price; the trainer's arrival is the NewTrainer cut scene (absent).
+        /// </summary>
+        [Fact]
+        public void TrainersRosterHiresForTheUnlockPrice()
+        {
+            using var game = new GameRun();
+            var log = game.Run("--frames 1100 --click " + GameRun.AcceptLegal + ",900:HUD/trainers,1000:item/btnHire");
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.Trainers", log);
+            Assert.Contains("Added save blocker TrainerSequence", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 0,", log);
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using GalraLio.MyGym.Core.Analytics;
+using GalraLio.MyGym.Core.Analytics.EventRouters;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.PlayerProfile.Facade;
+using GalraLio.MyGym.Logic.Rewards;
+using GalraLio.MyGym.Logic.Rewards.Data;
+using GalraLio.MyGym.Logic.Rewards.Lootboxes;
+using GalraLio.MyGym.Logic.Serialization;
+using GalraLio.MyGym.Logic.Storables;
+using strange.extensions.injector.api;
+using strange.extensions.injector.impl;
+using Xunit;
+
+namespace MyGym.Tests.Profile
+{
+    /// <summary>
+    /// The profile jobs whose start needs progress a short run does not reach (experience, a lootbox),
+    /// through the game's own classes as the gameplay context binds them.
+    /// </summary>
+    [Collection("DataTables")]
+    public class ProfileChainTests
+    {
+        private static readonly IAccountFactory Accounts = Fake<IAccountFactory>.With((method, args) =>
+            new Account((CurrencyType) args[0], (int) args[1]) { AccountValueChanged = new AccountValueChanged() });
+
+        private static Wallet NewWallet() => new Wallet { SaveRequested = new SaveRequested(), AccountFactory = Accounts };
+
+        [Fact]
+        public void ExperienceThroughTheProfileStoresAndSignalsTheNewLevel()
+        {
+            typeof(DataTables).GetProperty(nameof(DataTables.experienceLevels)).SetValue(DataTables.instance, new[] { 0, 30, 100, 220 });
+            var levelUps = new List<int>();
+            var levelUp = new LevelUpSignal();
+            levelUp.AddListener(levelUps.Add);
+            var profile = new LogicPlayerProfileGame
+            {
+                LevelUpSignal = levelUp, LevelLoaded = new LevelLoaded(), ExperienceChanged = new ExperienceChanged(),
+                FitPointsUpdated = new FitPointsUpdated(), Wallet = NewWallet(), Storage = Fake<IStorage>.With((method, args) => true),
+                Analytics = Fake<IAnalytics>.With((method, args) => null),
+            };
+            ((IPersistent) profile).OnPreLoad();
+            ((IPersistent) profile).OnLoadSkipped(); // a new player: level 1
+
+            profile.AddExperience(20);
+            Assert.Empty(levelUps);
+            profile.AddExperience(20); // 40 passes level 2's 30
+
+            Assert.Equal(new[] { 2 }, levelUps);
+            Assert.Equal(2, profile.level);
+            Assert.Equal(40, profile.experience);
+        }
+
+        [Fact]
+        public void LootboxClaimedPaysItsCoinsIntoTheWalletOnce()
+        {
+            var coins = 0; // the wallet as the rewards reach it
+            var wallet = Fake<IWallet>.With((method, args) =>
+            {
+                if (method == nameof(IWallet.Add)) coins += ((ICurrency) args[0]).Amount;
+                return null;
+            });
+            var binder = new InjectionBinder();
+            binder.Bind<IInjectionBinder>().ToValue(binder);
+            binder.Bind<IWallet>().ToValue(wallet);
+            binder.Bind<SaveRequested>().ToValue(new SaveRequested());
+            binder.Bind<IAnalytics>().ToValue(Fake<IAnalytics>.With((method, args) => null));
+            binder.Bind<UserGainedSomething>().ToValue(new UserGainedSomething());
+            binder.Bind<LootboxOpened>().ToValue(new LootboxOpened());
+            var rewarder = new Rewarder
+            {
+                Binder = binder,
+                SaveRequested = new SaveRequested(),
+                RewardDataFactory = Fake<IRewardDataFactory>.With((method, args) => null),
+                // The view with no fly goals: a reward in flight lands at once.
+                VisualRewarder = Fake<IVisualRewarder>.With((method, args) =>
+                {
+                    if (method == nameof(IVisualRewarder.GiveRewardWithParticles)) ((Action<RewardOptions>) args[1])((RewardOptions) args[0]);
+                    return null;
+                }),
+            };
+            ((IPersistent) rewarder).InitDefaultData();
+            var lootbox = new LootboxGenerator { Binder = binder }.Create<MediumLootbox>(false);
+
+            lootbox.Claim(rewarder);
+            lootbox.Claim(rewarder);
+
+            Assert.Equal(30, coins);
+            Assert.Empty(rewarder.Serialize().DelayRewards);
+        }
+    }
+}

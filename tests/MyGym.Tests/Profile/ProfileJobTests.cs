@@ -1,0 +1,67 @@
+using Xunit;
+
+namespace MyGym.Tests.Profile
+{
+    /// <summary>The profile jobs run from the start program: the player's taps and the state they leave.</summary>
+    public class ProfileJobTests
+    {
+        [Fact]
+        public void DailyBonusTileOfTheDayPaysItsCoins()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 800 --click " + GameRun.AcceptLegal); // the first run: the calendar is made on the next load
+            var log = game.Run("--frames 1100 --click 900:dailyBonus,1000:item_0");
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.DailyBonus", log);
+            Assert.Matches(@"DailyBonusComplete \(Level=1, Reward=CoinsOnly, Amount=(\d+)\)", log);
+            var amount = int.Parse(System.Text.RegularExpressions.Regex.Match(log, @"Reward=CoinsOnly, Amount=(\d+)").Groups[1].Value);
+            Assert.Contains($"[Report] level 1, experience 0, coins {200 + amount}, bucks 10", log);
+        }
+
+        [Fact]
+        public void StorageUpgradePaysTheMissingResourcesWithBucks()
+        {
+            using var game = new GameRun();
+            var log = game.Run("--frames 1100 --click " + GameRun.AcceptLegal + ",900:storage,950:btnUpgrade,1000:btnBuy");
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.BuyWithResources", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 200, bucks 3", log);
+            Assert.Contains("[Report] storage 0/70", log);
+        }
+
+        [Fact]
+        public void MissingCoinsOfAShopPurchaseArePaidWithBucks()
+        {
+            using var game = new GameRun();
+            // The treadmill leaves 100 coins; the bench costs 120: the 20 missing coins cost 1 buck.
+            var log = game.Run("--frames 1350 --click " + GameRun.AcceptLegal + ",900:shop,950:btnEquipment,1000:item0/btnBuy,1050:placementConfirm"
+                + ",1100:shop,1150:btnEquipment,1200:item1/btnBuy,1250:placementConfirm,1300:ConfirmWithBucks/btnConfirm");
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.ConfirmWithBucks", log);
+            Assert.Contains("event Equipment Purchase (Equipment Name=equipBench", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 0, bucks 9", log);
+        }
+
+        [Fact]
+        public void RankAchievementOfABoughtEquipmentIsClaimedInTheHq()
+        {
+            using var game = new GameRun();
+            var log = game.Run("--frames 1450 --click " + GameRun.AcceptLegal + ",900:shop,1000:btnEquipment,1100:item0/btnBuy,1200:placementConfirm"
+                + ",1300:hq,1350:achievements,1400:items/item_1/btnClaim");
+            Assert.Contains("Going to report achievement id rank2, type BuyEquip", log);
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.HQ", log);
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.RankAchievements", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 100, bucks 15", log); // the task's 5 bucks
+        }
+
+        [Fact]
+        public void SkipPanelFinishesTheAssemblyOfABoughtEquipment()
+        {
+            using var game = new GameRun();
+            // The bought equipment's id follows the scene's two static ones (the plant, the rowing machine).
+            var log = game.Run("--frames 1400 --click \"" + GameRun.AcceptLegal + ",900:shop,1000:btnEquipment,1100:item0/btnBuy,1200:placementConfirm"
+                + ",1300:E:2 equipTreadmill,1350:skipPanel/SkipBtn\"");
+            Assert.Contains("event Equipment Select (Equipment Name=equipTreadmill)", log);
+            // Assembly takes longer than the run: only the skip makes it Idle; its few seconds left are under the free threshold.
+            Assert.Contains("[Report] equipment 2 equipTreadmill in Club at 1:1: Idle", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 100, bucks 10", log);
+        }
+    }
+}
