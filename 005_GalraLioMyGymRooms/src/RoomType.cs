@@ -5,14 +5,15 @@ namespace GalraLio.MyGym.Data.Room
         // The first member is the default: equipment is created and previewed with default(RoomType) and
         // shown in the room of that name, the Club.
         Club,
+        // The gym's own room goes by these names too.
+        Gym = Club,
+        Gym1 = Club,
+        GYM = Club,
         Unknown,
         None,
         UNDEFINED,
         Default,
         AnyRoom,
-        Gym,
-        Gym1,
-        GYM,
         Reception,
         Exercise,
         EquipmentRoom,

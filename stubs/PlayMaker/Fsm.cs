@@ -1,10 +1,15 @@
 // Stand-in for PlayMaker (HutongGames.PlayMaker): a small finite state machine. A PlayMakerFSM component runs
 // an Fsm of named states; entering a state enters its actions, each frame updates the unfinished ones, and
 // once all have finished the FINISHED event is sent. Events move along the active state's transitions.
-// Machines authored in the editor are not rebuilt: states, actions and transitions are added from code.
+// States, actions and transitions are added from code, or come from a prefab: PlayMakerFSM's field
+// "states" holds [{"name": "State", "actions": [{"type": "Full.Action.Type", "fields": {...}}],
+// "transitions": {"EVENT": "Other state"}}]; the first state is the start state. The list is kept as text
+// (so Instantiate copies it) and each live machine builds its own actions from it when it awakes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker
@@ -145,6 +150,37 @@ namespace HutongGames.PlayMaker
         }
     }
 
+    /// <summary>A machine's states as a prefab holds them (format in the top comment).</summary>
+    [Serializable, JsonConverter(typeof(Reader))]
+    public class FsmStatesData
+    {
+        [SerializeField] private string json;
+
+        internal void AddTo(Fsm fsm)
+        {
+            if (string.IsNullOrEmpty(json)) return;
+            foreach (JObject s in JArray.Parse(json))
+            {
+                var actions = (s["actions"] ?? new JArray()).Select(a => (FsmStateAction)(a["fields"] ?? new JObject()).ToObject(TypeOf((string)a["type"]))).ToArray();
+                var state = fsm.AddState(new FsmState((string)s["name"], actions));
+                foreach (var t in (s["transitions"] as JObject ?? new JObject()).Properties()) state.AddTransition(t.Name, (string)t.Value);
+            }
+        }
+
+        private static Type TypeOf(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+            ?? throw new InvalidOperationException("No FSM action type " + name);
+
+        private sealed class Reader : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => objectType == typeof(FsmStatesData);
+            public override bool CanWrite => false;
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) =>
+                new FsmStatesData { json = JToken.Load(reader).ToString(Formatting.None) };
+        }
+    }
+
     /// <summary>The base of every action: entered with its state, updated each frame until it calls Finish.</summary>
     public abstract class FsmStateAction
     {
@@ -173,6 +209,7 @@ namespace HutongGames.PlayMaker
 public class PlayMakerFSM : MonoBehaviour
 {
     private readonly HutongGames.PlayMaker.Fsm fsm = new HutongGames.PlayMaker.Fsm();
+    [SerializeField] private HutongGames.PlayMaker.FsmStatesData states;
 
     public HutongGames.PlayMaker.Fsm Fsm { get { fsm.Owner = this; return fsm; } }
     public string FsmName { get => fsm.Name; set => fsm.Name = value; }
@@ -182,6 +219,7 @@ public class PlayMakerFSM : MonoBehaviour
 
     private bool ran;
 
+    private void Awake() => states?.AddTo(Fsm);
     private void Start() { ran = true; Fsm.Start(); }
     private void Update() => Fsm.Update();
     /// <summary>A disabled machine is stopped and starts over from its start state when enabled again.</summary>

@@ -18,19 +18,29 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job11_ShopChargesTheTreadmillAndPlacesItInTheClub()
+        public void Job11_ShopChargesTheEquipmentAndPlacesItInTheClubCoveringMissingCoinsWithBucks()
         {
-            var log = Run("--frames 1250 --click " + BuyTreadmill);
+            // The treadmill (100 coins) is paid in coins; the bench (120) finds 20 coins missing,
+            // bought for 1 buck once the player confirms.
+            var log = Run("--frames 1750 --click " + BuyTreadmill + ",1300:shop,1400:btnEquipment,1500:item1/btnBuy,1600:placementConfirm,1700:ConfirmWithBucks/btnConfirm");
             Assert.Contains("Equipment buy clicked", log);
-            Assert.Contains("coins 100, bucks 10", log);
             Assert.Contains("equipment 2 equipTreadmill in Club at 1:1: Assembling, tier 0", log);
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.ConfirmWithBucks", log);
+            Assert.Contains("equipment 3 equipBench in Club at 1:0: Assembling, tier 0", log);
+            Assert.Contains("coins 0, bucks 9", log);
         }
 
         [Fact]
-        public void Job14_TappedEquipmentIsSelectedAndItsAssemblySkippedAndConfirmed()
+        public void Job14_BoughtDecorAssemblesAndItsOverheadIconConfirmsTheAssembly()
         {
-            var log = Run($"--frames 1400 --click \"{BuyTreadmill},1300:E:2 equipTreadmill,1350:skipPanel/SkipBtn\"");
-            Assert.Contains("equipment 2 equipTreadmill in Club at 1:1: Idle, tier 0", log);
+            // The plant (30 coins) assembles in 5 s of real time: at least 1000 frames later (each frame sleeps
+            // 5 ms) its "complete" icon stands over it, and a tap on it confirms the assembly.
+            var log = Run("--frames 2250 --click " + GameRun.AcceptLegal +
+                          ",900:shop,1000:btnDecor,1100:item0/btnBuyDecor,1200:placementConfirm,2200:btnAction");
+            Assert.Contains("Decor buy clicked", log);
+            Assert.Contains("coins 170, bucks 10", log);
+            Assert.Contains("equipment 2 decorPlant in Club at 1:1: Idle", log);
+            Assert.Contains("Club style 20 points", log); // the confirmed plant adds its 5 style points to the Club's 15
         }
 
         [Fact]

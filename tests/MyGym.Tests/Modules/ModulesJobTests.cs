@@ -23,9 +23,11 @@ namespace MyGym.Tests.Modules
         public ModulesJobTests(FirstRun run) => firstRun = run.Log;
 
         [Fact]
-        public void FirstRunStartsTheInitialTutorialUnderTheActiveScenarios()
+        public void FirstRunRunsTheInitialTutorialToItsEnd()
         {
-            Assert.Contains("[Report] scenarios running: TutorSequenceVisitorQuest", firstRun);
+            Assert.Contains("Added save blocker Tutorial", firstRun);
+            Assert.Contains("Removed save blocker Tutorial", firstRun);
+            Assert.Matches(@"\[Report\] scenarios running: \r?\n", firstRun);
         }
 
         [Fact]

@@ -38,16 +38,19 @@ namespace MyGym.Tests.Persons
 
         /// <summary>
         /// Job 27 (as far as the tree goes): the trainers' HUD button opens the roster and its hire slot
-        /// pays the first trainer's price; the trainer's arrival is the NewTrainer cut scene (absent).
+        /// pays the first trainer's price; the trainer arrives through the NewTrainer cut scene, whose step runs
+        /// the legacy new-trainer sequence that creates the trainer.
         /// </summary>
         [Fact]
         public void TrainersRosterHiresForTheUnlockPrice()
         {
             using var game = new GameRun();
-            var log = game.Run("--frames 1100 --click " + GameRun.AcceptLegal + ",900:HUD/trainers,1000:item/btnHire");
+            var log = game.Run("--frames 1300 --click " + GameRun.AcceptLegal + ",900:HUD/trainers,1000:item/btnHire");
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.Trainers", log);
             Assert.Contains("Added save blocker TrainerSequence", log);
             Assert.Contains("[Report] level 1, experience 0, coins 0,", log);
+            Assert.Contains("[Tutorial] Starting Sequence TutorSequenceNewTrainer!", log);
+            Assert.Contains("[Report] person PersonTrainer 1 'Trainer 0'", log);
         }
     }
 }

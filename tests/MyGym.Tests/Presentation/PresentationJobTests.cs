@@ -37,17 +37,17 @@ namespace MyGym.Tests.Presentation
         }
 
         [Fact]
-        public void PinchingOutShowsTheCityWhoseGymSignFliesTheCameraBackThenATapSelects()
+        public void ATapSelectsEquipmentAndPinchingOutShowsTheCityWhoseGymSignFliesTheCameraBack()
         {
             using var game = new GameRun();
             // Two fingers come together over 8 frames, then lift: the camera zooms out to the global view.
             var pinch = string.Join(",", Enumerable.Range(0, 8).Select(i => $"{900 + i}:{140 + 50 * i}x960;{940 - 50 * i}x960")) + ",908:";
-            var log = game.Run("--frames 1150 --touches " + pinch + " --click " + GameRun.AcceptLegal + ",1000:gymSign,1100:Club/Plant_static");
+            var log = game.Run("--frames 1100 --touches " + pinch + " --click " + GameRun.AcceptLegal + ",850:Club/Plant_static,1000:gymSign");
 
-            Assert.DoesNotContain("nothing to click", log); // the gym's sign was shown in the global view
-            Assert.DoesNotContain("camera at (0.0, 0.0, 0.0)", log); // the sign's tap flew the camera to the gym's sign
-            Assert.Contains("zoom 0.6, rotation 0; global view False, HUD mode Club; selected equipment 0,", log);
             Assert.Contains("event Equipment Select (Equipment Name=decorPlant)", log);
+            Assert.DoesNotContain("nothing to click", log); // the gym's sign was shown in the global view
+            // The sign's tap flew the camera to the sign at (5, 0, 5) and zoomed in, out of the global view.
+            Assert.Matches(@"camera at \((4\.\d|5\.0), 0\.0, (4\.\d|5\.0)\), zoom 0\.6, rotation 0; global view False, HUD mode Club; selected equipment 0,", log);
         }
     }
 }

@@ -11,7 +11,6 @@ using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Data;
 using GalraLio.MyGym.Logic.Rewards.Lootboxes;
 using GalraLio.MyGym.Logic.Serialization;
-using GalraLio.MyGym.Logic.Storables;
 using strange.extensions.injector.api;
 using strange.extensions.injector.impl;
 using Xunit;
@@ -25,13 +24,8 @@ namespace MyGym.Tests.Profile
     [Collection("DataTables")]
     public class ProfileChainTests
     {
-        private static readonly IAccountFactory Accounts = Fake<IAccountFactory>.With((method, args) =>
-            new Account((CurrencyType) args[0], (int) args[1]) { AccountValueChanged = new AccountValueChanged() });
-
-        private static Wallet NewWallet() => new Wallet { SaveRequested = new SaveRequested(), AccountFactory = Accounts };
-
         [Fact]
-        public void ExperienceThroughTheProfileStoresAndSignalsTheNewLevel()
+        public void ExperienceThroughTheProfileRaisesAndSignalsTheNewLevel()
         {
             typeof(DataTables).GetProperty(nameof(DataTables.experienceLevels)).SetValue(DataTables.instance, new[] { 0, 30, 100, 220 });
             var levelUps = new List<int>();
@@ -40,8 +34,7 @@ namespace MyGym.Tests.Profile
             var profile = new LogicPlayerProfileGame
             {
                 LevelUpSignal = levelUp, LevelLoaded = new LevelLoaded(), ExperienceChanged = new ExperienceChanged(),
-                FitPointsUpdated = new FitPointsUpdated(), Wallet = NewWallet(), Storage = Fake<IStorage>.With((method, args) => true),
-                Analytics = Fake<IAnalytics>.With((method, args) => null),
+                FitPointsUpdated = new FitPointsUpdated(), Analytics = Fake<IAnalytics>.With((method, args) => null),
             };
             ((IPersistent) profile).OnPreLoad();
             ((IPersistent) profile).OnLoadSkipped(); // a new player: level 1

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace MyGym.Tests.Profile
@@ -12,9 +13,10 @@ namespace MyGym.Tests.Profile
             game.Run("--frames 800 --click " + GameRun.AcceptLegal); // the first run: the calendar is made on the next load
             var log = game.Run("--frames 1100 --click 900:dailyBonus,1000:item_0");
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.DailyBonus", log);
-            Assert.Matches(@"DailyBonusComplete \(Level=1, Reward=CoinsOnly, Amount=(\d+)\)", log);
-            var amount = int.Parse(System.Text.RegularExpressions.Regex.Match(log, @"Reward=CoinsOnly, Amount=(\d+)").Groups[1].Value);
-            Assert.Contains($"[Report] level 1, experience 0, coins {200 + amount}, bucks 10", log);
+            var paid = Regex.Match(log, @"DailyBonusComplete \(Level=1, Reward=CoinsOnly, Amount=(\d+)\)"); // day 1: 20..40 coins
+            Assert.True(paid.Success, log);
+            Assert.Contains($"[Report] level 1, experience 0, coins {200 + int.Parse(paid.Groups[1].Value)}, bucks 10", log);
+            Assert.Contains("[Report] daily bonus: day 1, claimed today True", log);
         }
 
         [Fact]
@@ -49,6 +51,7 @@ namespace MyGym.Tests.Profile
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.HQ", log);
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.RankAchievements", log);
             Assert.Contains("[Report] level 1, experience 0, coins 100, bucks 15", log); // the task's 5 bucks
+            Assert.Contains("rank achievements: 1 of 3 claimed", log);
         }
 
         [Fact]

@@ -44,9 +44,9 @@ namespace MyGym.Tests.Social
 
         /// <summary>The player's save raised to the level where the friends (5) or the leaderboard (12) open, with
         /// the tutorials done, on the device and on the server, as a long-played save would be.</summary>
-        private static void Raise(GameRun game, string cid, int level, string client = null)
+        private static void Raise(GameRun game, string cid, int level)
         {
-            var file = Path.Combine(client ?? game.Client, "persistent", "savegame.dat");
+            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
             var packer = new SavePacker();
             var save = packer.Unpack(File.ReadAllBytes(file));
             save["PlayerProfile"]["data"]["level"] = level;
@@ -73,15 +73,16 @@ namespace MyGym.Tests.Social
         }
 
         [Fact]
-        public void FriendsWindowListsFriendsFromTheServer()
+        public void FriendsWindowListsFriendsAndSuggestedPlayersFromTheServer()
         {
             using var game = new GameRun();
+            var other = NewPlayer(game, Path.Combine(game.Root, "other"));
             Raise(game, NewPlayer(game), 5);
 
             var log = game.Run("--frames 900 --click 800:friends");
 
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.FriendsList", log);
-            Assert.Contains("[Report] friends window: tab 0, rows: Lina (Friend)", log);
+            Assert.Contains($"[Report] friends window: tab 0, rows: Lina (Friend); of all: Lina (Friend) {Clients(game)[other]} (Stranger)", log);
         }
 
         [Fact]
@@ -107,7 +108,7 @@ namespace MyGym.Tests.Social
             Raise(game, cid, 12);
             var place = Clients(game).Values.Where(pid => File.ReadAllText(Path.Combine(game.Root, "server", "profiles", pid + ".json")).Contains("\"Save\":\"")).OrderBy(pid => pid, StringComparer.Ordinal).ToList().IndexOf(Clients(game)[friend]);
 
-            var log = game.Run($"--frames 1500 --click 800:HQ,850:leaderboard,950:record{place}/btnVisit,1200:gymOwner/btnFollow,1220:likes/btnLike,1300:HUD/back");
+            var log = game.Run($"--frames 1500 --click 800:hq,850:leaderboard,950:record{place}/btnVisit,1200:gymOwner/btnFollow,1220:likes/btnLike,1300:HUD/back");
 
             Assert.Contains("Loading step 'DownloadingFriend'", log);
             Assert.Contains("[Report] gym: own", log);
@@ -121,7 +122,7 @@ namespace MyGym.Tests.Social
             using var game = new GameRun();
             Raise(game, NewPlayer(game), 12);
 
-            var log = game.Run("--frames 950 --click 800:HQ,850:leaderboard,900:btnMe");
+            var log = game.Run("--frames 950 --click 800:hq,850:leaderboard,900:btnMe");
 
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.Leaderboard", log);
             Assert.Contains("[Report] leaderboard: from place -9, friends only False, 1 records, my place 1", log);

@@ -284,9 +284,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			if (Actors.TryGetValue(id, out var actor))
 			{
-				// Only actors whose room matches the Club room's setup name are queued for the
+				// Only actors whose room matches the Gym1 room's setup name are queued for the
 				// skip timer. Actors in other rooms never get the timer icon from this path.
-				var am = clubInteractionProvider.GetRoomOfType(RoomType.Club);
+				var am = clubInteractionProvider.GetRoomOfType(RoomType.Gym1);
 				if (actor.personInfo.roomName == am.RoomConductor.RoomSetupDataInfo.name)
 				{
 					readyToSkipActors.Add(actor);

@@ -221,9 +221,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
             }
         }
 
-        // Below level 3 a running tutorial starts the queues itself (StartQueuesFillingStep); with none running nothing
-        // else would bring the visitors that the experience for level 3 comes from.
-        private bool QueuesFillingIsLock => PlayerProfile.level < 3 && Tutorial.TutorialsEnabled && Tutorial.IsAnyTutorialRunning;
+        private bool QueuesFillingIsLock => PlayerProfile.level < 3 && Tutorial.TutorialsEnabled;
 
         private void AutoUnlockQueuesFilling(int level)
         {

@@ -1,0 +1,72 @@
+using System;
+using System.Reflection;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.JuiceBar;
+using GalraLio.MyGym.Logic.FacadesBase;
+using GalraLio.MyGym.Logic.JuiceBar;
+using GalraLio.MyGym.Logic.JuiceBar.Facade;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Presentation.Facades;
+using GalraLio.MyGym.View.Actors;
+using UnityEngine;
+using Xunit;
+
+namespace MyGym.Tests.Juice
+{
+    /// <summary>
+    /// The juice bar's rules, through its logic as the game binds it.
+    /// </summary>
+    public class JuiceRulesTests
+    {
+        /// <summary>The juice bar's presentation as far as the refused juice reaches it: the offer to buy the missing fruit.</summary>
+        private class ShortagePresenter : PresentationJuiceBarBase
+        {
+            public JuiceRecipesTableData ShortageOf;
+            public override void BuyShortageOfFruits(JuiceRecipesTableData recipe) => ShortageOf = recipe;
+            public override void InitTree(string name, bool unlocked, bool canUnlock, int unlockLevel, Cost unlockCost, int numFruits, int maxFruits, TimeSpan regenTotalTime, TimeSpan regenNextTimeLeft) { }
+            public override void UpdateFruitTree(string name, bool unlocked, bool canUnlock, int numFruits, TimeSpan regenTotalTime, TimeSpan regenNextTimeLeft) { }
+            public override GameObject GetCursorObject(IFruitTreeActor actor) => null;
+        }
+
+        /// <summary>
+        /// An apple juice costs two apples: a player who cannot pay them gets no order and spends nothing;
+        /// the presentation is asked to offer the shortage instead.
+        /// </summary>
+        [Fact]
+        public void MakingAJuiceWithoutEnoughFruitIsRefused()
+        {
+            var recipe = new JuiceRecipesTableData
+            {
+                id = Storable.OfType<AppleJuice>(), loc_id = "juiceApple", make_time = TimeSpan.FromSeconds(20),
+                ingredient_1 = Storable.OfType<Apple>(), ingredient_1_count = 2,
+                ingredient_2 = Storable.Unknown, ingredient_3 = Storable.Unknown, ingredient_4 = Storable.Unknown,
+            };
+            ItemPrice asked = null;
+            var spent = false;
+            var logic = new LogicJuiceBar
+            {
+                PlayerProfile = Fake<IPlayerProfileManager>.With((name, args) =>
+                {
+                    if (name == nameof(IPlayerProfileManager.CanSpend)) asked = (ItemPrice)args[0];
+                    if (name == nameof(IPlayerProfileManager.SpendMoney)) spent = true;
+                    return null; // CanSpend: false, the apples are missing
+                }),
+            };
+            var go = new GameObject("JuiceBar presenter");
+            go.SetActive(false);
+            var presenter = go.AddComponent<ShortagePresenter>();
+            typeof(LogicComponent<PresentationJuiceBarBase, LogicJuiceBar>).GetField("epm", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(logic, presenter);
+
+            Assert.False(logic.Make(recipe));
+
+            Assert.Empty(logic.Orders);
+            Assert.False(spent);
+            Assert.Same(recipe, presenter.ShortageOf);
+            var apples = Assert.Single(asked.Resources);
+            Assert.Equal("Fruit_01", apples.Type.Id);
+            Assert.Equal(2, apples.Amount);
+        }
+    }
+}
