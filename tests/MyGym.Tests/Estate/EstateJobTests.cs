@@ -31,7 +31,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job14_BoughtDecorAssemblesAndItsOverheadIconConfirmsTheAssembly()
+        public void Job14_29_BoughtDecorAssemblesItsOverheadIconConfirmsTheAssemblyAndTheStyleBarRises()
         {
             // The plant (30 coins) assembles in 5 s of real time: at least 1000 frames later (each frame sleeps
             // 5 ms) its "complete" icon stands over it, and a tap on it confirms the assembly.
@@ -41,6 +41,7 @@ namespace MyGym.Tests.Estate
             Assert.Contains("coins 170, bucks 10", log);
             Assert.Contains("equipment 2 decorPlant in Club at 1:1: Idle", log);
             Assert.Contains("Club style 20 points", log); // the confirmed plant adds its 5 style points to the Club's 15
+            Assert.Contains("HUD style bar: level 2, points 10/15", log); // 20 points: 10 past level 2's start, 15 to the next
         }
 
         [Fact]

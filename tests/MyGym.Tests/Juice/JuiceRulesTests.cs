@@ -39,8 +39,8 @@ namespace MyGym.Tests.Juice
         {
             var recipe = new JuiceRecipesTableData
             {
-                id = Storable.OfType<AppleJuice>(), loc_id = "juiceApple", make_time = TimeSpan.FromSeconds(20),
-                ingredient_1 = Storable.OfType<Apple>(), ingredient_1_count = 2,
+                id = new AppleJuice(), loc_id = "juiceApple", make_time = TimeSpan.FromSeconds(20),
+                ingredient_1 = new Apple(), ingredient_1_count = 2,
                 ingredient_2 = Storable.Unknown, ingredient_3 = Storable.Unknown, ingredient_4 = Storable.Unknown,
             };
             ItemPrice asked = null;
