@@ -9,7 +9,10 @@ namespace GalraLio.MyGym.Data.Room
         Gym = Club,
         Gym1 = Club,
         GYM = Club,
-        Unknown,
+        // The style bar reads the gym's style under this name.
+        Pool = Club,
+        // A person or transit with no room named goes to the default room, the Club.
+        Unknown = Club,
         None,
         UNDEFINED,
         Default,
@@ -20,10 +23,10 @@ namespace GalraLio.MyGym.Data.Room
         FitnessRoom,
         Training,
         Style,
-        Sport,
         SportClub,
-        Bench,
-        Pool,
+        // The sport club's equipment and sportsmen are looked up under these names too.
+        Sport = SportClub,
+        Bench = SportClub,
         JuiceBar,
         JuiceCafe,
         ChewingGumRoom,

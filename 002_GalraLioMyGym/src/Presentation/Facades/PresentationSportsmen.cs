@@ -186,7 +186,7 @@ namespace GalraLio.MyGym.Presentation.Facades {
 
             // The expand offer opens only after the camera has moved to the Bench room, and only
             // if that move succeeds.
-            clubInteractionProvider.TransitionToRoomRequest(clubInteractionProvider.GetRoomOfType(RoomType.SportClub).RoomName, ExpandMembersLimitShowView);
+            clubInteractionProvider.TransitionToRoomRequest(clubInteractionProvider.GetRoomOfType(RoomType.Bench).RoomName, ExpandMembersLimitShowView);
         }
 
         private void ExpandMembersLimitShowView(bool onSuccess) {
@@ -232,7 +232,7 @@ namespace GalraLio.MyGym.Presentation.Facades {
                 return;
             }
 
-            IRoomView tRoom = clubInteractionProvider.GetRoomOfType(RoomType.SportClub);
+            IRoomView tRoom = clubInteractionProvider.GetRoomOfType(RoomType.Bench);
             UnityEngine.Vector3 camPos = tRoom.HomeFocusPosition;
             CameraController.instance.CenterCameraOn(
                 camPos,

@@ -154,7 +154,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
         /// </summary>
         public bool CanPlaceMore()
         {
-            return EquipmentManager.FindAvailableLockedStaticEquipment(RoomType.SportClub, Id) != null;
+            return EquipmentManager.FindAvailableLockedStaticEquipment(RoomType.Sport, Id) != null;
         }
 
         public static SportEquipShopItem Prepare(SportEquipConfig tableItem)

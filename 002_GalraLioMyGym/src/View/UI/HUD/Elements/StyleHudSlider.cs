@@ -10,7 +10,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
     public class StyleHudSlider : HudSlider
     {
         /// <summary>
-        /// The Club's style bar; Total passes -1 as the second
+        /// Style bar; all lookups use the Pool room type, and Total passes -1 as the second
         /// argument.
         /// </summary>
         [Inject]
@@ -24,17 +24,17 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
 
         protected override int Total
         {
-            get { return LogicRoomManager.RoomCapacity.GetTotalStylePoints(Room.RoomType.Club, -1); }
+            get { return LogicRoomManager.RoomCapacity.GetTotalStylePoints(Room.RoomType.Pool, -1); }
         }
 
         protected override int Normalized(float value)
         {
-            return LogicRoomManager.RoomCapacity.GetNormalStylePoints(Room.RoomType.Club, (int)value);
+            return LogicRoomManager.RoomCapacity.GetNormalStylePoints(Room.RoomType.Pool, (int)value);
         }
 
         protected override int Ceil(float value)
         {
-            return LogicRoomManager.RoomCapacity.GetNormalStylePointsMax(Room.RoomType.Club, (int)value);
+            return LogicRoomManager.RoomCapacity.GetNormalStylePointsMax(Room.RoomType.Pool, (int)value);
         }
 
         protected override int Level(float value)
@@ -44,7 +44,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
 
         protected override bool IsMaximum(float value)
         {
-            return LogicRoomManager.RoomCapacity.IsMaxStyleLevel(Room.RoomType.Club, (int)value);
+            return LogicRoomManager.RoomCapacity.IsMaxStyleLevel(Room.RoomType.Pool, (int)value);
         }
 
         protected override void Start()
