@@ -4,7 +4,7 @@
 // rebuilt here: only the objects the code finds by type, name or tag.
 //
 // Usage: Start [--frames N] [--data DIR] [--resources DIR] [--server URL] [--keys FRAME:KEY,...]
-//              [--click FRAME:PATH,...] [--pause FRAME:SECONDS,...] [--touches FRAME:XxY;XxY,...] [--stdin] [--report]
+//              [--click FRAME:PATH,...] [--press FRAME:PATH,...] [--release FRAME:PATH,...] [--pause FRAME:SECONDS,...] [--touches FRAME:XxY;XxY,...] [--stdin] [--report]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,6 +70,8 @@ namespace MyGym.Start
         public string ResourcesFolder = FindResources();
         public readonly List<(int frame, string key)> Keys = new List<(int, string)>();
         public readonly List<(int frame, string path)> Clicks = new List<(int, string)>();
+        /// <summary>The pointer held down on an object, and lifted over an object (dragging what it holds when another).</summary>
+        public readonly List<(int frame, string path)> Presses = new List<(int, string)>(), Releases = new List<(int, string)>();
         /// <summary>The fingers on the screen (pixels) from a frame on; none: all lifted.</summary>
         public readonly List<(int frame, Vector2[] fingers)> Touches = new List<(int, Vector2[])>();
         /// <summary>The app is sent to the background at a frame for some seconds, then comes back.</summary>
@@ -100,6 +102,15 @@ namespace MyGym.Start
                             var kv = part.Split(':', 2);
                             o.Clicks.Add((int.Parse(kv[0]), kv[1]));
                         }
+                        break;
+                    case "--press":
+                    case "--release":
+                        foreach (var part in args[i + 1].Split(',', StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            var kv = part.Split(':', 2);
+                            (args[i] == "--press" ? o.Presses : o.Releases).Add((int.Parse(kv[0]), kv[1]));
+                        }
+                        i++;
                         break;
                     case "--pause":
                         foreach (var part in args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries))
@@ -164,6 +175,8 @@ namespace MyGym.Start
         {
             foreach (var (_, key) in options.Keys.Where(k => k.frame == frame)) Press(key);
             foreach (var (_, path) in options.Clicks.Where(c => c.frame == frame)) Click(path);
+            foreach (var (_, path) in options.Presses.Where(c => c.frame == frame)) PressOn(path);
+            foreach (var (_, path) in options.Releases.Where(c => c.frame == frame)) ReleaseOver(path);
             foreach (var (_, now) in options.Touches.Where(t => t.frame == frame)) PutFingers(now);
             lock (typed)
                 while (typed.Count > 0) Press(typed.Dequeue());
@@ -176,6 +189,32 @@ namespace MyGym.Start
             if (target == null) { Debug.LogWarning("[Start] nothing to click at " + path); return; }
             ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         }
+
+        private PointerEventData held;
+
+        /// <summary>Holds the mouse button down on the object at the path; the press hits it where it stands (physics' part).</summary>
+        private void PressOn(string path)
+        {
+            var target = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + path));
+            if (target == null) { Debug.LogWarning("[Start] nothing to press at " + path); return; }
+            Input.PressMouseButton(0);
+            held = new PointerEventData(EventSystem.current) { pointerPress = target.gameObject, pointerPressRaycast = HitOn(target), pointerCurrentRaycast = HitOn(target) };
+            ExecuteEvents.Execute(target.gameObject, held, ExecuteEvents.pointerDownHandler);
+        }
+
+        /// <summary>Moves the held pointer over the object at the path (a drag of the pressed object, when another) and lifts it.</summary>
+        private void ReleaseOver(string path)
+        {
+            var target = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + path));
+            if (target == null || held == null) { Debug.LogWarning("[Start] nothing pressed or nothing to release at " + path); return; }
+            if (target.gameObject != held.pointerPress) { held.pointerCurrentRaycast = HitOn(target); ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.dragHandler); }
+            Input.ReleaseMouseButton(0);
+            ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.pointerUpHandler);
+            held = null;
+        }
+
+        private static RaycastResult HitOn(Transform t) =>
+            new RaycastResult { gameObject = t.gameObject, module = Camera.main.GetComponent<PhysicsRaycaster>(), worldPosition = t.position };
 
         /// <summary>Puts the fingers on the screen; a finger already down moves from where it was.</summary>
         private void PutFingers(Vector2[] now)

@@ -8,7 +8,6 @@ namespace GalraLio.MyGym.Data.Room
         // The gym's own room goes by these names too.
         Gym = Club,
         Gym1 = Club,
-        GYM = Club,
         // The style bar reads the gym's style under this name.
         Pool = Club,
         // A person or transit with no room named goes to the default room, the Club.
@@ -27,6 +26,8 @@ namespace GalraLio.MyGym.Data.Room
         // The sport club's equipment and sportsmen are looked up under these names too.
         Sport = SportClub,
         Bench = SportClub,
+        // The sport agency takes the sportsmen to sell from, and follows the size of, the sport club under this name.
+        GYM = SportClub,
         JuiceBar,
         JuiceCafe,
         ChewingGumRoom,

@@ -31,15 +31,21 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job14_29_BoughtDecorAssemblesItsOverheadIconConfirmsTheAssemblyAndTheStyleBarRises()
+        public void Job14_29_EquipmentSoldAndMovedByLongPressAndDecorAssemblyConfirmedRaisesTheStyleBar()
         {
             // The plant (30 coins) assembles in 5 s of real time: at least 1000 frames later (each frame sleeps
-            // 5 ms) its "complete" icon stands over it, and a tap on it confirms the assembly.
-            var log = Run("--frames 2250 --click " + GameRun.AcceptLegal +
-                          ",900:shop,1000:btnDecor,1100:item0/btnBuyDecor,1200:placementConfirm,2200:btnAction");
+            // 5 ms) its "complete" icon stands over it, and a tap on it confirms the assembly. Meanwhile a
+            // treadmill (100) is bought, its assembly skipped, long-pressed into edit mode and sold (50 back);
+            // then the idle plant is long-pressed and dragged from 1:1 to the Club's corner, and confirmed.
+            var log = Run("--frames 2450 --click \"" + GameRun.AcceptLegal +
+                          ",900:shop,1000:btnDecor,1100:item0/btnBuyDecor,1200:placementConfirm,1300:shop,1400:btnEquipment,1500:item0/btnBuy,1600:placementConfirm" +
+                          ",1700:E:3 equipTreadmill,1750:skipPanel/SkipBtn,1900:placementSell,1950:ConfirmWnd/btnConfirm,2200:btnAction,2400:placementConfirm\"" +
+                          " --press \"1800:E:3 equipTreadmill,2250:E:2 decorPlant\" --release \"1850:E:3 equipTreadmill,2350:_Rooms/Club\"");
             Assert.Contains("Decor buy clicked", log);
-            Assert.Contains("coins 170, bucks 10", log);
-            Assert.Contains("equipment 2 decorPlant in Club at 1:1: Idle", log);
+            Assert.Contains("Sell Training (Level=1, Training Name=equipTreadmill", log);
+            Assert.Contains("coins 120, bucks 10", log); // 200 - 30 - 100 + 50
+            Assert.DoesNotContain("equipTreadmill in Club", log);
+            Assert.Contains("equipment 2 decorPlant in Club at 0:0: Idle", log);
             Assert.Contains("Club style 20 points", log); // the confirmed plant adds its 5 style points to the Club's 15
             Assert.Contains("HUD style bar: level 2, points 10/15", log); // 20 points: 10 past level 2's start, 15 to the next
         }

@@ -39,18 +39,24 @@ namespace MyGym.Tests.Persons
         /// <summary>
         /// Job 27 (as far as the tree goes): the trainers' HUD button opens the roster and its hire slot
         /// pays the first trainer's price; the trainer arrives through the NewTrainer cut scene, whose step runs
-        /// the legacy new-trainer sequence that creates the trainer.
+        /// the legacy new-trainer sequence: the trainer is created outside (room Unknown, the club), walks in
+        /// and the sequence ends. Then the visitor's panel assigns the visitor to the trainer as a client.
         /// </summary>
         [Fact]
         public void TrainersRosterHiresForTheUnlockPrice()
         {
             using var game = new GameRun();
-            var log = game.Run("--frames 1300 --click " + GameRun.AcceptLegal + ",900:HUD/trainers,1000:item/btnHire");
+            var log = game.Run("--frames 1700 --click " + GameRun.AcceptLegal +
+                ",900:HUD/trainers,1000:item/btnHire,1500:btnVisitorIcon,1550:btnAssignTrainer,1600:item/btnAssign");
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.Trainers", log);
             Assert.Contains("Added save blocker TrainerSequence", log);
             Assert.Contains("[Report] level 1, experience 0, coins 0,", log);
             Assert.Contains("[Tutorial] Starting Sequence TutorSequenceNewTrainer!", log);
-            Assert.Contains("[Report] person PersonTrainer 1 'Trainer 0'", log);
+            Assert.Contains("[Tutorial] Sequence TutorSequenceNewTrainer finished!", log);
+            Assert.DoesNotContain("Failed to create character", log);
+            Assert.Contains("[Report] person PersonTrainer 1 'Trainer 0' [Idle] in Club", log);
+            Assert.Matches(@"\[Report\] person PersonTrainerClient 0 '[^']+' \[\w+\] in Club", log);
+            Assert.Matches(@"\[Report\] trainer 'Trainer 0' level 1, experience 0/50, clients 0 \([^)]+\) InProgress 0/\d", log);
         }
     }
 }

@@ -73,16 +73,23 @@ namespace MyGym.Tests.Social
         }
 
         [Fact]
-        public void FriendsWindowListsFriendsAndSuggestedPlayersFromTheServer()
+        public void FriendsWindowFindsFollowsAndUnfollowsAnotherPlayer()
         {
             using var game = new GameRun();
             var other = NewPlayer(game, Path.Combine(game.Root, "other"));
-            Raise(game, NewPlayer(game), 5);
+            var cid = NewPlayer(game);
+            Raise(game, cid, 5);
 
-            var log = game.Run("--frames 900 --click 800:friends");
-
+            // The Find tab lists the stranger the server suggests: visiting its gym and following the owner makes it
+            // a followee; the Followers tab lists it with its Unfollow, which the confirmation carries out.
+            var log = game.Run("--frames 1300 --click 800:friends,830:tabFind,860:friend0/btnVisit,1120:gymOwner/btnFollow,1200:HUD/back");
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.FriendsList", log);
-            Assert.Contains($"[Report] friends window: tab 0, rows: Lina (Friend); of all: Lina (Friend) {Clients(game)[other]} (Stranger)", log);
+            Assert.Contains("Loading step 'DownloadingFriend'", log);
+            Assert.Equal(Clients(game)[other], Profile(game, cid).GetProperty("Followees")[0].GetString());
+
+            log = game.Run("--frames 1000 --click 800:friends,850:tabFollowers,880:friend0/btnUnfollow,910:btnConfirm");
+            Assert.Equal(0, Profile(game, cid).GetProperty("Followees").GetArrayLength());
+            Assert.Contains($"[Report] friends window: tab 1, rows:; of all: Lina (Friend) {Clients(game)[other]} (Stranger)", log);
         }
 
         [Fact]

@@ -192,7 +192,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                 viewItem.idx = i;
                 viewItem.state = logicItem.state;
                 viewItem.sportType = logicItem.sportsmanType;
-                viewItem.price = logic.SportsmanPrice(logicItem.sportsmanType);
+                viewItem.price = logicItem.sportsmanType == SportsmanType.NONE ? 0 : logic.SportsmanPrice(logicItem.sportsmanType); // an empty slot has no price
                 viewItem.timer = logicItem.timer;
                 // Sell is offered only on an empty slot: no running timer and nothing waiting to
                 // be claimed; Claim appears once the sale is complete.

@@ -130,6 +130,7 @@ namespace GalraLio.MyGym.View.UI {
         }
 
         private void SetIcon(SportsmanType value) {
+            if (value == SportsmanType.NONE) return; // an empty slot has no sportsman and no icon
             var sprite = SingletonResource<GUICollections>.instance.sportsmenIcons.items[(int)value].sprite;
             sellView.SetSprite("icon", sprite);
         }

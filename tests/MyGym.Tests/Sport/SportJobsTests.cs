@@ -1,0 +1,44 @@
+using System.IO;
+using GalraLio.MyGym.Logic.Core.Saves.Packers;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MyGym.Tests.Sport
+{
+    /// <summary>Jobs 24-26 from the program's start: the sport agency, the sport club's training, the lane quests.</summary>
+    public class SportJobsTests
+    {
+        /// <summary>A first run makes the player; its save is then raised as a long-played one: level 5, the
+        /// tutorials done, the sport club unlocked, coins earned (the save the game wrote, packed again).</summary>
+        private static void NewLongPlayedSave(GameRun game)
+        {
+            Assert.Contains("[Report] level 1", game.Run("--frames 900 --click " + GameRun.AcceptLegal));
+            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
+            var packer = new SavePacker();
+            var save = packer.Unpack(File.ReadAllBytes(file));
+            save["PlayerProfile"]["data"]["level"] = 5;
+            save["TutorialSave"]["finishedTutorials"] = new JArray(
+                "TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial", "TutorBuyDecorQuest", "TutorSequenceFriends",
+                "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock", "TutorSequenceSportClubOpen", "LinaGymTutorialSequence",
+                "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand", "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial");
+            save["Rooms"]["roomsData"]["SportClub"] = JObject.Parse("{\"currentSize\":{\"x\":20,\"y\":20},\"blocks\":[],\"expandLevel\":1,\"expandUnlockTimer\":null}");
+            foreach (var account in save["Wallet"]["accounts"])
+                if ((string)account["currency"] == "Coins") account["amount"] = 2000;
+            File.WriteAllBytes(file, packer.Pack(save));
+        }
+
+        [Fact]
+        public void AgencyBuysASportsmanAndPutsOneUpForSale()
+        {
+            using var game = new GameRun();
+            NewLongPlayedSave(game);
+
+            var log = game.Run("--frames 1100 --click 800:sportAgency,850:tabBtn_buy,900:item_0/btnBuy,950:tabBtn_sell,1000:items/item_0,1050:item_0/sell/btnSell");
+
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.SportsmenAgency", log);
+            Assert.Matches(@"\[Report\] sport agency: buy Sportsman_0 (\d+) sold .*; sell Sell Sportsman_0 selling", log);
+            var price = int.Parse(System.Text.RegularExpressions.Regex.Match(log, @"sport agency: buy Sportsman_0 (\d+) sold").Groups[1].Value);
+            Assert.Contains($"[Report] level 5, experience 0, coins {2000 - price}", log);
+        }
+    }
+}
