@@ -202,7 +202,7 @@ namespace MyGym.Start
             ExecuteEvents.Execute(target.gameObject, held, ExecuteEvents.pointerDownHandler);
         }
 
-        /// <summary>Moves the held pointer over the object at the path (a drag of the pressed object, when another) and lifts it.</summary>
+        /// <summary>Moves the held pointer over the object at the path (a drag of the pressed object, when another) and lifts it, dropping it there.</summary>
         private void ReleaseOver(string path)
         {
             var target = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + path));
@@ -210,6 +210,7 @@ namespace MyGym.Start
             if (target.gameObject != held.pointerPress) { held.pointerCurrentRaycast = HitOn(target); ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.dragHandler); }
             Input.ReleaseMouseButton(0);
             ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.pointerUpHandler);
+            if (target.gameObject != held.pointerPress) ExecuteEvents.ExecuteHierarchy(target.gameObject, held, ExecuteEvents.dropHandler);
             held = null;
         }
 

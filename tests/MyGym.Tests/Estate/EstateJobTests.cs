@@ -18,7 +18,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job11_ShopChargesTheEquipmentAndPlacesItInTheClubCoveringMissingCoinsWithBucks()
+        public void Job11_37_ShopChargesTheEquipmentAndPlacesItInTheClubCoveringMissingCoinsWithBucks()
         {
             // The treadmill (100 coins) is paid in coins; the bench (120) finds 20 coins missing,
             // bought for 1 buck once the player confirms.

@@ -1,3 +1,6 @@
+using System.IO;
+using GalraLio.MyGym.Logic.Core.Saves.Packers;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace MyGym.Tests.Juice
@@ -7,9 +10,30 @@ namespace MyGym.Tests.Juice
     /// </summary>
     public class JuiceJobTests
     {
+        /// <summary>A first run's save raised as a long-played one would be (the game's own packer): level 3, the
+        /// tutorials done, the juice bar room built, coins earned.</summary>
+        private static void Raise(GameRun game)
+        {
+            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
+            var packer = new SavePacker();
+            var save = packer.Unpack(File.ReadAllBytes(file));
+            save["PlayerProfile"]["data"]["level"] = 3;
+            save["TutorialSave"]["finishedTutorials"] = new JArray(
+                "TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial", "TutorBuyDecorQuest", "TutorSequenceFriends",
+                "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock", "TutorSequenceSportClubOpen", "LinaGymTutorialSequence",
+                "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand", "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial");
+            save["Rooms"]["roomsData"]["JuiceBar"] = JObject.Parse("{\"currentSize\":{\"x\":10,\"y\":10},\"blocks\":[],\"expandLevel\":1,\"expandUnlockTimer\":null}");
+            foreach (var account in save["Wallet"]["accounts"])
+                if ((string)account["currency"] == "Coins") account["amount"] = 1000;
+            File.WriteAllBytes(file, packer.Pack(save));
+        }
+
         /// <summary>
         /// The juice bar's presenter starts with the scene's fruit trees: at the game's start the logic hands each
-        /// tree its state (locked, its unlock level, its fruit), which the tree actors show.
+        /// tree its state (locked, its unlock level, its fruit), which the tree actors show. On a level-3 save the
+        /// trees' unlock icons unlock the apple and banana trees (100 and 200 coins), the apple tree's fruit icon
+        /// collects its 5 apples, the apple recipe dragged onto the orders makes a juice (2 apples), and once made
+        /// its order's button claims the juice into the storage.
         /// </summary>
         [Fact]
         public void JuiceBarPresenterStartsWithTheFruitTrees()
@@ -19,6 +43,15 @@ namespace MyGym.Tests.Juice
             Assert.DoesNotContain("PresentationJuiceBarGame.Start()", log);
             Assert.Contains("[Report] juice bar trees: treeApple locked (level 3, fruits 0/5) treeBanana locked (level 3, fruits 0/5)"
                 + " treeOrange locked (level 4, fruits 0/4); juice orders 0 of 2 slots, ready 0", log);
+
+            Raise(game);
+            log = game.Run("--frames 1600 --click 600:btnFruitTree,650:ConfirmWnd/btnConfirm,700:btnFruitTree,750:ConfirmWnd/btnConfirm,"
+                + "800:btnFruitTree,850:juiceBarCity,1550:order1/btn --press 900:recipe1/icon --release 910:orders/drop");
+            Assert.Contains("[DevToDev] event Collect Fruit (Level=3, Fruit Name=GalraLio.MyGym.Logic.JuiceBar.Apple, Amount=5)", log);
+            Assert.Contains("[DevToDev] event Make Juice (Level=3, Juice Name=juiceApple)", log);
+            Assert.Contains("[Report] level 3, experience 0, coins 700, bucks 10", log);
+            Assert.Contains("[Report] juice bar trees: treeApple unlocked (level 3, fruits 0/5) treeBanana unlocked (level 3, fruits 5/5)", log);
+            Assert.Contains("[Report] storage 4/50: Apple=3 AppleJuice=1", log);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace MyGym.Tests.Persons
             Assert.Contains("[Tutorial] Starting Sequence TutorSequenceNewTrainer!", log);
             Assert.Contains("[Tutorial] Sequence TutorSequenceNewTrainer finished!", log);
             Assert.DoesNotContain("Failed to create character", log);
-            Assert.Contains("[Report] person PersonTrainer 1 'Trainer 0' [Idle] in Club", log);
+            Assert.Matches(@"\[Report\] person PersonTrainer 1 'Trainer 0' \[(Idle|Refused)\] in Club", log); // refused: no equipment for the client yet
             Assert.Matches(@"\[Report\] person PersonTrainerClient 0 '[^']+' \[\w+\] in Club", log);
             Assert.Matches(@"\[Report\] trainer 'Trainer 0' level 1, experience 0/50, clients 0 \([^)]+\) InProgress 0/\d", log);
         }

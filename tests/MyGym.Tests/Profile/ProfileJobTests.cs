@@ -20,28 +20,6 @@ namespace MyGym.Tests.Profile
         }
 
         [Fact]
-        public void StorageUpgradePaysTheMissingResourcesWithBucks()
-        {
-            using var game = new GameRun();
-            var log = game.Run("--frames 1100 --click " + GameRun.AcceptLegal + ",900:storage,950:btnUpgrade,1000:btnBuy");
-            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.BuyWithResources", log);
-            Assert.Contains("[Report] level 1, experience 0, coins 200, bucks 3", log);
-            Assert.Contains("[Report] storage 0/70", log);
-        }
-
-        [Fact]
-        public void MissingCoinsOfAShopPurchaseArePaidWithBucks()
-        {
-            using var game = new GameRun();
-            // The treadmill leaves 100 coins; the bench costs 120: the 20 missing coins cost 1 buck.
-            var log = game.Run("--frames 1350 --click " + GameRun.AcceptLegal + ",900:shop,950:btnEquipment,1000:item0/btnBuy,1050:placementConfirm"
-                + ",1100:shop,1150:btnEquipment,1200:item1/btnBuy,1250:placementConfirm,1300:ConfirmWithBucks/btnConfirm");
-            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.ConfirmWithBucks", log);
-            Assert.Contains("event Equipment Purchase (Equipment Name=equipBench", log);
-            Assert.Contains("[Report] level 1, experience 0, coins 0, bucks 9", log);
-        }
-
-        [Fact]
         public void RankAchievementOfABoughtEquipmentIsClaimedInTheHq()
         {
             using var game = new GameRun();

@@ -21,8 +21,8 @@ namespace GalraLio.MyGym.View.Actors.DestinationConverters {
 
 		/// <summary>
 		/// With a zero multiplier the person's current position is returned, so the person stays
-		/// put. Otherwise the point lies toward the target at (r1 + r2) * multiplier from the
-		/// person; for example radii 0.5 and 0.5 with multiplier 1 give 1 unit.
+		/// put. Otherwise the point lies on the person's side of the target at (r1 + r2) * multiplier
+		/// from the target; for example radii 0.5 and 0.5 with multiplier 1 give 1 unit.
 		/// </summary>
 		public Vector3 GetNearestWorldPoint(IPersonView person, Vector3 position, float otherAgentRadius, float distanceMultiplier) {
 			Vector3 destination = person.Position;
@@ -30,7 +30,7 @@ namespace GalraLio.MyGym.View.Actors.DestinationConverters {
 				Vector3 diff = position - person.Position;
 
 				var destinationRadius = (otherAgentRadius * distanceMultiplier) + (person.NavigationAgentRadius * distanceMultiplier);
-				destination = person.Position + (diff.normalized * destinationRadius);
+				destination = position - (diff.normalized * destinationRadius);
 			}
 			return destination;
 		}
