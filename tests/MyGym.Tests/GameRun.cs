@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using GameServer;
+using Newtonsoft.Json.Linq;
 
 namespace MyGym.Tests
 {
@@ -21,15 +21,33 @@ namespace MyGym.Tests
 
         public GameRun()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Port = Loopback.FreePort();
             server = new StandInServer(Port, Path.Combine(Root, "server"));
             server.Start();
         }
 
         public string Client => Path.Combine(Root, "client");
+
+        /// <summary>The tutorials a long-played save has done (their ids in Logic/Scenarios/Tutorial).</summary>
+        public static readonly string[] Tutorials =
+        {
+            "TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial", "TutorBuyDecorQuest", "TutorSequenceFriends",
+            "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock", "TutorSequenceSportClubOpen", "LinaGymTutorialSequence",
+            "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand", "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial",
+        };
+
+        /// <summary>Raises the returning player's device save as a longer play would have it: unpacked with the
+        /// game's own packer, edited, packed again; returns the packed bytes.</summary>
+        public byte[] EditSave(Action<JObject> edit)
+        {
+            var file = Path.Combine(Client, "persistent", "savegame.dat");
+            var packer = new SavePacker();
+            var save = packer.Unpack(File.ReadAllBytes(file));
+            edit(save);
+            var bytes = packer.Pack(save);
+            File.WriteAllBytes(file, bytes);
+            return bytes;
+        }
 
         /// <summary>Runs the start program with the given arguments (frames, clicks, keys...) and --report; a
         /// client folder other than Client runs another player against the same server.</summary>

@@ -1,5 +1,3 @@
-using System.IO;
-using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -14,18 +12,14 @@ namespace MyGym.Tests.Juice
         /// tutorials done, the juice bar room built, coins earned.</summary>
         private static void Raise(GameRun game)
         {
-            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
-            var packer = new SavePacker();
-            var save = packer.Unpack(File.ReadAllBytes(file));
-            save["PlayerProfile"]["data"]["level"] = 3;
-            save["TutorialSave"]["finishedTutorials"] = new JArray(
-                "TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial", "TutorBuyDecorQuest", "TutorSequenceFriends",
-                "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock", "TutorSequenceSportClubOpen", "LinaGymTutorialSequence",
-                "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand", "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial");
-            save["Rooms"]["roomsData"]["JuiceBar"] = JObject.Parse("{\"currentSize\":{\"x\":10,\"y\":10},\"blocks\":[],\"expandLevel\":1,\"expandUnlockTimer\":null}");
-            foreach (var account in save["Wallet"]["accounts"])
-                if ((string)account["currency"] == "Coins") account["amount"] = 1000;
-            File.WriteAllBytes(file, packer.Pack(save));
+            game.EditSave(save =>
+            {
+                save["PlayerProfile"]["data"]["level"] = 3;
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
+                save["Rooms"]["roomsData"]["JuiceBar"] = JObject.Parse("{\"currentSize\":{\"x\":10,\"y\":10},\"blocks\":[],\"expandLevel\":1,\"expandUnlockTimer\":null}");
+                foreach (var account in save["Wallet"]["accounts"])
+                    if ((string)account["currency"] == "Coins") account["amount"] = 1000;
+            });
         }
 
         /// <summary>

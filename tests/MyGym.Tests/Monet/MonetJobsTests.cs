@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using Xunit;
 
 namespace MyGym.Tests.Monet
@@ -14,14 +13,13 @@ namespace MyGym.Tests.Monet
         /// <summary>The returning player's local save, raised to a level (the save the game wrote, packed again).</summary>
         private static void RaiseSave(GameRun game, int level, int experience, int delayedExperience = 0)
         {
-            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
-            var packer = new SavePacker();
-            var json = packer.Unpack(File.ReadAllBytes(file));
-            json["PlayerProfile"]["data"]["level"] = level;
-            json["PlayerProfile"]["data"]["experience"] = experience;
-            if (delayedExperience > 0) // a reward not yet given when the game closed: given at the next start
-                json["Rewarder"]["DelayRewards"]["exp"] = new Newtonsoft.Json.Linq.JObject { ["$type"] = "GalraLio.MyGym.Logic.Rewards.Data.Types.ExpRewardData, 002_GalraLioMyGym", ["Amount"] = delayedExperience };
-            File.WriteAllBytes(file, packer.Pack(json));
+            game.EditSave(json =>
+            {
+                json["PlayerProfile"]["data"]["level"] = level;
+                json["PlayerProfile"]["data"]["experience"] = experience;
+                if (delayedExperience > 0) // a reward not yet given when the game closed: given at the next start
+                    json["Rewarder"]["DelayRewards"]["exp"] = new Newtonsoft.Json.Linq.JObject { ["$type"] = "GalraLio.MyGym.Logic.Rewards.Data.Types.ExpRewardData, 002_GalraLioMyGym", ["Amount"] = delayedExperience };
+            });
         }
 
         [Fact]

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using GalraLio.MyGym.Core;
@@ -28,19 +25,6 @@ namespace MyGym.Tests.Monet
     [Collection("PlayerLoop")]
     public class MonetServerTests
     {
-        private sealed class Settings : NetworkSettings
-        {
-            private readonly NetworkCoreSettings data = ScriptableObject.CreateInstance<NetworkCoreSettings>();
-
-            public Settings(string host)
-            {
-                data.hosts = new List<string> { host };
-                data.BootRequestUri = "/data/mygym-boot.json";
-            }
-
-            public override NetworkCoreSettings Data => data;
-        }
-
         private sealed class RecordingProcessor : IPurchaseProcessor
         {
             public readonly List<string> Given = new List<string>();
@@ -52,19 +36,10 @@ namespace MyGym.Tests.Monet
             }
         }
 
-        private static void RunFramesUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10)) { PlayerLoop.RunFrame(0.02f); Thread.Sleep(5); }
-        }
-
         [Fact]
         public void PaidPurchaseTheServerDoesNotVerifyFailsAndGivesNothing()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = Loopback.FreePort();
             var data = Path.Combine(Path.GetTempPath(), "mygym-tests", Guid.NewGuid().ToString("N"));
             var previous = SynchronizationContext.Current;
             var entries = typeof(DataTables).GetProperty(nameof(DataTables.iapEntries));
@@ -78,12 +53,12 @@ namespace MyGym.Tests.Monet
                 local.InitWithClientId("monet-client");
                 var core = new XNetworkCore
                 {
-                    NetworkStatusChanged = new NetworkStatusChanged(), NetworkSettings = new Settings(server.BaseUrl),
+                    NetworkStatusChanged = new NetworkStatusChanged(), NetworkSettings = new LoopbackNetworkSettings(server.BaseUrl),
                     JsonSerializerSettings = new JsonSerializerSettings(), Game = new Game(), LocallySavedData = local,
                 };
                 core.Session = new Session { LocalData = local, NetworkCore = core, Controller = new ServerApi { NetworkCore = core } };
                 var login = core.Session.TryStartSession();
-                RunFramesUntil(() => login.IsCompleted);
+                Loopback.RunFramesUntil(() => login.IsCompleted);
                 Assert.Equal(LoginStatus.OK, login.Result);
 
                 entries.SetValue(DataTables.instance, new Dictionary<string, IAPEntryData> { ["bucks_small"] = new IAPEntryData { active = true, productType = ProductType.Consumable } });
@@ -98,7 +73,7 @@ namespace MyGym.Tests.Monet
                 store.Init();
 
                 Assert.True(store.InitiatePurchaseRequest("bucks_small"));
-                RunFramesUntil(() => failures.Count > 0);
+                Loopback.RunFramesUntil(() => failures.Count > 0);
 
                 Assert.Equal(new[] { PurchaseFailureReason.SignatureInvalid }, failures);
                 Assert.Empty(processor.Given);

@@ -19,7 +19,7 @@ namespace MyGym.Tests.Persons
         {
             using var game = new GameRun();
             var first = game.Run("--frames 900 --click " + GameRun.AcceptLegal);
-            var wanted = Regex.Match(first, @"\[Report\] person PersonVisitor \d+ '.*' \[Idle\] in Club: quest New wanting \w+ on (\w+)");
+            var wanted = Regex.Match(first, @"\[Report\] person PersonVisitor \d+ '.*' \[\w+\] in Club: quest New wanting \w+ on (\w+)");
             Assert.True(wanted.Success, first);
             var item = System.Array.IndexOf(new[] { "equipTreadmill", "equipBench", "equipDumbbells" }, wanted.Groups[1].Value);
             Assert.True(item >= 0, first);

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using System.IO;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.DailyBonus;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.Quests.DailyQuest.Types;
@@ -23,11 +21,7 @@ namespace MyGym.Tests.Profile
             using var game = new GameRun();
             game.Run("--frames 800 --click " + GameRun.AcceptLegal);
             // The returning player's save raised to level 3, where daily quests open (the game's own packer).
-            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
-            var packer = new SavePacker();
-            var save = packer.Unpack(File.ReadAllBytes(file));
-            save["PlayerProfile"]["data"]["level"] = 3;
-            File.WriteAllBytes(file, packer.Pack(save));
+            game.EditSave(save => save["PlayerProfile"]["data"]["level"] = 3);
 
             // The starter quests: the backpack and buying a treadmill (the shop's first item), then a tap on the quest.
             var log = game.Run("--frames 1200 --click 900:shop,950:btnEquipment,1000:item0/btnBuy,1050:placementConfirm,1100:dailyQuests,1150:quest0");

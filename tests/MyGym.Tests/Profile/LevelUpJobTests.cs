@@ -1,5 +1,3 @@
-using System.IO;
-using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -17,18 +15,14 @@ namespace MyGym.Tests.Profile
         /// run out (an offer window popping at start would close the level-up window before the player's tap).</summary>
         private static void Raise(GameRun game, int level, int experience)
         {
-            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
-            var packer = new SavePacker();
-            var save = packer.Unpack(File.ReadAllBytes(file));
-            save["PlayerProfile"]["data"]["level"] = level;
-            save["PlayerProfile"]["data"]["experience"] = experience;
-            save["Rewarder"]["DelayRewards"]["exp"] = new JObject { ["$type"] = "GalraLio.MyGym.Logic.Rewards.Data.Types.ExpRewardData, 002_GalraLioMyGym", ["Amount"] = 20 };
-            save["TutorialSave"]["finishedTutorials"] = new JArray("TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial",
-                "TutorBuyDecorQuest", "TutorSequenceFriends", "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock",
-                "TutorSequenceSportClubOpen", "LinaGymTutorialSequence", "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand",
-                "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial");
-            save["SpecialOffers"]["offers"][0]["state"] = "Outdated";
-            File.WriteAllBytes(file, packer.Pack(save));
+            game.EditSave(save =>
+            {
+                save["PlayerProfile"]["data"]["level"] = level;
+                save["PlayerProfile"]["data"]["experience"] = experience;
+                save["Rewarder"]["DelayRewards"]["exp"] = new JObject { ["$type"] = "GalraLio.MyGym.Logic.Rewards.Data.Types.ExpRewardData, 002_GalraLioMyGym", ["Amount"] = 20 };
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
+                save["SpecialOffers"]["offers"][0]["state"] = "Outdated";
+            });
         }
 
         /// <summary>Job 21: level 3 unlocks the pull-up bar, the capacity and the Club's expand; its reward (200 coins,

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Network.Core;
@@ -20,26 +18,10 @@ namespace MyGym.Tests.Saves
     [Collection("PlayerLoop")]
     public class NetworkTests
     {
-        private sealed class Settings : NetworkSettings
-        {
-            private readonly NetworkCoreSettings data = ScriptableObject.CreateInstance<NetworkCoreSettings>();
-
-            public Settings(string bootHost)
-            {
-                data.hosts = new List<string> { bootHost };
-                data.BootRequestUri = "/data/mygym-boot.json";
-            }
-
-            public override NetworkCoreSettings Data => data;
-        }
-
         [Fact]
         public void BootHostAnsweringNotFoundTellsAnOutdatedClientAndIsNotAskedAgain()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = Loopback.FreePort();
             var data = Path.Combine(Path.GetTempPath(), "mygym-tests", Guid.NewGuid().ToString("N"));
             var asked = 0;
             var previous = SynchronizationContext.Current;
@@ -54,7 +36,7 @@ namespace MyGym.Tests.Saves
                 // A boot host that has no boot file at the path the client asks (the stand-in answers 404).
                 var core = new XNetworkCore
                 {
-                    NetworkStatusChanged = changed, NetworkSettings = new Settings(server.BaseUrl + "/retired"),
+                    NetworkStatusChanged = changed, NetworkSettings = new LoopbackNetworkSettings(server.BaseUrl + "/retired"),
                     JsonSerializerSettings = new JsonSerializerSettings(), Game = new Game(), LocallySavedData = new LocallySavedData()
                 };
                 var api = new ServerApi { NetworkCore = core };

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
@@ -19,22 +17,13 @@ namespace MyGym.Tests.Saves
     /// </summary>
     public class SaveJobTests
     {
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         private static string SaveFile(GameRun game) => Path.Combine(game.Client, "persistent", "savegame.dat");
 
         [Fact]
         public void UnreachableServerLetsThePlayerPlayOfflineUntilTheRetriedSessionStarts()
         {
             using var game = new GameRun();
-            var port = FreePort();
+            var port = Loopback.FreePort();
             using var server = new StandInServer(port, Path.Combine(game.Root, "late-server"));
             // The server comes up only once the game runs offline and has saved on the device.
             Task.Run(() =>

@@ -13,22 +13,13 @@ namespace MyGym.Tests.Server
 {
     public class GameServerTests
     {
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         private static async Task<HttpStatusCode> Post(HttpClient http, string url, string json)
             => (await http.PostAsync(url, new StringContent(json, Encoding.UTF8, "application/json"))).StatusCode;
 
         [Fact]
         public async Task LoginCreatesClientOnceAndUploadedSaveSurvivesRestart()
         {
-            var port = FreePort();
+            var port = Loopback.FreePort();
             var data = Path.Combine(Path.GetTempPath(), "gameserver-test-" + Guid.NewGuid().ToString("N"));
             var url = $"http://127.0.0.1:{port}/api/";
             using var http = new HttpClient();

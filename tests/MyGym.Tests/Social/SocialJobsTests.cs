@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
-using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -34,25 +33,15 @@ namespace MyGym.Tests.Social
         private static string Post(GameRun game, string path, string json = "{}")
             => Http.PostAsync($"http://127.0.0.1:{game.Port}/api/{path}", new StringContent(json, Encoding.UTF8, "application/json")).Result.StatusCode.ToString();
 
-        /// <summary>The tutorials a long-played save has done (their ids in Logic/Scenarios/Tutorial).</summary>
-        private static readonly string[] Tutorials =
-        {
-            "TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial", "TutorBuyDecorQuest", "TutorSequenceFriends",
-            "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock", "TutorSequenceSportClubOpen", "LinaGymTutorialSequence",
-            "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand", "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial",
-        };
-
         /// <summary>The player's save raised to the level where the friends (5) or the leaderboard (12) open, with
         /// the tutorials done, on the device and on the server, as a long-played save would be.</summary>
         private static void Raise(GameRun game, string cid, int level)
         {
-            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
-            var packer = new SavePacker();
-            var save = packer.Unpack(File.ReadAllBytes(file));
-            save["PlayerProfile"]["data"]["level"] = level;
-            save["TutorialSave"]["finishedTutorials"] = new JArray(Tutorials);
-            var bytes = packer.Pack(save);
-            File.WriteAllBytes(file, bytes);
+            var bytes = game.EditSave(save =>
+            {
+                save["PlayerProfile"]["data"]["level"] = level;
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
+            });
             Assert.Equal("OK", Post(game, "profile/" + cid, $"{{\"save\":\"{Convert.ToBase64String(bytes)}\",\"client_time\":\"{DateTime.UtcNow:O}\"}}"));
         }
 

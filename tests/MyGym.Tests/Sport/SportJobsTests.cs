@@ -1,5 +1,3 @@
-using System.IO;
-using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -13,24 +11,20 @@ namespace MyGym.Tests.Sport
         private static void NewLongPlayedSave(GameRun game, bool trainingReady = false)
         {
             Assert.Contains("[Report] level 1", game.Run("--frames 900 --click " + GameRun.AcceptLegal));
-            var file = Path.Combine(game.Client, "persistent", "savegame.dat");
-            var packer = new SavePacker();
-            var save = packer.Unpack(File.ReadAllBytes(file));
-            save["PlayerProfile"]["data"]["level"] = 5;
-            save["TutorialSave"]["finishedTutorials"] = new JArray(
-                "TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial", "TutorBuyDecorQuest", "TutorSequenceFriends",
-                "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock", "TutorSequenceSportClubOpen", "LinaGymTutorialSequence",
-                "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand", "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial");
-            save["Rooms"]["roomsData"]["SportClub"] = JObject.Parse("{\"currentSize\":{\"x\":20,\"y\":20},\"blocks\":[],\"expandLevel\":1,\"expandUnlockTimer\":null}");
-            foreach (var account in save["Wallet"]["accounts"])
-                if ((string)account["currency"] == "Coins") account["amount"] = 2000;
-            if (trainingReady) // the rowing machine bought, a rowing resource in the storage
+            game.EditSave(save =>
             {
-                foreach (var equipment in save["Equipment"]["equipmentData"])
-                    if ((int)equipment["estateType"] == 201) equipment["state"] = "Idle";
-                save["Storage"]["resources"]["Sport_04"] = 1;
-            }
-            File.WriteAllBytes(file, packer.Pack(save));
+                save["PlayerProfile"]["data"]["level"] = 5;
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
+                save["Rooms"]["roomsData"]["SportClub"] = JObject.Parse("{\"currentSize\":{\"x\":20,\"y\":20},\"blocks\":[],\"expandLevel\":1,\"expandUnlockTimer\":null}");
+                foreach (var account in save["Wallet"]["accounts"])
+                    if ((string)account["currency"] == "Coins") account["amount"] = 2000;
+                if (trainingReady) // the rowing machine bought, a rowing resource in the storage
+                {
+                    foreach (var equipment in save["Equipment"]["equipmentData"])
+                        if ((int)equipment["estateType"] == 201) equipment["state"] = "Idle";
+                    save["Storage"]["resources"]["Sport_04"] = 1;
+                }
+            });
         }
 
         [Fact]
