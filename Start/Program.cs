@@ -205,12 +205,15 @@ namespace MyGym.Start
         /// <summary>Moves the held pointer over the object at the path (a drag of the pressed object, when another) and lifts it, dropping it there.</summary>
         private void ReleaseOver(string path)
         {
+            var dragged = held != null && !PathOf(held.pointerPress.transform).EndsWith("/" + path); // moved over another object while held: a drag of the pressed one begins
+            if (dragged) ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.beginDragHandler);
             var target = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + path));
             if (target == null || held == null) { Debug.LogWarning("[Start] nothing pressed or nothing to release at " + path); return; }
             if (target.gameObject != held.pointerPress) { held.pointerCurrentRaycast = HitOn(target); ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.dragHandler); }
             Input.ReleaseMouseButton(0);
             ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.pointerUpHandler);
             if (target.gameObject != held.pointerPress) ExecuteEvents.ExecuteHierarchy(target.gameObject, held, ExecuteEvents.dropHandler);
+            if (dragged) ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.endDragHandler);
             held = null;
         }
 

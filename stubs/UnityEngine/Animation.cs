@@ -3,7 +3,9 @@
 // trigger, or a changed int/bool parameter enters a new state on the animator's next update; the
 // state's normalizedTime advances with the loop (one cycle per controller stateLength seconds),
 // and the controller's StateMachineBehaviours get OnStateEnter/Update/Exit, so completion
-// callbacks the game waits for still come. There are never transitions in progress.
+// callbacks the game waits for still come. There are never transitions in progress. A clip's
+// animation events call methods by name on the behaviours of the animator's GameObject; an event
+// naming a parameter belongs to the clip of the state that setting that bool/trigger enters.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,11 +45,13 @@ namespace UnityEngine
         public float length { get; set; } = 1f;
     }
 
-    /// <summary>A call to a method of the animated object's behaviours at a time of the state's cycle.</summary>
+    /// <summary>A call to a method of the animated object's behaviours at a time of the state's cycle:
+    /// in every state, or (parameter set) only in a state entered by setting that bool to true or that trigger.</summary>
     public class AnimationEvent
     {
-        public string functionName { get; set; }
-        public float time { get; set; }
+        public string functionName;
+        public float time;
+        public string parameter;
     }
 
     /// <summary>A controller asset: its parameters, the behaviours on its states, the length of a state's
@@ -91,6 +95,7 @@ namespace UnityEngine
         private AnimatorStateInfo state;
         private bool inState;
         private int? nextState;
+        private int? cause, nextCause;
         private float startTime;
 
         public float speed { get; set; } = 1f;
@@ -139,7 +144,9 @@ namespace UnityEngine
         {
             var changed = !values.TryGetValue(id, out var old) || !Equals(old, v);
             values[id] = v;
-            if (changed && changesState) nextState = nextState ?? state.hash + 1;
+            if (!changed || !changesState) return;
+            nextState = nextState ?? state.hash + 1;
+            if (Equals(v, true)) nextCause = id;
         }
 
         public float GetFloat(int id) => Get<float>(id);
@@ -165,7 +172,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { nextState = stateNameHash; startTime = normalizedTime; }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { nextState = stateNameHash; nextCause = null; startTime = normalizedTime; }
         public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
         public void CrossFade(int stateNameHash, float transitionDuration) => Play(stateNameHash);
 
@@ -175,6 +182,7 @@ namespace UnityEngine
             values.Clear();
             if (inState) Exit();
             nextState = 0;
+            nextCause = null;
         }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour => GetBehaviours<T>().FirstOrDefault();
@@ -194,6 +202,7 @@ namespace UnityEngine
                 var length = Mathf.Max(runtimeAnimatorController.stateLength, 0.0001f);
                 state = new AnimatorStateInfo { hash = nextState ?? 0, length = length, speed = speed, loop = runtimeAnimatorController.loopStates, normalizedTime = startTime };
                 nextState = null; inState = true; startTime = 0f;
+                cause = nextCause; nextCause = null;
                 foreach (var b in Behaviours) b.OnStateEnter(this, state, 0);
                 return;
             }
@@ -212,6 +221,7 @@ namespace UnityEngine
             if (from == 0f) from = -1e-6f;
             foreach (var e in runtimeAnimatorController.events.ToArray())
             {
+                if (e.parameter != null && StringToHash(e.parameter) != cause) continue;
                 var at = e.time / state.length;
                 var next = at + Mathf.Max(0f, Mathf.Floor(from - at) + 1f);
                 if (next <= to) PlayerLoop.Send(gameObject, e.functionName, null);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Rect, Bounds, Plane, Ray, integer vectors and AnimationCurve as
-// plain values; physics (Physics, colliders, rigidbodies) exists but nothing collides: every
-// raycast reports no hit.
+// plain values; physics (Physics, colliders, rigidbodies) exists but nothing collides: a raycast
+// hits only the box colliders of active objects (the wall sectors the gym's walls are painted on).
 using System;
 using System.Linq;
 
@@ -165,15 +165,47 @@ namespace UnityEngine
         public Transform transform => collider?.transform;
     }
 
-    /// <summary>There is no physics world: nothing is hit.</summary>
+    /// <summary>There is no physics world: a ray hits only the enabled box colliders of active objects on the
+    /// layers of the mask, nearest first.</summary>
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
-        public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) => new RaycastHit[0];
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            var hits = RaycastAll(ray, maxDistance, layerMask);
+            hitInfo = hits.FirstOrDefault();
+            return hits.Length > 0;
+        }
+        public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers);
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) =>
+            Object.FindObjectsOfType<BoxCollider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0)
+                .Select(c => (collider: c, point: HitPoint(c, ray))).Where(h => h.point.HasValue)
+                .Select(h => new RaycastHit { collider = h.collider, point = h.point.Value, distance = (h.point.Value - ray.origin).magnitude })
+                .Where(h => h.distance <= maxDistance).OrderBy(h => h.distance).ToArray();
+
+        /// <summary>Where the ray enters the box (in the collider's own space, between the slabs of each axis).</summary>
+        private static Vector3? HitPoint(BoxCollider box, Ray ray)
+        {
+            var t = box.transform;
+            var origin = t.InverseTransformPoint(ray.origin);
+            var direction = t.InverseTransformPoint(ray.origin + ray.direction) - origin;
+            float near = 0, far = float.PositiveInfinity;
+            for (var axis = 0; axis < 3; axis++)
+            {
+                float min = box.center[axis] - box.size[axis] * 0.5f, max = box.center[axis] + box.size[axis] * 0.5f;
+                if (Mathf.Abs(direction[axis]) < 1e-8f)
+                {
+                    if (origin[axis] < min || origin[axis] > max) return null;
+                    continue;
+                }
+                float t1 = (min - origin[axis]) / direction[axis], t2 = (max - origin[axis]) / direction[axis];
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            return near <= far ? t.TransformPoint(origin + direction * near) : (Vector3?)null;
+        }
     }
 
     public class Collider : Component

@@ -28,6 +28,7 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+        private Material() { } // for a material written in place in prefab data
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; renderQueue = source.renderQueue; CopyPropertiesFromMaterial(source); name = source.name; }
         public Shader shader { get; set; }

@@ -122,7 +122,7 @@ namespace UnityEngine
 
     /// <summary>Loads assets from one folder that the start program names (Resources.Root):
     /// text assets from files, ScriptableObjects from a JSON file per asset, prefabs from a
-    /// ".prefab.json" file per prefab (see Prefabs).</summary>
+    /// ".prefab.json" file per prefab (see Prefabs), sprites from an image file (blank: art absent).</summary>
     public static class Resources
     {
         public static string Root { get; set; }
@@ -159,6 +159,12 @@ namespace UnityEngine
                 return AssetSerializer.LoadScriptableObject(File.ReadAllText(file), type, Path.GetFileName(path));
             if (type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            if (type == typeof(Sprite) && !file.EndsWith(".json"))
+            {
+                var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                sprite.name = Path.GetFileName(path);
+                return sprite;
+            }
             return null;
         }
 

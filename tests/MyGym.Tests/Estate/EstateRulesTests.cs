@@ -194,6 +194,77 @@ namespace MyGym.Tests.Estate
             Assert.Empty(spent[1].Resources);
         }
 
+        [Fact]
+        public void AFriendsFixIsConfirmedOnlyOnceItHasArrivedAndRestoresHealthBetweenTheManagersBounds()
+        {
+            var equipment = new Equipment
+            {
+                PlayerProfile = Fake<IPlayerProfileManager>.With((name, args) => null),
+                Coroutiner = Fake<ICoroutineProvider>.With((name, args) => null),
+                SaveRequested = new SaveRequested(),
+                DateTime = new RealDateTime(),
+                Analytics = Fake<IAnalytics>.With((name, args) => null),
+                EquipmentManager = Fake<GalraLio.MyGym.Logic.Estate.Facade.IEquipmentManager>.With((name, args) =>
+                    name == "get_minHP" ? 60 : name == "get_maxHP" ? (object) 100 : null),
+                EquipmentStateChanged = new EquipmentStateChanged(),
+            };
+            equipment.Init(new EquipmentData(1, new EstateType(), RoomType.Club, 0) { state = EquipmentState.BrokenHelpRequested });
+
+            // Before the friend's fix has arrived the owner's confirmation changes nothing.
+            equipment.ConfirmFixing();
+            Assert.Equal(EquipmentState.BrokenHelpRequested, equipment.state);
+
+            var message = new GalraLio.MyGym.Network.Messages.EquipmentFixedMessage { EquipmentId = 1 };
+            equipment.OnFixedByFriend(message);
+            Assert.Equal(EquipmentState.BrokenHelpReceived, equipment.state);
+            Assert.Same(message, equipment.LatestFixedMessage);
+            equipment.ConfirmFixing();
+            Assert.Equal(EquipmentState.Idle, equipment.state);
+            Assert.InRange(equipment.health, 60, 100);
+        }
+
+        [Fact]
+        public void AnOpenBlockIsNotBoughtAgainWhileALockedOneOpensForTheTablePrice()
+        {
+            SetTable(nameof(DataTables.expand), new Dictionary<RoomExpandInfo.Key, RoomExpandInfo>
+            {
+                [RoomExpandInfo.CreateKey(1, "Club")] = new RoomExpandInfo { cost = 500, unlockLevel = 2 },
+            });
+            var spent = new List<ItemPrice>();
+            var profile = Fake<IPlayerProfileManager>.With((name, args) =>
+            {
+                if (name == "get_level") return 2;
+                if (name == nameof(IPlayerProfileManager.SpendMoney)) { spent.Add((ItemPrice) args[0]); return true; }
+                return null;
+            });
+            var setup = Fake<IRoomSetupDataInfo>.With((name, args) => name switch
+            {
+                "get_name" => "Club",
+                "get_roomType" => RoomType.Club,
+                "get_roomExpandMode" => RoomExpandMode.BlockGrid,
+                "get_maxSizeInBlocks" => new RoomCoordinates(3, 3),
+                "get_blockSize" => 3,
+                "get_FloorTilesCount" => 1,
+                _ => null,
+            });
+            var open = new RoomBlockSave { coordinates = new RoomCoordinates(1, 0) };
+            var room = new ClubRoom(setup, new RoomData { expandLevel = 1, currentSize = new RoomCoordinates(8, 8), blocks = new List<RoomBlockSave> { open } })
+            {
+                PlayerProfile = profile,
+                ResourcesProvider = Fake<GalraLio.MyGym.Core.Content.IResourcesProvider>.With((name, args) => Task.FromResult<UnityEngine.Sprite>(null)),
+            };
+
+            // A block already in the room is refused before anything is charged (the view shows expand signs
+            // only on locked blocks); the locked block beside it opens for the expand table's price.
+            Assert.False(room.TryExpandRequest(open.coordinates.ToInt()));
+            Assert.Empty(spent);
+            Assert.True(room.TryExpandRequest(new RoomCoordinates(2, 0).ToInt()));
+            Assert.Equal(500, Assert.Single(spent).Coins().Amount);
+            Assert.Equal(2, room.ExpandLevel);
+            Assert.Equal(2, room.Blocks.Count);
+            Assert.Equal(9, room.SizeInCells);
+        }
+
         private class TestItem : ShopItem
         {
             public bool Bought { get; private set; }

@@ -9,7 +9,7 @@ namespace MyGym.Tests.Juice
     public class JuiceJobTests
     {
         /// <summary>A first run's save raised as a long-played one would be (the game's own packer): level 3, the
-        /// tutorials done, the juice bar room built, coins earned.</summary>
+        /// tutorials done, the juice bar room built, coins and bucks earned, an apple and a banana juice stored.</summary>
         private static void Raise(GameRun game)
         {
             game.EditSave(save =>
@@ -17,17 +17,24 @@ namespace MyGym.Tests.Juice
                 save["PlayerProfile"]["data"]["level"] = 3;
                 save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
                 save["Rooms"]["roomsData"]["JuiceBar"] = JObject.Parse("{\"currentSize\":{\"x\":10,\"y\":10},\"blocks\":[],\"expandLevel\":1,\"expandUnlockTimer\":null}");
+                save["Storage"]["resources"] = JObject.Parse("{\"Juice_01\":1,\"Juice_02\":1}");
                 foreach (var account in save["Wallet"]["accounts"])
+                {
                     if ((string)account["currency"] == "Coins") account["amount"] = 1000;
+                    if ((string)account["currency"] == "FitBucks") account["amount"] = 25;
+                }
             });
         }
 
         /// <summary>
         /// The juice bar's presenter starts with the scene's fruit trees: at the game's start the logic hands each
-        /// tree its state (locked, its unlock level, its fruit), which the tree actors show. On a level-3 save the
-        /// trees' unlock icons unlock the apple and banana trees (100 and 200 coins), the apple tree's fruit icon
-        /// collects its 5 apples, the apple recipe dragged onto the orders makes a juice (2 apples), and once made
-        /// its order's button claims the juice into the storage.
+        /// tree its state (locked, its unlock level, its fruit), which the tree actors show. On a level-3 save a juicer
+        /// comes to the bar's stool and orders a stored juice (apple or banana, at random); its question icon (the
+        /// oldest character icon then) selects it, the order dragged onto it serves the juice, and once drunk its gold
+        /// icon (reached by selecting the visitor whose icon comes first) claims the reward in coins and experience.
+        /// Meanwhile the trees' unlock icons unlock the apple and banana trees (100 and 200 coins), the apple tree's
+        /// fruit icon collects its 5 apples, the apple recipe dragged onto the orders makes a juice (2 apples), its
+        /// order's button claims the juice into the storage, and the third order slot is bought (15 bucks).
         /// </summary>
         [Fact]
         public void JuiceBarPresenterStartsWithTheFruitTrees()
@@ -39,13 +46,19 @@ namespace MyGym.Tests.Juice
                 + " treeOrange locked (level 4, fruits 0/4); juice orders 0 of 2 slots, ready 0", log);
 
             Raise(game);
-            log = game.Run("--frames 1600 --click 600:btnFruitTree,650:ConfirmWnd/btnConfirm,700:btnFruitTree,750:ConfirmWnd/btnConfirm,"
-                + "800:btnFruitTree,850:juiceBarCity,1550:order1/btn --press 900:recipe1/icon --release 910:orders/drop");
+            log = game.Run("--frames 2900 --click 132:btnVisitorIcon,600:btnFruitTree,650:ConfirmWnd/btnConfirm,700:btnFruitTree,"
+                + "750:ConfirmWnd/btnConfirm,800:btnFruitTree,850:juiceBarCity,1550:order1/btn,1600:order1(Clone)/btnUnlock,"
+                + "2700:btnVisitorIcon,2750:btnVisitorIcon,2800:btnVisitorIcon --press 200:JuicerOrderIcon(Clone)/drag,900:recipe1/icon"
+                + " --release 210:JuicerOrderIcon(Clone)/drop,910:orders/drop");
+            Assert.Contains("[DevToDev] event Start Exercise (Equipment Name=juiceBarStool, Exercise Name=exWaitJuice)", log);
+            Assert.Contains("[DevToDev] event Switch Exercise (Exercise Name=exDrinkJuice)", log);
+            Assert.Contains("[DevToDev] event Juicer Quest (Level=3, Reward Coins amount=", log);
             Assert.Contains("[DevToDev] event Collect Fruit (Level=3, Fruit Name=GalraLio.MyGym.Logic.JuiceBar.Apple, Amount=5)", log);
             Assert.Contains("[DevToDev] event Make Juice (Level=3, Juice Name=juiceApple)", log);
-            Assert.Contains("[Report] level 3, experience 0, coins 700, bucks 10", log);
+            Assert.Matches(@"\[Report\] level 3, experience (5, coins 730|6, coins 740), bucks 10", log);
             Assert.Contains("[Report] juice bar trees: treeApple unlocked (level 3, fruits 0/5) treeBanana unlocked (level 3, fruits 5/5)", log);
-            Assert.Contains("[Report] storage 4/50: Apple=3 AppleJuice=1", log);
+            Assert.Contains("juice orders 0 of 3 slots", log);
+            Assert.Contains("[Report] storage 5/50:", log);
         }
     }
 }

@@ -1,11 +1,18 @@
 using System;
 using System.Reflection;
+using System.Collections.Generic;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.JuiceBar;
+using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.JuiceBar;
 using GalraLio.MyGym.Logic.JuiceBar.Facade;
+using GalraLio.MyGym.Logic.Estate;
+using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Rooms.Facade;
+using GalraLio.MyGym.Logic.Rooms.Types;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Presentation.Facades;
@@ -67,6 +74,36 @@ namespace MyGym.Tests.Juice
             var apples = Assert.Single(asked.Resources);
             Assert.Equal("Fruit_01", apples.Type.Id);
             Assert.Equal(2, apples.Amount);
+        }
+
+        /// <summary>
+        /// Juicers come while the built juice bar has fewer of them than seats: a seat is a piece of juice-bar
+        /// equipment of a usable type (a stool, active decor), not its plain decor nor the Club's machines.
+        /// </summary>
+        [Fact]
+        public void OnlyTheJuiceBarsUsableEquipmentSeatsJuicers()
+        {
+            Equipment Piece(int id, EstateType.Subtype type, RoomType room)
+            {
+                var equipment = new Equipment();
+                equipment.Init(new EquipmentData(id, new EstateType { id = id, itemType = type }, room, 80));
+                return equipment;
+            }
+            var room = new JuiceBarRoom(Fake<IRoomSetupDataInfo>.With((name, args) => null), new RoomData { expandLevel = 1 });
+            var pieces = new Dictionary<int, Equipment>
+            {
+                [0] = Piece(0, EstateType.Subtype.ActiveDecor, RoomType.JuiceBar),
+                [1] = Piece(1, EstateType.Subtype.Decor, RoomType.JuiceBar),
+                [2] = Piece(2, EstateType.Subtype.Training, RoomType.Club),
+            };
+            var logic = new LogicJuiceBar
+            {
+                RoomManager = Fake<IRoomManager>.With((name, args) => name == nameof(IRoomManager.Get) ? room : null),
+                EquipmentManager = Fake<IEquipmentManager>.With((name, args) => name == "get_" + nameof(IEquipmentManager.Equipments) ? pieces : null),
+            };
+            typeof(LogicJuiceBar).GetField("roomName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(logic, "JuiceBar");
+
+            Assert.Equal(1, logic.GetMaxClientsCount());
         }
     }
 }

@@ -61,14 +61,19 @@ namespace MyGym.Tests.Modules
             Assert.Contains("[Report] juice bar: LockedNeededLevel", log);
         }
 
+        /// <summary>Job 22 on the result's lootbox: its tap opens the box in the opening window, whose animation
+        /// events reveal the rewards; the tap after the reveal pays the small box's 15 coins (and the careerist's 8 XP).</summary>
         [Fact]
-        public void HotKeysSpawnACareeristTrainItAndShowTheMiniGameResult()
+        public void HotKeysSpawnACareeristTrainItAndShowTheMiniGameResultWhoseLootboxPaysOut()
         {
             using var game = new GameRun();
-            var log = game.Run("--frames 1000 --click " + GameRun.AcceptLegal + " --keys 850:KeypadEnter,900:Keypad0,950:Space");
+            var log = game.Run("--frames 1140 --click " + GameRun.AcceptLegal + ",1000:MiniGameResultWindow(Clone)/BtnClose,1120:LootboxOpeningWindow(Clone)/back --keys 850:KeypadEnter,900:Keypad0,950:Space");
 
-            Assert.Matches(@"\[Report\] careerist \w+: level 1, experience 25, energy 5/5", log);
+            Assert.Matches(@"\[Report\] careerist \w+: level 1, experience 33, energy 5/5", log);
             Assert.Contains("Showing GalraLio.MyGym.Modules.Career.MiniGames.MiniGameResultWindowType", log);
+            Assert.Contains("Showing GalraLio.MyGym.Logic.Rewards.Lootboxes.Windows.LootboxOpeningWindowType", log);
+            Assert.Contains("[DevToDev] event LootboxOpened (Source=, Type=Small, PlayerLevel=1, Resources=0, Coins=15, FitBucks=0)", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 215, bucks 10", log);
         }
     }
 }

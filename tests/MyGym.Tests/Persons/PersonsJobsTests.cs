@@ -40,10 +40,11 @@ namespace MyGym.Tests.Persons
         /// Job 27 (as far as the tree goes): the trainers' HUD button opens the roster and its hire slot
         /// pays the first trainer's price; the trainer arrives through the NewTrainer cut scene, whose step runs
         /// the legacy new-trainer sequence: the trainer is created outside (room Unknown, the club), walks in
-        /// and the sequence ends. Then the visitor's panel assigns the visitor to the trainer as a client.
+        /// and the sequence ends. Then the visitor's panel assigns the visitor to the trainer as a client; with the
+        /// client's equipment bought, the trainer trains the client while the app is closed.
         /// </summary>
         [Fact]
-        public void TrainersRosterHiresForTheUnlockPrice()
+        public void TrainersRosterHiresAndTheTrainerTrainsItsClientOffline()
         {
             using var game = new GameRun();
             var log = game.Run("--frames 1700 --click " + GameRun.AcceptLegal +
@@ -57,6 +58,20 @@ namespace MyGym.Tests.Persons
             Assert.Matches(@"\[Report\] person PersonTrainer 1 'Trainer 0' \[(Idle|Refused)\] in Club", log); // refused: no equipment for the client yet
             Assert.Matches(@"\[Report\] person PersonTrainerClient 0 '[^']+' \[\w+\] in Club", log);
             Assert.Matches(@"\[Report\] trainer 'Trainer 0' level 1, experience 0/50, clients 0 \([^)]+\) InProgress 0/\d", log);
+
+            // The client's equipment bought (the missing coins paid with bucks) and its assembly confirmed; then the
+            // app stays closed for an hour (the save's time moved back) and starts offline: the trainer trained the
+            // client meanwhile.
+            var wanted = Regex.Match(log, @"\[Report\] person PersonTrainerClient 0 '[^']+' \[\w+\] in Club: quest New wanting \w+ on (\w+)");
+            var item = System.Array.IndexOf(new[] { "equipTreadmill", "equipBench", "equipDumbbells" }, wanted.Groups[1].Value);
+            Assert.True(item >= 0, log);
+            var bought = game.Run($"--frames 2700 --click 600:shop,650:btnEquipment,700:item{item}/btnBuy,750:placementConfirm,800:ConfirmWithBucks/btnConfirm,2200:btnAction,2400:btnAction,2600:btnAction");
+            Assert.Matches(@"\[Report\] equipment \d+ " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Idle", bought);
+            game.EditSave(save => save["header"]["saveDate"] = System.DateTime.UtcNow.AddHours(-1));
+            var later = game.Run("--server http://127.0.0.1:1 --frames 900 --click 300:ModalConfirmWindow/btnConfirm");
+            Assert.Contains("Offline trainer is trying to simulate", later);
+            Assert.Matches(@"\[Report\] trainer 'Trainer 0' level 1, experience 0/50, clients 0 \([^)]+\) Done 1/1", later);
+            Assert.Matches(@"\[Report\] person PersonTrainerClient 0 '[^']+' \[\w+\] in Club: quest Completed", later);
         }
     }
 }

@@ -36,12 +36,12 @@ namespace MyGym.Tests.Profile
         public void SkipPanelFinishesTheAssemblyOfABoughtEquipment()
         {
             using var game = new GameRun();
-            // The bought equipment's id follows the scene's two static ones (the plant, the rowing machine).
+            // The bought equipment's id follows the scene's three static ones (the plant, the rowing machine, the juice bar stool).
             var log = game.Run("--frames 1400 --click \"" + GameRun.AcceptLegal + ",900:shop,1000:btnEquipment,1100:item0/btnBuy,1200:placementConfirm"
-                + ",1300:E:2 equipTreadmill,1350:skipPanel/SkipBtn\"");
+                + ",1300:E:3 equipTreadmill,1350:skipPanel/SkipBtn\"");
             Assert.Contains("event Equipment Select (Equipment Name=equipTreadmill)", log);
             // Assembly takes longer than the run: only the skip makes it Idle; its few seconds left are under the free threshold.
-            Assert.Contains("[Report] equipment 2 equipTreadmill in Club at 1:1: Idle", log);
+            Assert.Contains("[Report] equipment 3 equipTreadmill in Club at 1:1: Idle", log);
             Assert.Contains("[Report] level 1, experience 0, coins 100, bucks 10", log);
         }
     }

@@ -41,30 +41,31 @@ namespace MyGym.Tests.Sport
             Assert.Contains($"[Report] level 5, experience 0, coins {2000 - price}", log);
         }
 
+        /// <summary>Job 25 to the training's end, then job 26: a bought Sportsman_0 put on the rowing machine
+        /// (exercise 2: Sportsman_0 to Sportsman_1) is selected from the sportsmen list and its training skipped
+        /// (paid "Skip 50%" taps until the free rest); the Sportsman_1 fills the lane quest board's tutorial quest,
+        /// whose claim hands the sportsman over for the quest's coins, experience, bucks and one resource.</summary>
         [Fact]
-        public void SportsmanTrainsOnTheRowingMachine()
+        public void SportsmanTrainsOnTheRowingMachineAndFillsTheLaneQuest()
         {
             using var game = new GameRun();
             NewLongPlayedSave(game, trainingReady: true);
 
-            var log = game.Run("--frames 1200 --click 800:sportAgency,850:tabBtn_buy,900:item_0/btnBuy,1000:RowingMachine_static,1050:exercise2/buyButton");
+            var log = game.Run("--frames 1570 --click 800:sportAgency,850:tabBtn_buy,900:item_0/btnBuy,1000:RowingMachine_static,1050:exercise2/buyButton," +
+                               "1200:sportsmen,1250:SportsmenView/scroll/items/item_0,1300:skipPanel/SkipBtn,1350:skipPanel/SkipBtn,1400:skipPanel/SkipBtn," +
+                               "1450:skipPanel/SkipBtn,1500:sportLaneQuestBoard,1550:claimButton");
 
             Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.SportsmanTraining", log);
             Assert.Contains("event Start Exercise (Equipment Name=sportRowingMachine, Exercise Name=exRowSprint)", log);
-            Assert.Matches(@"\[Report\] person PersonSportsman \d+ '.*' \[Workout\] in SportClub: quest -, exercise exRowSprint", log);
-            Assert.Contains("[Report] storage 0/50:", log); // the rowing resource spent
-        }
-
-        [Fact]
-        public void LaneQuestBoardOpensTheQuests()
-        {
-            using var game = new GameRun();
-            NewLongPlayedSave(game);
-
-            var log = game.Run("--frames 850 --click 800:sportLaneQuestBoard");
-
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.SportsmansList", log);
+            Assert.Matches(@"\[Report\] sportsman \d+ Sportsman_1 \[Leaving\]", log); // trained, then handed over by the claim
             Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.SportLaneQuest", log);
-            Assert.Contains("[Report] lane quests Tutorial: LaneQuestTutorialEvent Sportsman_1 0/1", log);
+            // the tutorial quest's rewards: a Sportsman_1's 250 coins, an eighth of them as experience, one resource, 5 bucks
+            Assert.Contains("event SportLaneQuestComplete (Level=5, Reward Platinum amount=0, Reward XP amount=31, Reward Coins amount=250, Reward Resource amount=1, QuestType=LaneQuestTutorialEvent)", log);
+            var price = int.Parse(System.Text.RegularExpressions.Regex.Match(log, @"sport agency: buy Sportsman_0 (\d+) sold").Groups[1].Value);
+            Assert.Contains($"[Report] level 5, experience 31, coins {2000 - price + 250}", log);
+            Assert.Matches(@"\[Report\] storage 1/50: \w+=1", log); // the rowing resource spent, the reward's resource stored
+            Assert.Contains("[Report] lane quests WaitForNewQuests:", log); // the tutorial quest claimed: the lane waits for new quests
         }
     }
 }

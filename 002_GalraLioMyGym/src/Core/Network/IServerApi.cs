@@ -29,6 +29,7 @@ namespace GalraLio.MyGym.Core.Network
         Task<ApiResponse<GenericResponseStatus, MessagesResponseData>> GetPublicMessages(DateTime fromTime, string profileId);
         Task<ApiResponse<GenericResponseStatus>> RemoveMessageAsync(string messageId);
         Task<ApiResponse<GenericResponseStatus>> AskForHelpAsync(int equipmentId);
+        Task<ApiResponse<GenericResponseStatus>> HelpFixEquipmentAsync(string friendId, int equipmentId);
 
         Task<(GetFriendsStatus status, FriendInfo[] content)> GetFriendsAsync(bool logFailure);
         Task<ApiResponse<GenericResponseStatus, PossibleFriendsResponseData>> GetPossibleFriendsAsync();

@@ -62,6 +62,9 @@ namespace GalraLio.MyGym.Core.Network
         public Task<ApiResponse<GenericResponseStatus>> AskForHelpAsync(int equipmentId)
             => NetworkCore.SendAsync(new AksForHelpRequest(equipmentId));
 
+        public Task<ApiResponse<GenericResponseStatus>> HelpFixEquipmentAsync(string friendId, int equipmentId)
+            => NetworkCore.SendAsync(new HelpFixEquipmentRequest(friendId, equipmentId));
+
         /// <summary>
         /// The friends list, or null content when the call failed.
         /// </summary>

@@ -112,7 +112,8 @@ namespace GalraLio.MyGym.Logic.Persons
             : null;
 
         /// <summary>
-        /// Skipped: the exercise ends now; time reduced: it ends earlier by the skip ratio.
+        /// Skipped: the exercise ends now; time reduced or a paid part skip (GenericBooster, "Skip 50%"):
+        /// it ends earlier by the skip ratio.
         /// </summary>
         public async System.Threading.Tasks.Task<SkipResult> TrySkipAsync(ISkipSettings customSettings = null)
         {
@@ -123,7 +124,7 @@ namespace GalraLio.MyGym.Logic.Persons
             var result = await SkipStrategy.TrySkipAsync(settings, timeLeft, "Exercise");
             if (result == SkipResult.Skipped)
                 DoSkipExercise();
-            else if (result == SkipResult.TimeReduced && state == PersonState.Workout)
+            else if ((result == SkipResult.TimeReduced || result == SkipResult.GenericBooster) && state == PersonState.Workout)
                 data.exerciseEndTime -= TimeSpan.FromSeconds(settings.SkipRatio * timeLeft);
             SaveRequested?.Dispatch(SaveType.OnThisFrame);
             return result;

@@ -131,8 +131,9 @@ namespace GalraLio.MyGym.Core.Analytics.Platforms
                 }
                 else
                 {
-                    // Any other type, including decimal and bool, is sent as its string form.
-                    eventParams.AddParam(p.paramName, p.value.ToString());
+                    // Any other type, including decimal and bool, is sent as its string form; a
+                    // null value (e.g. a lootbox without a source) as null.
+                    eventParams.AddParam(p.paramName, p.value?.ToString());
                 }
             }
             Analytics.CustomEvent(eventName, eventParams);

@@ -7,10 +7,13 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
     /// <summary>
     /// Equipment of a gym being visited: it is shown and can be selected, nothing else (no use,
     /// edit, purchase or sale). Selecting the selected equipment again sends a reselection, on
-    /// which the presenter offers help with a repair the owner asked for.
+    /// which the presenter offers help with a repair the owner asked for; the finished repair is sent
+    /// to the owner as the visitor's help.
     /// </summary>
     public class EquipmentManagerDemo : EquipmentManagerBase
     {
+        [Inject] public GalraLio.MyGym.Core.Network.IServerApi ServerApi { get; set; }
+
         private int selectedEquipmentId_ = EquipmentData.InvalidId;
 
         public override bool hasSelection => selectedEquipmentId_ != EquipmentData.InvalidId;
@@ -55,6 +58,11 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                 StaticEvent<EquipmentSelectionEvent.Delegate, Equipment, bool>.Send(eq, true);
             }
             return true;
+        }
+
+        public override async System.Threading.Tasks.Task<bool> ProvideHelp(string friendId, int equipmentId)
+        {
+            return (await ServerApi.HelpFixEquipmentAsync(friendId, equipmentId)).IsOk;
         }
     }
 }

@@ -65,6 +65,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
         void ConfirmAssemblyCompleteRequest(int id);
         void ConfirmEquipmentFixing(int actorId);
         void OnEquipmentFixedByFriend(EquipmentFixedMessage fixedMessage);
+        System.Threading.Tasks.Task<bool> ProvideHelp(string friendId, int equipmentId);
         void SellEditedEquipment();
         void SetEquipmentSelectionMode(bool allowSelection);
     }

@@ -34,8 +34,10 @@ namespace GalraLio.MyGym.View.UI.Quests
 		protected BaseSportQuestInfoViewData(SingleSportLaneQuest quest, LogicSportsmen sportsmanManager)
 		{
 			questName = Loc.Get(quest.questTypeId);
-			isCompleted = quest.Completed;
-			isClaimButtonEnabled = quest.Completed && !quest.Claimed;
+			// A lane quest's objectives count the sportsmen at hand (as the presenter's quest states and
+			// board planks do); their own data stays open until the claim completes them.
+			isCompleted = quest.Completed || quest.Objectives.All(o => o.IterationsDone >= o.IterationsGoal);
+			isClaimButtonEnabled = isCompleted && !quest.Claimed;
 			var icons = SingletonResource<GUICollections>.instance;
 			objectives = quest.Objectives.Select(objective => new SportQuestObjectiveViewData
 			{

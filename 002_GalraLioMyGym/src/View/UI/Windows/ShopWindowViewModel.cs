@@ -196,9 +196,9 @@ namespace GalraLio.MyGym.View.UI.Windows
 
         protected override string Title => "shopHeader";
         /// <summary>
-        /// None means the default shop has no room to customize.
+        /// The default shop customizes the gym.
         /// </summary>
-        protected override RoomType RoomToCustomize => RoomType.None;
+        protected override RoomType RoomToCustomize => RoomType.Club;
         protected override Shop Shop => ShoppingProvider.DefaultShop;
     }
 }

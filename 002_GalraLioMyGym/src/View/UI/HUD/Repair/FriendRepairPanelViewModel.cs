@@ -8,12 +8,16 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
 {
     /// <summary>
     /// Repair progress of a friend's broken equipment while visiting: each repair step on the shown
-    /// equipment (RepairStepSignal with its id) adds between minStep and maxStep percent, up to 100.
+    /// equipment (RepairStepSignal with its id) adds between minStep and maxStep percent, up to 100;
+    /// at 100 the help goes to the gym's owner.
     /// </summary>
     [Binding]
     public class FriendRepairPanelViewModel : HudPanelViewModel, INotifyPropertyChanged
     {
         [Inject] public RepairStepSignal RepairStepSignal { get; set; }
+        [Inject] public GalraLio.MyGym.Logic.Estate.Facade.IEquipmentManager EquipmentManager { get; set; }
+        [Inject] public GalraLio.MyGym.Logic.Rooms.GymOwner GymOwner { get; set; }
+        [Inject] public GalraLio.MyGym.Core.Strange.Signals.FixHelpProvided FixHelpProvided { get; set; }
 
         public int minStep = 5;
         public int maxStep = 15;
@@ -55,8 +59,14 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
 
         private void OnRepairStep(int equipmentId)
         {
-            if (equipmentId == EquipId)
-                Percents += random.Next(minStep, maxStep + 1);
+            if (equipmentId != EquipId || Repaired)
+                return;
+            Percents += random.Next(minStep, maxStep + 1);
+            if (Repaired)
+            {
+                EquipmentManager.ProvideHelp(GymOwner.Owner.ProfileId, EquipId);
+                FixHelpProvided.Dispatch(EquipId);
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

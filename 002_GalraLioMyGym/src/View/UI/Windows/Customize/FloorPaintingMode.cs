@@ -44,7 +44,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize
 
             CenterCameraIfNeeded();
 
-            var floorShopItems = ShoppingProvider.GetShopForRoom(ViewModel.Room).GetItems<FloorShopItem>();
+            var floorShopItems = ShoppingProvider.DefaultShop.GetItems<FloorShopItem>();
             var opts = new List<TypedDraggableOptions>();
             foreach (var shopItem in floorShopItems)
             {

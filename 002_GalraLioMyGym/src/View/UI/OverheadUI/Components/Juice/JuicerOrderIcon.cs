@@ -10,7 +10,8 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components.Juice
 	/// and the same in itemsCopy for the dragged copy), an arrow shown when the order can be
 	/// filled, a drop target that fills it and a handle to drag the order, and a button that asks
 	/// to send the juicer away (OnKickRequest). While the order is dragged its ingredients show on
-	/// the dragged copy. There is one at a time (instance).
+	/// the dragged copy and the drop target is on (the presenter starts it off). There is one at a
+	/// time (instance).
 	/// </summary>
 	public class JuicerOrderIcon : MonoBehaviour
 	{
@@ -46,6 +47,8 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components.Juice
 		{
 			if (dragCopy != null)
 				dragCopy.SetActive(true);
+			if (dropHandler != null)
+				dropHandler.isOn = true;
 			foreach (var item in items)
 				item.isOn = false;
 		}
@@ -55,6 +58,8 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components.Juice
 		{
 			if (dragCopy != null)
 				dragCopy.SetActive(false);
+			if (dropHandler != null)
+				dropHandler.isOn = false;
 			for (var i = 0; i < items.Length; i++)
 				items[i].isOn = i < itemsCount;
 		}
