@@ -62,7 +62,8 @@ namespace MyGym.Tests.Modules
         }
 
         /// <summary>Job 22 on the result's lootbox: its tap opens the box in the opening window, whose animation
-        /// events reveal the rewards; the tap after the reveal pays the small box's 15 coins (and the careerist's 8 XP).</summary>
+        /// events reveal the rewards; the tap after the reveal pays the small box's 15 coins (and the careerist's 8 XP).
+        /// Then job 46's uncollected mini game reward is restored at the next start.</summary>
         [Fact]
         public void HotKeysSpawnACareeristTrainItAndShowTheMiniGameResultWhoseLootboxPaysOut()
         {
@@ -74,6 +75,19 @@ namespace MyGym.Tests.Modules
             Assert.Contains("Showing GalraLio.MyGym.Logic.Rewards.Lootboxes.Windows.LootboxOpeningWindowType", log);
             Assert.Contains("[DevToDev] event LootboxOpened (Source=, Type=Small, PlayerLevel=1, Resources=0, Coins=15, FitBucks=0)", log);
             Assert.Contains("[Report] level 1, experience 0, coins 215, bucks 10", log);
+
+            // Job 46's restore: a mini game's reward the player left uncollected (kept per profile in the prefs, as
+            // SaveMiniGameRewardCommand keeps it) comes back at the next start, for the first place a big box.
+            var profile = System.Text.RegularExpressions.Regex.Match(log, @"Profile \(User\) ID assigned: (\w+)").Groups[1].Value;
+            var prefsFile = System.IO.Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
+            var prefs = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(prefsFile));
+            prefs["strings"][profile + ".mvo"] = "{\"id\":0,\"place\":1,\"xp\":8,\"names\":[\"Ann\",\"Bob\",\"Cid\"],\"EventId\":\"localRace\"}";
+            System.IO.File.WriteAllText(prefsFile, prefs.ToString());
+            var restored = game.Run("--frames 1200 --click \"900:MiniGameResultWindow(Clone)/BtnClose,1050:LootboxOpeningWindow(Clone)/back\"");
+            Assert.Contains("Showing GalraLio.MyGym.Modules.Career.MiniGames.MiniGameResultWindowType", restored);
+            Assert.Contains("[DevToDev] event LootboxOpened (Source=Minigame, Type=Big, PlayerLevel=1, Resources=0, Coins=50", restored);
+            Assert.Matches(@"\[Report\] careerist \w+: level 1, experience 41, energy", restored);
+            Assert.DoesNotContain(".mvo", System.IO.File.ReadAllText(prefsFile));
         }
     }
 }
