@@ -1,3 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace MyGym.Tests.Estate
@@ -101,39 +109,39 @@ namespace MyGym.Tests.Estate
         public void Job16_AFriendOnAVisitRepairsTheTreadmillThatAskedForHelpAndTheOwnerConfirmsTheFix()
         {
             using var game = new GameRun();
-            var http = new System.Net.Http.HttpClient();
-            string Post(string path, string json = "{}") => http.PostAsync($"http://127.0.0.1:{game.Port}/api/{path}", new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result.StatusCode.ToString();
-            var clients = System.IO.Path.Combine(game.Root, "server", "clients.json");
-            System.Collections.Generic.Dictionary<string, string> Clients() => System.Text.Json.JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string>>(System.IO.File.ReadAllText(clients));
+            var http = new HttpClient();
+            string Post(string path, string json = "{}") => http.PostAsync($"http://127.0.0.1:{game.Port}/api/{path}", new StringContent(json, Encoding.UTF8, "application/json")).Result.StatusCode.ToString();
+            var clients = Path.Combine(game.Root, "server", "clients.json");
+            Dictionary<string, string> Clients() => JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(clients));
             // A first run in the device's folder makes a player; its save, raised as a long play leaves it, goes to
             // the device and to the server. Returns its client id.
-            string LongPlayed(System.Action<Newtonsoft.Json.Linq.JObject> raise)
+            string LongPlayed(Action<JObject> raise)
             {
-                var known = System.IO.File.Exists(clients) ? System.IO.File.ReadAllText(clients) : "";
+                var known = File.Exists(clients) ? File.ReadAllText(clients) : "";
                 Assert.Contains("[Report] level 1", game.Run("--frames 900 --click " + GameRun.AcceptLegal));
-                var cid = System.Linq.Enumerable.Single(Clients().Keys, c => !known.Contains(c));
-                Assert.Equal("OK", Post("profile/" + cid, $"{{\"save\":\"{System.Convert.ToBase64String(game.EditSave(raise))}\",\"client_time\":\"{System.DateTime.UtcNow:O}\"}}"));
+                var cid = Clients().Keys.Single(c => !known.Contains(c));
+                Assert.Equal("OK", Post("profile/" + cid, $"{{\"save\":\"{Convert.ToBase64String(game.EditSave(raise))}\",\"client_time\":\"{DateTime.UtcNow:O}\"}}"));
                 return cid;
             }
             // The helper has reached level 5, where the friends open; the owner's treadmill is worn out (hp 0) and
             // its owner asked friends for help (the request on the server too).
-            LongPlayed(save => { save["PlayerProfile"]["data"]["level"] = 5; save["TutorialSave"]["finishedTutorials"] = new Newtonsoft.Json.Linq.JArray(GameRun.Tutorials); });
-            var helperFolder = System.IO.Path.Combine(game.Root, "helper");
-            System.IO.Directory.Move(game.Client, helperFolder);
+            LongPlayed(save => { save["PlayerProfile"]["data"]["level"] = 5; save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials); });
+            var helperFolder = Path.Combine(game.Root, "helper");
+            Directory.Move(game.Client, helperFolder);
             var id = 0;
             var owner = LongPlayed(save =>
             {
-                var equipment = (Newtonsoft.Json.Linq.JArray)save["Equipment"]["equipmentData"];
-                id = System.Linq.Enumerable.Max(equipment, e => (int)e["id"]) + 1;
-                equipment.Add(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":" + id + ",\"estateType\":1,\"placement\":{\"Position\":{\"x\":1,\"y\":1},\"Heading\":2}," +
-                                                                 "\"state\":\"BrokenHelpRequested\",\"roomName\":\"Gym1\",\"editable\":true,\"occupantCharacterId\":-1,\"health\":0}"));
+                var equipment = (JArray)save["Equipment"]["equipmentData"];
+                id = equipment.Max(e => (int)e["id"]) + 1;
+                equipment.Add(JObject.Parse("{\"id\":" + id + ",\"estateType\":1,\"placement\":{\"Position\":{\"x\":1,\"y\":1},\"Heading\":2}," +
+                                            "\"state\":\"BrokenHelpRequested\",\"roomName\":\"Gym1\",\"editable\":true,\"occupantCharacterId\":-1,\"health\":0}"));
             });
             Assert.Equal("OK", Post($"help/{owner}/request/equip/{id}"));
 
             // The helper visits the owner (the one stranger the Find tab offers) and taps the help icon over the
             // treadmill: the friend repair panel shows; each further tap is a repair step of 5-15% from 25-44%.
             var visit = game.Run("--frames 1440 --click \"800:friends,830:tabFind,860:friend0/btnVisit,1200:btnAction" +
-                                 string.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, 18), i => $",{1200 + 10 * i}:btnAction")) + "\"", helperFolder);
+                                 string.Concat(Enumerable.Range(1, 18).Select(i => $",{1200 + 10 * i}:btnAction")) + "\"", helperFolder);
             Assert.Contains("Loading step 'DownloadingFriend'", visit);
             Assert.Contains($"[Report] friend repair panel: equipment {id}, 100%, repaired True", visit);
 
@@ -157,7 +165,7 @@ namespace MyGym.Tests.Estate
             game.EditSave(save =>
             {
                 save["PlayerProfile"]["data"]["level"] = 2;
-                save["TutorialSave"]["finishedTutorials"] = new Newtonsoft.Json.Linq.JArray(GameRun.Tutorials);
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
                 foreach (var account in save["Wallet"]["accounts"])
                     if ((string)account["currency"] == "Coins") account["amount"] = 600;
                 save["Storage"]["resources"]["Expand_01"] = 1;
@@ -186,9 +194,9 @@ namespace MyGym.Tests.Estate
             Assert.Contains("[Report] Club blocks 4, 0 cells: 0:0 floor 1 walls [0=1,8=1]; 0:1 floor 0 walls [8=1,16=1]; 1:0 floor 0 walls []; 1:1 floor 0 walls [];", log);
             game.EditSave(save =>
             {
-                var club = System.Linq.Enumerable.Single(((Newtonsoft.Json.Linq.JObject)save["Rooms"]["roomsData"]).Properties(), room => room.Value["blocks"].HasValues).Value;
-                Assert.Equal("[1]", club["blocks"][0]["floorTiles"].ToString(Newtonsoft.Json.Formatting.None));
-                Assert.Equal("{\"0\":1,\"8\":1}", club["blocks"][0]["walls"].ToString(Newtonsoft.Json.Formatting.None));
+                var club = ((JObject)save["Rooms"]["roomsData"]).Properties().Single(room => room.Value["blocks"].HasValues).Value;
+                Assert.Equal("[1]", club["blocks"][0]["floorTiles"].ToString(Formatting.None));
+                Assert.Equal("{\"0\":1,\"8\":1}", club["blocks"][0]["walls"].ToString(Formatting.None));
             });
         }
     }

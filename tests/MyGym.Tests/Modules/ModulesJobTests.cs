@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace MyGym.Tests.Modules
@@ -78,16 +81,16 @@ namespace MyGym.Tests.Modules
 
             // Job 46's restore: a mini game's reward the player left uncollected (kept per profile in the prefs, as
             // SaveMiniGameRewardCommand keeps it) comes back at the next start, for the first place a big box.
-            var profile = System.Text.RegularExpressions.Regex.Match(log, @"Profile \(User\) ID assigned: (\w+)").Groups[1].Value;
-            var prefsFile = System.IO.Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
-            var prefs = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(prefsFile));
+            var profile = Regex.Match(log, @"Profile \(User\) ID assigned: (\w+)").Groups[1].Value;
+            var prefsFile = Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
+            var prefs = JObject.Parse(File.ReadAllText(prefsFile));
             prefs["strings"][profile + ".mvo"] = "{\"id\":0,\"place\":1,\"xp\":8,\"names\":[\"Ann\",\"Bob\",\"Cid\"],\"EventId\":\"localRace\"}";
-            System.IO.File.WriteAllText(prefsFile, prefs.ToString());
+            File.WriteAllText(prefsFile, prefs.ToString());
             var restored = game.Run("--frames 1200 --click \"900:MiniGameResultWindow(Clone)/BtnClose,1050:LootboxOpeningWindow(Clone)/back\"");
             Assert.Contains("Showing GalraLio.MyGym.Modules.Career.MiniGames.MiniGameResultWindowType", restored);
             Assert.Contains("[DevToDev] event LootboxOpened (Source=Minigame, Type=Big, PlayerLevel=1, Resources=0, Coins=50", restored);
             Assert.Matches(@"\[Report\] careerist \w+: level 1, experience 41, energy", restored);
-            Assert.DoesNotContain(".mvo", System.IO.File.ReadAllText(prefsFile));
+            Assert.DoesNotContain(".mvo", File.ReadAllText(prefsFile));
         }
     }
 }
