@@ -24,7 +24,7 @@ namespace MyGym.Tests.Persons
             var item = System.Array.IndexOf(new[] { "equipTreadmill", "equipBench", "equipDumbbells" }, wanted.Groups[1].Value);
             Assert.True(item >= 0, first);
 
-            var bought = game.Run($"--frames 3300 --click 600:shop,650:btnEquipment,700:item{item}/btnBuy,750:placementConfirm,2000:btnAction,2400:btnAction,2800:btnAction,3200:btnAction");
+            var bought = game.Run($"--frames 4000 --click 600:shop,650:btnEquipment,700:item{item}/btnBuy,750:placementConfirm,2000:btnAction,2400:btnAction,2800:btnAction,3200:btnAction,3600:btnAction,3900:btnAction");
             var equipment = Regex.Match(bought, @"\[Report\] equipment (\d+) " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Idle");
             Assert.True(equipment.Success, bought);
 
@@ -65,7 +65,10 @@ namespace MyGym.Tests.Persons
             var wanted = Regex.Match(log, @"\[Report\] person PersonTrainerClient 0 '[^']+' \[\w+\] in Club: quest New wanting \w+ on (\w+)");
             var item = System.Array.IndexOf(new[] { "equipTreadmill", "equipBench", "equipDumbbells" }, wanted.Groups[1].Value);
             Assert.True(item >= 0, log);
-            var bought = game.Run($"--frames 2700 --click 600:shop,650:btnEquipment,700:item{item}/btnBuy,750:placementConfirm,800:ConfirmWithBucks/btnConfirm,2200:btnAction,2400:btnAction,2600:btnAction");
+            // Bought in one run, that lasts its assembly (10 or 15 s); confirmed at the next start, ending before the trainer comes.
+            Assert.Matches(@"\[Report\] equipment \d+ " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Assembl", game.Run(
+                $"--frames 3900 --click 600:shop,650:btnEquipment,700:item{item}/btnBuy,750:placementConfirm,800:ConfirmWithBucks/btnConfirm"));
+            var bought = game.Run("--frames 760 --click 650:btnAction,700:btnAction,750:btnAction");
             Assert.Matches(@"\[Report\] equipment \d+ " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Idle", bought);
             game.EditSave(save => save["header"]["saveDate"] = System.DateTime.UtcNow.AddHours(-1));
             var later = game.Run("--server http://127.0.0.1:1 --frames 900 --click 300:ModalConfirmWindow/btnConfirm");
