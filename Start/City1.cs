@@ -115,6 +115,7 @@ namespace MyGym.Start
             { var go = new GameObject("hq"); go.SetActive(false); go.transform.SetParent(context.transform, false); new GameObject("OverheadPos").transform.SetParent(go.transform, false); go.AddComponent<UnityEngine.EventSystems.EventTrigger>(); var icon = Prefab("HqIcon", "OverheadUIIcon+Button+GenericOverheadIcon", "icon:Image").GetComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>(); Set(go.AddComponent<GalraLio.MyGym.Presentation.Openers.HqOpener>(), "_iconHolder", new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = icon }); go.SetActive(true); Part<RankAchievmentsViewList>(context.transform.Find("_GUIRoot"), "RankAchievmentsView/items").itemPrefab = Prefab("RankAchievement", "UIGenericView+RankAchievmentsViewListItem", "hint:UIHintBehaviour", "txtTitle:Text", "txtSubTitle:Text", "txtSteps:Text", "progress:Slider", "icon:Image", "reward:Text", "btnClaim:Button", "bigBtnClaim:Button", "completed", "dbg"); { var v = context.transform.Find("_GUIRoot/RankAchievmentsView").gameObject; Parts(v, "scroll:ScrollRect"); v.GetComponentInChildren<ScrollRect>().content = (RectTransform)v.transform.Find("items"); } } // the HQ building: a tap opens the HQ window (job 32); the rank achievements' list item with its claim button, the list's scroll
             { var b = Child<Button>(context, "juiceBarCity"); b.onClick.AddListener(Part<MakeJuiceView>(context.transform, "_GUIRoot/MakeJuiceView").ShowByCityClick); b.onClick.AddListener(Part<JuiceBarLockedWindow>(context.transform, "_GUIRoot/JuiceBarLockedWindow").ShowByCityClick); } // the juice bar in the city: a tap opens the juice window, or its locked window (job 23)
             { var characters = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerBase>(); var set = ScriptableObject.CreateInstance<CharactersSetupDataSet>(); set.charactersSetupData = new[] { new CharacterSetupData { characterTypeKey = new CharacterTypeKey { typeName = "PersonTrainer" }, characterPrefab = Prefab("Trainer", "NavMeshAgent+Animator+NavigationController+CharacterTrainerActor") }, new CharacterSetupData { characterPrefab = Prefab("Character", "NavMeshAgent+Animator+NavigationController+CharacterVisitorActor") } }; Set(characters, "CharactersSetupDataSet", set); Set(characters, "runtimeCharacterSetupData", CharacterSetupDataExctractor.ToRuntimeFrom(set.charactersSetupData)); characters.ActorSettings = ScriptableObject.CreateInstance<GalraLio.MyGym.View.Actors.Settings.CharacterActorSettings>(); foreach (var (field, name, type) in new[] { ("CharacterOverheadIconPrefab", "VisitorIcon", "SingleActionIcon"), ("CharTrainClientOverheadIconPrefab", "ClientIcon", "SingleActionIcon"), ("CharacterOverheadFadingIconPrefab", "FadingIcon", "AnimatedActionIcon") }) { var icon = Prefab(name, "OverheadUIIcon+" + type, "btn" + name + ":Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(); icon.button = Part<Button>(icon, "btn" + name); if (icon is GalraLio.MyGym.View.UI.OverheadUI.Components.AnimatedActionIcon a) a.content = icon.GetComponent<RectTransform>(); Set(characters, field, icon); } { var hint = Prefab("HintIcon", "OverheadUIIcon+HintTextIcon", "txtHint:Text").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>(); hint.txtHint = Part<Text>(hint, "txtHint"); Set(characters, "HintTextIconPrefab", hint); } if (characters is PresentationCharacterManagerGame) { var cursor = new GameObject("SelectionCursor"); cursor.SetActive(false); cursor.transform.SetParent(characters.transform, false); cursor.AddComponent<RememberParent>(); Set(characters, "instancedCursors", new[] { cursor }); } } // blank character actors (art absent): trainers, and every other person; their overhead icons, tapped by button btnVisitorIcon/btnClientIcon, their hints and the selection cursor (jobs 17, 24, 25, 27)
+            { var icon = Prefab("TrainerIcon", "OverheadUIIcon+SingleActionIcon", "btnTrainerIcon:Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(); icon.button = Part<Button>(icon, "btnTrainerIcon"); context.transform.Find("Presenters").gameObject.AddComponent<TrainersPresenterIcon>().icon = icon; } // the icon over a trainer that refuses (no free equipment for its client), tapped by button btnTrainerIcon to try again (job 27)
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); for (var i = 1; i <= 3; i++) foreach (var stat in new[] { "Stat1", "Stat2" }) Parts(hud.gameObject, $"exerciseSelector/Exercise{i}/StatsGrid:UIGenericView", $"exerciseSelector/Exercise{i}/StatsGrid/{stat}:UIGenericView+StatIcon", $"exerciseSelector/Exercise{i}/StatsGrid/{stat}/StatIcon:Image", $"exerciseSelector/Exercise{i}/StatsGrid/{stat}/StatAmount:Text"); } // the exercise selector's stat icons (shown when equipment is selected)
             GameObject.Find("Active Scenarios").transform.SetParent(context.transform, false); // the running scenarios' root sits in the gameplay context, which injects the tutorials run under it (job 33)
             foreach (var c in UnityEngine.Object.FindObjectsOfType<RoomConductor>()) c.zones = c.zones ?? (c.name == "Club" ? new[] { new RoomZone { name = "visitor_lobby", type = RoomZone.ZoneType.Rect, position = new Vector2(2, 2), size = new Vector2(2, 2) } } : new RoomZone[0]); // the rooms' zones: the Club's visitor lobby, where careerists are spawned (jobs 46, 54)
@@ -402,6 +403,24 @@ namespace MyGym.Start
             go.AddComponent<RectTransform>();
             if (parent != null) go.transform.SetParent(parent.transform, false);
             return go;
+        }
+    }
+
+    /// <summary>
+    /// Gives the trainers' presenter the icon its scene settings hold (the one over a trainer that refuses) once the
+    /// presenter spawner has added it: it can't be placed beforehand, as its Awake reads the GUI's windows, which
+    /// stand only after the GUI has started.
+    /// </summary>
+    public sealed class TrainersPresenterIcon : MonoBehaviour
+    {
+        public GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon icon;
+
+        private void Update()
+        {
+            var presenter = GetComponent<PresentationTrainers>();
+            if (presenter == null) return;
+            Scenes.Set(presenter, "characterOverheadIconPrefab", icon);
+            Destroy(this);
         }
     }
 }

@@ -65,9 +65,11 @@ namespace MyGym.Tests.Persons
             var wanted = Regex.Match(log, @"\[Report\] person PersonTrainerClient 0 '[^']+' \[\w+\] in Club: quest New wanting \w+ on (\w+)");
             var item = System.Array.IndexOf(new[] { "equipTreadmill", "equipBench", "equipDumbbells" }, wanted.Groups[1].Value);
             Assert.True(item >= 0, log);
-            // Bought in one run, that lasts its assembly (10 or 15 s); confirmed at the next start, ending before the trainer comes.
-            Assert.Matches(@"\[Report\] equipment \d+ " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Assembl", game.Run(
-                $"--frames 3900 --click 600:shop,650:btnEquipment,700:item{item}/btnBuy,750:placementConfirm,800:ConfirmWithBucks/btnConfirm"));
+            // The refused trainer's icon offers the equipment in the shop; bought in a run that lasts its assembly (10 or
+            // 15 s), confirmed at the next start, ending before the trainer comes.
+            var offered = game.Run($"--frames 3900 --click 650:btnTrainerIcon,700:ModalDialogWindow(Clone)/btnConfirm,750:item{item}/btnBuy,800:placementConfirm,850:ConfirmWithBucks/btnConfirm");
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.XShop", offered);
+            Assert.Matches(@"\[Report\] equipment \d+ " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Assembl", offered);
             var bought = game.Run("--frames 760 --click 650:btnAction,700:btnAction,750:btnAction");
             Assert.Matches(@"\[Report\] equipment \d+ " + wanted.Groups[1].Value + " in Club at [^:]+:[^:]+: Idle", bought);
             game.EditSave(save => save["header"]["saveDate"] = System.DateTime.UtcNow.AddHours(-1));
