@@ -77,67 +77,689 @@ namespace MyGym.Start
             BuildPresenters(context);
             Child<GalraLio.MyGym.View.UI.Utils.CancelButtonHandler>(context, "CancelButtonHandler"); // after GUIRoot, whose windows it reads
             // HUD buttons of the window jobs:
-            { var c = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerBase>(); var icon = Prefab("ShakingIcon", "OverheadUIIcon+SingleActionAnimatedIcon", "btnShakingIcon:Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionAnimatedIcon>(); icon.button = Part<Button>(icon, "btnShakingIcon"); Set(c, "CharacterOverheadAnimatedIconPrefab", icon); } // the shaking overhead icon of a juicer whose order the storage can fill, tapped by button btnShakingIcon (job 23)
-            { var c = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerGame>(); if (c != null) { var holder = (JuicerOrderIcon.Holder)typeof(PresentationCharacterManagerGame).GetField("juicerOrderIcon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c); Parts((holder.instance != null ? holder.instance : holder.prefab).gameObject, "reward:UIGenericView+QuestRewardView"); } } // the juicer's order bubble: its reward view, which the order fills in (job 23)
-            { var go = new GameObject("UI Camera"); go.transform.SetParent(context.transform, false); go.transform.position = new Vector3(0, 0, -10); var cam = go.AddComponent<Camera>(); cam.orthographic = true; cam.orthographicSize = Screen.height / 2f; Set(UnityEngine.Object.FindObjectOfType<CameraController>(), "uiCamera", cam); Part<GUIRoot>(context.transform, "_GUIRoot").UICamera = cam; } // the UI's camera: the canvas is centred on its view, a UI unit a pixel; a dragged interior item's point is read through it (job 29)
-            { var w = UnityEngine.Object.FindObjectOfType<ShopWindow>(); Parts(w.gameObject, "btnCustomize:Button+EventBinding"); var e = Part<UnityWeld.Binding.EventBinding>(w, "btnCustomize"); Set(e, "viewModelMethodName", "GalraLio.MyGym.View.UI.Windows.ShopWindowViewModel.SwitchToCustomize"); Set(e, "viewEventName", "UnityEngine.UI.Button.onClick"); } // the shop's interior button: paints the gym's floor and walls (job 29)
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "sportsmen:Button+SimpleHudWindowOpener"); var b = Part<HudElement>(hud, "sportsmen"); Set(b, "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.SportsmansList).FullName); Set(b, "gameModes", GameMode.Main); Set(b, "hudModes", HUDMode.SportClub); hud.focusPointRight025 = Child<RectTransform>(hud.gameObject, "focusPointRight025"); Part<SportsmenView>(context.transform, "_GUIRoot/SportsmenView").itemPrefab = Prefab("SportsmenItem", "Button+UIGenericView+SportsmenViewItem", "selected", "txtName:Text", "timeIcon", "icon:Image"); } // the sport club's sportsmen button: opens the list of own sportsmen by grade (a tap on item_N selects the next one of that grade, a training one shows its skip panel; the camera centres it at the HUD's focus point a quarter from the right) (job 25)
-            { var go = new GameObject("JuiceStool_static"); go.SetActive(false); go.transform.SetParent(UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar").transform, false); foreach (var c in new[] { "MeshRenderer", "TransformWorldPositionProvider" }) go.AddComponent(FindType(c)); var a = (EquipmentActor)go.AddComponent(FindType("DefaultEquipmentActor")); a.estateType = 301; a.editable = false; a.size = new RoomCoordinates(1, 1); go.SetActive(true); var trays = new GameObject("_JuiceTrays"); trays.transform.SetParent(go.transform.parent, false); new GameObject(go.name).transform.SetParent(trays.transform, false); } // the juice bar's stool: placed in the scene, where a juicer sits and orders, and its tray point (named as the stool) where the served drink stands (job 23)
-            { var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar"); Set(room.RoomSetupDataInfo, "autoFillUpRoomLimit", 1); RoomZone Zone(string name, float x, float y, float size) => new RoomZone { name = name, type = RoomZone.ZoneType.Rect, position = new Vector2(x, y), size = new Vector2(size, size) }; room.zones = (room.zones ?? new RoomZone[0]).Concat(new[] { Zone("juicer_spawn", 1, 1, 1), Zone("juicer_despawn", 1, 1, 1), Zone("juicer_lobby", 1, 1, 1), Zone("_room", 5, 5, 8) }).ToArray(); } // the juice bar's zones where juicers appear (beside the stool), enter, walk and leave, and its fill-up with juicers while a stool is free, as the scene's room setup does (job 23)
-            { var club = UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>().First(r => r.name == "Club"); new GameObject("_Blocks").transform.SetParent(club.transform, false); var canvas = Child<Canvas>(club.gameObject, "FloorCanvas"); foreach (var border in new[] { "FloorSelectionBorder", "WallSelectionBorder" }) { var go = new GameObject(border); go.SetActive(false); go.transform.SetParent(canvas.transform, false); Set(go.AddComponent(FindType(border)), "root", go.transform); go.SetActive(true); } var sign = Prefab("ExpandSign", "BoxCollider+PointerEventsRouter+UnblockableCell", "preview").GetComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.UnblockableCell>(); Set(sign, "squarePrefab", Prefab("ExpandSquare", "MeshRenderer")); Set(sign, "arrowPrefab", Prefab("ExpandArrow", "MeshRenderer")); Set(sign, "previewRoot", sign.transform.Find("preview").gameObject); var wall = Prefab("Wall", "WallPart", "sector:SpriteRenderer+TiledSpriteRenderer+BoxCollider+WallSector").GetComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallPart>(); var floor = Prefab("FloorCollider", "BoxCollider"); foreach (var box in new[] { sign.gameObject, floor, wall.gameObject }) box.GetComponentInChildren<BoxCollider>(true).size = new Vector3(0.3f, box == wall.gameObject ? 0.3f : 0f, 0.3f); foreach (var (field, value) in new (string, object)[] { ("floorCanvas", canvas), ("floorCollider", floor), ("UnblockableCellPrefab", sign), ("wallParts", new[] { new GalraLio.Shared.Utils.WallPrefab { border = GalraLio.Shared.Utils.BorderType.Full, prefab = wall } }), ("forbiddenBorders", new GalraLio.MyGym.View.Rooms.BlockGridRoom.BorderSectorInfo[0]) }) Set(club, field, value); } // the Club's block-grid parts: the blocks' root, the floor canvas (tiles painted on it) with the floor and wall selection borders, the expand sign on a locked block beside the open ones (a tap asks to expand there), the floor collider of an open block, and the wall piece of a border with one paintable sector, each as big as a block (0.3: 3 cells of 0.1) (art absent) (jobs 28, 29)
-            Parts(context.transform.Find("_GUIRoot/BuyWithResourcesView").gameObject, "expandGym:UIGenericView", "expandGym/newSize:Text", "expandGym/newStyle:Text", "expandGym/expandNewGymSize:Text", "expandGym/expandStyleReward:Text"); // the buy window's header of a gym expansion: the new size and the style it adds (job 28)
-            { var icon = Prefab("FixedEquipIcon", "OverheadUIIcon+FixedEquipIcon", "btnFixed:Button", "avatar:Image").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.FixedEquipIcon>(); icon.button = Part<Button>(icon, "btnFixed"); icon.avatarImage = Part<Image>(icon, "avatar"); Set(context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>(), "fixedEquipIconPrefab", icon); } // the icon over equipment a friend has fixed: the helper's avatar, tapped by button btnFixed to confirm the fix (job 16)
-            Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "friendRepair:FriendRepairPanelViewModel+FriendRepairPanel"); // the repair progress over a friend's equipment that asked for help, shown while visiting (job 16)
-            ((GalraLio.MyGym.Presentation.Providers.IEquipmentInteractionProvider)UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase>()).onEquipmentSelected += (id, info) => { if (info.roomName == RoomType.SportClub) UnityEngine.Object.FindObjectsOfType<RoomView>().First(r => r.name == "SportClub").RoomZoneTriggerEnter(); }; // the camera centring on a selected sport machine enters the sport club's zone trigger (physics' part): the sport club becomes the active room (job 25)
-            { var hud = Part<HUD>(context.transform, "_GUIRoot/HUD"); hud.focusPointLeft025 = Child<RectTransform>(hud.gameObject, "focusPointLeft025"); } // the HUD's focus point at a quarter from the left: the camera centres a selected sport machine there (job 25)
-            { var b = Child<Button>(context, "sportLaneQuestBoard"); b.gameObject.tag = "SportLaneQuestBoard"; b.onClick.AddListener(Part<SportLaneQuestView>(context.transform, "_GUIRoot/SportLaneQuestView").ShowByCityClick); } // the lane quest board in the sport club (tagged as the presenter looks it up): a tap opens the lane quests (job 26)
-            { var club = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club"); club.zones = (club.zones ?? new RoomZone[0]).Concat(new[] { "trainer_spawn", "trainer_despawn", "trainer_lobby" }.Select((n, i) => new RoomZone { name = n, type = RoomZone.ZoneType.Rect, position = new Vector2(i == 2 ? 3 : 0, i == 2 ? 3 : 8), size = new Vector2(1, 1) })).ToArray(); } // the Club's trainer zones: where a new trainer arrives, leaves and first stands (job 27)
-            { var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "SportClub"); room.zones = (room.zones ?? new RoomZone[0]).Concat(new[] { "sportsman_spawn", "sportsman_spawn_quick", "sportsman_despawn", "sportsman_lobby", "sportsman_idle" }.Select((n, i) => new RoomZone { name = n, type = RoomZone.ZoneType.Rect, position = new Vector2(2 + i, 2), size = new Vector2(1, 1) })).ToArray(); } // the sport club's sportsman zones: spawn, quick spawn, despawn, lobby, idle (jobs 24, 25)
-            { var v = Part<SportsmenAgencyView>(context.transform, "_GUIRoot/SportsmenAgencyView"); v.itemPrefab = Prefab("AgencySportsman", "Button+UIGenericView+SportsmenViewItem", "selected", "txtName:Text", "timeIcon", "icon:Image"); Part<SportsmenAgencyViewListSell>(v, "sell").itemPrefab = Prefab("AgencySellSlot", "UIGenericView+SportsmenAgencyViewItemSell", "empty", "locked:UIGenericView", "locked/btnUnlock:Button", "locked/price:Text", "sell:UIGenericView", "sell/btnSell:Button", "sell/btnClaim:Button", "sell/price:Text", "sell/imgTimer", "sell/isSold", "sell/icon:Image"); Parts(v.gameObject, "sell:ScrollRect", "sell/items:GridLayoutGroup"); Part<SportsmenAgencyViewListBuy>(v, "buy").itemPrefab = Prefab("AgencyBuySlot", "UIGenericView+SportsmenAgencyViewItemBuy", "icon:Image", "name:Text", "count:Text", "buyCoinsIcon", "buyBucksIcon", "price:Text", "sold", "btnBuy:Button"); } // the agency's lists: own sportsmen (tap sends one to a sell slot), sell slots (btnSell, btnClaim, btnUnlock), buy slots (btnBuy) (job 24)
-            { var go = new GameObject("sportAgency"); go.SetActive(false); go.transform.SetParent(context.transform, false); go.AddComponent<UnityEngine.EventSystems.EventTrigger>(); go.AddComponent<GalraLio.MyGym.Presentation.Openers.SportAgencyOpener>(); go.SetActive(true); } // the sport agency building: a tap opens the agency (or its locked window) (job 24)
-            { var v = Part<LevelUpView>(context.transform, "_GUIRoot/LevelUpView"); Parts(v.gameObject, ":ScrollListLocker", "level:Text", "btnDouble/text:Text", "rewards"); Set(v, "_levelTextfield", Part<Text>(v, "level")); Set(v, "_doubleCollectTextfield", Part<Text>(v, "btnDouble/text")); Set(v, "_resourceContainer", v.transform.Find("rewards")); Set(v, "locker", v.GetComponent<GalraLio.View.UI.Utils.ScrollListLocker>()); var item = Prefab("LevelUpUnlock", "UIGenericView+LevelUpUnlockItem", "icon:Image", "new", "Expand", "Capacity", "Coins", "Coins/CoinsTxt:Text", "Resources:Image", "Resources/count:Text"); var u = item.GetComponent<LevelUpUnlockItem>(); Set(u, "_image", Part<Image>(u, "icon")); Set(u, "_newLabel", u.transform.Find("new").gameObject); Set(u, "_wallFloorItemPrefab", Prefab("LevelUpWallFloor", "ShopScrollViewItemWallFloor")); v.itemPrefab = item; } // the level-up window: its level, reward row, video label, the scroll lock, and the unlock/reward cell (expand, capacity, coins, resources, icon, wall/floor) (job 21)
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "style:StyleHudSlider", "style/level:Text", "style/slider:Slider", "style/representation:Text"); var bar = Part<HudElement>(hud, "style"); foreach (var part in new[] { "level", "representation" }) Set(bar, part, Part<Text>(bar, part)); Set(bar, "slider", Part<Slider>(bar, "slider")); } // the HUD's style bar: the Club's style level and points
-            Parts(context.transform.Find("_GUIRoot/MakeJuiceView").gameObject, "recipe1/icon:CanvasGroup"); // the juice window's recipe card: its drag lets raycasts through to the orders' drop zone (job 23)
-            { var presenters = context.transform.Find("Presenters").gameObject; var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar"); foreach (var name in new[] { "treeApple", "treeBanana", "treeOrange" }) Child<FruitTreeActor>(room.gameObject, name); Child<GalraLio.MyGym.View.UI.HUD.Elements.Actions.JuiceCloud>(room.gameObject, "JuiceCloud"); if (presenters.GetComponent<PresentationCharacterManagerGame>() != null) { presenters.SetActive(false); presenters.AddComponent<RoomsPresenterGame>().enabled = false; var p = presenters.AddComponent<PresentationJuiceBarGame>(); var icon = Prefab("FruitTreeIcon", "OverheadUIIcon+SingleActionIcon", "btnFruitTree:Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(); icon.button = Part<Button>(icon, "btnFruitTree"); Set(p, "fruitTreeOverheadIconPrefab", icon); var cloud = Prefab("JuiceCloudIcon", "OverheadUIIcon+BarJuiceCloudView", "btnJuiceCloud:Button").GetComponent<GalraLio.MyGym.View.UI.HUD.Elements.Actions.BarJuiceCloudView>(); cloud.btn = Part<Button>(cloud, "btnJuiceCloud"); Set(p, "juiceCloudView", new GalraLio.MyGym.View.UI.HUD.Elements.Actions.BarJuiceCloudView.Holder { prefab = cloud }); var drinks = ScriptableObject.CreateInstance<GalraLio.MyGym.Presentation.JuiceBarDrinkPrefabs>(); drinks.array = new GalraLio.MyGym.Presentation.JuiceBarDrinkPrefabs.JuiceDrinkPrefab[0]; Set(p, "juiceDrinks", drinks); p.enabled = false; presenters.SetActive(true); } } // the juice bar: its fruit trees (blank actors named as in fruitTrees), the spot of its ready-juice cloud, and its presenter placed with its settings after the rooms' one it reads on waking (tree icon tapped by button btnFruitTree, the cloud by btnJuiceCloud; no drink art) (job 23)
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "back:Button+BackHudButton", "back/usual:Image", "back/home:Image"); var b = Part<HudElement>(hud, "back"); Set(b, "usualImage", Part<Image>(b, "usual")); Set(b, "homeImage", Part<Image>(b, "home")); Set(b, "gameModes", GameMode.Room); Set(b, "hudModes", HUDMode.Club); } // the home button of a visit, shown only there (so not in the element list below): back to the own gym (job 43)
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "trainers:Button+TrainersHudButton"); var view = context.transform.Find("_GUIRoot/TrainersView"); var item = "items/item/"; var parts = new System.Collections.Generic.List<string> { item + "btnHire:Button", item + "hirePrice:Text", item + "hirePriceIcon:Image", item + "info", item + "hire", item + "locked", item + "name:Text", item + "level:Text", item + "expTxt:Text", item + "expProgress:Slider", item + "levelUnlock:Text", item + "btnInfo:Button", item + "btnAssign:Button", item + "btnLvlUp:Button", item + "btnFull", item + "btnSkillTooLow", item + "portraitInfo", item + "portraitHire", item + "clientsHolder" }; for (var i = 0; i < 4; i++) { var slot = item + "clientsHolder/TrainerClientSlot_" + i; parts.AddRange(new[] { slot + "/locked", slot + "/empty", slot + "/inProgress", slot + "/done", slot + "/lvlUnlock:Text", slot + "/task1", slot + "/task2", slot + "/task3", slot + "/taskDone1", slot + "/taskDone2", slot + "/taskDone3", slot + ":UIGenericView+TrainerClientInfoView" }); } parts.Add("items/item:UIGenericView+TrainersViewItem"); Parts(view.gameObject, parts.ToArray()); } // the trainers' HUD button and the roster's slot (hire, info, four client slots) (job 27)
-            { var c = context.transform.Find("_GUIRoot/ConfirmWithBucks").gameObject; for (var i = 0; i < 4; i++) Parts(c, $"res{i}", $"res{i}/res{i}_icon:Image", $"res{i}/res{i}_text:Text"); } // the four shortage slots of the pay-with-bucks dialog (job 37)
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "offerWall:Button+OfferWallHudButton"); Set(Part<HudElement>(hud, "offerWall"), "placement", "offerwall"); } // the offerwall HUD button, shown while its placement has content (job 39)
-            { var go = new GameObject("RowingMachine_static"); go.SetActive(false); go.transform.SetParent(UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "SportClub").transform, false); foreach (var c in new[] { "MeshRenderer", "TransformWorldPositionProvider" }) go.AddComponent(FindType(c)); var a = (EquipmentActor)go.AddComponent(FindType("DefaultEquipmentActor")); a.estateType = 201; a.editable = false; a.initiallyLocked = true; a.size = new RoomCoordinates(1, 1); go.SetActive(true); } // the sport club's rowing machine: placed in the scene, locked until bought in the shop
-            { var w = UnityEngine.Object.FindObjectOfType<ShopWindow>(); const string vm = "GalraLio.MyGym.View.UI.Windows."; foreach (var (button, method) in new[] { ("btnDecor", "ShopWindowViewModel.ShowDecor"), ("btnSportEquipment", "ShopWindowViewModel.ShowSportEquipment"), ("btnSportResources", "ShopWindowViewModel.ShowSportResources"), ("templates/item/btnBuyDecor", "DecorShopItemViewModel.OnBuyClicked"), ("templates/item/btnBuySport", "SportEquipmentShopItemViewModel.OnBuyClicked"), ("templates/item/btnBuyResource", "SportResourcesShopItemViewModel.OnBuyClicked"), ("templates/item/btnSkipResource", "SportResourcesShopItemViewModel.OnSkipClicked") }) { Parts(w.gameObject, button + ":Button+EventBinding"); Set(Part<UnityWeld.Binding.EventBinding>(w, button), "viewModelMethodName", vm + method); Set(Part<UnityWeld.Binding.EventBinding>(w, button), "viewEventName", "UnityEngine.UI.Button.onClick"); } } // the shop's decor and sport tabs and their items' buy (and skip) buttons
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); var go = UiObject(hud.gameObject, "gymOwner"); go.SetActive(false); Parts(go, ":GymOwnerViewModel+GymOwnerHudElement", "btnFollow:Button+EventBinding", "btnUnfollow:Button+EventBinding", "likes:LikesPanelViewModel", "likes/btnLike:Button+EventBinding"); var o = go.GetComponent<HudElement>(); Set(o, "gameModes", GameMode.Room); Set(o, "hudModes", HUDMode.Club); foreach (var (b, m) in new[] { ("btnFollow", "GymOwnerViewModel.Follow"), ("btnUnfollow", "GymOwnerViewModel.Unfollow"), ("likes/btnLike", "LikesPanelViewModel.Like") }) { var e = Part<UnityWeld.Binding.EventBinding>(o, b); Set(e, "viewModelMethodName", "GalraLio.MyGym.View.UI.HUD.Elements." + m); Set(e, "viewEventName", "UnityEngine.UI.Button.onClick"); } } // the visited gym owner's panel, shown (and its likes read) only in a visit, so not in the element list below: follow / unfollow, like (jobs 42, 43)
-            { var c = UnityEngine.Object.FindObjectOfType<CameraController>(); c.cameraMove.smoothness = 10; c.cameraMove.moveMultiplier = 1; c.cameraZoom.zoomMultiplier = 2; Set(c, "cameraMovementRadius", 40f); c.TryUpdateZoom(0.5f, InputOrigin.AutoMove); c.gameObject.AddComponent<CameraTouchInput>(); Set(c.gameObject.AddComponent<GlobalViewSwitcher>(), "distanceToEnableGlobalView", 25f); } // the camera's tuning (half zoom, 20 from the ground), the player's gestures on it, and the global view from 25 on (job 31)
-            { const string gv = "GalraLio.MyGym.View.UI.GlobalView."; var sign = Prefab("GymZoneSign", "OverheadUIIcon+ZoneSignViewModel+ZoneSign", "gymSign:Button+EventBinding"); Set(sign.GetComponent<GalraLio.MyGym.View.UI.GlobalView.ZoneSign>(), "icons", new System.Collections.Generic.List<GalraLio.MyGym.View.UI.GlobalView.ZoneIcon> { new GalraLio.MyGym.View.UI.GlobalView.ZoneIcon { Zone = GalraLio.MyGym.View.UI.GlobalView.GameZone.Gym } }); var e = Part<UnityWeld.Binding.EventBinding>(sign.transform, "gymSign"); Set(e, "viewModelMethodName", gv + "ZoneSignViewModel.OnSignClicked"); Set(e, "viewEventName", "UnityEngine.UI.Button.onClick"); var go = new GameObject("GymZoneAnchor"); go.SetActive(false); go.transform.SetParent(context.transform, false); go.transform.position = new Vector3(5, 0, 5); var a = go.AddComponent<GalraLio.MyGym.View.UI.GlobalView.ZoneSignAnchor>(); Set(a, "signPrefab", sign.GetComponent<GalraLio.MyGym.View.UI.GlobalView.ZoneSign>()); Set(a, "gameZone", GalraLio.MyGym.View.UI.GlobalView.GameZone.Gym); go.SetActive(true); } // the gym's sign in the global view, tapped by button gymSign: the camera flies to the gym (job 31)
-            { const string vm = "GalraLio.MyGym.View.UI.Windows.Offers.OfferViewModel."; var offer = Prefab("GenericOffer", "OfferViewModel", "btnBuy:Button+EventBinding", "btnClose:Button+EventBinding"); Set(Part<UnityWeld.Binding.EventBinding>(offer.transform, "btnBuy"), "viewModelMethodName", vm + "Buy"); Set(Part<UnityWeld.Binding.EventBinding>(offer.transform, "btnClose"), "viewModelMethodName", vm + "Close"); foreach (var e in offer.GetComponentsInChildren<UnityWeld.Binding.EventBinding>(true)) Set(e, "viewEventName", "UnityEngine.UI.Button.onClick"); var window = context.transform.Find("_GUIRoot/SpecialOffersWindow").GetComponent<SpecialOffersViewModel>(); Set(window, "genericOfferPrefab", offer.GetComponent<OfferViewModel>()); Set(window, "customOfferPrefabs", new System.Collections.Generic.List<strange.extensions.mediation.impl.View>()); } // the special offers window's generic offer view: buy and close (job 36)
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "offers:Button+SpecialOfferHudButton", "offers/timer:Text"); Set(Part<HudElement>(hud, "offers"), "timer", Part<Text>(hud, "offers/timer")); } // the special offers HUD button, shown while a generic offer is active (job 36)
-            { var club = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club"); RoomZone Zone(string name, float x, float y, float size) => new RoomZone { name = name, type = RoomZone.ZoneType.Rect, position = new Vector2(x, y), size = new Vector2(size, size) }; club.zones = (club.zones ?? new RoomZone[0]).Concat(new[] { Zone("visitor_spawn", 0, 7, 1), Zone("visitor_despawn", 0, 7, 1), Zone("queue_0", 1, 5, 1), Zone("queue_1", 1, 4, 1), Zone("_room", 7, 7, 12) }).Concat(club.zones != null && club.zones.Any(z => z.name == "visitor_lobby") ? new RoomZone[0] : new[] { Zone("visitor_lobby", 2, 2, 2) }).ToArray(); } // the Club's zones where visitors appear, queue, wait, walk about and leave (job 17)
-            { var w = Part<JuiceBarLockedWindow>(context.transform, "_GUIRoot/JuiceBarLockedWindow"); Parts(w.gameObject, "description:Text"); Set(w, "description", Part<Text>(w, "description")); } // the juice bar's locked window text (job 23)
-            { var go = new GameObject("hq"); go.SetActive(false); go.transform.SetParent(context.transform, false); new GameObject("OverheadPos").transform.SetParent(go.transform, false); go.AddComponent<UnityEngine.EventSystems.EventTrigger>(); var icon = Prefab("HqIcon", "OverheadUIIcon+Button+GenericOverheadIcon", "icon:Image").GetComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>(); Set(go.AddComponent<GalraLio.MyGym.Presentation.Openers.HqOpener>(), "_iconHolder", new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = icon }); go.SetActive(true); Part<RankAchievmentsViewList>(context.transform.Find("_GUIRoot"), "RankAchievmentsView/items").itemPrefab = Prefab("RankAchievement", "UIGenericView+RankAchievmentsViewListItem", "hint:UIHintBehaviour", "txtTitle:Text", "txtSubTitle:Text", "txtSteps:Text", "progress:Slider", "icon:Image", "reward:Text", "btnClaim:Button", "bigBtnClaim:Button", "completed", "dbg"); { var v = context.transform.Find("_GUIRoot/RankAchievmentsView").gameObject; Parts(v, "scroll:ScrollRect"); v.GetComponentInChildren<ScrollRect>().content = (RectTransform)v.transform.Find("items"); } } // the HQ building: a tap opens the HQ window (job 32); the rank achievements' list item with its claim button, the list's scroll
-            { var b = Child<Button>(context, "juiceBarCity"); b.onClick.AddListener(Part<MakeJuiceView>(context.transform, "_GUIRoot/MakeJuiceView").ShowByCityClick); b.onClick.AddListener(Part<JuiceBarLockedWindow>(context.transform, "_GUIRoot/JuiceBarLockedWindow").ShowByCityClick); } // the juice bar in the city: a tap opens the juice window, or its locked window (job 23)
-            { var characters = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerBase>(); var set = ScriptableObject.CreateInstance<CharactersSetupDataSet>(); set.charactersSetupData = new[] { new CharacterSetupData { characterTypeKey = new CharacterTypeKey { typeName = "PersonTrainer" }, characterPrefab = Prefab("Trainer", "NavMeshAgent+Animator+NavigationController+CharacterTrainerActor") }, new CharacterSetupData { characterPrefab = Prefab("Character", "NavMeshAgent+Animator+NavigationController+CharacterVisitorActor") } }; Set(characters, "CharactersSetupDataSet", set); Set(characters, "runtimeCharacterSetupData", CharacterSetupDataExctractor.ToRuntimeFrom(set.charactersSetupData)); characters.ActorSettings = ScriptableObject.CreateInstance<GalraLio.MyGym.View.Actors.Settings.CharacterActorSettings>(); foreach (var (field, name, type) in new[] { ("CharacterOverheadIconPrefab", "VisitorIcon", "SingleActionIcon"), ("CharTrainClientOverheadIconPrefab", "ClientIcon", "SingleActionIcon"), ("CharacterOverheadFadingIconPrefab", "FadingIcon", "AnimatedActionIcon") }) { var icon = Prefab(name, "OverheadUIIcon+" + type, "btn" + name + ":Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(); icon.button = Part<Button>(icon, "btn" + name); if (icon is GalraLio.MyGym.View.UI.OverheadUI.Components.AnimatedActionIcon a) a.content = icon.GetComponent<RectTransform>(); Set(characters, field, icon); } { var hint = Prefab("HintIcon", "OverheadUIIcon+HintTextIcon", "txtHint:Text").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>(); hint.txtHint = Part<Text>(hint, "txtHint"); Set(characters, "HintTextIconPrefab", hint); } if (characters is PresentationCharacterManagerGame) { var cursor = new GameObject("SelectionCursor"); cursor.SetActive(false); cursor.transform.SetParent(characters.transform, false); cursor.AddComponent<RememberParent>(); Set(characters, "instancedCursors", new[] { cursor }); } } // blank character actors (art absent): trainers, and every other person; their overhead icons, tapped by button btnVisitorIcon/btnClientIcon, their hints and the selection cursor (jobs 17, 24, 25, 27)
-            { var icon = Prefab("TrainerIcon", "OverheadUIIcon+SingleActionIcon", "btnTrainerIcon:Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(); icon.button = Part<Button>(icon, "btnTrainerIcon"); context.transform.Find("Presenters").gameObject.AddComponent<TrainersPresenterIcon>().icon = icon; } // the icon over a trainer that refuses (no free equipment for its client), tapped by button btnTrainerIcon to try again (job 27)
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); for (var i = 1; i <= 3; i++) foreach (var stat in new[] { "Stat1", "Stat2" }) Parts(hud.gameObject, $"exerciseSelector/Exercise{i}/StatsGrid:UIGenericView", $"exerciseSelector/Exercise{i}/StatsGrid/{stat}:UIGenericView+StatIcon", $"exerciseSelector/Exercise{i}/StatsGrid/{stat}/StatIcon:Image", $"exerciseSelector/Exercise{i}/StatsGrid/{stat}/StatAmount:Text"); } // the exercise selector's stat icons (shown when equipment is selected)
-            GameObject.Find("Active Scenarios").transform.SetParent(context.transform, false); // the running scenarios' root sits in the gameplay context, which injects the tutorials run under it (job 33)
-            foreach (var c in UnityEngine.Object.FindObjectsOfType<RoomConductor>()) c.zones = c.zones ?? (c.name == "Club" ? new[] { new RoomZone { name = "visitor_lobby", type = RoomZone.ZoneType.Rect, position = new Vector2(2, 2), size = new Vector2(2, 2) } } : new RoomZone[0]); // the rooms' zones: the Club's visitor lobby, where careerists are spawned (jobs 46, 54)
-            { var go = new GameObject("mailbox"); go.SetActive(false); go.transform.SetParent(context.transform, false); new GameObject("OverheadPos").transform.SetParent(go.transform, false); go.AddComponent<Animator>(); go.AddComponent<UnityEngine.EventSystems.EventTrigger>(); var icon = Prefab("MailboxIcon", "OverheadUIIcon+Button+GenericOverheadIcon", "icon:Image").GetComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>(); Set(go.AddComponent<GalraLio.MyGym.View.News.MailboxCityObject>(), "iconHolder", new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = icon }); go.AddComponent<GalraLio.MyGym.Presentation.Openers.NewsOpener>(); go.SetActive(true); } // the mailbox city object: a tap opens the news (job 34)
-            { var v = UiObject(context, "VisualRewarder").AddComponent<GalraLio.MyGym.View.Rewards.VisualRewarderView>(); Set(v, "rewards", new System.Collections.Generic.List<GalraLio.MyGym.View.Rewards.RewardOptionsItem>()); Set(v, "currencies", new System.Collections.Generic.List<GalraLio.MyGym.View.Rewards.CurrencyOptionsItem>()); Set(v, "explosionPrefab", Prefab("Explosion", "ParticleSystem+MeshRenderer").GetComponent<ParticleSystem>()); var p = Prefab("RewardsPopUp", "CanvasGroup+RewardsPopUp", "element:Image", "element/amount:Text").GetComponent<GalraLio.MyGym.View.Rewards.RewardsPopUp>(); Set(p, "element", p.transform.Find("element").gameObject); Set(p, "alphaCurve", AnimationCurve.Linear(0, 1, 1, 0)); Set(v, "popUpPrefab", p); Set(((MVCSContext)context.GetComponent<GameModeRoot>().context).injectionBinder.GetInstance<GalraLio.MyGym.Logic.Rewards.IVisualRewarder>(), "view", v); } // the rewards' view (the scene has it before the context wakes, so the rewarder finds it): no fly goals (art absent), so rewards land at once
-            { var setup = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club").RoomSetupDataInfo; Set(setup, "autoFillUpRoomLimit", 2); Set(setup, "autoFillUpQueueLimit", 2); } // the Club fills itself with visitors, as the scene's room setup does
-            { var presenter = context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>(); var icon = Prefab("EquipmentOverheadIcon", "OverheadUIIcon+SingleActionIcon", "btnAction:Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(); icon.button = Part<Button>(icon, "btnAction"); presenter.equipmentOverheadIconPrefab = icon; var hint = Prefab("HintTextIcon", "OverheadUIIcon+HintTextIcon", "txtHint:Text").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>(); hint.txtHint = Part<Text>(hint, "txtHint"); presenter.hintTextIconPrefab = presenter.hintStyleTextIconPrefab = hint; } // the equipment's overhead icons: the action icon (assembly complete, broken, help) with its one button, and the hint text
-            { Part<DailyBonusView>(context.transform.Find("_GUIRoot"), "DailyBonusView").itemPrefab = Prefab("DailyBonusDay", "Button+UIGenericView+DailyBonusViewItem", "bonusIcon:Image", "bonusCount:Text", "collected", "ok", "current", "superBonus", "gray", "grayDayCount:Text", "superDayCount:Text", "collectedDay:Text"); Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "dailyBonus:Button+DailyBonusHudButton"); } // the daily bonus calendar's day tile and its HUD button
-            { var list = ScriptableObject.CreateInstance<GameObjectsList>(); var actor = Prefab("Equipment", "MeshRenderer+DefaultEquipmentActor+TransformWorldPositionProvider"); actor.GetComponent<EquipmentActor>().size = new RoomCoordinates(1, 1); list.array = Enumerable.Repeat(actor, 256).ToArray(); var presenter = context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>(); presenter.prefabsList = Enumerable.Repeat(list, 7).ToArray(); var icon = Prefab("EquipmentPlacementIcon", "OverheadUIIcon+EquipmentPlacementIcon", "placementConfirm:Button", "placementCancel:Button").GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon>(); icon.rightConfirmButton = Part<Button>(icon, "placementConfirm"); icon.rightCancelButton = Part<Button>(icon, "placementCancel"); if (presenter is PresentationEquipmentManagerGame game) game.equipmentPlacementIcon = new GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon.Holder { prefab = icon }; } // one blank actor for each bought equipment or decor (art absent), and the placement icon's confirm/cancel
-            if (context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerGame>() is PresentationEquipmentManagerGame gamePresenter) { var icon = gamePresenter.equipmentPlacementIcon.prefab; Parts(icon.gameObject, "placementSell:Button"); icon.leftSellButton = Part<Button>(icon, "placementSell"); gamePresenter.spinningWheelOverheadIcon.prefab = Prefab("SpinningWheel", "OverheadUIIcon").transform; context.transform.Find("Camera Setup/Main Camera").gameObject.AddComponent<UnityEngine.EventSystems.PhysicsRaycaster>(); } // the placement icon's sell button (edited equipment that may be sold), the long press's spinner, and the camera's raycaster that finds equipment under the pointer (job 14)
-            ((MVCSContext)context.GetComponent<GameModeRoot>().context).injectionBinder.GetInstance<GalraLio.MyGym.Core.Strange.Signals.GameStarted>().AddOnce(_ => UnityEngine.Object.FindObjectsOfType<RoomView>().First(r => r.name == "Club").RoomZoneTriggerEnter()); // the camera starts in the Club's zone trigger (physics' part): the shop's purchases transfer to the active Club
-            { var w = UnityEngine.Object.FindObjectOfType<ShopWindow>(); const string vm = "GalraLio.MyGym.View.UI.Windows."; Parts(w.gameObject, "btnEquipment:Button+EventBinding", "items:CollectionBinding", "templates/item:Template", "templates/item/btnBuy:Button+EventBinding"); Set(Part<UnityWeld.Binding.EventBinding>(w, "btnEquipment"), "viewModelMethodName", vm + "ShopWindowViewModel.ShowEquipment"); Set(Part<UnityWeld.Binding.EventBinding>(w, "templates/item/btnBuy"), "viewModelMethodName", vm + "EquipmentShopItemViewModel.OnBuyClicked"); foreach (var e in w.GetComponentsInChildren<UnityWeld.Binding.EventBinding>(true)) Set(e, "viewEventName", "UnityEngine.UI.Button.onClick"); var c = Part<UnityWeld.Binding.CollectionBinding>(w, "items"); Set(c, "viewModelPropertyName", vm + "ShopWindowViewModel.CurrentItems"); Set(c, "templatesRoot", w.transform.Find("templates").gameObject); w.transform.Find("templates").gameObject.SetActive(false); } // the shop's equipment tab and item list
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "bank:Button+CurrencyHudButton"); Set(Part<HudElement>(hud, "bank"), "currency", GalraLio.MyGym.Logic.Currencies.CurrencyType.FitBucks); }
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "shop:Button+ShopHudButton", "shop/newItems"); var b = Part<HudElement>(hud, "shop"); Set(b, "newItemsObject", b.transform.Find("newItems").gameObject); }
-            Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(), "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName); // opens Settings
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text"); var b = Part<HudElement>(hud, "dailyQuests"); Set(b, "questsCount", Part<Text>(b, "badge/count")); }
-            { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
+            // the shaking overhead icon of a juicer whose order the storage can fill, tapped by button btnShakingIcon (job 23)
+            {
+                var c = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerBase>();
+                var icon = Prefab("ShakingIcon", "OverheadUIIcon+SingleActionAnimatedIcon", "btnShakingIcon:Button")
+                    .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionAnimatedIcon>();
+                icon.button = Part<Button>(icon, "btnShakingIcon");
+                Set(c, "CharacterOverheadAnimatedIconPrefab", icon);
+            }
+            // the juicer's order bubble: its reward view, which the order fills in (job 23)
+            {
+                var c = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerGame>();
+                if (c != null)
+                {
+                    var holder = (JuicerOrderIcon.Holder)typeof(PresentationCharacterManagerGame)
+                        .GetField("juicerOrderIcon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .GetValue(c);
+                    Parts((holder.instance != null ? holder.instance : holder.prefab).gameObject, "reward:UIGenericView+QuestRewardView");
+                }
+            }
+            // the UI's camera: the canvas is centred on its view, a UI unit a pixel; a dragged interior item's point is read
+            // through it (job 29)
+            {
+                var go = new GameObject("UI Camera");
+                go.transform.SetParent(context.transform, false);
+                go.transform.position = new Vector3(0, 0, -10);
+                var cam = go.AddComponent<Camera>();
+                cam.orthographic = true;
+                cam.orthographicSize = Screen.height / 2f;
+                Set(UnityEngine.Object.FindObjectOfType<CameraController>(), "uiCamera", cam);
+                Part<GUIRoot>(context.transform, "_GUIRoot").UICamera = cam;
+            }
+            // the shop's interior button: paints the gym's floor and walls (job 29)
+            {
+                var w = UnityEngine.Object.FindObjectOfType<ShopWindow>();
+                Parts(w.gameObject, "btnCustomize:Button+EventBinding");
+                var e = Part<UnityWeld.Binding.EventBinding>(w, "btnCustomize");
+                Set(e, "viewModelMethodName", "GalraLio.MyGym.View.UI.Windows.ShopWindowViewModel.SwitchToCustomize");
+                Set(e, "viewEventName", "UnityEngine.UI.Button.onClick");
+            }
+            // the sport club's sportsmen button: opens the list of own sportsmen by grade (a tap on item_N selects the next one
+            // of that grade, a training one shows its skip panel; the camera centres it at the HUD's focus point a quarter from
+            // the right) (job 25)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "sportsmen:Button+SimpleHudWindowOpener");
+                var b = Part<HudElement>(hud, "sportsmen");
+                Set(b, "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.SportsmansList).FullName);
+                Set(b, "gameModes", GameMode.Main);
+                Set(b, "hudModes", HUDMode.SportClub);
+                hud.focusPointRight025 = Child<RectTransform>(hud.gameObject, "focusPointRight025");
+                Part<SportsmenView>(context.transform, "_GUIRoot/SportsmenView").itemPrefab = Prefab("SportsmenItem",
+                    "Button+UIGenericView+SportsmenViewItem", "selected", "txtName:Text", "timeIcon", "icon:Image");
+            }
+            // the juice bar's stool: placed in the scene, where a juicer sits and orders, and its tray point (named as the
+            // stool) where the served drink stands (job 23)
+            {
+                var go = new GameObject("JuiceStool_static");
+                go.SetActive(false);
+                go.transform.SetParent(UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar").transform, false);
+                foreach (var c in new[] { "MeshRenderer", "TransformWorldPositionProvider" })
+                {
+                    go.AddComponent(FindType(c));
+                }
+                var a = (EquipmentActor)go.AddComponent(FindType("DefaultEquipmentActor"));
+                a.estateType = 301;
+                a.editable = false;
+                a.size = new RoomCoordinates(1, 1);
+                go.SetActive(true);
+                var trays = new GameObject("_JuiceTrays");
+                trays.transform.SetParent(go.transform.parent, false);
+                new GameObject(go.name).transform.SetParent(trays.transform, false);
+            }
+            // the juice bar's zones where juicers appear (beside the stool), enter, walk and leave, and its fill-up with juicers
+            // while a stool is free, as the scene's room setup does (job 23)
+            {
+                var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar");
+                Set(room.RoomSetupDataInfo, "autoFillUpRoomLimit", 1);
+                RoomZone Zone(string name, float x, float y, float size) =>
+                    new RoomZone { name = name, type = RoomZone.ZoneType.Rect, position = new Vector2(x, y), size = new Vector2(size, size) };
+                room.zones = (room.zones ?? new RoomZone[0])
+                    .Concat(new[] { Zone("juicer_spawn", 1, 1, 1), Zone("juicer_despawn", 1, 1, 1), Zone("juicer_lobby", 1, 1, 1), Zone("_room", 5, 5, 8) })
+                    .ToArray();
+            }
+            // the Club's block-grid parts: the blocks' root, the floor canvas (tiles painted on it) with the floor and wall
+            // selection borders, the expand sign on a locked block beside the open ones (a tap asks to expand there), the floor
+            // collider of an open block, and the wall piece of a border with one paintable sector, each as big as a block
+            // (0.3: 3 cells of 0.1) (art absent) (jobs 28, 29)
+            {
+                var club = UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>().First(r => r.name == "Club");
+                new GameObject("_Blocks").transform.SetParent(club.transform, false);
+                var canvas = Child<Canvas>(club.gameObject, "FloorCanvas");
+                foreach (var border in new[] { "FloorSelectionBorder", "WallSelectionBorder" })
+                {
+                    var go = new GameObject(border);
+                    go.SetActive(false);
+                    go.transform.SetParent(canvas.transform, false);
+                    Set(go.AddComponent(FindType(border)), "root", go.transform);
+                    go.SetActive(true);
+                }
+                var sign = Prefab("ExpandSign", "BoxCollider+PointerEventsRouter+UnblockableCell", "preview")
+                    .GetComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.UnblockableCell>();
+                Set(sign, "squarePrefab", Prefab("ExpandSquare", "MeshRenderer"));
+                Set(sign, "arrowPrefab", Prefab("ExpandArrow", "MeshRenderer"));
+                Set(sign, "previewRoot", sign.transform.Find("preview").gameObject);
+                var wall = Prefab("Wall", "WallPart", "sector:SpriteRenderer+TiledSpriteRenderer+BoxCollider+WallSector")
+                    .GetComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallPart>();
+                var floor = Prefab("FloorCollider", "BoxCollider");
+                foreach (var box in new[] { sign.gameObject, floor, wall.gameObject })
+                {
+                    box.GetComponentInChildren<BoxCollider>(true).size = new Vector3(0.3f, box == wall.gameObject ? 0.3f : 0f, 0.3f);
+                }
+                foreach (var (field, value) in new (string, object)[]
+                {
+                    ("floorCanvas", canvas),
+                    ("floorCollider", floor),
+                    ("UnblockableCellPrefab", sign),
+                    ("wallParts", new[] { new GalraLio.Shared.Utils.WallPrefab { border = GalraLio.Shared.Utils.BorderType.Full, prefab = wall } }),
+                    ("forbiddenBorders", new GalraLio.MyGym.View.Rooms.BlockGridRoom.BorderSectorInfo[0])
+                })
+                {
+                    Set(club, field, value);
+                }
+            }
+            // the buy window's header of a gym expansion: the new size and the style it adds (job 28)
+            Parts(context.transform.Find("_GUIRoot/BuyWithResourcesView").gameObject, "expandGym:UIGenericView", "expandGym/newSize:Text",
+                "expandGym/newStyle:Text", "expandGym/expandNewGymSize:Text", "expandGym/expandStyleReward:Text");
+            // the icon over equipment a friend has fixed: the helper's avatar, tapped by button btnFixed to confirm the fix (job 16)
+            {
+                var icon = Prefab("FixedEquipIcon", "OverheadUIIcon+FixedEquipIcon", "btnFixed:Button", "avatar:Image")
+                    .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.FixedEquipIcon>();
+                icon.button = Part<Button>(icon, "btnFixed");
+                icon.avatarImage = Part<Image>(icon, "avatar");
+                Set(context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>(), "fixedEquipIconPrefab", icon);
+            }
+            // the repair progress over a friend's equipment that asked for help, shown while visiting (job 16)
+            Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "friendRepair:FriendRepairPanelViewModel+FriendRepairPanel");
+            // the camera centring on a selected sport machine enters the sport club's zone trigger (physics' part): the sport
+            // club becomes the active room (job 25)
+            ((GalraLio.MyGym.Presentation.Providers.IEquipmentInteractionProvider)UnityEngine.Object
+                .FindObjectOfType<GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase>()).onEquipmentSelected += (id, info) =>
+            {
+                if (info.roomName == RoomType.SportClub)
+                {
+                    UnityEngine.Object.FindObjectsOfType<RoomView>().First(r => r.name == "SportClub").RoomZoneTriggerEnter();
+                }
+            };
+            // the HUD's focus point at a quarter from the left: the camera centres a selected sport machine there (job 25)
+            {
+                var hud = Part<HUD>(context.transform, "_GUIRoot/HUD");
+                hud.focusPointLeft025 = Child<RectTransform>(hud.gameObject, "focusPointLeft025");
+            }
+            // the lane quest board in the sport club (tagged as the presenter looks it up): a tap opens the lane quests (job 26)
+            {
+                var b = Child<Button>(context, "sportLaneQuestBoard");
+                b.gameObject.tag = "SportLaneQuestBoard";
+                b.onClick.AddListener(Part<SportLaneQuestView>(context.transform, "_GUIRoot/SportLaneQuestView").ShowByCityClick);
+            }
+            // the Club's trainer zones: where a new trainer arrives, leaves and first stands (job 27)
+            {
+                var club = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club");
+                club.zones = (club.zones ?? new RoomZone[0])
+                    .Concat(new[] { "trainer_spawn", "trainer_despawn", "trainer_lobby" }
+                        .Select((n, i) => new RoomZone { name = n, type = RoomZone.ZoneType.Rect,
+                            position = new Vector2(i == 2 ? 3 : 0, i == 2 ? 3 : 8), size = new Vector2(1, 1) }))
+                    .ToArray();
+            }
+            // the sport club's sportsman zones: spawn, quick spawn, despawn, lobby, idle (jobs 24, 25)
+            {
+                var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "SportClub");
+                room.zones = (room.zones ?? new RoomZone[0])
+                    .Concat(new[] { "sportsman_spawn", "sportsman_spawn_quick", "sportsman_despawn", "sportsman_lobby", "sportsman_idle" }
+                        .Select((n, i) => new RoomZone { name = n, type = RoomZone.ZoneType.Rect, position = new Vector2(2 + i, 2), size = new Vector2(1, 1) }))
+                    .ToArray();
+            }
+            // the agency's lists: own sportsmen (tap sends one to a sell slot), sell slots (btnSell, btnClaim, btnUnlock), buy
+            // slots (btnBuy) (job 24)
+            {
+                var v = Part<SportsmenAgencyView>(context.transform, "_GUIRoot/SportsmenAgencyView");
+                v.itemPrefab = Prefab("AgencySportsman", "Button+UIGenericView+SportsmenViewItem", "selected", "txtName:Text", "timeIcon", "icon:Image");
+                Part<SportsmenAgencyViewListSell>(v, "sell").itemPrefab = Prefab("AgencySellSlot", "UIGenericView+SportsmenAgencyViewItemSell", "empty",
+                    "locked:UIGenericView", "locked/btnUnlock:Button", "locked/price:Text", "sell:UIGenericView", "sell/btnSell:Button",
+                    "sell/btnClaim:Button", "sell/price:Text", "sell/imgTimer", "sell/isSold", "sell/icon:Image");
+                Parts(v.gameObject, "sell:ScrollRect", "sell/items:GridLayoutGroup");
+                Part<SportsmenAgencyViewListBuy>(v, "buy").itemPrefab = Prefab("AgencyBuySlot", "UIGenericView+SportsmenAgencyViewItemBuy", "icon:Image",
+                    "name:Text", "count:Text", "buyCoinsIcon", "buyBucksIcon", "price:Text", "sold", "btnBuy:Button");
+            }
+            // the sport agency building: a tap opens the agency (or its locked window) (job 24)
+            {
+                var go = new GameObject("sportAgency");
+                go.SetActive(false);
+                go.transform.SetParent(context.transform, false);
+                go.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+                go.AddComponent<GalraLio.MyGym.Presentation.Openers.SportAgencyOpener>();
+                go.SetActive(true);
+            }
+            // the level-up window: its level, reward row, video label, the scroll lock, and the unlock/reward cell (expand,
+            // capacity, coins, resources, icon, wall/floor) (job 21)
+            {
+                var v = Part<LevelUpView>(context.transform, "_GUIRoot/LevelUpView");
+                Parts(v.gameObject, ":ScrollListLocker", "level:Text", "btnDouble/text:Text", "rewards");
+                Set(v, "_levelTextfield", Part<Text>(v, "level"));
+                Set(v, "_doubleCollectTextfield", Part<Text>(v, "btnDouble/text"));
+                Set(v, "_resourceContainer", v.transform.Find("rewards"));
+                Set(v, "locker", v.GetComponent<GalraLio.View.UI.Utils.ScrollListLocker>());
+                var item = Prefab("LevelUpUnlock", "UIGenericView+LevelUpUnlockItem", "icon:Image", "new", "Expand", "Capacity", "Coins",
+                    "Coins/CoinsTxt:Text", "Resources:Image", "Resources/count:Text");
+                var u = item.GetComponent<LevelUpUnlockItem>();
+                Set(u, "_image", Part<Image>(u, "icon"));
+                Set(u, "_newLabel", u.transform.Find("new").gameObject);
+                Set(u, "_wallFloorItemPrefab", Prefab("LevelUpWallFloor", "ShopScrollViewItemWallFloor"));
+                v.itemPrefab = item;
+            }
+            // the HUD's style bar: the Club's style level and points
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "style:StyleHudSlider", "style/level:Text", "style/slider:Slider", "style/representation:Text");
+                var bar = Part<HudElement>(hud, "style");
+                foreach (var part in new[] { "level", "representation" })
+                {
+                    Set(bar, part, Part<Text>(bar, part));
+                }
+                Set(bar, "slider", Part<Slider>(bar, "slider"));
+            }
+            // the juice window's recipe card: its drag lets raycasts through to the orders' drop zone (job 23)
+            Parts(context.transform.Find("_GUIRoot/MakeJuiceView").gameObject, "recipe1/icon:CanvasGroup");
+            // the juice bar: its fruit trees (blank actors named as in fruitTrees), the spot of its ready-juice cloud, and its
+            // presenter placed with its settings after the rooms' one it reads on waking (tree icon tapped by button
+            // btnFruitTree, the cloud by btnJuiceCloud; no drink art) (job 23)
+            {
+                var presenters = context.transform.Find("Presenters").gameObject;
+                var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar");
+                foreach (var name in new[] { "treeApple", "treeBanana", "treeOrange" })
+                {
+                    Child<FruitTreeActor>(room.gameObject, name);
+                }
+                Child<GalraLio.MyGym.View.UI.HUD.Elements.Actions.JuiceCloud>(room.gameObject, "JuiceCloud");
+                if (presenters.GetComponent<PresentationCharacterManagerGame>() != null)
+                {
+                    presenters.SetActive(false);
+                    presenters.AddComponent<RoomsPresenterGame>().enabled = false;
+                    var p = presenters.AddComponent<PresentationJuiceBarGame>();
+                    var icon = Prefab("FruitTreeIcon", "OverheadUIIcon+SingleActionIcon", "btnFruitTree:Button")
+                        .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>();
+                    icon.button = Part<Button>(icon, "btnFruitTree");
+                    Set(p, "fruitTreeOverheadIconPrefab", icon);
+                    var cloud = Prefab("JuiceCloudIcon", "OverheadUIIcon+BarJuiceCloudView", "btnJuiceCloud:Button")
+                        .GetComponent<GalraLio.MyGym.View.UI.HUD.Elements.Actions.BarJuiceCloudView>();
+                    cloud.btn = Part<Button>(cloud, "btnJuiceCloud");
+                    Set(p, "juiceCloudView", new GalraLio.MyGym.View.UI.HUD.Elements.Actions.BarJuiceCloudView.Holder { prefab = cloud });
+                    var drinks = ScriptableObject.CreateInstance<GalraLio.MyGym.Presentation.JuiceBarDrinkPrefabs>();
+                    drinks.array = new GalraLio.MyGym.Presentation.JuiceBarDrinkPrefabs.JuiceDrinkPrefab[0];
+                    Set(p, "juiceDrinks", drinks);
+                    p.enabled = false;
+                    presenters.SetActive(true);
+                }
+            }
+            // the home button of a visit, shown only there (so not in the element list below): back to the own gym (job 43)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "back:Button+BackHudButton", "back/usual:Image", "back/home:Image");
+                var b = Part<HudElement>(hud, "back");
+                Set(b, "usualImage", Part<Image>(b, "usual"));
+                Set(b, "homeImage", Part<Image>(b, "home"));
+                Set(b, "gameModes", GameMode.Room);
+                Set(b, "hudModes", HUDMode.Club);
+            }
+            // the trainers' HUD button and the roster's slot (hire, info, four client slots) (job 27)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "trainers:Button+TrainersHudButton");
+                var view = context.transform.Find("_GUIRoot/TrainersView");
+                var item = "items/item/";
+                var parts = new System.Collections.Generic.List<string>
+                {
+                    item + "btnHire:Button", item + "hirePrice:Text", item + "hirePriceIcon:Image", item + "info", item + "hire",
+                    item + "locked", item + "name:Text", item + "level:Text", item + "expTxt:Text", item + "expProgress:Slider",
+                    item + "levelUnlock:Text", item + "btnInfo:Button", item + "btnAssign:Button", item + "btnLvlUp:Button", item + "btnFull",
+                    item + "btnSkillTooLow", item + "portraitInfo", item + "portraitHire", item + "clientsHolder"
+                };
+                for (var i = 0; i < 4; i++)
+                {
+                    var slot = item + "clientsHolder/TrainerClientSlot_" + i;
+                    parts.AddRange(new[]
+                    {
+                        slot + "/locked", slot + "/empty", slot + "/inProgress", slot + "/done", slot + "/lvlUnlock:Text", slot + "/task1",
+                        slot + "/task2", slot + "/task3", slot + "/taskDone1", slot + "/taskDone2", slot + "/taskDone3",
+                        slot + ":UIGenericView+TrainerClientInfoView"
+                    });
+                }
+                parts.Add("items/item:UIGenericView+TrainersViewItem");
+                Parts(view.gameObject, parts.ToArray());
+            }
+            // the four shortage slots of the pay-with-bucks dialog (job 37)
+            {
+                var c = context.transform.Find("_GUIRoot/ConfirmWithBucks").gameObject;
+                for (var i = 0; i < 4; i++)
+                {
+                    Parts(c, $"res{i}", $"res{i}/res{i}_icon:Image", $"res{i}/res{i}_text:Text");
+                }
+            }
+            // the offerwall HUD button, shown while its placement has content (job 39)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "offerWall:Button+OfferWallHudButton");
+                Set(Part<HudElement>(hud, "offerWall"), "placement", "offerwall");
+            }
+            // the sport club's rowing machine: placed in the scene, locked until bought in the shop
+            {
+                var go = new GameObject("RowingMachine_static");
+                go.SetActive(false);
+                go.transform.SetParent(UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "SportClub").transform, false);
+                foreach (var c in new[] { "MeshRenderer", "TransformWorldPositionProvider" })
+                {
+                    go.AddComponent(FindType(c));
+                }
+                var a = (EquipmentActor)go.AddComponent(FindType("DefaultEquipmentActor"));
+                a.estateType = 201;
+                a.editable = false;
+                a.initiallyLocked = true;
+                a.size = new RoomCoordinates(1, 1);
+                go.SetActive(true);
+            }
+            // the shop's decor and sport tabs and their items' buy (and skip) buttons
+            {
+                var w = UnityEngine.Object.FindObjectOfType<ShopWindow>();
+                const string vm = "GalraLio.MyGym.View.UI.Windows.";
+                foreach (var (button, method) in new[]
+                {
+                    ("btnDecor", "ShopWindowViewModel.ShowDecor"),
+                    ("btnSportEquipment", "ShopWindowViewModel.ShowSportEquipment"),
+                    ("btnSportResources", "ShopWindowViewModel.ShowSportResources"),
+                    ("templates/item/btnBuyDecor", "DecorShopItemViewModel.OnBuyClicked"),
+                    ("templates/item/btnBuySport", "SportEquipmentShopItemViewModel.OnBuyClicked"),
+                    ("templates/item/btnBuyResource", "SportResourcesShopItemViewModel.OnBuyClicked"),
+                    ("templates/item/btnSkipResource", "SportResourcesShopItemViewModel.OnSkipClicked")
+                })
+                {
+                    Parts(w.gameObject, button + ":Button+EventBinding");
+                    Set(Part<UnityWeld.Binding.EventBinding>(w, button), "viewModelMethodName", vm + method);
+                    Set(Part<UnityWeld.Binding.EventBinding>(w, button), "viewEventName", "UnityEngine.UI.Button.onClick");
+                }
+            }
+            // the visited gym owner's panel, shown (and its likes read) only in a visit, so not in the element list below:
+            // follow / unfollow, like (jobs 42, 43)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                var go = UiObject(hud.gameObject, "gymOwner");
+                go.SetActive(false);
+                Parts(go, ":GymOwnerViewModel+GymOwnerHudElement", "btnFollow:Button+EventBinding", "btnUnfollow:Button+EventBinding",
+                    "likes:LikesPanelViewModel", "likes/btnLike:Button+EventBinding");
+                var o = go.GetComponent<HudElement>();
+                Set(o, "gameModes", GameMode.Room);
+                Set(o, "hudModes", HUDMode.Club);
+                foreach (var (b, m) in new[]
+                {
+                    ("btnFollow", "GymOwnerViewModel.Follow"),
+                    ("btnUnfollow", "GymOwnerViewModel.Unfollow"),
+                    ("likes/btnLike", "LikesPanelViewModel.Like")
+                })
+                {
+                    var e = Part<UnityWeld.Binding.EventBinding>(o, b);
+                    Set(e, "viewModelMethodName", "GalraLio.MyGym.View.UI.HUD.Elements." + m);
+                    Set(e, "viewEventName", "UnityEngine.UI.Button.onClick");
+                }
+            }
+            // the camera's tuning (half zoom, 20 from the ground), the player's gestures on it, and the global view from 25 on
+            // (job 31)
+            {
+                var c = UnityEngine.Object.FindObjectOfType<CameraController>();
+                c.cameraMove.smoothness = 10;
+                c.cameraMove.moveMultiplier = 1;
+                c.cameraZoom.zoomMultiplier = 2;
+                Set(c, "cameraMovementRadius", 40f);
+                c.TryUpdateZoom(0.5f, InputOrigin.AutoMove);
+                c.gameObject.AddComponent<CameraTouchInput>();
+                Set(c.gameObject.AddComponent<GlobalViewSwitcher>(), "distanceToEnableGlobalView", 25f);
+            }
+            // the gym's sign in the global view, tapped by button gymSign: the camera flies to the gym (job 31)
+            {
+                const string gv = "GalraLio.MyGym.View.UI.GlobalView.";
+                var sign = Prefab("GymZoneSign", "OverheadUIIcon+ZoneSignViewModel+ZoneSign", "gymSign:Button+EventBinding");
+                Set(sign.GetComponent<GalraLio.MyGym.View.UI.GlobalView.ZoneSign>(), "icons",
+                    new System.Collections.Generic.List<GalraLio.MyGym.View.UI.GlobalView.ZoneIcon>
+                    {
+                        new GalraLio.MyGym.View.UI.GlobalView.ZoneIcon { Zone = GalraLio.MyGym.View.UI.GlobalView.GameZone.Gym }
+                    });
+                var e = Part<UnityWeld.Binding.EventBinding>(sign.transform, "gymSign");
+                Set(e, "viewModelMethodName", gv + "ZoneSignViewModel.OnSignClicked");
+                Set(e, "viewEventName", "UnityEngine.UI.Button.onClick");
+                var go = new GameObject("GymZoneAnchor");
+                go.SetActive(false);
+                go.transform.SetParent(context.transform, false);
+                go.transform.position = new Vector3(5, 0, 5);
+                var a = go.AddComponent<GalraLio.MyGym.View.UI.GlobalView.ZoneSignAnchor>();
+                Set(a, "signPrefab", sign.GetComponent<GalraLio.MyGym.View.UI.GlobalView.ZoneSign>());
+                Set(a, "gameZone", GalraLio.MyGym.View.UI.GlobalView.GameZone.Gym);
+                go.SetActive(true);
+            }
+            // the special offers window's generic offer view: buy and close (job 36)
+            {
+                const string vm = "GalraLio.MyGym.View.UI.Windows.Offers.OfferViewModel.";
+                var offer = Prefab("GenericOffer", "OfferViewModel", "btnBuy:Button+EventBinding", "btnClose:Button+EventBinding");
+                Set(Part<UnityWeld.Binding.EventBinding>(offer.transform, "btnBuy"), "viewModelMethodName", vm + "Buy");
+                Set(Part<UnityWeld.Binding.EventBinding>(offer.transform, "btnClose"), "viewModelMethodName", vm + "Close");
+                foreach (var e in offer.GetComponentsInChildren<UnityWeld.Binding.EventBinding>(true))
+                {
+                    Set(e, "viewEventName", "UnityEngine.UI.Button.onClick");
+                }
+                var window = context.transform.Find("_GUIRoot/SpecialOffersWindow").GetComponent<SpecialOffersViewModel>();
+                Set(window, "genericOfferPrefab", offer.GetComponent<OfferViewModel>());
+                Set(window, "customOfferPrefabs", new System.Collections.Generic.List<strange.extensions.mediation.impl.View>());
+            }
+            // the special offers HUD button, shown while a generic offer is active (job 36)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "offers:Button+SpecialOfferHudButton", "offers/timer:Text");
+                Set(Part<HudElement>(hud, "offers"), "timer", Part<Text>(hud, "offers/timer"));
+            }
+            // the Club's zones where visitors appear, queue, wait, walk about and leave (job 17)
+            {
+                var club = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club");
+                RoomZone Zone(string name, float x, float y, float size) =>
+                    new RoomZone { name = name, type = RoomZone.ZoneType.Rect, position = new Vector2(x, y), size = new Vector2(size, size) };
+                club.zones = (club.zones ?? new RoomZone[0])
+                    .Concat(new[]
+                    {
+                        Zone("visitor_spawn", 0, 7, 1), Zone("visitor_despawn", 0, 7, 1), Zone("queue_0", 1, 5, 1), Zone("queue_1", 1, 4, 1),
+                        Zone("_room", 7, 7, 12)
+                    })
+                    .Concat(club.zones != null && club.zones.Any(z => z.name == "visitor_lobby") ? new RoomZone[0] : new[] { Zone("visitor_lobby", 2, 2, 2) })
+                    .ToArray();
+            }
+            // the juice bar's locked window text (job 23)
+            {
+                var w = Part<JuiceBarLockedWindow>(context.transform, "_GUIRoot/JuiceBarLockedWindow");
+                Parts(w.gameObject, "description:Text");
+                Set(w, "description", Part<Text>(w, "description"));
+            }
+            // the HQ building: a tap opens the HQ window (job 32); the rank achievements' list item with its claim button, the
+            // list's scroll
+            {
+                var go = new GameObject("hq");
+                go.SetActive(false);
+                go.transform.SetParent(context.transform, false);
+                new GameObject("OverheadPos").transform.SetParent(go.transform, false);
+                go.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+                var icon = Prefab("HqIcon", "OverheadUIIcon+Button+GenericOverheadIcon", "icon:Image")
+                    .GetComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>();
+                Set(go.AddComponent<GalraLio.MyGym.Presentation.Openers.HqOpener>(), "_iconHolder",
+                    new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = icon });
+                go.SetActive(true);
+                Part<RankAchievmentsViewList>(context.transform.Find("_GUIRoot"), "RankAchievmentsView/items").itemPrefab = Prefab("RankAchievement",
+                    "UIGenericView+RankAchievmentsViewListItem", "hint:UIHintBehaviour", "txtTitle:Text", "txtSubTitle:Text", "txtSteps:Text",
+                    "progress:Slider", "icon:Image", "reward:Text", "btnClaim:Button", "bigBtnClaim:Button", "completed", "dbg");
+                {
+                    var v = context.transform.Find("_GUIRoot/RankAchievmentsView").gameObject;
+                    Parts(v, "scroll:ScrollRect");
+                    v.GetComponentInChildren<ScrollRect>().content = (RectTransform)v.transform.Find("items");
+                }
+            }
+            // the juice bar in the city: a tap opens the juice window, or its locked window (job 23)
+            {
+                var b = Child<Button>(context, "juiceBarCity");
+                b.onClick.AddListener(Part<MakeJuiceView>(context.transform, "_GUIRoot/MakeJuiceView").ShowByCityClick);
+                b.onClick.AddListener(Part<JuiceBarLockedWindow>(context.transform, "_GUIRoot/JuiceBarLockedWindow").ShowByCityClick);
+            }
+            // blank character actors (art absent): trainers, and every other person; their overhead icons, tapped by button
+            // btnVisitorIcon/btnClientIcon, their hints and the selection cursor (jobs 17, 24, 25, 27)
+            {
+                var characters = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerBase>();
+                var set = ScriptableObject.CreateInstance<CharactersSetupDataSet>();
+                set.charactersSetupData = new[]
+                {
+                    new CharacterSetupData
+                    {
+                        characterTypeKey = new CharacterTypeKey { typeName = "PersonTrainer" },
+                        characterPrefab = Prefab("Trainer", "NavMeshAgent+Animator+NavigationController+CharacterTrainerActor")
+                    },
+                    new CharacterSetupData { characterPrefab = Prefab("Character", "NavMeshAgent+Animator+NavigationController+CharacterVisitorActor") }
+                };
+                Set(characters, "CharactersSetupDataSet", set);
+                Set(characters, "runtimeCharacterSetupData", CharacterSetupDataExctractor.ToRuntimeFrom(set.charactersSetupData));
+                characters.ActorSettings = ScriptableObject.CreateInstance<GalraLio.MyGym.View.Actors.Settings.CharacterActorSettings>();
+                foreach (var (field, name, type) in new[]
+                {
+                    ("CharacterOverheadIconPrefab", "VisitorIcon", "SingleActionIcon"),
+                    ("CharTrainClientOverheadIconPrefab", "ClientIcon", "SingleActionIcon"),
+                    ("CharacterOverheadFadingIconPrefab", "FadingIcon", "AnimatedActionIcon")
+                })
+                {
+                    var icon = Prefab(name, "OverheadUIIcon+" + type, "btn" + name + ":Button")
+                        .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>();
+                    icon.button = Part<Button>(icon, "btn" + name);
+                    if (icon is GalraLio.MyGym.View.UI.OverheadUI.Components.AnimatedActionIcon a)
+                    {
+                        a.content = icon.GetComponent<RectTransform>();
+                    }
+                    Set(characters, field, icon);
+                }
+                {
+                    var hint = Prefab("HintIcon", "OverheadUIIcon+HintTextIcon", "txtHint:Text")
+                        .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>();
+                    hint.txtHint = Part<Text>(hint, "txtHint");
+                    Set(characters, "HintTextIconPrefab", hint);
+                }
+                if (characters is PresentationCharacterManagerGame)
+                {
+                    var cursor = new GameObject("SelectionCursor");
+                    cursor.SetActive(false);
+                    cursor.transform.SetParent(characters.transform, false);
+                    cursor.AddComponent<RememberParent>();
+                    Set(characters, "instancedCursors", new[] { cursor });
+                }
+            }
+            // the icon over a trainer that refuses (no free equipment for its client), tapped by button btnTrainerIcon to try
+            // again (job 27)
+            {
+                var icon = Prefab("TrainerIcon", "OverheadUIIcon+SingleActionIcon", "btnTrainerIcon:Button")
+                    .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>();
+                icon.button = Part<Button>(icon, "btnTrainerIcon");
+                context.transform.Find("Presenters").gameObject.AddComponent<TrainersPresenterIcon>().icon = icon;
+            }
+            // the exercise selector's stat icons (shown when equipment is selected)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                for (var i = 1; i <= 3; i++)
+                {
+                    foreach (var stat in new[] { "Stat1", "Stat2" })
+                    {
+                        Parts(hud.gameObject, $"exerciseSelector/Exercise{i}/StatsGrid:UIGenericView",
+                            $"exerciseSelector/Exercise{i}/StatsGrid/{stat}:UIGenericView+StatIcon",
+                            $"exerciseSelector/Exercise{i}/StatsGrid/{stat}/StatIcon:Image", $"exerciseSelector/Exercise{i}/StatsGrid/{stat}/StatAmount:Text");
+                    }
+                }
+            }
+            // the running scenarios' root sits in the gameplay context, which injects the tutorials run under it (job 33)
+            GameObject.Find("Active Scenarios").transform.SetParent(context.transform, false);
+            // the rooms' zones: the Club's visitor lobby, where careerists are spawned (jobs 46, 54)
+            foreach (var c in UnityEngine.Object.FindObjectsOfType<RoomConductor>())
+            {
+                c.zones = c.zones ?? (c.name == "Club"
+                    ? new[] { new RoomZone { name = "visitor_lobby", type = RoomZone.ZoneType.Rect, position = new Vector2(2, 2), size = new Vector2(2, 2) } }
+                    : new RoomZone[0]);
+            }
+            // the mailbox city object: a tap opens the news (job 34)
+            {
+                var go = new GameObject("mailbox");
+                go.SetActive(false);
+                go.transform.SetParent(context.transform, false);
+                new GameObject("OverheadPos").transform.SetParent(go.transform, false);
+                go.AddComponent<Animator>();
+                go.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+                var icon = Prefab("MailboxIcon", "OverheadUIIcon+Button+GenericOverheadIcon", "icon:Image")
+                    .GetComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>();
+                Set(go.AddComponent<GalraLio.MyGym.View.News.MailboxCityObject>(), "iconHolder",
+                    new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = icon });
+                go.AddComponent<GalraLio.MyGym.Presentation.Openers.NewsOpener>();
+                go.SetActive(true);
+            }
+            // the rewards' view (the scene has it before the context wakes, so the rewarder finds it): no fly goals (art
+            // absent), so rewards land at once
+            {
+                var v = UiObject(context, "VisualRewarder").AddComponent<GalraLio.MyGym.View.Rewards.VisualRewarderView>();
+                Set(v, "rewards", new System.Collections.Generic.List<GalraLio.MyGym.View.Rewards.RewardOptionsItem>());
+                Set(v, "currencies", new System.Collections.Generic.List<GalraLio.MyGym.View.Rewards.CurrencyOptionsItem>());
+                Set(v, "explosionPrefab", Prefab("Explosion", "ParticleSystem+MeshRenderer").GetComponent<ParticleSystem>());
+                var p = Prefab("RewardsPopUp", "CanvasGroup+RewardsPopUp", "element:Image", "element/amount:Text")
+                    .GetComponent<GalraLio.MyGym.View.Rewards.RewardsPopUp>();
+                Set(p, "element", p.transform.Find("element").gameObject);
+                Set(p, "alphaCurve", AnimationCurve.Linear(0, 1, 1, 0));
+                Set(v, "popUpPrefab", p);
+                Set(((MVCSContext)context.GetComponent<GameModeRoot>().context).injectionBinder
+                    .GetInstance<GalraLio.MyGym.Logic.Rewards.IVisualRewarder>(), "view", v);
+            }
+            // the Club fills itself with visitors, as the scene's room setup does
+            {
+                var setup = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club").RoomSetupDataInfo;
+                Set(setup, "autoFillUpRoomLimit", 2);
+                Set(setup, "autoFillUpQueueLimit", 2);
+            }
+            // the equipment's overhead icons: the action icon (assembly complete, broken, help) with its one button, and the hint
+            // text
+            {
+                var presenter = context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>();
+                var icon = Prefab("EquipmentOverheadIcon", "OverheadUIIcon+SingleActionIcon", "btnAction:Button")
+                    .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>();
+                icon.button = Part<Button>(icon, "btnAction");
+                presenter.equipmentOverheadIconPrefab = icon;
+                var hint = Prefab("HintTextIcon", "OverheadUIIcon+HintTextIcon", "txtHint:Text")
+                    .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>();
+                hint.txtHint = Part<Text>(hint, "txtHint");
+                presenter.hintTextIconPrefab = presenter.hintStyleTextIconPrefab = hint;
+            }
+            // the daily bonus calendar's day tile and its HUD button
+            Part<DailyBonusView>(context.transform.Find("_GUIRoot"), "DailyBonusView").itemPrefab = Prefab("DailyBonusDay",
+                "Button+UIGenericView+DailyBonusViewItem", "bonusIcon:Image", "bonusCount:Text", "collected", "ok", "current", "superBonus",
+                "gray", "grayDayCount:Text", "superDayCount:Text", "collectedDay:Text");
+            Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "dailyBonus:Button+DailyBonusHudButton");
+            // one blank actor for each bought equipment or decor (art absent), and the placement icon's confirm/cancel
+            {
+                var list = ScriptableObject.CreateInstance<GameObjectsList>();
+                var actor = Prefab("Equipment", "MeshRenderer+DefaultEquipmentActor+TransformWorldPositionProvider");
+                actor.GetComponent<EquipmentActor>().size = new RoomCoordinates(1, 1);
+                list.array = Enumerable.Repeat(actor, 256).ToArray();
+                var presenter = context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>();
+                presenter.prefabsList = Enumerable.Repeat(list, 7).ToArray();
+                var icon = Prefab("EquipmentPlacementIcon", "OverheadUIIcon+EquipmentPlacementIcon", "placementConfirm:Button", "placementCancel:Button")
+                    .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon>();
+                icon.rightConfirmButton = Part<Button>(icon, "placementConfirm");
+                icon.rightCancelButton = Part<Button>(icon, "placementCancel");
+                if (presenter is PresentationEquipmentManagerGame game)
+                {
+                    game.equipmentPlacementIcon = new GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon.Holder { prefab = icon };
+                }
+            }
+            // the placement icon's sell button (edited equipment that may be sold), the long press's spinner, and the camera's
+            // raycaster that finds equipment under the pointer (job 14)
+            if (context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerGame>() is PresentationEquipmentManagerGame gamePresenter)
+            {
+                var icon = gamePresenter.equipmentPlacementIcon.prefab;
+                Parts(icon.gameObject, "placementSell:Button");
+                icon.leftSellButton = Part<Button>(icon, "placementSell");
+                gamePresenter.spinningWheelOverheadIcon.prefab = Prefab("SpinningWheel", "OverheadUIIcon").transform;
+                context.transform.Find("Camera Setup/Main Camera").gameObject.AddComponent<UnityEngine.EventSystems.PhysicsRaycaster>();
+            }
+            // the camera starts in the Club's zone trigger (physics' part): the shop's purchases transfer to the active Club
+            ((MVCSContext)context.GetComponent<GameModeRoot>().context).injectionBinder.GetInstance<GalraLio.MyGym.Core.Strange.Signals.GameStarted>()
+                .AddOnce(_ => UnityEngine.Object.FindObjectsOfType<RoomView>().First(r => r.name == "Club").RoomZoneTriggerEnter());
+            // the shop's equipment tab and item list
+            {
+                var w = UnityEngine.Object.FindObjectOfType<ShopWindow>();
+                const string vm = "GalraLio.MyGym.View.UI.Windows.";
+                Parts(w.gameObject, "btnEquipment:Button+EventBinding", "items:CollectionBinding", "templates/item:Template",
+                    "templates/item/btnBuy:Button+EventBinding");
+                Set(Part<UnityWeld.Binding.EventBinding>(w, "btnEquipment"), "viewModelMethodName", vm + "ShopWindowViewModel.ShowEquipment");
+                Set(Part<UnityWeld.Binding.EventBinding>(w, "templates/item/btnBuy"), "viewModelMethodName",
+                    vm + "EquipmentShopItemViewModel.OnBuyClicked");
+                foreach (var e in w.GetComponentsInChildren<UnityWeld.Binding.EventBinding>(true))
+                {
+                    Set(e, "viewEventName", "UnityEngine.UI.Button.onClick");
+                }
+                var c = Part<UnityWeld.Binding.CollectionBinding>(w, "items");
+                Set(c, "viewModelPropertyName", vm + "ShopWindowViewModel.CurrentItems");
+                Set(c, "templatesRoot", w.transform.Find("templates").gameObject);
+                w.transform.Find("templates").gameObject.SetActive(false);
+            }
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "bank:Button+CurrencyHudButton");
+                Set(Part<HudElement>(hud, "bank"), "currency", GalraLio.MyGym.Logic.Currencies.CurrencyType.FitBucks);
+            }
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "shop:Button+ShopHudButton", "shop/newItems");
+                var b = Part<HudElement>(hud, "shop");
+                Set(b, "newItemsObject", b.transform.Find("newItems").gameObject);
+            }
+            // opens Settings
+            Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject
+                    .AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(),
+                "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName);
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text");
+                var b = Part<HudElement>(hud, "dailyQuests");
+                Set(b, "questsCount", Part<Text>(b, "badge/count"));
+            }
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider");
+                var b = Part<HudElement>(hud, "storage");
+                Set(b, "count", Part<Text>(b, "count"));
+                Set(b, "slider", Part<Slider>(b, "slider"));
+            }
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
-                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0), ("friends", 5), ("sportClub", 0), ("style", 0), ("offers", 0), ("offerWall", 0) })
+                foreach (var (name, minLevel) in new[]
+                {
+                    ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0),
+                    ("friends", 5), ("sportClub", 0), ("style", 0), ("offers", 0), ("offerWall", 0)
+                })
                 {
                     var element = Part<HudElement>(hud, name);
                     Set(element, "gameModes", GameMode.Main);
@@ -190,7 +812,16 @@ namespace MyGym.Start
             root.SetActive(false);
             var rooms = new[]
             {
-                new Func<GameObject, GameObject>(club => { foreach (var (field, value) in new[] { ("expandStepOrBlockSize", 3), ("initialSizeX", 3), ("initialSizeY", 3), ("floorTilesCount", 1) }) Set(club.GetComponent<RoomConductor>().RoomSetupDataInfo, field, value); return club; })(Room<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(root, RoomType.Club, RoomExpandMode.BlockGrid, 3, 3)), // the gym, built of blocks: 3x3 blocks of 3x3 cells (a floor tile a block), the cells spanning the whole grid; its view closes the locked blocks (its parts below the marker)
+                // the gym, built of blocks: 3x3 blocks of 3x3 cells (a floor tile a block), the cells spanning the whole grid;
+                // its view closes the locked blocks (its parts below the marker)
+                new Func<GameObject, GameObject>(club =>
+                {
+                    foreach (var (field, value) in new[] { ("expandStepOrBlockSize", 3), ("initialSizeX", 3), ("initialSizeY", 3), ("floorTilesCount", 1) })
+                    {
+                        Set(club.GetComponent<RoomConductor>().RoomSetupDataInfo, field, value);
+                    }
+                    return club;
+                })(Room<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(root, RoomType.Club, RoomExpandMode.BlockGrid, 3, 3)),
                 Room<FixedSizeRoomView>(root, RoomType.City, RoomExpandMode.Fixed, 60, 60),
                 Room<FixedSizeRoomView>(root, RoomType.SportClub, RoomExpandMode.Fixed, 20, 20),
                 Room<FixedSizeRoomView>(root, RoomType.JuiceBar, RoomExpandMode.Fixed, 10, 10),
@@ -253,7 +884,8 @@ namespace MyGym.Start
                 "header:Text", "res:Image+Text");
             Ui<DailyBonusView>(g, "DailyBonusView", "btnClose", "timer:ActiveText", "scroll:ScrollRect", "scroll/items:GridLayoutGroup");
             var visitorQuests = Ui<VisitorQuestsView>(g, "VisitorQuestsView", "TxtVisitorCount:Text", "scroll:ScrollRect", "scroll/items:GridLayoutGroup");
-            var levelUp = Ui<LevelUpView>(g, "LevelUpView", "scroll:ScrollRect", "scroll/items:GridLayoutGroup", "btnDouble:Image+Button", "btnCollect:Button", "btnClosed:Button");
+            var levelUp = Ui<LevelUpView>(g, "LevelUpView", "scroll:ScrollRect", "scroll/items:GridLayoutGroup", "btnDouble:Image+Button",
+                "btnCollect:Button", "btnClosed:Button");
             foreach (var button in new[] { "Double", "Collect", "Closed" })
                 Set(levelUp, "_btn" + button, Part<Button>(levelUp, "btn" + button));
             Ui<TutorialMsgView>(g, "TutorialMsgView", "blockRect", "customAvatar:Image", "hintLeft", "hintRight", "hintText:Text",
@@ -261,7 +893,13 @@ namespace MyGym.Start
             visitorQuests.itemPrefab = Prefab("VisitorQuest", "UIGenericView+VisitorQuestsViewItem", "NextVisitorState", "NextVisitorStyleText:Text",
                 "NormalReward:UIGenericView+QuestRewardView", "NormalSelected", "NormalState", "NormalTask:Image", "NormalVisitorNameText:Text",
                 "TimeSkipButton:Button", "TimeSkipButtonAmountText:Text", "TimeSkipButtonIcon", "TimeState", "TimeTimerText:Text");
-            Ui<BuyWithResourcesView>(g, "BuyWithResourcesView", "actionButtonPrefix:Text", "extraPrice", "header:Text", "priceTotal:Text", "btnBuy:Button", "expandStorage:UIGenericView", "expandStorage/from:Text", "expandStorage/to:Text", "expandStorage/diff:Text", "expandStorage/description:Text", "costView:UIGenericView+CostViewSubList", "costView/timerPanel", "costView/timeText:Text", "costView/resourcesPanel", "costView/resourcesPanel/item:UIGenericView+CostViewSubListItem", "costView/resourcesPanel/item/itemIcon:Image", "costView/resourcesPanel/item/itemCount:Outline+Text", "costView/resourcesPanel/item/goalReachedPanel", "costView/resourcesPanel/item/fitbucksCostPanel", "costView/resourcesPanel/item/fitbucksCostText:Text");
+            Ui<BuyWithResourcesView>(g, "BuyWithResourcesView", "actionButtonPrefix:Text", "extraPrice", "header:Text", "priceTotal:Text",
+                "btnBuy:Button", "expandStorage:UIGenericView", "expandStorage/from:Text", "expandStorage/to:Text", "expandStorage/diff:Text",
+                "expandStorage/description:Text", "costView:UIGenericView+CostViewSubList", "costView/timerPanel", "costView/timeText:Text",
+                "costView/resourcesPanel", "costView/resourcesPanel/item:UIGenericView+CostViewSubListItem",
+                "costView/resourcesPanel/item/itemIcon:Image", "costView/resourcesPanel/item/itemCount:Outline+Text",
+                "costView/resourcesPanel/item/goalReachedPanel", "costView/resourcesPanel/item/fitbucksCostPanel",
+                "costView/resourcesPanel/item/fitbucksCostText:Text");
             Ui<SportsmenView>(g, "SportsmenView", "count:Text", "btnIncCapacity:Button", "btnSell:Button", "scroll:ScrollRect", "scroll/items:GridLayoutGroup");
             Ui<SportLaneQuestView>(g, "SportLaneQuestView", "btnClose:Button", "buttonsPlaceholder", "characterTextBubble:Text",
                 "claimButton:Button+LeanTweenTransform", "completeLabel", "cooldownQuestViewPanel",
@@ -274,7 +912,13 @@ namespace MyGym.Start
                 "cooldownCostView/resourcesPanel", "cooldownCostView/timeText:Text", "cooldownCostView/timerPanel");
             Ui<SportsmenAgencyView>(g, "SportsmenAgencyView", "sell:UIGenericView+SportsmenAgencyViewListSell", "sell/itemsSell", "sell/items",
                 "buy:UIGenericView+SportsmenAgencyViewListBuy", "buy/items", "buy/time:Text", "tabBtn_sell:Button", "tabBtn_buy:Button");
-            Ui<SportsmanTrainingView>(g, "SportsmanTrainingView", "headerText:Text", "exercise1/sportName:Text", "exercise1/durationText:Text", "exercise1/resultSportsman:Image", "exercise1/needResourceIcon:Image", "exercise1/neededSportsmanIcon:Image", "exercise1/neededResourceText:Text", "exercise1/neededSportsmanText:Text", "exercise1/buyButton:Image+Button", "exercise1:UIGenericView+SportsmanTrainingExerciceView", "exercise2/sportName:Text", "exercise2/durationText:Text", "exercise2/resultSportsman:Image", "exercise2/needResourceIcon:Image", "exercise2/neededSportsmanIcon:Image", "exercise2/neededResourceText:Text", "exercise2/neededSportsmanText:Text", "exercise2/buyButton:Image+Button", "exercise2:UIGenericView+SportsmanTrainingExerciceView");
+            Ui<SportsmanTrainingView>(g, "SportsmanTrainingView", "headerText:Text", "exercise1/sportName:Text", "exercise1/durationText:Text",
+                "exercise1/resultSportsman:Image", "exercise1/needResourceIcon:Image", "exercise1/neededSportsmanIcon:Image",
+                "exercise1/neededResourceText:Text", "exercise1/neededSportsmanText:Text", "exercise1/buyButton:Image+Button",
+                "exercise1:UIGenericView+SportsmanTrainingExerciceView", "exercise2/sportName:Text", "exercise2/durationText:Text",
+                "exercise2/resultSportsman:Image", "exercise2/needResourceIcon:Image", "exercise2/neededSportsmanIcon:Image",
+                "exercise2/neededResourceText:Text", "exercise2/neededSportsmanText:Text", "exercise2/buyButton:Image+Button",
+                "exercise2:UIGenericView+SportsmanTrainingExerciceView");
             Ui<RankAchievmentsView>(g, "RankAchievmentsView", "completed:Text", "items:UIGenericView+RankAchievmentsViewList", "rankName:Text");
             Ui<RankLvlUpView>(g, "RankLvlUpView", "claim:Button", "rank:Text", "reward:Text");
             Ui<UpgradeEquipmentView>(g, "UpgradeEquipmentView", "btnUpgrade:Button", "description:Text", "full", "icon:Image", "level:Text",
