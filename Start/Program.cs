@@ -171,15 +171,24 @@ namespace MyGym.Start
             reader.Start();
         }
 
+        /// <summary>The keys pressed at the last frame fed: released at the next, so that a key given again counts again.</summary>
+        private readonly List<string> pressed = new List<string>();
+
         public void Feed(int frame)
         {
+            foreach (var key in pressed)
+            {
+                Release(key);
+            }
+            pressed.Clear();
             foreach (var (_, key) in options.Keys.Where(k => k.frame == frame)) Press(key);
             foreach (var (_, path) in options.Clicks.Where(c => c.frame == frame)) Click(path);
             foreach (var (_, path) in options.Presses.Where(c => c.frame == frame)) PressOn(path);
             foreach (var (_, path) in options.Releases.Where(c => c.frame == frame)) ReleaseOver(path);
             foreach (var (_, now) in options.Touches.Where(t => t.frame == frame)) PutFingers(now);
+            // a key typed again in the same frame waits for the next one
             lock (typed)
-                while (typed.Count > 0) Press(typed.Dequeue());
+                while (typed.Count > 0 && !pressed.Contains(typed.Peek())) Press(typed.Dequeue());
         }
 
         /// <summary>Clicks the active object whose hierarchy path ends with the given path, as a tap would.</summary>
@@ -231,10 +240,17 @@ namespace MyGym.Start
 
         private static string PathOf(Transform t) => t == null ? string.Empty : PathOf(t.parent) + "/" + t.name;
 
-        private static void Press(string key)
+        private void Press(string key)
         {
+            pressed.Add(key);
             if (Enum.TryParse<KeyCode>(key, true, out var code)) Input.PressKey(code);
             else Input.PressButton(key);
+        }
+
+        private static void Release(string key)
+        {
+            if (Enum.TryParse<KeyCode>(key, true, out var code)) Input.ReleaseKey(code);
+            else Input.ReleaseButton(key);
         }
     }
 }

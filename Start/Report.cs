@@ -20,6 +20,14 @@ namespace MyGym.Start
                 return;
             }
             var binder = context.injectionBinder;
+            // Only what the running mode holds: nothing before a save has launched (e.g. while the save conflict is asked),
+            // and no part of the own gym while another one is visited.
+            var game = binder.GetInstance<GalraLio.MyGym.Logic.Core.Game>();
+            if (!game.HasStarted)
+            {
+                log.WriteLine("[Report] no save launched");
+                return;
+            }
             var profile = binder.GetInstance<ILogicPlayerProfile>();
             var wallet = binder.GetInstance<IWallet>();
             log.WriteLine($"[Report] level {profile.level}, experience {profile.experience}, " +
@@ -56,7 +64,9 @@ namespace MyGym.Start
             }
             // the lane quests: each quest's sportsmen done/goal, claimed (job 26)
             {
-                var lq = binder.GetInstance<GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade.SportLaneQuestLogic>().CurrentLaneQuest;
+                var lq = game.IsInMainMode
+                    ? binder.GetInstance<GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade.SportLaneQuestLogic>().CurrentLaneQuest
+                    : null;
                 if (lq != null)
                 {
                     log.WriteLine($"[Report] lane quests {lq.State}:" + string.Concat(System.Linq.Enumerable.Select(lq.GetQuestList(),
@@ -115,6 +125,7 @@ namespace MyGym.Start
                     $"; juice orders {jb.Orders.Count} of {jb.orderSlotsAvailable} slots, ready {jb.UncollectedJuices.Count}");
             }
             // the daily bonus calendar and the rank achievements (jobs 20, 32)
+            if (game.IsInMainMode)
             {
                 var q = binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().DailyBonus;
                 var ra = binder.GetInstance<GalraLio.MyGym.Logic.Achievements.Facade.LogicRankAchievements>();
@@ -161,7 +172,7 @@ namespace MyGym.Start
                 }
             }
             // whose gym is shown (job 43)
-            log.WriteLine(binder.GetInstance<GalraLio.MyGym.Logic.Core.Game>().IsInMainMode
+            log.WriteLine(game.IsInMainMode
                 ? "[Report] gym: own"
                 : $"[Report] gym: visiting {binder.GetInstance<GalraLio.MyGym.Logic.Rooms.GymOwner>().Owner?.ProfileId}");
             // visitors, trainers, sportsmen (jobs 17, 24, 25, 27)

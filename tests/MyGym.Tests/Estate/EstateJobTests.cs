@@ -144,6 +144,7 @@ namespace MyGym.Tests.Estate
                                  string.Concat(Enumerable.Range(1, 18).Select(i => $",{1200 + 10 * i}:btnAction")) + "\"", helperFolder);
             Assert.Contains("Loading step 'DownloadingFriend'", visit);
             Assert.Contains($"[Report] friend repair panel: equipment {id}, 100%, repaired True", visit);
+            Assert.Contains("[Report] gym: visiting ", visit);
 
             // At 100% the helper's help goes to the server (the owner's help-received message). The owner's mailbox
             // brings the EquipmentFixedMessage; a tap on the helper's icon confirms the fix: the treadmill is

@@ -66,6 +66,8 @@ namespace MyGym.Tests.Saves
             device["header"]["saveDate"] = device["header"]["saveDate"].Value<DateTime>().AddHours(-1);
             File.WriteAllBytes(SaveFile(game), packer.Pack(device));
 
+            // A run that ends while the conflict view waits for the player has no save launched to report.
+            Assert.Contains("[Report] no save launched", game.Run("--frames 500"));
             var log = game.Run("--frames 700 --click 400:SaveConflict/btnUseDevice");
 
             // Launched with the device's save, which only the player's choice in the conflict view can give.

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace MyGym.Tests.Start
@@ -26,6 +28,18 @@ namespace MyGym.Tests.Start
             var second = game.Run("--frames 600");
             Assert.Contains("Loading step 'Downloaded'", second);
             Assert.Contains("Loading step 'Launching'", second);
+        }
+
+        [Fact]
+        public void AKeyGivenAgainCountsAgain()
+        {
+            // The back button at each press closes the window open: the storage window, then Settings.
+            using var game = new GameRun();
+            var log = game.Run("--frames 1100 --click " + GameRun.AcceptLegal + ",850:storage,950:HUD/settings --keys 900:Escape,1000:Escape");
+            var storage = log.IndexOf("on show GalraLio.MyGym.View.UI.WindowTypes.Storage", StringComparison.Ordinal);
+            Assert.True(storage > 0, log);
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.Settings", log);
+            Assert.Equal(2, Regex.Matches(log.Substring(storage), "on show GalraLio.MyGym.View.UI.WindowTypes.NoWindow").Count);
         }
     }
 }
