@@ -12,7 +12,7 @@ using Xunit;
 namespace MyGym.Tests.Saves
 {
     /// <summary>
-    /// The save and server jobs run from the start: server connection (3), autosave (4), save conflict (5)
+    /// The save and server jobs run from the start: server connection and maintenance (3), autosave (4), save conflict (5)
     /// and the reload after a long pause (6).
     /// </summary>
     public class SaveJobTests
@@ -38,6 +38,26 @@ namespace MyGym.Tests.Saves
             var launched = log.IndexOf("Loading step 'Launching'", StringComparison.Ordinal);
             Assert.True(launched > 0, log);
             Assert.True(log.IndexOf("Profile (User) ID assigned", StringComparison.Ordinal) > launched, log);
+        }
+
+        [Fact]
+        public void MaintenanceEndingWhileThePlayerPlaysOfflineLetsTheRetriedSessionStart()
+        {
+            using var game = new GameRun();
+            var boot = Path.Combine(game.Root, "server", "boot.json");
+            File.WriteAllText(boot, $"{{\"maintenance\": true, \"force_update_to\": \"1.0.0\", \"servers\": {{\"default\": \"http://127.0.0.1:{game.Port}\"}}}}");
+            // The maintenance ends once the game runs offline and has saved on the device; a maintenance answer is not kept.
+            Task.Run(() =>
+            {
+                for (var waited = 0; !File.Exists(SaveFile(game)) && waited < 600; waited++) Thread.Sleep(100);
+                File.Delete(boot);
+            });
+
+            var log = game.Run("--frames 2400 --click 300:ModalConfirmWindow/btnConfirm," + GameRun.AcceptLegal);
+
+            var retried = log.IndexOf("Returning Boot Status ServerMaintenance", StringComparison.Ordinal);
+            Assert.True(retried > 0, log);
+            Assert.True(log.IndexOf("Profile (User) ID assigned", StringComparison.Ordinal) > retried, log);
         }
 
         [Fact]

@@ -84,6 +84,12 @@ namespace GalraLio.MyGym.Core.Network.Requests {
 		protected virtual void HandleResponse() {
 		}
 
+		/// <summary>
+		/// The generic status once HandleResponse has run: the transport's, unless a derived class reads it from its
+		/// own status.
+		/// </summary>
+		protected virtual GenericNetworkStatus HandledGenericStatus => GenericStatus;
+
 		public async Task Execute(CancellationToken token) {
 			SemaphoreSlim gate = null;
 			if (OnlyOneAtTime) {
@@ -120,6 +126,7 @@ namespace GalraLio.MyGym.Core.Network.Requests {
 				Request = request;
 				GenericStatus = ProcessResponse(request);
 				HandleResponse();
+				GenericStatus = HandledGenericStatus;
 			} finally {
 				gate?.Release();
 			}
@@ -217,6 +224,17 @@ namespace GalraLio.MyGym.Core.Network.Requests {
 			Status = status;
 			var code = Convert.ToInt32(status);
 			return code <= (int) GenericNetworkStatus.OK ? (GenericNetworkStatus) code : GenericNetworkStatus.OK;
+		}
+
+		/// <summary>
+		/// A generic failure that HandleResponse came to on an answered call (the boot file's maintenance or outdated
+		/// version) is the generic status too, as for a handled code, so the callers and the caching see it.
+		/// </summary>
+		protected override GenericNetworkStatus HandledGenericStatus {
+			get {
+				var code = Convert.ToInt32(Status);
+				return GenericStatus == GenericNetworkStatus.OK && code < (int) GenericNetworkStatus.OK ? (GenericNetworkStatus) code : GenericStatus;
+			}
 		}
 	}
 }
