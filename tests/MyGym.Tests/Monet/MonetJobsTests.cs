@@ -46,6 +46,29 @@ namespace MyGym.Tests.Monet
         }
 
         [Fact]
+        public void BothSavesUnreadableTheErrorDialogsSupportButtonOpensTheReportAndTheGymIsNotLaunched()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
+            var file = Directory.GetFiles(Path.Combine(game.Root, "server", "profiles")).Single();
+            var profile = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file));
+            profile["Save"] = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("not a save"));
+            File.WriteAllText(file, profile.ToJsonString());
+            File.WriteAllText(Path.Combine(game.Client, "persistent", "savegame.dat"), "garbage");
+            // A server that reads the unreadable cloud save from its files.
+            var port = Loopback.FreePort();
+            using var server = new GameServer.StandInServer(port, Path.Combine(game.Root, "server"));
+            server.Start();
+
+            var log = game.Run($"--frames 900 --server http://127.0.0.1:{port} --click 700:ModalConfirmWindow/btnConfirm,800:btnSubmit");
+
+            Assert.Contains("Loading step 'Error'", log);
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.UserReportWindowType", log);
+            Assert.Contains("[UserReporting] report '' with 1 attachment(s) not sent", log);
+            Assert.DoesNotContain("Loading step 'Launching'", log);
+        }
+
+        [Fact]
         public void RevokingConsentInSettingsTellsTheServerAndQuits()
         {
             using var game = new GameRun();

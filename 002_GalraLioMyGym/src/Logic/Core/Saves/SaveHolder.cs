@@ -13,10 +13,15 @@ namespace GalraLio.MyGym.Logic.Core.Saves
         private SaveData snapshot;
 
         /// <summary>
-        /// A save set before anyone asked replaces any earlier one not yet retrieved.
+        /// A save set before anyone asked replaces any earlier one not yet retrieved. No save (both
+        /// saves unreadable) sets nothing: the launch waits while the error dialog is up.
         /// </summary>
         public void SetSave(SaveData save)
         {
+            if (save == null)
+            {
+                return;
+            }
             if (current.Task.IsCompleted)
             {
                 current = new TaskCompletionSource<SaveData>();

@@ -103,6 +103,9 @@ namespace GalraLio.MyGym.Core.Strange {
         protected override void mapBindings() {
             var implicits = new[] { "" };
             implicitBinder.ScanForAnnotatedClasses( implicits );
+            // Window requests of this context (the save error's support button, the splash's report link) reach the
+            // game scene's GUIRoot, which the game mode context injects.
+            injectionBinder.Bind<WindowWithOptionsRequest>().ToSingleton().CrossContext();
             //bindings
             BindTime();
 

@@ -140,6 +140,8 @@ namespace GalraLio.MyGym.Core.Strange
             // explicit bindings below. An explicit bind of the same key afterwards replaces a
             // scanned one.
             implicitBinder.ScanForAnnotatedClasses(roots);
+            // The window requests with options are the app context's, which its commands dispatch too.
+            injectionBinder.Unbind<WindowWithOptionsRequest>();
             // Exposes this context's injection binder to outside code once scanning is done.
             Binder = injectionBinder;
 
