@@ -1,6 +1,6 @@
 // Stand-in for UnityWeld (UnityWeld.Binding): the two-way property binding that keeps a view component's value
 // and a view model's property the same (a tab control's index and the view model's tab), with the adapters that
-// convert the value on its way.
+// convert the value on its way; the one-way binding that only shows the view model's property in the view.
 using System;
 using INotifyPropertyChanged = System.ComponentModel.INotifyPropertyChanged;
 using System.Linq;
@@ -92,7 +92,7 @@ namespace UnityWeld.Binding
         /// Writes the view's value; a value the view sets only itself (no public setter, as a toggle group's index) is
         /// handed to the view's one public method that takes just such a value (the control sets itself up from it).
         /// </summary>
-        private static void SetValue(Component view, string member, object value)
+        internal static void SetValue(Component view, string member, object value)
         {
             var p = view.GetType().GetProperty(member);
             var f = p == null ? view.GetType().GetField(member) : null;
@@ -106,5 +106,34 @@ namespace UnityWeld.Binding
 
         private static IAdapter Adapter(string typeName)
             => string.IsNullOrEmpty(typeName) ? null : (IAdapter)Activator.CreateInstance(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).First(t => t != null));
+    }
+
+    /// <summary>
+    /// The view model's property (viewModelPropertyName, found as for <see cref="TwoWayPropertyBinding"/>) written into
+    /// the view's value viewPropertyName ("Full.Component.Type.member", a button's interactable) at start and at each
+    /// change of the property; nothing goes back.
+    /// </summary>
+    public class OneWayPropertyBinding : MonoBehaviour
+    {
+        [SerializeField] private string viewModelPropertyName;
+        [SerializeField] private string viewPropertyName;
+
+        private void Start()
+        {
+            var split = viewModelPropertyName.LastIndexOf('.');
+            var viewModel = GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().FullName == viewModelPropertyName.Substring(0, split));
+            var property = viewModel?.GetType().GetProperty(viewModelPropertyName.Substring(split + 1));
+            var viewSplit = viewPropertyName.LastIndexOf('.');
+            var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewPropertyName.Substring(0, viewSplit));
+            if (property == null || view == null)
+            {
+                Debug.LogError($"OneWayPropertyBinding on {name}: cannot bind {viewPropertyName} to {viewModelPropertyName}");
+                return;
+            }
+            Action show = () => TwoWayPropertyBinding.SetValue(view, viewPropertyName.Substring(viewSplit + 1), property.GetValue(viewModel));
+            if (viewModel is INotifyPropertyChanged changing)
+                changing.PropertyChanged += (sender, e) => { if (e.PropertyName == property.Name) show(); };
+            show();
+        }
     }
 }

@@ -81,6 +81,20 @@ namespace MyGym.Tests.Monet
         }
 
         [Fact]
+        public void AnUnder16CannotAcceptTheConsentAndHasNoConsentToRevoke()
+        {
+            using var game = new GameRun();
+            // Under 16: the accept tap is refused, the refusal is taken.
+            game.Run("--frames 850 --click 650:btnAccept,700:toggleUnder16,750:btnAccept,800:btnRefuse");
+            var legal = new GalraLio.MyGym.Logic.Core.Saves.Packers.SavePacker().Unpack(File.ReadAllBytes(Path.Combine(game.Client, "persistent", "savegame.dat")))["Legal"];
+            var log = game.Run("--frames 900 --click 700:HUD/settings,750:btnRevokeConsent,850:ModalDialogWindow(Clone)/btnConfirm");
+
+            Assert.Equal("True False", $"{legal["IsUnder16"]} {legal["PersonalDataProcessingConsentGiven"]}");
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.Settings", log);
+            Assert.DoesNotContain("Showing GalraLio.MyGym.View.UI.WindowTypes.ModalDialog", log);
+        }
+
+        [Fact]
         public void BankPackPurchaseFailsOnTheUnpaidStore()
         {
             using var game = new GameRun();
