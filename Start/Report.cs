@@ -48,6 +48,14 @@ namespace MyGym.Start
             { var capacity = binder.GetInstance<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().RoomCapacity; var style = capacity.GetTotalStylePoints(GalraLio.MyGym.Data.Room.RoomType.Club); log.WriteLine($"[Report] Club style {style} points, style level {capacity.GetStyleLevel(style)}"); } // the gym's style (jobs 14, 29)
             { var bar = GalraLio.MyGym.View.UI.GUIRoot.instance?.hud?.transform.Find("style"); if (bar != null) log.WriteLine($"[Report] HUD style bar: level {bar.Find("level").GetComponent<UnityEngine.UI.Text>().text}, points {bar.Find("representation").GetComponent<UnityEngine.UI.Text>().text}"); } // the HUD's style bar (job 29)
             foreach (var r in binder.GetInstance<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().AllRooms) log.WriteLine($"[Report] room {r.Name}: expand level {r.ExpandLevel}, size {r.CurrentSize}"); // rooms (job 28)
+            // The legal text pop-up shown over the settings or the terms window: its title and the length of its text (job 10)
+            foreach (var legal in UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.Core.Legal.Views.LegalTextPopUpViewModel>())
+            {
+                if (legal.GetComponent<UnityEngine.CanvasGroup>().alpha > 0f)
+                {
+                    log.WriteLine($"[Report] legal text shown: '{legal.Title}', {legal.Text.Length} characters");
+                }
+            }
         }
     }
 }

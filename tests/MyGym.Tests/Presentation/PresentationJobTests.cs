@@ -5,7 +5,7 @@ namespace MyGym.Tests.Presentation
 {
     /// <summary>
     /// The presentation jobs run from the program's start, each on a new player who has accepted the
-    /// legal texts: the back button (7), the settings' language switch (10), and the camera's global
+    /// legal texts: the back button (7), the settings' language switch and privacy documents (10), and the camera's global
     /// view with a zone sign and the selection of equipment (31).
     /// </summary>
     public class PresentationJobTests
@@ -34,6 +34,16 @@ namespace MyGym.Tests.Presentation
 
             var switched = After(After(log, Settings), "Localization language restored from PlayerPrefs, language is German");
             Assert.Contains("Loading step 'Launching'", After(switched, "Loading step 'Loading'"));
+        }
+
+        [Fact]
+        public void SettingsPrivacyDocumentsShowInTheLegalTextPopUp()
+        {
+            using var game = new GameRun();
+            var log = game.Run("--frames 1100 --click " + GameRun.AcceptLegal + ",900:HUD/settings,950:btnPrivacyPolicy,1000:LegalTextPopUp/btnOk,1050:btnTermsOfUse");
+
+            Assert.Contains("[Report] legal text shown: 'Terms of Use', 24 characters", log);
+            Assert.DoesNotContain("[Report] legal text shown: 'Privacy Policy'", log);
         }
 
         [Fact]

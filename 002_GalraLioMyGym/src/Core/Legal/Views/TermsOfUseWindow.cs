@@ -11,6 +11,13 @@ namespace GalraLio.MyGym.Core.Legal.Views
         public override bool ShowOnGlobalUi => true;
         protected override TermsOfUseWindowOptions DefaultOptions => new TermsOfUseWindowOptions();
 
+        protected override void Awake()
+        {
+            base.Awake();
+            // The terms of use and the privacy policy are shown in the window's legal text pop-up.
+            ViewModel.LegalTextRequested += GetComponentInChildren<LegalTextPopUpViewModel>(true).ShowText;
+        }
+
         protected override void ParseOptions(TermsOfUseWindowOptions opts)
         {
             ViewModel.OnTermsAccepted = opts.OnAccepted;

@@ -4,6 +4,7 @@ namespace GalraLio.MyGym.View.UI.Windows.General
     using System.Linq;
     using Core;
     using Core.Legal;
+    using Core.Legal.Views;
     using Core.Network;
     using Core.Strange.Signals;
     using GalraLio.MyGym.Data;
@@ -37,6 +38,12 @@ namespace GalraLio.MyGym.View.UI.Windows.General
 
         public override WindowType Type => new Settings();
 
+        protected override void Awake()
+        {
+            base.Awake();
+            // The privacy policy and the terms of use are shown in the window's legal text pop-up.
+            ViewModel.LegalTextRequested += GetComponentInChildren<LegalTextPopUpViewModel>(true).ShowText;
+        }
 
         public override void Show(bool show)
         {
