@@ -76,7 +76,9 @@ namespace MyGym.Tests.Social
             Assert.Contains("Loading step 'DownloadingFriend'", log);
             Assert.Equal(Clients(game)[other], Profile(game, cid).GetProperty("Followees")[0].GetString());
 
-            log = game.Run("--frames 1000 --click 800:friends,850:tabFollowers,880:friend0/btnUnfollow,910:btnConfirm");
+            // The back button cancels the first Unfollow and re-opens the Followers tab, where the second is confirmed.
+            log = game.Run("--frames 1100 --click 800:friends,850:tabFollowers,880:friend0/btnUnfollow,1000:friend0/btnUnfollow,1030:btnConfirm --keys 910:Cancel");
+            Assert.DoesNotContain("nothing to click", log);
             Assert.Equal(0, Profile(game, cid).GetProperty("Followees").GetArrayLength());
             Assert.Contains($"[Report] friends window: tab 1, rows:; of all: Lina (Friend) {Clients(game)[other]} (Stranger)", log);
         }

@@ -218,6 +218,10 @@ namespace GalraLio.MyGym.View.UI
             // or GetCurrentType during the toggling sees no window.
             if (curType.IsNot<NoWindow>())
                 curType = new NoWindow();
+            // Prefab-made windows are destroyed unless the shown window has CloseAllOnShow turned
+            // off; before the toggling, so a window a hidden one's callback opens (the unfollow
+            // dialog's cancel re-opening the friends window) is kept.
+            CloseWindows(window);
             foreach (var kvp in wnds)
             {
                 // Tutorial messages keep their own visibility and are never hidden by switching
@@ -226,10 +230,6 @@ namespace GalraLio.MyGym.View.UI
                     continue;
                 kvp.Value.ShowHideInternal(kvp.Key.Equals(windowType));
             }
-
-            // Prefab-made windows are destroyed unless the shown window has CloseAllOnShow turned
-            // off.
-            CloseWindows(window);
 
             if (windowType is NoWindow)
             {
