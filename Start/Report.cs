@@ -247,6 +247,15 @@ namespace MyGym.Start
             {
                 log.WriteLine($"[Report] room {r.Name}: expand level {r.ExpandLevel}, size {r.CurrentSize}");
             }
+            // The legal text pop-up shown over the settings or the terms window: its title and the length of its text (job 10)
+            foreach (var legal in UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.Core.Legal.Views.LegalTextPopUpViewModel>())
+            {
+                if (legal.GetComponent<UnityEngine.CanvasGroup>().alpha > 0f)
+                {
+                    log.WriteLine($"[Report] legal text shown: '{legal.Title}', {legal.Text.Length} characters");
+                }
+            }
         }
     }
 }
+
