@@ -1,6 +1,6 @@
 // Stand-in for UnityWeld (UnityWeld.Binding): the two-way property binding that keeps a view component's value
-// and a view model's property the same (a tab control's index and the view model's tab), with the adapters that
-// convert the value on its way.
+// and a view model's property the same (a tab control's index and the view model's tab), the one-way binding that
+// shows a view model's property in a view component, with the adapters that convert the value on its way.
 using System;
 using INotifyPropertyChanged = System.ComponentModel.INotifyPropertyChanged;
 using System.Linq;
@@ -92,7 +92,7 @@ namespace UnityWeld.Binding
         /// Writes the view's value; a value the view sets only itself (no public setter, as a toggle group's index) is
         /// handed to the view's one public method that takes just such a value (the control sets itself up from it).
         /// </summary>
-        private static void SetValue(Component view, string member, object value)
+        internal static void SetValue(Component view, string member, object value)
         {
             var p = view.GetType().GetProperty(member);
             var f = p == null ? view.GetType().GetField(member) : null;
@@ -104,7 +104,48 @@ namespace UnityWeld.Binding
             else view.GetType().GetMethods().SingleOrDefault(m => m.DeclaringType == view.GetType() && m.ReturnType == typeof(void) && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == type)?.Invoke(view, new[] { value });
         }
 
-        private static IAdapter Adapter(string typeName)
+        internal static IAdapter Adapter(string typeName)
             => string.IsNullOrEmpty(typeName) ? null : (IAdapter)Activator.CreateInstance(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).First(t => t != null));
+    }
+
+    /// <summary>A flag turned over (a lock shown as a control that cannot be used).</summary>
+    public class InvertedBoolAdapter : IAdapter
+    {
+        public object Convert(object valueIn) => !System.Convert.ToBoolean(valueIn);
+    }
+
+    /// <summary>
+    /// viewModelPropertyName "Full.ViewModel.Type.Property" (the view model is the component of that type on this object
+    /// or its parents) is written into viewPropertyName "Full.Component.Type.member" of a component on this object
+    /// (through viewModelAdapterTypeName, if set) when the binding awakes and at each change of the property.
+    /// </summary>
+    public class OneWayPropertyBinding : MonoBehaviour
+    {
+        [SerializeField] private string viewModelPropertyName;
+        [SerializeField] private string viewPropertyName;
+        [SerializeField] private string viewModelAdapterTypeName;
+
+        private void Awake()
+        {
+            var split = viewModelPropertyName.LastIndexOf('.');
+            var viewModel = GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().FullName == viewModelPropertyName.Substring(0, split));
+            var property = viewModel?.GetType().GetProperty(viewModelPropertyName.Substring(split + 1));
+            var viewSplit = viewPropertyName.LastIndexOf('.');
+            var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewPropertyName.Substring(0, viewSplit));
+            if (property == null || view == null)
+            {
+                Debug.LogError($"OneWayPropertyBinding on {name}: cannot bind {viewModelPropertyName} to {viewPropertyName}");
+                return;
+            }
+            var toView = TwoWayPropertyBinding.Adapter(viewModelAdapterTypeName);
+            Action show = () =>
+            {
+                var value = property.GetValue(viewModel);
+                TwoWayPropertyBinding.SetValue(view, viewPropertyName.Substring(viewSplit + 1), toView != null ? toView.Convert(value) : value);
+            };
+            if (viewModel is INotifyPropertyChanged changing)
+                changing.PropertyChanged += (sender, e) => { if (e.PropertyName == property.Name) show(); };
+            show();
+        }
     }
 }
