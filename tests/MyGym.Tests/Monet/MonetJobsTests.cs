@@ -36,6 +36,25 @@ namespace MyGym.Tests.Monet
         }
 
         [Fact]
+        public void SoftCurrencyOfferIsBoughtWithTheMissingCoinsPaidInBucks()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
+            game.EditSave(json =>
+            {
+                json["PlayerProfile"]["data"]["level"] = 10; // the soft offer's condition: level 10 (150 coins for 7 bucks)
+                json["TutorialSave"]["finishedTutorials"] = new Newtonsoft.Json.Linq.JArray(GameRun.Tutorials);
+                json["SpecialOffers"]["offers"][0]["state"] = "Outdated"; // the starter offer is over
+                json["Wallet"]["accounts"].First(a => (string)a["currency"] == "Coins")["amount"] = 100;
+            });
+            var log = game.Run("--frames 1200 --click 800:GenericOffer(Clone)/btnBuy,900:BuyMissingResourcesWindow(Clone)/btnBuy --keys 1050:Escape");
+
+            Assert.Contains("event Show Promo (Level=10, Offer Type=Generic, Offer id=gymweek", log);
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.BuyMissingResources", log);
+            Assert.Contains("[Report] level 10, experience 0, coins 0, bucks 16", log); // 50 coins for 1 buck, 150 coins spent, 7 bucks given
+        }
+
+        [Fact]
         public void SupportReportFromSettingsIsBuiltWithTheSaveAndSubmitted()
         {
             using var game = new GameRun();

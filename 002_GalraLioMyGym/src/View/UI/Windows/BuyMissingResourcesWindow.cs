@@ -62,7 +62,7 @@ namespace GalraLio.MyGym.View.UI.Windows
                 FillSlot(ref slot, Storable.GetIcon(resource.Type), Storage.GetResourcesCount(resource.Type), resource.Amount, opts);
             for (; slot < SlotsCount; slot++)
                 genericView.SetActive("res" + slot, false);
-            genericView.SetText("bucksPrice", Storage.GetExtraBucksPrice(shortage).value.ToString());
+            genericView.SetText("bucksPrice", Storage.GetExtraBucksPrice(opts.ItemPrice).value.ToString());
         }
 
         private void FillSlot(ref int slot, Sprite icon, int held, int needed, BuyMissingResourcesWindowOptions opts)
@@ -82,7 +82,7 @@ namespace GalraLio.MyGym.View.UI.Windows
         {
             var info = new SpendingInfo("BuyMissingResources", "Shortage");
             var shortage = PlayerProfile.GetPriceShortage(options.ItemPrice);
-            if (shortage != null && !PlayerProfile.SpendMoney(Storage.GetExtraBucksPrice(shortage).ToItemPrice(), info))
+            if (shortage != null && !PlayerProfile.SpendMoney(Storage.GetExtraBucksPrice(options.ItemPrice).ToItemPrice(), info))
             {
                 Answer(false);
                 Hide();
@@ -91,8 +91,12 @@ namespace GalraLio.MyGym.View.UI.Windows
             }
             if (shortage != null)
                 PlayerProfile.AddPriceAsReward(shortage, info, true);
-            Answer(true);
+            // Hidden before the answer: hiding closes the windows made from prefabs, the one the
+            // caller opens on the answer too.
+            var callback = options.Callback;
+            options.Callback = null;
             Hide();
+            callback?.Invoke(true);
         }
 
         /// <summary>The caller is answered once per opening.</summary>
