@@ -179,9 +179,9 @@ namespace strange.extensions.injector.impl
 
         /// <summary>The bound value (injected the first time it is handed out, unless already injected),
         /// the singleton made once, or a new instance each call. Made by the binder the binding belongs to,
-        /// except a new instance of a cross-context binding asked for through another context's binder:
-        /// that one is injected from the asking binder first (its own and the cross-context bindings),
-        /// then from the owning one.</summary>
+        /// except an instance of a cross-context binding asked for through another context's binder (a new
+        /// one, or the singleton when that ask is its first): that one is injected from the asking binder
+        /// first (its own and the cross-context bindings), then from the owning one.</summary>
         internal object GetInstance(InjectionBinder requester = null)
         {
             var inj = (Injector)binder.injector;
@@ -195,9 +195,10 @@ namespace strange.extensions.injector.impl
                 return value;
             }
             var type = implementation ?? keys[0];
+            var maker = requester == null || requester == binder ? inj : new Injector(requester) { fallback = binder };
             if (!isSingleton)
-                return (requester == null || requester == binder ? inj : new Injector(requester) { fallback = binder }).Instantiate(type, null, null);
-            return inj.Instantiate(type, made => { value = made; hasValue = true; valueChecked = true; }, null);
+                return maker.Instantiate(type, null, null);
+            return maker.Instantiate(type, made => { value = made; hasValue = true; valueChecked = true; }, null);
         }
     }
 

@@ -109,6 +109,21 @@ namespace MyGym.Tests.Monet
         }
 
         [Fact]
+        public void StoredOfferwallRewardIsCreditedInItsRewardWindow()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
+            var prefsFile = Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
+            var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(prefsFile));
+            prefs["strings"]["OfferWallReward"] = "{\"Coins\": 45}"; // a reward that came while collection was blocked
+            File.WriteAllText(prefsFile, prefs.ToString());
+            var log = game.Run("--frames 2200 --keys 2000:Escape"); // the rewarder hands it out after 30 s of game time
+
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.OfferWallReward", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 245, bucks 10", log);
+        }
+
+        [Fact]
         public void AnalyticsGetTheWindowsOpenedAndTheStartupCommandTimings()
         {
             using var game = new GameRun();
