@@ -133,6 +133,16 @@ namespace MyGym.Start
             Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(), "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName); // opens Settings
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text"); var b = Part<HudElement>(hud, "dailyQuests"); Set(b, "questsCount", Part<Text>(b, "badge/count")); }
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
+            // The presenters stand first in the scene, so a reload for a visit or a return destroys them while the GUI
+            // they unhook from in OnDestroy is still there (job 43)
+            context.transform.Find("Presenters").SetAsFirstSibling();
+            // The HUD's skip and exercise panels hide through their onHide event, as the scene has it; the game
+            // presenters clear that event when a visit unloads the gym (job 43)
+            foreach (var panel in new SlidingPanel[] { UnityEngine.Object.FindObjectOfType<HUD>().skipPanel, UnityEngine.Object.FindObjectOfType<HUD>().exerciseSelectorPanel })
+            {
+                panel.onHide = new UnityEngine.Events.UnityEvent();
+                panel.onHide.AddListener(() => panel.gameObject.SetActive(false));
+            }
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {

@@ -7,8 +7,9 @@ namespace BridgeBinder
     /// <summary>
     /// Scene object that carries the presenters. They are added to this one GameObject, because
     /// presenters find each other (the interaction providers) with GetComponent on their own
-    /// GameObject. Main mode gets the Game presenters, a visited gym the Demo ones; the sport lane
-    /// quest and training presenters exist only in main mode, as their logic is bound only there.
+    /// GameObject. Main mode gets the Game presenters, a visited gym the Demo ones; the quests, sport
+    /// lane quest, training, sportsmen and rank achievements presenters exist only in main mode, as
+    /// their logic, or the Game presenters they use, is there only.
     /// </summary>
     public class PresenterSpawner : strange.extensions.mediation.impl.View
     {
@@ -23,19 +24,6 @@ namespace BridgeBinder
             typeof(PresentationJuiceBarGame),
             typeof(SportLaneQuestPresenter),
             typeof(SportsmanTrainingPresenter),
-        };
-
-        private static readonly Type[] DemoModePresenters =
-        {
-            typeof(PresentationPlayerProfileDemo),
-            typeof(RoomsPresenterDemo),
-            typeof(PresentationEquipmentManagerDemo),
-            typeof(PresentationCharacterManagerDemo),
-            typeof(PresentationJuiceBarDemo),
-        };
-
-        private static readonly Type[] CommonPresenters =
-        {
             typeof(PresentationQuests),
             typeof(PresentationTrainers),
             typeof(PresentationTutorial),
@@ -45,11 +33,22 @@ namespace BridgeBinder
             typeof(PresentationRankAchievements),
         };
 
+        private static readonly Type[] DemoModePresenters =
+        {
+            typeof(PresentationPlayerProfileDemo),
+            typeof(RoomsPresenterDemo),
+            typeof(PresentationEquipmentManagerDemo),
+            typeof(PresentationCharacterManagerDemo),
+            typeof(PresentationJuiceBarDemo),
+            typeof(PresentationTrainers),
+            typeof(PresentationTutorial),
+            typeof(PresentationSportAgency),
+            typeof(PresentationAdvertisements),
+        };
+
         public void AddPresenters()
         {
             foreach (var type in Game.IsInMainMode ? MainModePresenters : DemoModePresenters)
-                AddPresenter(type);
-            foreach (var type in CommonPresenters)
                 AddPresenter(type);
         }
 

@@ -108,6 +108,7 @@ namespace MyGym.Tests.Social
 
             Assert.Contains("Loading step 'DownloadingFriend'", log);
             Assert.Contains("[Report] gym: own", log);
+            Assert.DoesNotContain("[Exception]", log); // each mode's presenters find what its context binds
             Assert.Equal(Clients(game)[friend], Profile(game, cid).GetProperty("Followees")[0].GetString());
             Assert.Equal(Clients(game)[cid], Profile(game, friend).GetProperty("LikedBy")[0].GetString());
         }
