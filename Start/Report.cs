@@ -39,11 +39,14 @@ namespace MyGym.Start
                 log.WriteLine($"[Report] sportsman {s.id} {s.sportsmanType} [{s.state}]");
             }
             // the juicers' orders (job 23)
-            log.WriteLine("[Report] juice quests:" + string.Concat(System.Linq.Enumerable.Select(
-                binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().juiceQuests.Quests,
-                q => $" juicer {q.JuicerId} orders " +
-                    string.Join("+", System.Linq.Enumerable.Select(q.Objectives, o => $"{o.Juice}x{o.Amount}")) +
-                    $" ({q.QuestStage})")));
+            if (binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().juiceQuests != null)
+            {
+                log.WriteLine("[Report] juice quests:" + string.Concat(System.Linq.Enumerable.Select(
+                    binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().juiceQuests.Quests,
+                    q => $" juicer {q.JuicerId} orders " +
+                        string.Join("+", System.Linq.Enumerable.Select(q.Objectives, o => $"{o.Juice}x{o.Amount}")) +
+                        $" ({q.QuestStage})")));
+            }
             // the gym's open blocks, the cells they add, and each block's saved floor tiles and painted wall sectors (jobs 28, 29)
             {
                 var club = binder.GetInstance<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(GalraLio.MyGym.Data.Room.RoomType.Club);

@@ -36,6 +36,25 @@ namespace MyGym.Tests.Monet
         }
 
         [Fact]
+        public void SoftCurrencyOfferIsBoughtWithTheMissingCoinsPaidInBucks()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
+            game.EditSave(json =>
+            {
+                json["PlayerProfile"]["data"]["level"] = 10; // the soft offer's condition: level 10 (150 coins for 7 bucks)
+                json["TutorialSave"]["finishedTutorials"] = new Newtonsoft.Json.Linq.JArray(GameRun.Tutorials);
+                json["SpecialOffers"]["offers"][0]["state"] = "Outdated"; // the starter offer is over
+                json["Wallet"]["accounts"].First(a => (string)a["currency"] == "Coins")["amount"] = 100;
+            });
+            var log = game.Run("--frames 1200 --click 800:GenericOffer(Clone)/btnBuy,900:BuyMissingResourcesWindow(Clone)/btnBuy --keys 1050:Escape");
+
+            Assert.Contains("event Show Promo (Level=10, Offer Type=Generic, Offer id=gymweek", log);
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.BuyMissingResources", log);
+            Assert.Contains("[Report] level 10, experience 0, coins 0, bucks 16", log); // 50 coins for 1 buck, 150 coins spent, 7 bucks given
+        }
+
+        [Fact]
         public void SupportReportFromSettingsIsBuiltWithTheSaveAndSubmitted()
         {
             using var game = new GameRun();
@@ -124,6 +143,21 @@ namespace MyGym.Tests.Monet
 
             Assert.Contains("TapjoyOfferWallExtension] Connect failure", log);
             Assert.Contains("[Start] nothing to click at HUD/offerWall", log);
+        }
+
+        [Fact]
+        public void StoredOfferwallRewardIsCreditedInItsRewardWindow()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
+            var prefsFile = Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
+            var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(prefsFile));
+            prefs["strings"]["OfferWallReward"] = "{\"Coins\": 45}"; // a reward that came while collection was blocked
+            File.WriteAllText(prefsFile, prefs.ToString());
+            var log = game.Run("--frames 2200 --keys 2000:Escape"); // the rewarder hands it out after 30 s of game time
+
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.OfferWallReward", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 245, bucks 10", log);
         }
 
         [Fact]
