@@ -91,9 +91,13 @@ namespace MyGym.Tests.Estate
         [Fact]
         public void Job13_SportResourceBoughtAndItsDeliverySkippedLandsInStorage()
         {
-            var log = Run("--frames 1550 --click " + UnlockSportClub + ",1200:shop,1300:btnSportResources,1400:item0/btnBuyResource,1500:item0/btnSkipResource");
-            Assert.Contains("coins 50, bucks 9", log);
-            Assert.Contains("storage 1/50: BottleOfWater=1", log);
+            // The 30 s delivery has no free skip: each paid skip (1 buck) halves the time left, so after three
+            // about 3.5 s are left, run out well before frame 2600 (each frame sleeps 5 ms) where the next is bought.
+            var log = Run("--frames 2650 --click " + UnlockSportClub + ",1200:shop,1300:btnSportResources,1400:item0/btnBuyResource," +
+                          "1500:item0/btnSkipResource,1550:item0/btnSkipResource,1600:item0/btnSkipResource,2600:item0/btnBuyResource");
+            Assert.Contains("coins 0, bucks 7", log);
+            Assert.Contains("storage 2/50: BottleOfWater=2", log);
+            Assert.DoesNotContain("Can't add timer second time", log);
         }
 
         [Fact]

@@ -250,6 +250,7 @@ namespace GalraLio.MyGym.Logic.Estate
 							RepairComplete();
 						};
 						break;
+					case SkipResult.GenericBooster:
 					case SkipResult.TimeReduced:
 						float reduceTime = currentSkipSettings.SkipRatio * currentSkipTimeLeft;
 						data.assemblyTotalTime -= reduceTime;

@@ -182,6 +182,7 @@ namespace GalraLio.MyGym.Logic.Rooms
                     expandUnlockTimer = null;
                     ExpandLevel++;
                     break;
+                case SkipLogic.SkipResult.GenericBooster:
                 case SkipLogic.SkipResult.TimeReduced:
                     // Only a share of the time left when the skip began is taken off; the timer is
                     // kept and the level does not change.

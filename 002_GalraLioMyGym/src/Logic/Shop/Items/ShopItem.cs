@@ -307,6 +307,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
                 case SkipResult.Skipped:
                     ShoppingProvider.RemoveTimerForItem(this);
                     break;
+                case SkipResult.GenericBooster:
                 case SkipResult.TimeReduced:
                     // A partial skip fast-forwards by SkipRatio times the seconds that were left.
                     // For example, a ratio of 0.5 with 120 s left moves the timer on by 60 s.
