@@ -133,6 +133,15 @@ namespace MyGym.Start
             Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(), "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName); // opens Settings
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text"); var b = Part<HudElement>(hud, "dailyQuests"); Set(b, "questsCount", Part<Text>(b, "badge/count")); }
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
+            // the placement icon's left cancel, shown while a new purchase is previewed: a tap drops the preview (job 11)
+            if (context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerGame>() is PresentationEquipmentManagerGame placing)
+            {
+                var icon = placing.equipmentPlacementIcon.prefab;
+                Parts(icon.gameObject, "left/placementCancel:Button");
+                icon.leftCancelButton = Part<Button>(icon, "left/placementCancel");
+            }
+            // the upgrade button's stars: their view, which shows one star for each tier the equipment has (job 15)
+            Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "exerciseSelector/UpgradeButton/Stars:UIGenericView", "exerciseSelector/UpgradeButton/Stars/Star1", "exerciseSelector/UpgradeButton/Stars/Star2", "exerciseSelector/UpgradeButton/Stars/Star3");
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
