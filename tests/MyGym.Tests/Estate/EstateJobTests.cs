@@ -159,6 +159,34 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
+        public void Job16_TheOwnerRepairsTheBrokenTreadmillForAWrenchAndItIsRepairedWhenTheRepairTimeHasPassed()
+        {
+            // A first run's save raised as a long play leaves it: level 3, a wrench in storage, a worn-out
+            // treadmill (hp 0) broken. The machine tapped asks to repair it; the repair (30 min) takes the wrench.
+            using var game = new GameRun();
+            Assert.Contains("[Report] level 1", game.Run("--frames 900 --click " + GameRun.AcceptLegal));
+            var id = 0;
+            game.EditSave(save =>
+            {
+                save["PlayerProfile"]["data"]["level"] = 3;
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
+                save["Storage"]["resources"]["Equip_01"] = 1;
+                var equipment = (JArray)save["Equipment"]["equipmentData"];
+                id = equipment.Max(e => (int)e["id"]) + 1;
+                equipment.Add(JObject.Parse("{\"id\":" + id + ",\"estateType\":1,\"placement\":{\"Position\":{\"x\":1,\"y\":1},\"Heading\":2}," +
+                                            "\"state\":\"Broken\",\"roomName\":\"Gym1\",\"editable\":true,\"occupantCharacterId\":-1,\"health\":0}"));
+            });
+            var log = game.Run($"--frames 1000 --click \"700:E:{id} equipTreadmill,800:ConfirmWnd/btnConfirm\"");
+            Assert.Contains("event StartRepair (equipmentName=equipTreadmill, Level=3, Repairs in storage=0)", log);
+            Assert.Contains("[Report] storage 0/50:", log);
+            Assert.Contains($"[Report] equipment {id} equipTreadmill in Club at 1:1: Repairing, tier 0, hp 0", log);
+
+            // The repair's time has passed (its end set to the save's date): the next start finds it repaired to 60-100 hp.
+            game.EditSave(save => save["Equipment"]["equipmentData"].Single(e => (int)e["id"] == id)["assemblyEndTime"] = save["header"]["saveDate"]);
+            Assert.Matches($@"\[Report\] equipment {id} equipTreadmill in Club at 1:1: Idle, tier 0, hp ([6-9]\d|100)\r?\n", game.Run("--frames 900"));
+        }
+
+        [Fact]
         public void Job28_TheClubExpandsByTheBlockWhoseExpandSignIsTappedForTheTablesPrice()
         {
             // The Club opens with its 2x2 blocks of the 3x3 grid; its next expand level opens at player level 2

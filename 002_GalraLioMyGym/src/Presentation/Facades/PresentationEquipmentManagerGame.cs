@@ -78,6 +78,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         [Inject] public GalraLio.MyGym.Logic.Player.Wallet.IWallet Wallet { get; set; }
 
         [Inject] public GalraLio.MyGym.Core.Advertisements.ITutorialStateProvider TutorialStateProvider { get; set; }
+        [Inject] public FixHelpRequested FixHelpRequested { get; set; }
         #endregion
 
 
@@ -1477,6 +1478,10 @@ namespace GalraLio.MyGym.Presentation.Facades
                     }
                     break;
 
+                case GalraLio.MyGym.Data.Estate.EquipmentState.Broken:
+                    AskToRepair(id);
+                    break;
+
                 case GalraLio.MyGym.Data.Estate.EquipmentState.Repairing:
                     ShowSkipPanel(equipmentInfo, GalraLio.MyGym.Data.Loc.Get("idRepair"));
                     break;
@@ -1487,6 +1492,27 @@ namespace GalraLio.MyGym.Presentation.Facades
             }
 
             gui.hud.RequestUpdateHUD();
+        }
+
+        /// <summary>
+        /// The player is asked to repair the selected broken equipment (a wrench from the storage,
+        /// bucks for a missing one); declined, whether to ask friends for help instead.
+        /// </summary>
+        private void AskToRepair(int id)
+        {
+            gui.confirmWnd.OnCustom(GalraLio.MyGym.Data.Loc.Get("idRepair"), GalraLio.MyGym.Data.Loc.Get("msgRepairMessage"), GalraLio.MyGym.Data.Loc.Get("idRepair"), true);
+            gui.confirmWnd.OnConfirm = () => logic.StartRepairEquipmentRequest(id);
+            gui.confirmWnd.OnCancel = () =>
+            {
+                gui.confirmWnd.OnCustom(GalraLio.MyGym.Data.Loc.Get("idAskForHelp"), GalraLio.MyGym.Data.Loc.Get("msgAskForHelpMessage"), null, true);
+                gui.confirmWnd.OnConfirm = async () =>
+                {
+                    if (await logic.AskForHelpRequest(id))
+                    {
+                        FixHelpRequested.Dispatch(id);
+                    }
+                };
+            };
         }
 
         /// <summary>

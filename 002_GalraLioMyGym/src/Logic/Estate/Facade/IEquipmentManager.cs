@@ -34,6 +34,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
         int maxHP { get; }
         int maxSameEquipmentCount { get; }
         int repairResourcesAvailable { get; }
+        GalraLio.MyGym.Data.PlayerProfile.Resource repairCost { get; }
 
         Equipment FindEquipment(int estateTypeID = -1, EstateType.Subtype? equipmentType = null, RoomType roomName = RoomType.Unknown,
             StaticEquipmentID? staticEquipmentID = null, params EquipmentState[] states);
@@ -63,6 +64,8 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
         bool UpgradeEquipment(int id, bool premium);
         void UnlockEquipmentRequest(int id);
         void ConfirmAssemblyCompleteRequest(int id);
+        bool StartRepairEquipmentRequest(int id);
+        System.Threading.Tasks.Task<bool> AskForHelpRequest(int equipmentId);
         void ConfirmEquipmentFixing(int actorId);
         void OnEquipmentFixedByFriend(EquipmentFixedMessage fixedMessage);
         System.Threading.Tasks.Task<bool> ProvideHelp(string friendId, int equipmentId);
