@@ -142,11 +142,17 @@ namespace MyGym.Start
             }
             // the upgrade button's stars: their view, which shows one star for each tier the equipment has (job 15)
             Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "exerciseSelector/UpgradeButton/Stars:UIGenericView", "exerciseSelector/UpgradeButton/Stars/Star1", "exerciseSelector/UpgradeButton/Stars/Star2", "exerciseSelector/UpgradeButton/Stars/Star3");
+            // the sport agency's locked window text (job 28)
+            {
+                var w = Part<SportAgencyLockedWindow>(context.transform, "_GUIRoot/SportAgencyLockedWindow");
+                Parts(w.gameObject, "description:Text");
+                Set(w, "description", Part<Text>(w, "description"));
+            }
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
-                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0), ("friends", 5), ("sportClub", 0), ("style", 0), ("offers", 0), ("offerWall", 0) })
+                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0), ("friends", 5), ("sportClub", 0), ("juiceBar", 0), ("style", 0), ("offers", 0), ("offerWall", 0) })
                 {
                     var element = Part<HudElement>(hud, name);
                     Set(element, "gameModes", GameMode.Main);

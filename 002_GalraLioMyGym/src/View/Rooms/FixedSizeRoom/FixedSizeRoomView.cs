@@ -66,6 +66,7 @@ namespace GalraLio.MyGym.View.Rooms.FixedSizeRoom
             switch (expandAvailabilityState)
             {
                 case ExpandAvailabilityState.Available:
+                case ExpandAvailabilityState.ExpandAvailable:
                 case ExpandAvailabilityState.SpecialOffer:
                 case ExpandAvailabilityState.Recommended:
                     
