@@ -148,11 +148,19 @@ namespace MyGym.Start
                 Parts(w.gameObject, "description:Text");
                 Set(w, "description", Part<Text>(w, "description"));
             }
+            // the visitor quests' HUD button with its count: it opens their list, whose style prompt opens the style window (job 29)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "visitorQuests:Button+VisitorQuestsHudButton", "visitorQuests/count:Text");
+                var b = Part<HudElement>(hud, "visitorQuests");
+                Set(b, "count", Part<Text>(b, "count"));
+                Parts(Part<VisitorQuestsView>(context.transform, "_GUIRoot/VisitorQuestsView").itemPrefab, ":Image", "NormalTask1BgIcon:Image", "NormalTask2BgIcon:Image", "NormalTask3BgIcon:Image", "NormalTask1Icon", "NormalTask2Icon", "NormalTask3Icon");
+            }
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
-                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0), ("friends", 5), ("sportClub", 0), ("juiceBar", 0), ("style", 0), ("offers", 0), ("offerWall", 0) })
+                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0), ("friends", 5), ("sportClub", 0), ("juiceBar", 0), ("visitorQuests", 0), ("style", 0), ("offers", 0), ("offerWall", 0) })
                 {
                     var element = Part<HudElement>(hud, name);
                     Set(element, "gameModes", GameMode.Main);
