@@ -110,6 +110,19 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
+        public void Job30_AResourceSoldFromTheStorageListPaysItsSellPrice()
+        {
+            // A returning player holds two bricks; the sell button of the storage list's first item sells one
+            // for 7.5% of its worth in coins (15).
+            using var game = new GameRun();
+            Assert.Contains("[Report] level 1", game.Run("--frames 900 --click " + GameRun.AcceptLegal));
+            game.EditSave(save => save["Storage"]["resources"]["Expand_01"] = 2);
+            var log = game.Run("--frames 1000 --click 800:storage,900:item0/btnSell");
+            Assert.Contains("[Report] level 1, experience 0, coins 215, bucks 10", log);
+            Assert.Contains("[Report] storage 1/50: Brick=1", log);
+        }
+
+        [Fact]
         public void Job16_AFriendOnAVisitRepairsTheTreadmillThatAskedForHelpAndTheOwnerConfirmsTheFix()
         {
             using var game = new GameRun();
