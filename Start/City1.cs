@@ -156,6 +156,8 @@ namespace MyGym.Start
                 Set(b, "count", Part<Text>(b, "count"));
                 Parts(Part<VisitorQuestsView>(context.transform, "_GUIRoot/VisitorQuestsView").itemPrefab, ":Image", "NormalTask1BgIcon:Image", "NormalTask2BgIcon:Image", "NormalTask3BgIcon:Image", "NormalTask1Icon", "NormalTask2Icon", "NormalTask3Icon");
             }
+            // the camera's rotation speed: a two-finger twist turns it by as many degrees (job 31)
+            UnityEngine.Object.FindObjectOfType<CameraController>().cameraRotation.rotationSpeed = 1;
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
