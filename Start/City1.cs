@@ -756,11 +756,39 @@ namespace MyGym.Start
             context.transform.Find("Presenters").SetAsFirstSibling();
             // The HUD's skip and exercise panels hide through their onHide event, as the scene has it; the game
             // presenters clear that event when a visit unloads the gym (job 43)
-            foreach (var panel in new SlidingPanel[] { UnityEngine.Object.FindObjectOfType<HUD>().skipPanel, UnityEngine.Object.FindObjectOfType<HUD>().exerciseSelectorPanel })
+            foreach (var panel in new SlidingPanel[]
+                { UnityEngine.Object.FindObjectOfType<HUD>().skipPanel, UnityEngine.Object.FindObjectOfType<HUD>().exerciseSelectorPanel })
             {
                 panel.onHide = new UnityEngine.Events.UnityEvent();
                 panel.onHide.AddListener(() => panel.gameObject.SetActive(false));
             }
+            // the placement icon's left cancel, shown while a new purchase is previewed: a tap drops the preview (job 11)
+            if (context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerGame>() is PresentationEquipmentManagerGame placing)
+            {
+                var icon = placing.equipmentPlacementIcon.prefab;
+                Parts(icon.gameObject, "left/placementCancel:Button");
+                icon.leftCancelButton = Part<Button>(icon, "left/placementCancel");
+            }
+            // the upgrade button's stars: their view, which shows one star for each tier the equipment has (job 15)
+            Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "exerciseSelector/UpgradeButton/Stars:UIGenericView",
+                "exerciseSelector/UpgradeButton/Stars/Star1", "exerciseSelector/UpgradeButton/Stars/Star2", "exerciseSelector/UpgradeButton/Stars/Star3");
+            // the sport agency's locked window text (job 28)
+            {
+                var w = Part<SportAgencyLockedWindow>(context.transform, "_GUIRoot/SportAgencyLockedWindow");
+                Parts(w.gameObject, "description:Text");
+                Set(w, "description", Part<Text>(w, "description"));
+            }
+            // the visitor quests' HUD button with its count: it opens their list, whose style prompt opens the style window (job 29)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "visitorQuests:Button+VisitorQuestsHudButton", "visitorQuests/count:Text");
+                var b = Part<HudElement>(hud, "visitorQuests");
+                Set(b, "count", Part<Text>(b, "count"));
+                Parts(Part<VisitorQuestsView>(context.transform, "_GUIRoot/VisitorQuestsView").itemPrefab, ":Image",
+                    "NormalTask1BgIcon:Image", "NormalTask2BgIcon:Image", "NormalTask3BgIcon:Image", "NormalTask1Icon", "NormalTask2Icon", "NormalTask3Icon");
+            }
+            // the camera's rotation speed: a two-finger twist turns it by as many degrees (job 31)
+            UnityEngine.Object.FindObjectOfType<CameraController>().cameraRotation.rotationSpeed = 1;
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
@@ -768,7 +796,8 @@ namespace MyGym.Start
                 foreach (var (name, minLevel) in new[]
                 {
                     ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0),
-                    ("friends", 5), ("sportClub", 0), ("style", 0), ("offers", 0), ("offerWall", 0)
+                    ("friends", 5), ("sportClub", 0), ("style", 0), ("offers", 0), ("offerWall", 0),
+                    ("juiceBar", 0), ("visitorQuests", 0)
                 })
                 {
                     var element = Part<HudElement>(hud, name);

@@ -91,9 +91,13 @@ namespace MyGym.Tests.Estate
         [Fact]
         public void Job13_SportResourceBoughtAndItsDeliverySkippedLandsInStorage()
         {
-            var log = Run("--frames 1550 --click " + UnlockSportClub + ",1200:shop,1300:btnSportResources,1400:item0/btnBuyResource,1500:item0/btnSkipResource");
-            Assert.Contains("coins 50, bucks 9", log);
-            Assert.Contains("storage 1/50: BottleOfWater=1", log);
+            // The 30 s delivery has no free skip: each paid skip (1 buck) halves the time left, so after three
+            // about 3.5 s are left, run out well before frame 2600 (each frame sleeps 5 ms) where the next is bought.
+            var log = Run("--frames 2650 --click " + UnlockSportClub + ",1200:shop,1300:btnSportResources,1400:item0/btnBuyResource," +
+                          "1500:item0/btnSkipResource,1550:item0/btnSkipResource,1600:item0/btnSkipResource,2600:item0/btnBuyResource");
+            Assert.Contains("coins 0, bucks 7", log);
+            Assert.Contains("storage 2/50: BottleOfWater=2", log);
+            Assert.DoesNotContain("Can't add timer second time", log);
         }
 
         [Fact]
@@ -103,6 +107,19 @@ namespace MyGym.Tests.Estate
             Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.BuyWithResources", log);
             Assert.Contains("coins 200, bucks 3", log);
             Assert.Contains("storage 0/70", log);
+        }
+
+        [Fact]
+        public void Job30_AResourceSoldFromTheStorageListPaysItsSellPrice()
+        {
+            // A returning player holds two bricks; the sell button of the storage list's first item sells one
+            // for 7.5% of its worth in coins (15).
+            using var game = new GameRun();
+            Assert.Contains("[Report] level 1", game.Run("--frames 900 --click " + GameRun.AcceptLegal));
+            game.EditSave(save => save["Storage"]["resources"]["Expand_01"] = 2);
+            var log = game.Run("--frames 1000 --click 800:storage,900:item0/btnSell");
+            Assert.Contains("[Report] level 1, experience 0, coins 215, bucks 10", log);
+            Assert.Contains("[Report] storage 1/50: Brick=1", log);
         }
 
         [Fact]
@@ -153,6 +170,34 @@ namespace MyGym.Tests.Estate
             Assert.Contains($"[Report] server messages: EquipmentFixedMessage (EquipmentId: {id}", log);
             Assert.Matches($@"\[Report\] equipment {id} equipTreadmill in Club at 1:1: Idle, tier 0, hp ([6-9]\d|100)\r?\n", log);
             Assert.Contains("Removing message", log);
+        }
+
+        [Fact]
+        public void Job16_TheOwnerRepairsTheBrokenTreadmillForAWrenchAndItIsRepairedWhenTheRepairTimeHasPassed()
+        {
+            // A first run's save raised as a long play leaves it: level 3, a wrench in storage, a worn-out
+            // treadmill (hp 0) broken. The machine tapped asks to repair it; the repair (30 min) takes the wrench.
+            using var game = new GameRun();
+            Assert.Contains("[Report] level 1", game.Run("--frames 900 --click " + GameRun.AcceptLegal));
+            var id = 0;
+            game.EditSave(save =>
+            {
+                save["PlayerProfile"]["data"]["level"] = 3;
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
+                save["Storage"]["resources"]["Equip_01"] = 1;
+                var equipment = (JArray)save["Equipment"]["equipmentData"];
+                id = equipment.Max(e => (int)e["id"]) + 1;
+                equipment.Add(JObject.Parse("{\"id\":" + id + ",\"estateType\":1,\"placement\":{\"Position\":{\"x\":1,\"y\":1},\"Heading\":2}," +
+                                            "\"state\":\"Broken\",\"roomName\":\"Gym1\",\"editable\":true,\"occupantCharacterId\":-1,\"health\":0}"));
+            });
+            var log = game.Run($"--frames 1000 --click \"700:E:{id} equipTreadmill,800:ConfirmWnd/btnConfirm\"");
+            Assert.Contains("event StartRepair (equipmentName=equipTreadmill, Level=3, Repairs in storage=0)", log);
+            Assert.Contains("[Report] storage 0/50:", log);
+            Assert.Contains($"[Report] equipment {id} equipTreadmill in Club at 1:1: Repairing, tier 0, hp 0", log);
+
+            // The repair's time has passed (its end set to the save's date): the next start finds it repaired to 60-100 hp.
+            game.EditSave(save => save["Equipment"]["equipmentData"].Single(e => (int)e["id"] == id)["assemblyEndTime"] = save["header"]["saveDate"]);
+            Assert.Matches($@"\[Report\] equipment {id} equipTreadmill in Club at 1:1: Idle, tier 0, hp ([6-9]\d|100)\r?\n", game.Run("--frames 900"));
         }
 
         [Fact]
