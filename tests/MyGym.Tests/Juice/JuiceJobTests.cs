@@ -33,8 +33,9 @@ namespace MyGym.Tests.Juice
         /// oldest character icon then) selects it, the order dragged onto it serves the juice, and once drunk its gold
         /// icon (reached by selecting the visitor whose icon comes first) claims the reward in coins and experience.
         /// Meanwhile the trees' unlock icons unlock the apple and banana trees (100 and 200 coins), the apple tree's
-        /// fruit icon collects its 5 apples, the apple recipe dragged onto the orders makes a juice (2 apples), its
-        /// order's button claims the juice into the storage, and the third order slot is bought (15 bucks).
+        /// fruit icons collect their 5 apples and 5 bananas, the apple recipe dragged onto the orders makes a juice (2 apples),
+        /// its order's button claims the juice into the storage, the banana recipe (a clone of the first card) makes one
+        /// (2 bananas), and the third order slot is bought (15 bucks).
         /// </summary>
         [Fact]
         public void JuiceBarPresenterStartsWithTheFruitTrees()
@@ -47,18 +48,19 @@ namespace MyGym.Tests.Juice
 
             Raise(game);
             log = game.Run("--frames 2900 --click 132:btnVisitorIcon,600:btnFruitTree,650:ConfirmWnd/btnConfirm,700:btnFruitTree,"
-                + "750:ConfirmWnd/btnConfirm,800:btnFruitTree,850:juiceBarCity,1550:order1/btn,1600:order1(Clone)/btnUnlock,"
-                + "2700:btnVisitorIcon,2750:btnVisitorIcon,2800:btnVisitorIcon --press 200:JuicerOrderIcon(Clone)/drag,900:recipe1/icon"
-                + " --release 210:JuicerOrderIcon(Clone)/drop,910:orders/drop");
+                + "750:ConfirmWnd/btnConfirm,800:btnFruitTree,830:btnFruitTree,850:juiceBarCity,1550:order1/btn,1600:order1(Clone)/btnUnlock,"
+                + "2700:btnVisitorIcon,2750:btnVisitorIcon,2800:btnVisitorIcon --press 200:JuicerOrderIcon(Clone)/drag,900:recipe1/icon,920:Recipe2/icon"
+                + " --release 210:JuicerOrderIcon(Clone)/drop,910:orders/drop,930:orders/drop");
             Assert.Contains("[DevToDev] event Start Exercise (Equipment Name=juiceBarStool, Exercise Name=exWaitJuice)", log);
             Assert.Contains("[DevToDev] event Switch Exercise (Exercise Name=exDrinkJuice)", log);
             Assert.Contains("[DevToDev] event Juicer Quest (Level=3, Reward Coins amount=", log);
             Assert.Contains("[DevToDev] event Collect Fruit (Level=3, Fruit Name=GalraLio.MyGym.Logic.JuiceBar.Apple, Amount=5)", log);
             Assert.Contains("[DevToDev] event Make Juice (Level=3, Juice Name=juiceApple)", log);
+            Assert.Contains("[DevToDev] event Make Juice (Level=3, Juice Name=juiceBanana)", log);
             Assert.Matches(@"\[Report\] level 3, experience (5, coins 730|6, coins 740), bucks 10", log);
-            Assert.Contains("[Report] juice bar trees: treeApple unlocked (level 3, fruits 0/5) treeBanana unlocked (level 3, fruits 5/5)", log);
-            Assert.Contains("juice orders 0 of 3 slots", log);
-            Assert.Contains("[Report] storage 5/50:", log);
+            Assert.Contains("[Report] juice bar trees: treeApple unlocked (level 3, fruits 0/5) treeBanana unlocked (level 3, fruits 0/5)", log);
+            Assert.Contains("juice orders 1 of 3 slots", log);
+            Assert.Matches(@"\[Report\] storage 8/50: .* Apple=3 Banana=3", log);
         }
     }
 }
