@@ -17,7 +17,7 @@ namespace MyGym.Tests
         public const string AcceptLegal = "650:btnAccept,750:btnAccept";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "mygym-run-" + Guid.NewGuid().ToString("N"));
         public readonly int Port;
-        private readonly StandInServer server;
+        private StandInServer server;
 
         public GameRun()
         {
@@ -63,6 +63,16 @@ namespace MyGym.Tests
             var log = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
             return log;
+        }
+
+        /// <summary>Stops the server stand-in, lets the test edit the files it keeps (as an operator would, e.g. a
+        /// message put in a player's mailbox), and starts it again on the same port.</summary>
+        public void RestartServer(Action<string> edit)
+        {
+            server.Dispose();
+            edit(Path.Combine(Root, "server"));
+            server = new StandInServer(Port, Path.Combine(Root, "server"));
+            server.Start();
         }
 
         public void Dispose()

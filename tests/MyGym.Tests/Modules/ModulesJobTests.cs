@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -45,6 +46,8 @@ namespace MyGym.Tests.Modules
             Assert.Contains("[Report] wheel of fortune: WheelOfFortuneWindowType, video placement WheelOfFortune", firstRun);
         }
 
+        /// <summary>The mailbox tap shows the news; a personal news message put in the player's server mailbox is
+        /// fetched at the next start, listed first (the newest), and its tap collects its coin reward.</summary>
         [Fact]
         public void MailboxTapOpensTheNews()
         {
@@ -52,6 +55,18 @@ namespace MyGym.Tests.Modules
             var log = game.Run("--frames 950 --click " + GameRun.AcceptLegal + ",900:mailbox");
 
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.NewsWindowType", log);
+
+            game.RestartServer(server =>
+            {
+                var file = Directory.GetFiles(Path.Combine(server, "profiles")).Single();
+                var profile = JObject.Parse(File.ReadAllText(file));
+                ((JArray)profile["Mailbox"]).Add(JObject.Parse("{\"type\":\"NewsMessage\",\"id\":\"gym-week\",\"date\":\"" + DateTime.UtcNow.ToString("O")
+                    + "\",\"Message\":[{\"Language\":\"English\",\"Text\":\"Gym week\"}],\"CurrenciesReward\":[{\"type\":\"Coins\",\"amount\":70}]}"));
+                File.WriteAllText(file, profile.ToString());
+            });
+            log = game.Run("--frames 1100 --click 1000:mailbox,1050:news0");
+            Assert.Contains("Got private messages from server", log);
+            Assert.Contains("[Report] level 1, experience 0, coins 270, bucks 10", log);
         }
 
         [Fact]

@@ -87,7 +87,7 @@ namespace GalraLio.MyGym.Network.Messages
 				switch (type)
 				{
 					case "Coins":
-						result.Add(JsonConvert.DeserializeObject<Logic.Currencies.Coins>(item.ToString()));
+						result.Add(Logic.Currencies.Coins.Create(item.Value<int>("amount")));
 						break;
 					case "Platinum":
 						result.Add(JsonConvert.DeserializeObject<Logic.Currencies.Platinum>(item.ToString()));
