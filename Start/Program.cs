@@ -209,11 +209,13 @@ namespace MyGym.Start
             if (dragged) ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.beginDragHandler);
             var target = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + path));
             if (target == null || held == null) { Debug.LogWarning("[Start] nothing pressed or nothing to release at " + path); return; }
+            ReleaseRaycaster.Over = target.gameObject; // the UI's raycasters find the object the pointer is lifted over (a drag goal)
             if (target.gameObject != held.pointerPress) { held.pointerCurrentRaycast = HitOn(target); ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.dragHandler); }
             Input.ReleaseMouseButton(0);
             ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.pointerUpHandler);
             if (target.gameObject != held.pointerPress) ExecuteEvents.ExecuteHierarchy(target.gameObject, held, ExecuteEvents.dropHandler);
             if (dragged) ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.endDragHandler);
+            ReleaseRaycaster.Over = null;
             held = null;
         }
 
@@ -235,6 +237,22 @@ namespace MyGym.Start
         {
             if (Enum.TryParse<KeyCode>(key, true, out var code)) Input.PressKey(code);
             else Input.PressButton(key);
+        }
+    }
+
+    /// <summary>
+    /// The engine's UI raycasters as far as a drag of the start program goes: while --release lifts the pointer over an
+    /// object, that object is under the pointer (the UI's goal of a dragged element, found by the event system's raycast).
+    /// </summary>
+    public sealed class ReleaseRaycaster : BaseRaycaster
+    {
+        public static GameObject Over;
+
+        public override Camera eventCamera => null;
+
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            if (Over != null) resultAppendList.Add(new RaycastResult { gameObject = Over, module = this });
         }
     }
 }
