@@ -132,6 +132,8 @@ namespace MyGym.Start
             Set(Child<Button>(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "settings").gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener>(), "windowType", typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName); // opens Settings
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "dailyQuests:Button+DailyQuestsHudButton", "dailyQuests/badge/count:Text"); var b = Part<HudElement>(hud, "dailyQuests"); Set(b, "questsCount", Part<Text>(b, "badge/count")); }
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
+            // The Xmas tree and Santa in the city, shown while the event's timeline has them (job 47)
+            BuildXmas(context);
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
@@ -145,6 +147,51 @@ namespace MyGym.Start
                 }
                 Set(hud, "elements", hud.GetComponentsInChildren<HudElement>(true).ToList());
             }
+        }
+
+        /// <summary>
+        /// The Xmas tree and Santa (job 47), each with its tappable overhead icon over an anchor. The tree's gift
+        /// spawner keeps a gift collected from the tree (saved at its place) and shows one given to a friend; its
+        /// restorer holds the places of the collected gifts (XmasConfig.GiftsLimit of them).
+        /// </summary>
+        private static void BuildXmas(GameObject context)
+        {
+            var tree = new GameObject("xmasTree");
+            tree.SetActive(false);
+            tree.transform.SetParent(context.transform, false);
+            var anchor = new GameObject("OverheadPos");
+            anchor.transform.SetParent(tree.transform, false);
+            var spawner = Child<PlayMakerFSM>(tree, "giftSpawner");
+            foreach (var state in new[] { "Idle", "Collect", "Give" })
+            {
+                var actions = new HutongGames.PlayMaker.FsmStateAction[0];
+                if (state == "Collect")
+                {
+                    actions = new HutongGames.PlayMaker.FsmStateAction[] { new GalraLio.MyGym.Modules.Xmas.Tree.SaveCollectedGift { viewId = new HutongGames.PlayMaker.FsmInt { Value = 0 } } };
+                }
+                spawner.Fsm.AddState(new HutongGames.PlayMaker.FsmState(state, actions)).AddTransition("ADD N GIFTS", "Collect").AddTransition("ADD GIFT", "Give");
+            }
+            var restorer = Child<PlayMakerFSM>(tree, "giftRestorer");
+            foreach (var array in new[] { "GiftPosV3Array", "GiftRotV3Array", "GiftType" })
+            {
+                restorer.FsmVariables.GetFsmArray(array).Resize(40);
+            }
+            var treeIcon = Prefab("XmasTreeIcon", "OverheadUIIcon+Button").GetComponent<OverheadUIIcon>();
+            var treeView = tree.AddComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>();
+            treeView.iconAnchor = anchor.transform;
+            Set(treeView, "giftSpawner", spawner);
+            Set(treeView, "giftRestorer", restorer);
+            Set(treeView, "treeAnimator", tree.AddComponent<Animator>());
+            Set(treeView, "overheadIcons", Enum.GetValues(typeof(GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon)).Cast<GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon>().Select(state => new GalraLio.MyGym.Modules.Xmas.Tree.TreeStateOverheadIcon { State = state, Prefab = treeIcon }).ToList());
+            tree.SetActive(true);
+
+            var santa = new GameObject("santa");
+            santa.SetActive(false);
+            santa.transform.SetParent(context.transform, false);
+            var santaView = santa.AddComponent<GalraLio.MyGym.Modules.Xmas.Santa.SantaView>();
+            santaView.iconAnchor = santa.transform;
+            Set(santaView, "iconPrefab", Prefab("SantaIcon", "OverheadUIIcon+Button").GetComponent<OverheadUIIcon>());
+            santa.SetActive(true);
         }
 
         /// <summary>

@@ -40,7 +40,8 @@ namespace UnityEngine
         public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
-    [Serializable]
+    /// <summary>Written and read as its three fields, as the engine serializes it (a saved gift's place).</summary>
+    [Serializable, Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector3 : IEquatable<Vector3>
     {
         public float x, y, z;
