@@ -300,8 +300,6 @@ namespace MyGym.Start
                 }
                 Set(bar, "slider", Part<Slider>(bar, "slider"));
             }
-            // the juice window's recipe card: its drag lets raycasts through to the orders' drop zone (job 23)
-            Parts(context.transform.Find("_GUIRoot/MakeJuiceView").gameObject, "recipe1/icon:CanvasGroup");
             // the juice bar: its fruit trees (blank actors named as in fruitTrees), the spot of its ready-juice cloud, and its
             // presenter placed with its settings after the rooms' one it reads on waking (tree icon tapped by button
             // btnFruitTree, the cloud by btnJuiceCloud; no drink art) (job 23)
@@ -789,6 +787,8 @@ namespace MyGym.Start
             }
             // the camera's rotation speed: a two-finger twist turns it by as many degrees (job 31)
             UnityEngine.Object.FindObjectOfType<CameraController>().cameraRotation.rotationSpeed = 1;
+            // The Xmas tree and Santa in the city, shown while the event's timeline has them (job 47)
+            BuildXmas(context);
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
@@ -807,6 +807,59 @@ namespace MyGym.Start
                 }
                 Set(hud, "elements", hud.GetComponentsInChildren<HudElement>(true).ToList());
             }
+        }
+
+        /// <summary>
+        /// The Xmas tree and Santa (job 47), each with its tappable overhead icon over an anchor. The tree's gift
+        /// spawner keeps a gift collected from the tree (saved at its place) and shows one given to a friend; its
+        /// restorer holds the places of the collected gifts (XmasConfig.GiftsLimit of them).
+        /// </summary>
+        private static void BuildXmas(GameObject context)
+        {
+            var tree = new GameObject("xmasTree");
+            tree.SetActive(false);
+            tree.transform.SetParent(context.transform, false);
+            var anchor = new GameObject("OverheadPos");
+            anchor.transform.SetParent(tree.transform, false);
+            var spawner = Child<PlayMakerFSM>(tree, "giftSpawner");
+            foreach (var state in new[] { "Idle", "Collect", "Give" })
+            {
+                var actions = new HutongGames.PlayMaker.FsmStateAction[0];
+                if (state == "Collect")
+                {
+                    actions = new HutongGames.PlayMaker.FsmStateAction[]
+                    {
+                        new GalraLio.MyGym.Modules.Xmas.Tree.SaveCollectedGift { viewId = new HutongGames.PlayMaker.FsmInt { Value = 0 } }
+                    };
+                }
+                spawner.Fsm.AddState(new HutongGames.PlayMaker.FsmState(state, actions))
+                    .AddTransition("ADD N GIFTS", "Collect")
+                    .AddTransition("ADD GIFT", "Give");
+            }
+            var restorer = Child<PlayMakerFSM>(tree, "giftRestorer");
+            foreach (var array in new[] { "GiftPosV3Array", "GiftRotV3Array", "GiftType" })
+            {
+                restorer.FsmVariables.GetFsmArray(array).Resize(40);
+            }
+            var treeIcon = Prefab("XmasTreeIcon", "OverheadUIIcon+Button").GetComponent<OverheadUIIcon>();
+            var treeView = tree.AddComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>();
+            treeView.iconAnchor = anchor.transform;
+            Set(treeView, "giftSpawner", spawner);
+            Set(treeView, "giftRestorer", restorer);
+            Set(treeView, "treeAnimator", tree.AddComponent<Animator>());
+            Set(treeView, "overheadIcons", Enum.GetValues(typeof(GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon))
+                .Cast<GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon>()
+                .Select(state => new GalraLio.MyGym.Modules.Xmas.Tree.TreeStateOverheadIcon { State = state, Prefab = treeIcon })
+                .ToList());
+            tree.SetActive(true);
+
+            var santa = new GameObject("santa");
+            santa.SetActive(false);
+            santa.transform.SetParent(context.transform, false);
+            var santaView = santa.AddComponent<GalraLio.MyGym.Modules.Xmas.Santa.SantaView>();
+            santaView.iconAnchor = santa.transform;
+            Set(santaView, "iconPrefab", Prefab("SantaIcon", "OverheadUIIcon+Button").GetComponent<OverheadUIIcon>());
+            santa.SetActive(true);
         }
 
         /// <summary>
@@ -967,7 +1020,7 @@ namespace MyGym.Start
             Ui<SportAgencyLockedWindow>(g, "SportAgencyLockedWindow");
             Ui<MakeJuiceView>(g, "MakeJuiceView", "EmptyFrame", "Recepies", "btnStorageHud:Button", "flyJuice:Image", "itemsHolder",
                 "orders:CanvasGroup", "storageBar:Slider", "storageText:Text",
-                "recipe1:UIGenericView+JuiceRecipeItemView", "recipe1/attention", "recipe1/icon:Image+JuiceDragHandler",
+                "recipe1:UIGenericView+JuiceRecipeItemView", "recipe1/attention", "recipe1/icon:Image+JuiceDragHandler+CanvasGroup",
                 "order1:UIGenericView+MakeJuiceOrderItemView", "order1/btn:Button", "order1/btnSkip:Button", "order1/btnUnlock:Button",
                 "order1/bucksIcon", "order1/icon:Image", "order1/orderArrow", "order1/txtSkipCost:Text", "order1/txtTimer:Text",
                 "order1/txtUnlockPrice:Text", "details:UIGenericView+JuiceRecipeDetailsView", "details/txtInStorage:Text",
