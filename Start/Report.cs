@@ -99,10 +99,13 @@ namespace MyGym.Start
             {
                 var dq = binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().DailyQuests;
                 var w = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Quests.DailyQuestsWindowViewModel>();
-                log.WriteLine("[Report] daily quests:" +
-                    string.Concat(System.Linq.Enumerable.Select(dq.Quests,
-                        q => $" {q.DailyQuestType} {q.IterationsDone}/{q.IterationsGoal}{(q.Claimed ? " claimed" : q.Completed ? " completed" : "")}")) +
-                    (w != null ? $"; window backpack {w.BackpackProgress}" : ""));
+                if (dq != null)
+                {
+                    log.WriteLine("[Report] daily quests:" +
+                        string.Concat(System.Linq.Enumerable.Select(dq.Quests,
+                            q => $" {q.DailyQuestType} {q.IterationsDone}/{q.IterationsGoal}{(q.Claimed ? " claimed" : q.Completed ? " completed" : "")}")) +
+                        (w != null ? $"; window backpack {w.BackpackProgress}" : ""));
+                }
             }
             // the last level-up window's level, unlock cells and reward cells (job 21)
             {
