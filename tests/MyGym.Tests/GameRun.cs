@@ -28,12 +28,13 @@ namespace MyGym.Tests
 
         public string Client => Path.Combine(Root, "client");
 
-        /// <summary>The tutorials a long-played save has done (their ids in Logic/Scenarios/Tutorial).</summary>
+        /// <summary>The tutorials a long-played save has done (their ids in Logic/Scenarios/Tutorial and the career's Tutorials).</summary>
         public static readonly string[] Tutorials =
         {
             "TutorBuyEquipQuest", "SecondVisitorTutorialSequence", "FourthLevelExercisesTutorial", "TutorBuyDecorQuest", "TutorSequenceFriends",
             "TutorSequenceSportClubUnlock", "TutorSequenceJuiceBar", "TutorSequenceTrainersUnlock", "TutorSequenceSportClubOpen", "LinaGymTutorialSequence",
             "TutorSequenceVisitorQuest", "TutorSportAgencyQuest", "TutorSquenceExpand", "TutorDailyQuests", "TutorSequenceJuiceBarOpen", "ThirdLevelExercisesTutorial",
+            "TutorSkipLegExtension", "CareeristFirstComeTutorial", "CareerTrainingTutorial", "CareerMiniGameTutorial", "CustomTrainingTutorial",
         };
 
         /// <summary>Raises the returning player's device save as a longer play would have it: unpacked with the

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -31,6 +32,26 @@ namespace MyGym.Tests.Modules
             Assert.Contains("Added save blocker Tutorial", firstRun);
             Assert.Contains("Removed save blocker Tutorial", firstRun);
             Assert.Matches(@"\[Report\] scenarios running: \r?\n", firstRun);
+        }
+
+        /// <summary>Job 33's later tutorials: a save raised to level 4 starts the career's first-come tutorial
+        /// (its module's folder), whose step brings the first careerist; it ends and the save lists it as finished.</summary>
+        [Fact]
+        public void ALaterTutorialStartsAtItsLevelRunsItsStepAndIsSavedAsFinished()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 850 --click " + GameRun.AcceptLegal);
+            game.EditSave(save =>
+            {
+                save["PlayerProfile"]["data"]["level"] = 4;
+                save["SpecialOffers"]["offers"][0]["state"] = "Outdated";
+            });
+            var log = game.Run("--frames 900");
+
+            Assert.Matches(@"\[Report\] careerist \w+: level 1, experience 0, energy 5/5", log);
+            Assert.Matches(@"\[Report\] scenarios running: \r?\n", log);
+            var save = new SavePacker().Unpack(File.ReadAllBytes(Path.Combine(game.Client, "persistent", "savegame.dat")));
+            Assert.Contains("CareeristFirstComeTutorial", save["TutorialSave"]["finishedTutorials"].Values<string>());
         }
 
         [Fact]
