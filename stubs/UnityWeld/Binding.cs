@@ -1,5 +1,5 @@
 // Stand-in for UnityWeld (UnityWeld.Binding): the data-binding attribute, the observable list view models
-// expose to collection bindings, and the template component that carries a bound item's view model.
+// expose to collection bindings, the bindings of view events and view-model events, and the template component that carries a bound item's view model.
 // View models implement System.ComponentModel.INotifyPropertyChanged themselves.
 using System;
 using System.Collections.Generic;
@@ -54,6 +54,33 @@ namespace UnityWeld.Binding
                 return;
             }
             unityEvent.AddListener(() => method.Invoke(viewModel, null));
+        }
+    }
+
+    /// <summary>
+    /// Calls a view component's method when a view-model event fires, as a card's Flip event flips the card.
+    /// viewModelEventName is "Full.ViewModel.Type.Event"; viewMethodName is "Full.Component.Type.Method" (the event's
+    /// parameters). The view model is found as in <see cref="EventBinding"/>.
+    /// </summary>
+    public class ViewModelEventBinding : MonoBehaviour
+    {
+        [SerializeField] private string viewModelEventName;
+        [SerializeField] private string viewMethodName;
+
+        private void Start()
+        {
+            var split = viewModelEventName.LastIndexOf('.');
+            var viewModel = GetComponentsInParent<MonoBehaviour>().Cast<object>().Concat(GetComponentsInParent<Template>().Select(t => t.GetViewModel()))
+                .FirstOrDefault(m => m?.GetType().FullName == viewModelEventName.Substring(0, split));
+            var modelEvent = viewModel?.GetType().GetEvent(viewModelEventName.Substring(split + 1));
+            var methodSplit = viewMethodName.LastIndexOf('.');
+            var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewMethodName.Substring(0, methodSplit));
+            if (modelEvent == null || view == null)
+            {
+                Debug.LogError($"ViewModelEventBinding on {name}: cannot bind {viewModelEventName} to {viewMethodName}");
+                return;
+            }
+            modelEvent.AddEventHandler(viewModel, Delegate.CreateDelegate(modelEvent.EventHandlerType, view, viewMethodName.Substring(methodSplit + 1)));
         }
     }
 

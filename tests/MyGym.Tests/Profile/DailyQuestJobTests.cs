@@ -23,8 +23,9 @@ namespace MyGym.Tests.Profile
             // The returning player's save raised to level 3, where daily quests open (the game's own packer).
             game.EditSave(save => save["PlayerProfile"]["data"]["level"] = 3);
 
-            // The starter quests: the backpack and buying a treadmill (the shop's first item), then a tap on the quest.
-            var log = game.Run("--frames 1200 --click 900:shop,950:btnEquipment,1000:item0/btnBuy,1050:placementConfirm,1100:dailyQuests,1150:quest0");
+            // The starter quests: the backpack and buying a treadmill (the shop's first item), then a tap on the quest
+            // and a second tap on the claimed card (it has flipped to its cooldown: nothing more is paid).
+            var log = game.Run("--frames 1300 --click 900:shop,950:btnEquipment,1000:item0/btnBuy,1050:placementConfirm,1100:dailyQuests,1150:quest0,1250:quest0");
 
             Assert.Contains("Equipment Purchase (Equipment Name=equipTreadmill", log);
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.DailyQuests", log);
