@@ -41,6 +41,20 @@ namespace MyGym.Tests.Sport
             Assert.Contains($"[Report] level 5, experience 0, coins {2000 - price}", log);
         }
 
+        /// <summary>Job 25: the rowing machine's first exercise (a Primary trainee to a Sportsman_0) with no trainee and
+        /// no Sport_01: the dialogs buy the trainee for its price (sportsmen.csv, 1 buck), then the resource (2 bucks).</summary>
+        [Fact]
+        public void MissingTraineeIsBoughtForItsPrice()
+        {
+            using var game = new GameRun();
+            NewLongPlayedSave(game, trainingReady: true);
+
+            var log = game.Run("--frames 1300 --click 800:RowingMachine_static,850:exercise1/buyButton,900:ConfirmWithBucks/btnConfirm,950:ConfirmWithBucks/btnConfirm");
+
+            Assert.Contains("event Start Exercise (Equipment Name=sportRowingMachine, Exercise Name=exRowSteady)", log);
+            Assert.Contains("[Report] level 5, experience 0, coins 2000, bucks 7", log);
+        }
+
         /// <summary>Job 25 to the training's end, then job 26: a bought Sportsman_0 put on the rowing machine
         /// (exercise 2: Sportsman_0 to Sportsman_1) is selected from the sportsmen list and its training skipped
         /// (paid "Skip 50%" taps until the free rest); the Sportsman_1 fills the lane quest board's tutorial quest,
