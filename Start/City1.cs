@@ -135,6 +135,8 @@ namespace MyGym.Start
             { var hud = UnityEngine.Object.FindObjectOfType<HUD>(); Parts(hud.gameObject, "storage:Button+StorageHudButton", "storage/count:Text", "storage/slider:Slider"); var b = Part<HudElement>(hud, "storage"); Set(b, "count", Part<Text>(b, "count")); Set(b, "slider", Part<Slider>(b, "slider")); }
             // The buy window's header of the sportsmen capacity step: the capacity it gives and its description (job 25)
             Parts(context.transform.Find("_GUIRoot/BuyWithResourcesView").gameObject, "expandSportsmenLimit:UIGenericView", "expandSportsmenLimit/newSize:Text", "expandSportsmenLimit/sportsmansDescription:Text");
+            // The lane quest window's hide event, serialized (empty) in the scene: a claim that buys the missing sportsmen shows the window again through it (job 26)
+            Part<SportLaneQuestView>(context.transform, "_GUIRoot/SportLaneQuestView").OnHideHandler = new UnityEngine.Events.UnityEvent();
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {

@@ -55,6 +55,20 @@ namespace MyGym.Tests.Sport
             Assert.Contains("[Report] level 5, experience 0, coins 2000, bucks 7", log);
         }
 
+        /// <summary>Job 26: the board's tutorial quest claimed with its Sportsman_1 missing: the claim buys it for its
+        /// price (2 bucks) and pays the quest (250 coins, 31 XP, 5 bucks).</summary>
+        [Fact]
+        public void LaneQuestClaimBuysTheMissingSportsmen()
+        {
+            using var game = new GameRun();
+            NewLongPlayedSave(game);
+
+            var log = game.Run("--frames 950 --click 800:sportLaneQuestBoard,850:claimButton,900:ConfirmWithBucks/btnConfirm");
+
+            Assert.Contains("event SportLaneQuestComplete (Level=5, Reward Platinum amount=0, Reward XP amount=31, Reward Coins amount=250, Reward Resource amount=1, QuestType=LaneQuestTutorialEvent)", log);
+            Assert.Contains("[Report] level 5, experience 31, coins 2250, bucks 13", log);
+        }
+
         /// <summary>Job 25 to the training's end, then job 26: a bought Sportsman_0 put on the rowing machine
         /// (exercise 2: Sportsman_0 to Sportsman_1) is selected from the sportsmen list and its training skipped
         /// (paid "Skip 50%" taps until the free rest); the Sportsman_1 fills the lane quest board's tutorial quest,

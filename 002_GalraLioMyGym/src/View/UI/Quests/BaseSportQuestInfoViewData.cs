@@ -37,7 +37,8 @@ namespace GalraLio.MyGym.View.UI.Quests
 			// A lane quest's objectives count the sportsmen at hand (as the presenter's quest states and
 			// board planks do); their own data stays open until the claim completes them.
 			isCompleted = quest.Completed || quest.Objectives.All(o => o.IterationsDone >= o.IterationsGoal);
-			isClaimButtonEnabled = isCompleted && !quest.Claimed;
+			// The claim button stays until the claim: the presenter first buys the sportsmen still missing.
+			isClaimButtonEnabled = !quest.Claimed;
 			var icons = SingletonResource<GUICollections>.instance;
 			objectives = quest.Objectives.Select(objective => new SportQuestObjectiveViewData
 			{
