@@ -215,9 +215,13 @@ namespace GalraLio.MyGym.Logic.Persons
                 equipment?.AbortExercise();
                 ClearWorkout();
             }
+            // A walk in cut short by the save counts as entering, as in EnterRoom.
+            var entering = state == PersonState.Entering;
             if (state != PersonState.Idle && state != PersonState.ExerciseComplete && state != PersonState.InQueue)
-                data.state = PersonState.Idle;
+                ChangeState(PersonState.Idle);
             SetTask(new TaskIdle());
+            if (entering)
+                StaticEvent<CharacterEnteredRoomEvent.Delegate, Person>.Send(this);
         }
 
         /// <summary>
