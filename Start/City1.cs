@@ -137,11 +137,27 @@ namespace MyGym.Start
             Parts(context.transform.Find("_GUIRoot/BuyWithResourcesView").gameObject, "expandSportsmenLimit:UIGenericView", "expandSportsmenLimit/newSize:Text", "expandSportsmenLimit/sportsmansDescription:Text");
             // The lane quest window's hide event, serialized (empty) in the scene: a claim that buys the missing sportsmen shows the window again through it (job 26)
             Part<SportLaneQuestView>(context.transform, "_GUIRoot/SportLaneQuestView").OnHideHandler = new UnityEngine.Events.UnityEvent();
+            // The skip-all HUD button and its cost: skips the exercises of all visitors for bucks (job 18)
+            {
+                var hud = UnityEngine.Object.FindObjectOfType<HUD>();
+                Parts(hud.gameObject, "skipAll:Button+SkipAllHudButton", "skipAll/value:Text");
+                var b = Part<HudElement>(hud, "skipAll");
+                Set(b, "value", Part<Text>(b, "value"));
+            }
+            // The juice bar's block above sets the presenters' object inactive a moment, which stops the job the characters'
+            // presenter starts on waking: it shows the tappable timer icon over a visitor whose exercise can be skipped (job 18)
+            {
+                var characters = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerGame>();
+                if (characters != null)
+                {
+                    characters.StartCoroutine((System.Collections.IEnumerator)typeof(PresentationCharacterManagerGame).GetMethod("ReadyToSkipProcessingJob", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(characters, null));
+                }
+            }
             // In the scene these buttons stand in the HUD before it wakes, shown in the own gym's club view; the HUD's
             // element list is collected again to hold them. Daily quests open from level 3 (DailyQuestSettings.startLevel).
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
-                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0), ("friends", 5), ("sportClub", 0), ("style", 0), ("offers", 0), ("offerWall", 0) })
+                foreach (var (name, minLevel) in new[] { ("bank", 0), ("settings", 0), ("storage", 0), ("dailyQuests", 3), ("shop", 0), ("trainers", 0), ("dailyBonus", 0), ("friends", 5), ("sportClub", 0), ("style", 0), ("offers", 0), ("offerWall", 0), ("skipAll", 0) })
                 {
                     var element = Part<HudElement>(hud, name);
                     Set(element, "gameModes", GameMode.Main);
