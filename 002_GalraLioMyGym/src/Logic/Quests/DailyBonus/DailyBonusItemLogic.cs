@@ -71,6 +71,9 @@ namespace GalraLio.MyGym.Logic.Quests.DailyBonus
         [Inject]
         public IStorage Storage { get; set; }
 
+		[Inject]
+		public GameStarted GameStarted { get; set; }
+
 		public DailyBonusItemLogicNew[] items { get { return persistentData.items; } }
 		public int currentDay { get { return persistentData.data.dayNumber; } }
 		public bool accepedByUser { get { return persistentData.data.acceptedByUser; } }
@@ -95,6 +98,8 @@ namespace GalraLio.MyGym.Logic.Quests.DailyBonus
 		public void Start()
 		{
 			NewDayStarted.AddListener(OnNewDay);
+			// A first run's skipped load comes before the player's level is known: the calendar is made once the game starts.
+			GameStarted.AddOnce(isInitialSave => OnLevelUp(PlayerProfile.level));
 		}
 
 		public void Destroy()
