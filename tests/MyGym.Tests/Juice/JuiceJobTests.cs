@@ -30,8 +30,9 @@ namespace MyGym.Tests.Juice
         /// The juice bar's presenter starts with the scene's fruit trees: at the game's start the logic hands each
         /// tree its state (locked, its unlock level, its fruit), which the tree actors show. On a level-3 save a juicer
         /// comes to the bar's stool and orders a stored juice (apple or banana, at random); its question icon (the
-        /// oldest character icon then) selects it, the order dragged onto it serves the juice, and once drunk its gold
-        /// icon (reached by selecting the visitor whose icon comes first) claims the reward in coins and experience.
+        /// first character icon once the saved Club visitor's, tapped first, is selected) selects it, the order dragged
+        /// onto it serves the juice, and once drunk its gold icon (reached by selecting the visitor whose icon comes
+        /// first) claims the reward in coins and experience.
         /// Meanwhile the trees' unlock icons unlock the apple and banana trees (100 and 200 coins), the apple tree's
         /// fruit icon collects its 5 apples, the apple recipe dragged onto the orders makes a juice (2 apples), its
         /// order's button claims the juice into the storage, and the third order slot is bought (15 bucks).
@@ -46,7 +47,7 @@ namespace MyGym.Tests.Juice
                 + " treeOrange locked (level 4, fruits 0/4); juice orders 0 of 2 slots, ready 0", log);
 
             Raise(game);
-            log = game.Run("--frames 2900 --click 132:btnVisitorIcon,600:btnFruitTree,650:ConfirmWnd/btnConfirm,700:btnFruitTree,"
+            log = game.Run("--frames 2900 --click 132:btnVisitorIcon,150:btnVisitorIcon,600:btnFruitTree,650:ConfirmWnd/btnConfirm,700:btnFruitTree,"
                 + "750:ConfirmWnd/btnConfirm,800:btnFruitTree,850:juiceBarCity,1550:order1/btn,1600:order1(Clone)/btnUnlock,"
                 + "2700:btnVisitorIcon,2750:btnVisitorIcon,2800:btnVisitorIcon --press 200:JuicerOrderIcon(Clone)/drag,900:recipe1/icon"
                 + " --release 210:JuicerOrderIcon(Clone)/drop,910:orders/drop");
