@@ -357,7 +357,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
                 this.Timer.FastForward(this.Timer.SecondsToFinish);
                 await 0.1f;
             }
-            else if (skipResult == SkipResult.TimeReduced)
+            else if (skipResult == SkipResult.TimeReduced || skipResult == SkipResult.GenericBooster)
             {
                 // The reduction is measured on the time left when the skip began, not on the
                 // total. Example: with 600 seconds left and a SkipRatio of 0.25, the timer moves
