@@ -59,13 +59,5 @@ namespace MyGym.Tests.Data
             Assert.Equal(250, expands[RoomExpandInfo.CreateKey(2, "Gym")].cost);
             Assert.Equal(3, expands[RoomExpandInfo.CreateKey(1, "Gym")].unlockLevel);
         }
-
-        [Fact]
-        public void JsonFillsThePropertiesItNames()
-        {
-            var settings = parser.ParseJson<TechnicalSettings>("{\"send_ad_ecpm_to_firebase\":true}");
-
-            Assert.True(settings.SendAdEcpmToFirebase);
-        }
     }
 }

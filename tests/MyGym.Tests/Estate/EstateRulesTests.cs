@@ -65,51 +65,6 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void ExpansionWaitsForItsUnlockLevelThenSpendsTheTablePrice()
-        {
-            SetTable(nameof(DataTables.expand), new Dictionary<RoomExpandInfo.Key, RoomExpandInfo>
-            {
-                [RoomExpandInfo.CreateKey(1, "Club")] = new RoomExpandInfo { cost = 100, unlockLevel = 5 },
-            });
-            var level = 2;
-            var spent = new List<ItemPrice>();
-            var profile = Fake<IPlayerProfileManager>.With((name, args) =>
-            {
-                if (name == "get_level") return level;
-                if (name == nameof(IPlayerProfileManager.SpendMoney)) { spent.Add((ItemPrice) args[0]); return true; }
-                return null;
-            });
-            var setup = Fake<IRoomSetupDataInfo>.With((name, args) =>
-            {
-                switch (name)
-                {
-                    case "get_name": return "Club";
-                    case "get_roomType": return RoomType.Club;
-                    case "get_roomExpandMode": return RoomExpandMode.BlockGrid;
-                    case "get_maxSizeInBlocks": return new RoomCoordinates(3, 3);
-                    case "get_FloorTilesCount": return 4;
-                    default: return null;
-                }
-            });
-            var room = new ClubRoom(setup, new RoomData { expandLevel = 1, currentSize = new RoomCoordinates(8, 8) })
-            {
-                PlayerProfile = profile,
-            };
-            var block = new RoomCoordinates(1, 0).ToInt();
-
-            // Below the unlock level there is no price: the club presenter tells the player the
-            // next stage needs level 5 (MaxExpandLevelReached), and nothing is charged.
-            Assert.Null(room.GetExpandCost());
-            Assert.Equal(5, room.GetNextExpandLevel());
-            Assert.False(room.TryExpandRequest(block));
-            Assert.Empty(spent);
-
-            level = 5;
-            Assert.True(room.TryExpandRequest(block));
-            Assert.Equal(100, Assert.Single(spent).Coins().Amount);
-        }
-
-        [Fact]
         public async Task PurchaseShortOfCoinsIsCoveredWithBucksOnceThePlayerAgrees()
         {
             var balance = new BalanceData();

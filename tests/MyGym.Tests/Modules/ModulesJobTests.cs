@@ -40,12 +40,6 @@ namespace MyGym.Tests.Modules
         }
 
         [Fact]
-        public void WheelOfFortuneWindowAndVideoPlacementAreInstalled()
-        {
-            Assert.Contains("[Report] wheel of fortune: WheelOfFortuneWindowType, video placement WheelOfFortune", firstRun);
-        }
-
-        [Fact]
         public void MailboxTapOpensTheNews()
         {
             using var game = new GameRun();

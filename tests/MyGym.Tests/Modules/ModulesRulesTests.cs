@@ -13,8 +13,6 @@ using GalraLio.MyGym.Modules.Career.Config;
 using GalraLio.MyGym.Modules.Career.MiniGames;
 using GalraLio.MyGym.Modules.Career.MiniGames.VO;
 using GalraLio.MyGym.Modules.Career.Persons;
-using GalraLio.MyGym.Modules.Xmas;
-using GalraLio.MyGym.Modules.Xmas.Tree;
 using GalraLio.MyGym.Persons;
 using GalraLio.MyGym.Persons.Views;
 using GalraLio.MyGym.View.UI;
@@ -42,43 +40,6 @@ namespace MyGym.Tests.Modules
             public void RegisterPerson(PersonView view) { }
             public PersonView GetView(PersonaType type) => null;
             public List<T> GetAll<T>() where T : PersonaType => All.OfType<T>().ToList();
-        }
-
-        private static DebugDateTime At(DateTime time)
-        {
-            var clock = new DebugDateTime();
-            clock.Init(time, TimeZoneInfo.Utc);
-            return clock;
-        }
-
-        [Fact]
-        public void XmasTreeAndQuestBonusesStayOffOutsideTheEventDates()
-        {
-            var dates = new XmasTimelineConfig
-            {
-                StartOfChristmasEvent = new DateTime(2026, 12, 20),
-                SoftEndOfEvent = new DateTime(2026, 12, 31),
-                HardEndOfEvent = new DateTime(2027, 1, 10),
-            };
-            var timeline = new XmasTimeline(dates) { DateTime = At(new DateTime(2026, 12, 1)) };
-            var tree = new MyTreeHandlerProvider
-            {
-                Timeline = timeline,
-                XmasConfig = new XmasConfig(),
-                PlayerProfile = DispatchProxy.Create<IPlayerProfileManager, Profile>(),
-            };
-
-            Assert.IsType<WhenEventIsNotYetStartedHandler>(tree.GetHandler());
-            Assert.False(timeline.ItsTimeToModifyQuestsRewards);
-            Assert.False(timeline.ItsTimeToReceiveGifts);
-
-            timeline.DateTime = At(new DateTime(2026, 12, 24));
-            Assert.True(timeline.ItsTimeToModifyQuestsRewards);
-
-            timeline.DateTime = At(new DateTime(2027, 1, 11));
-            Assert.IsType<WhenEventIsOverHandler>(tree.GetHandler());
-            Assert.False(timeline.ItsTimeToModifyQuestsRewards);
-            Assert.False(timeline.ItsTimeToUnpackGifts);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace MyGym.Tests.Monet
         }
 
         [Fact]
-        public void SupportReportFromSettingsIsBuiltWithTheSaveAndSubmitted()
+        public void SupportReportFromSettingsIsBuiltWithTheSaveAndNotSent()
         {
             using var game = new GameRun();
             var log = game.Run("--frames 1100 --click " + GameRun.AcceptLegal + ",900:HUD/settings,950:btnMailTo,1050:btnSubmit");

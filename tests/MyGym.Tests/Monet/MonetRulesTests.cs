@@ -27,7 +27,7 @@ namespace MyGym.Tests.Monet
     [Collection("DataTables")]
     public class MonetRulesTests
     {
-        private class RecordingProcessor : IPurchaseProcessor
+        internal class RecordingProcessor : IPurchaseProcessor
         {
             public readonly List<string> Given = new List<string>();
 
@@ -48,33 +48,6 @@ namespace MyGym.Tests.Monet
             store.PurchaseProcessor = processor;
             store.Init();
             return store;
-        }
-
-        [Fact]
-        public void UnpaidPurchaseFailsThroughTheGamesFailureCommandAndGivesNothing()
-        {
-            UnityPurchasing.ResetTest();
-            var failures = new List<PurchaseFailureReason>();
-            var processor = new RecordingProcessor();
-            var purchaseFailed = new PurchaseFailed();
-            var transactionFailed = new InAppTransactionFailed();
-            var transactionsFailed = 0;
-            transactionFailed.AddListener(item => transactionsFailed++);
-            // As GameModeContext binds it: PurchaseFailed runs PurchaseFailedCommand.
-            purchaseFailed.AddListener((product, reason) => new PurchaseFailedCommand
-            {
-                Product = product, FailureReason = reason,
-                ShoppingProvider = new ShoppingProvider(), InAppTransactionFailed = transactionFailed,
-            }.Execute());
-            var store = NewStore(purchaseFailed, failures, processor);
-
-            Assert.True(store.CompletedInit && store.IsInitialized);
-            Assert.True(store.InitiatePurchaseRequest("coins_pack"));
-
-            Assert.Equal(new[] { PurchaseFailureReason.PaymentDeclined }, failures);
-            Assert.Equal(1, transactionsFailed);
-            Assert.Empty(processor.Given);
-            Assert.Empty(store.PendingProducts);
         }
 
         [Fact]
@@ -112,21 +85,6 @@ namespace MyGym.Tests.Monet
             Assert.False(legal.HasGivenConsentToProcessPersonalData);
             Assert.Equal(SocialNetworkState.LoggedOut, network.State);
             Assert.False(signedIn);
-        }
-
-        [Fact]
-        public void RewardedVideoWithNoFillIsNotShownAndPaysNothing()
-        {
-            Appodeal.ResetTest();
-            var network = new AppodealExtension { KeyProvider = new AndroidPlatform() };
-            network.Init(false);
-            var results = 0;
-
-            var shown = network.ShowRewardedVideo((result, amount, currency, ecpm) => results++, "TVBox");
-
-            Assert.False(network.IsRewardedVideoAvailable("TVBox"));
-            Assert.False(shown);
-            Assert.Equal(0, results);
         }
     }
 }

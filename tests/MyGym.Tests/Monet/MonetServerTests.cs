@@ -25,17 +25,6 @@ namespace MyGym.Tests.Monet
     [Collection("PlayerLoop")]
     public class MonetServerTests
     {
-        private sealed class RecordingProcessor : IPurchaseProcessor
-        {
-            public readonly List<string> Given = new List<string>();
-
-            public Task<bool> ProcessInAppPurchase(Product product, string storeId)
-            {
-                Given.Add(product.definition.id);
-                return Task.FromResult(true);
-            }
-        }
-
         [Fact]
         public void PaidPurchaseTheServerDoesNotVerifyFailsAndGivesNothing()
         {
@@ -68,7 +57,7 @@ namespace MyGym.Tests.Monet
                 var failures = new List<PurchaseFailureReason>();
                 var purchaseFailed = new PurchaseFailed();
                 purchaseFailed.AddListener((product, reason) => failures.Add(reason));
-                var processor = new RecordingProcessor();
+                var processor = new MonetRulesTests.RecordingProcessor();
                 var store = new EditorInAppStore { NetworkCore = core, PurchaseFailed = purchaseFailed, PurchaseProcessor = processor };
                 store.Init();
 

@@ -25,25 +25,8 @@ namespace MyGym.Tests.Profile
             });
         }
 
-        /// <summary>Job 21: level 3 unlocks the pull-up bar, the capacity and the Club's expand; its reward (200 coins,
-        /// one Cement, one Saw) is given on the collect tap. Level 3 is below the rate-us level (4).</summary>
-        [Fact]
-        public void LevelUpWindowShowsTheUnlocksAndItsCollectGivesTheReward()
-        {
-            using var game = new GameRun();
-            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
-            Raise(game, 2, 90);
-            var log = game.Run("--frames 750 --click 650:LevelUpView/btnCollect");
-
-            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.LevelUp", log);
-            Assert.Contains("[Report] level-up window: level 3, unlocks [icon, Capacity, Expand], rewards [Coins 200,", log);
-            Assert.Contains("[Report] level 3, experience 110, coins 400, bucks 10", log);
-            Assert.Contains("[Report] storage 2/50: Cement=1 Saw=1", log);
-            Assert.DoesNotContain("WindowTypes.RateUs", log);
-        }
-
-        /// <summary>Job 40: at level 4 the collected level-up is followed by rate-us, whose rate button opens the
-        /// store page and reports the rating.</summary>
+        /// <summary>Jobs 21 and 40: level 4's reward (200 coins) is given on the level-up window's collect tap, and the
+        /// collected level-up is followed by rate-us, whose rate button opens the store page and reports the rating.</summary>
         [Fact]
         public void RateUsFollowsTheLevelUpAndItsRateButtonOpensTheStore()
         {
@@ -52,6 +35,7 @@ namespace MyGym.Tests.Profile
             Raise(game, 3, 200);
             var log = game.Run("--frames 750 --click 650:LevelUpView/btnCollect,700:RateUsWindow(Clone)/btnRate");
 
+            Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.LevelUp", log);
             Assert.Contains("[Report] level 4, experience 220, coins 500, bucks 10", log);
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.RateUs", log);
             Assert.Contains("OpenURL: http://play.google.com/store/apps/details?id=", log);

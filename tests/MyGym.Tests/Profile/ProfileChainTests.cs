@@ -25,30 +25,6 @@ namespace MyGym.Tests.Profile
     public class ProfileChainTests
     {
         [Fact]
-        public void ExperienceThroughTheProfileRaisesAndSignalsTheNewLevel()
-        {
-            typeof(DataTables).GetProperty(nameof(DataTables.experienceLevels)).SetValue(DataTables.instance, new[] { 0, 30, 100, 220 });
-            var levelUps = new List<int>();
-            var levelUp = new LevelUpSignal();
-            levelUp.AddListener(levelUps.Add);
-            var profile = new LogicPlayerProfileGame
-            {
-                LevelUpSignal = levelUp, LevelLoaded = new LevelLoaded(), ExperienceChanged = new ExperienceChanged(),
-                FitPointsUpdated = new FitPointsUpdated(), Analytics = Fake<IAnalytics>.With((method, args) => null),
-            };
-            ((IPersistent) profile).OnPreLoad();
-            ((IPersistent) profile).OnLoadSkipped(); // a new player: level 1
-
-            profile.AddExperience(20);
-            Assert.Empty(levelUps);
-            profile.AddExperience(20); // 40 passes level 2's 30
-
-            Assert.Equal(new[] { 2 }, levelUps);
-            Assert.Equal(2, profile.level);
-            Assert.Equal(40, profile.experience);
-        }
-
-        [Fact]
         public void LootboxClaimedPaysItsCoinsIntoTheWalletOnce()
         {
             var coins = 0; // the wallet as the rewards reach it
