@@ -14,6 +14,10 @@ namespace GalraLio.MyGym.Logic{
             /// </summary>
             Pending,
             CanUse,
+            /// <summary>
+            /// The sport club's zone sign names the dependency lock so: it shows the locked message.
+            /// </summary>
+            Available = DependencyLocked,
         }
 
         public ResultType Type { get; }

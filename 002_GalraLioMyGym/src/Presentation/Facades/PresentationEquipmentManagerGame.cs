@@ -1423,7 +1423,8 @@ namespace GalraLio.MyGym.Presentation.Facades
             if (skippable != null)
             {
                 var eqId = equipmentInfo.id;
-                // The panel hides itself once this item is no longer the one selected in logic.
+                // The panel's applicability check stays true while this item is not the one
+                // selected in logic.
                 gui.hud.skipPanel.Display(skippable, animatedButton, onHideCheck: () => logic.selectedEquipmentId != eqId, skipName: actionName);
             }
         }

@@ -188,8 +188,8 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
                 {
                     cost.AddResource(resource, 1);
                 }
-                // A reward with any resource is typed ResourcesAndCoins, otherwise CoinsOnly; value
-                // is set in both cases.
+                // A reward with any resource is typed CostResource, otherwise plain Coins, even
+                // though value is set in both cases.
                 cost.type = cost.resources.Count > 0 ? Cost.CostType.ResourcesAndCoins : Cost.CostType.CoinsOnly;
             }
         }

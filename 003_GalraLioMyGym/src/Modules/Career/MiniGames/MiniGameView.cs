@@ -147,8 +147,8 @@ namespace GalraLio.MyGym.Modules.Career.MiniGames
             _players = new List<Player>();
             foreach (var bot in chosenLevel.Bots)
             {
-                // Bots share the player's view type and gender, get a random careerist costume
-                // (one made for that view type only), then the club's primary costume.
+                // Bots share the player's view type and gender, get a random careerist costume,
+                // then the club's primary costume.
                 var appearance = personaSpawner.GenerateRandomAppearance(person.Appearance.viewType);
                 appearance.gender = person.Appearance.gender;
                 personaSpawner.RandomizeCostume(appearance, strictViewType: true);

@@ -25,7 +25,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Technical
         {
             // Returns null when no available locked equipment matches the item, and then there is
             // nothing to center on.
-            var staticEquipmentID = EquipmentManager.FindAvailableLockedStaticEquipment(RoomType.SportClub, Data.Id);
+            var staticEquipmentID = EquipmentManager.FindAvailableLockedStaticEquipment(RoomType.GYM, Data.Id);
 
             if (staticEquipmentID == null)
             {

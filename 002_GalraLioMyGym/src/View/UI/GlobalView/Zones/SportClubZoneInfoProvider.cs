@@ -75,11 +75,11 @@ namespace GalraLio.MyGym.View.UI.GlobalView.Zones
             // is formatted with the needed level.
             var type =  RoomManager.GetRoomNameOfType(RoomType.SportClub);
             
-            // Locked by another feature or by level shows the locked message. Unlockable or
-            // pending moves to the room. Any other result type does nothing.
+            // Available and locked-by-level both show the locked message. Unlockable or pending
+            // moves to the room. Any other result type does nothing.
             switch (FeatureAvailable.Type)
             {
-                case CanUseFeatureResult.ResultType.DependencyLocked:
+                case CanUseFeatureResult.ResultType.Available:
                 case CanUseFeatureResult.ResultType.LockedNeededLevel:
                     GameObject.FindObjectOfType<RoomsPresenterBase>()
                         .GetRoomOfType(RoomType.SportClub)
