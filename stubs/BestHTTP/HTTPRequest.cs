@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace BestHTTP
 {
-    public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
+    public enum HTTPMethods { Get, Post }
 
     public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
 
@@ -32,7 +32,6 @@ namespace BestHTTP
             PlayerLoop.BeforeFrame += () => { while (frameQueue.TryDequeue(out var action)) Run(action); };
         }
 
-        public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, null) { }
         public HTTPRequest(Uri uri, HTTPMethods methodType) : this(uri, methodType, null) { }
         public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
         {
@@ -54,12 +53,6 @@ namespace BestHTTP
         public Exception Exception { get; private set; }
 
         public void SetHeader(string name, string value) => headers[name] = new List<string> { value };
-
-        public void AddHeader(string name, string value)
-        {
-            if (!headers.TryGetValue(name, out var values)) headers[name] = values = new List<string>();
-            values.Add(value);
-        }
 
         public void AddField(string name, string value) => (fields ??= new List<KeyValuePair<string, string>>()).Add(new KeyValuePair<string, string>(name, value));
 

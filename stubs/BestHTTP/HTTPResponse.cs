@@ -20,7 +20,6 @@ namespace BestHTTP
 
         public int StatusCode { get; }
         public string Message { get; }
-        public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
         public byte[] Data { get; }
         public string DataAsText => Data == null ? null : text ??= Encoding.UTF8.GetString(Data);
         public Dictionary<string, List<string>> Headers { get; }

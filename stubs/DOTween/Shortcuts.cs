@@ -7,8 +7,6 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-
     public static class DOTween
     {
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
@@ -49,7 +47,6 @@ namespace DG.Tweening
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.isRelative = isRelative; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
     }
 
     public static class ShortcutExtensions
@@ -76,7 +73,7 @@ namespace DG.Tweening
             t.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
         /// <summary>Turns to the given euler angles by the shortest way (relative: by the given angles).</summary>
-        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration) =>
             new Tweener(t, duration, (from, relative) =>
             {
                 Quaternion current = t.rotation, to = relative ? current * Quaternion.Euler(endValue) : Quaternion.Euler(endValue);

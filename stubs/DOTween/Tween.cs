@@ -14,7 +14,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        public TweenCallback onComplete, onStart, onUpdate;
+        public TweenCallback onComplete, onStart;
         public object target;
         internal float delay, duration, elapsed;
         internal int loops = 1;
@@ -49,7 +49,6 @@ namespace DG.Tweening
             else { loop = (int)(local / duration); pos = (local - loop * duration) / duration; }
             if (loopType == LoopType.Yoyo && loop % 2 == 1) pos = 1f - pos;
             Evaluate(Easing.Evaluate(ease, pos) + (loopType == LoopType.Incremental ? loop : 0));
-            Fire(onUpdate);
             if (!done || !active) return;
             completed = true;
             Fire(onComplete);
@@ -135,8 +134,6 @@ namespace DG.Tweening
     public sealed class Sequence : Tween
     {
         private readonly List<(float at, Tween tween)> items = new List<(float, Tween)>();
-        private float lastAppendAt;
-
         internal Sequence() : base(0f) { ease = Ease.Linear; }
 
         internal override void Evaluate(float t)
@@ -156,10 +153,8 @@ namespace DG.Tweening
 
         internal override void Killed() { foreach (var (_, tween) in items) tween.Kill(); }
 
-        public Sequence Append(Tween t) { lastAppendAt = duration; return Nest(duration, t); }
-        public Sequence Join(Tween t) => Nest(lastAppendAt, t);
+        public Sequence Append(Tween t) => Nest(duration, t);
         public Sequence Insert(float atPosition, Tween t) => Nest(atPosition, t);
-        public Sequence AppendInterval(float interval) { lastAppendAt = duration; duration += Math.Max(0f, interval); return this; }
         public Sequence AppendCallback(TweenCallback callback) => Nest(duration, new Tweener(null, 0f, (f, r) => null) { onComplete = callback });
     }
 

@@ -89,7 +89,6 @@ namespace GameServer
 
             routes = new List<(string, string[], Func<Request, Reply>)>();
             Route("GET", "data/mygym-boot.json", Boot);
-            Route("GET", "data/mygym-debug-boot.json", Boot);
             Route("POST", "api/login/*", Login);
             Route("GET", "api/profile/friend/*", FriendSave);
             Route("POST", "api/profile/delete/*", DeleteAccount);
@@ -116,7 +115,6 @@ namespace GameServer
             Route("POST", "api/social/link/*/*/*", r => Link(r, false));
             Route("POST", "api/social/relink/*/*/*", r => Link(r, true));
             Route("POST", "api/social/restore/*/*/*", Restore);
-            Route("POST", "api/link/*/*/*", r => WithClient(r, p => new Reply(200)));
             Route("GET", "api/xmas/cangivegift/*/*", r => WithClient(r, p => Answer(200, new { status = GaveToday(p, r.Args[1]) ? "AlreadyGivenToday" : "CanGive" })));
             Route("GET", "api/xmas/givegift/*/*", r => WithClient(r, p => { p.GiftsGiven[r.Args[1]] = DateTime.UtcNow; Store(p); return new Reply(200); }));
         }

@@ -7,12 +7,7 @@ using UnityEngine;
 
 public enum LeanTweenType
 {
-    notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
-    easeInQuart, easeOutQuart, easeInOutQuart, easeInQuint, easeOutQuint, easeInOutQuint,
-    easeInSine, easeOutSine, easeInOutSine, easeInExpo, easeOutExpo, easeInOutExpo,
-    easeInCirc, easeOutCirc, easeInOutCirc, easeInBounce, easeOutBounce, easeInOutBounce,
-    easeInBack, easeOutBack, easeInOutBack, easeInElastic, easeOutElastic, easeInOutElastic,
-    easeSpring, easeShake, punch, once, clamp, pingPong, animationCurve
+    notUsed, linear, easeOutQuad, easeInCubic, easeOutQuint, easeInOutSine, easeInBack, easeOutBack, animationCurve
 }
 
 /// <summary>One running tween (a pooled slot: toggle is true while it runs).</summary>
@@ -58,17 +53,9 @@ public class LTDescr
         switch (easeType)
         {
             case LeanTweenType.animationCurve: return curve != null ? curve.Evaluate(t) : t;
-            case LeanTweenType.easeInQuad: return t * t;
             case LeanTweenType.easeOutQuad: return 1f - (1f - t) * (1f - t);
-            case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - Mathf.Pow(-2f * t + 2f, 2f) / 2f;
             case LeanTweenType.easeInCubic: return t * t * t;
-            case LeanTweenType.easeOutCubic: return 1f - Mathf.Pow(1f - t, 3f);
-            case LeanTweenType.easeInQuart: return Mathf.Pow(t, 4f);
-            case LeanTweenType.easeOutQuart: return 1f - Mathf.Pow(1f - t, 4f);
-            case LeanTweenType.easeInQuint: return Mathf.Pow(t, 5f);
             case LeanTweenType.easeOutQuint: return 1f - Mathf.Pow(1f - t, 5f);
-            case LeanTweenType.easeInSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-            case LeanTweenType.easeOutSine: return Mathf.Sin(t * Mathf.PI / 2f);
             case LeanTweenType.easeInOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1f) / 2f;
             case LeanTweenType.easeInBack: return (back + 1f) * t * t * t - back * t * t;
             case LeanTweenType.easeOutBack: { var u = t - 1f; return 1f + (back + 1f) * u * u * u + back * u * u; }

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace HutongGames.PlayMaker
 {
-    public enum VariableType { Unknown = -1, Float, Int, Bool, GameObject, String, Vector3, Array }
+    public enum VariableType { Int }
 
     public abstract class NamedVariable
     {
@@ -31,10 +31,7 @@ namespace HutongGames.PlayMaker
     /// <summary>An array variable; its values are boxed in an object array.</summary>
     public class FsmArray : NamedVariable
     {
-        public VariableType ElementType { get; set; }
         public object[] Values { get; set; } = new object[0];
-        public int Length => Values.Length;
-        public void Resize(int newLength) { var v = Values; Array.Resize(ref v, newLength); Values = v; }
     }
 
     /// <summary>The variables of one Fsm, by name.</summary>

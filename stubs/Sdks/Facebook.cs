@@ -13,14 +13,13 @@ namespace Facebook.Unity
 
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
         string Error { get; }
         bool Cancelled { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        string RawResult { get; }
     }
 
     public interface IGraphResult : IResult
@@ -28,10 +27,7 @@ namespace Facebook.Unity
         Texture2D Texture { get; }
     }
 
-    public interface ILoginResult : IResult
-    {
-        AccessToken AccessToken { get; }
-    }
+    public interface ILoginResult : IResult { }
 
     public class AccessToken
     {
@@ -58,9 +54,7 @@ namespace Facebook.Unity
             public string Error { get; set; }
             public bool Cancelled { get; set; }
             public IDictionary<string, object> ResultDictionary { get; set; }
-            public string RawResult { get; set; }
             public Texture2D Texture => null;
-            public AccessToken AccessToken { get; set; }
         }
 
         public static bool IsInitialized { get; private set; }
@@ -94,8 +88,8 @@ namespace Facebook.Unity
         {
             AccessToken.CurrentAccessToken = testToken;
             callback?.Invoke(testToken == null
-                ? new Result { Cancelled = true, RawResult = "{\"cancelled\":true}" }
-                : new Result { AccessToken = testToken, ResultDictionary = new Dictionary<string, object> { { "user_id", testToken.UserId } } });
+                ? new Result { Cancelled = true }
+                : new Result { ResultDictionary = new Dictionary<string, object> { { "user_id", testToken.UserId } } });
         }
 
         public static void LogOut() => AccessToken.CurrentAccessToken = null;
@@ -106,7 +100,6 @@ namespace Facebook.Unity
             var path = query.TrimStart('/').Split('?')[0];
             Result result;
             if (token == null) result = new Result { Error = "Not logged in." };
-            else if (method != HttpMethod.GET) result = new Result { Error = "Only reads are answered." };
             else if (path == "me")
                 result = new Result { ResultDictionary = new Dictionary<string, object> { { "id", token.UserId }, { "name", testName } } };
             else if (path == "me/permissions")

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
 
     public enum PurchaseFailureReason
     {
@@ -16,11 +16,11 @@ namespace UnityEngine.Purchasing
         UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
     }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
 
     public enum PurchaseProcessingResult { Complete, Pending }
 
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+    public enum FakeStoreUIMode { Default, DeveloperUser }
 
     public class ProductDefinition
     {
@@ -70,7 +70,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection
@@ -79,7 +78,6 @@ namespace UnityEngine.Purchasing
 
         public Product[] all { get; }
         public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
-        public Product WithStoreSpecificID(string id) => all.FirstOrDefault(p => p.definition.storeSpecificId == id);
     }
 
     public class PurchaseEventArgs
@@ -99,17 +97,11 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
-    public interface IStoreExtension { }
-
-    public interface IExtensionProvider
-    {
-        T GetExtension<T>() where T : IStoreExtension;
-    }
+    public interface IExtensionProvider { }
 
     public interface IStoreConfiguration { }
 
@@ -147,7 +139,6 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        private static readonly Dictionary<string, ProductMetadata> testMetadata = new Dictionary<string, ProductMetadata>();
         private static bool testPays;
         private static PurchaseFailureReason unpaidReason = PurchaseFailureReason.PaymentDeclined;
 
@@ -158,15 +149,8 @@ namespace UnityEngine.Purchasing
             unpaidReason = reasonWhenUnpaid;
         }
 
-        /// <summary>Test hook: the store metadata (price) a product gets at the next initialisation.</summary>
-        public static void SetTestMetadata(string productId, ProductMetadata metadata) => testMetadata[productId] = metadata;
-
-        /// <summary>Test hook: back to the unpaid store with no metadata.</summary>
-        public static void ResetTest()
-        {
-            testMetadata.Clear();
-            SetTestPayment(false);
-        }
+        /// <summary>Test hook: back to the unpaid store.</summary>
+        public static void ResetTest() => SetTestPayment(false);
 
         /// <summary>
         /// Answers at once: OnInitialized with a controller holding the builder's products, or
@@ -175,8 +159,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.products.Select(d => new Product(d,
-                testMetadata.TryGetValue(d.id, out var m) ? m : new ProductMetadata(string.Empty, d.id, string.Empty, string.Empty, 0m),
-                true)).ToArray();
+                new ProductMetadata(string.Empty, d.id, string.Empty, string.Empty, 0m), true)).ToArray();
             if (products.Length == 0)
             {
                 listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
@@ -185,10 +168,7 @@ namespace UnityEngine.Purchasing
             listener.OnInitialized(new Controller(listener, new ProductCollection(products)), new Extensions());
         }
 
-        private sealed class Extensions : IExtensionProvider
-        {
-            public T GetExtension<T>() where T : IStoreExtension => default;
-        }
+        private sealed class Extensions : IExtensionProvider { }
 
         private sealed class Controller : IStoreController
         {
@@ -240,8 +220,6 @@ namespace UnityEngine.Purchasing.Security
     public interface IPurchaseReceipt
     {
         string productID { get; }
-        string transactionID { get; }
-        DateTime purchaseDate { get; }
     }
 
     /// <summary>Refuses every receipt: nothing here can verify a store signature.</summary>

@@ -15,19 +15,6 @@ public class InjectAttribute : Attribute
 [AttributeUsage(AttributeTargets.Method, Inherited = true)]
 public class PostConstructAttribute : Attribute { }
 
-/// <summary>Marks a class the implicit binder binds as a singleton, to itself or to the given key.</summary>
-[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
-public class ImplementsAttribute : Attribute
-{
-    public ImplementsAttribute() { }
-    public ImplementsAttribute(Type defaultInterface) { DefaultInterface = defaultInterface; }
-    public Type DefaultInterface { get; }
-}
-
-/// <summary>Marks an interface with the class the implicit binder binds to it when no class claims it.</summary>
-[AttributeUsage(AttributeTargets.Interface, Inherited = false)]
-public class ImplementedByAttribute : Attribute
-{
-    public ImplementedByAttribute(Type defaultType) { DefaultType = defaultType; }
-    public Type DefaultType { get; }
-}
+/// <summary>Marks a class the implicit binder binds to itself as a singleton.</summary>
+[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+public class ImplementsAttribute : Attribute { }

@@ -7,37 +7,13 @@ using strange.extensions.command.api;
 using strange.extensions.injector.api;
 using strange.extensions.injector.impl;
 using strange.extensions.pool.api;
-using strange.extensions.pool.impl;
 using strange.extensions.signal.api;
 
 namespace strange.extensions.pool.api
 {
     public interface IPool
     {
-        /// <summary>A returned instance to reuse, or null when there is none.</summary>
-        object GetInstance();
         void ReturnInstance(object value);
-    }
-}
-
-namespace strange.extensions.pool.impl
-{
-    public class Pool : IPool
-    {
-        private readonly List<object> available = new List<object>();
-
-        public object GetInstance()
-        {
-            if (available.Count == 0) return null;
-            var value = available[available.Count - 1];
-            available.RemoveAt(available.Count - 1);
-            return value;
-        }
-
-        public void ReturnInstance(object value)
-        {
-            if (value != null && !available.Contains(value)) available.Add(value);
-        }
     }
 }
 
@@ -46,27 +22,18 @@ namespace strange.extensions.command.api
     public interface ICommand
     {
         void Execute();
-        void Retain();
-        void Release();
-        void Fail();
         bool retain { get; }
-        bool failed { get; }
         /// <summary>What the command was run with: the signal's arguments as object[] for signals.</summary>
         object data { get; set; }
         /// <summary>The command's place in its sequence.</summary>
         int sequenceId { get; set; }
         ICommandBinder commandBinder { get; set; }
-        void Restore();
     }
 
     public interface ICommandBinder
     {
         ICommandBinding Bind<T>();
         ICommandBinding Bind(object key);
-        void Unbind<T>();
-        void Unbind(object key);
-        ICommandBinding GetBinding(object key);
-        void ReactTo(object key, object data = null);
         void ReleaseCommand(ICommand command);
         /// <summary>Ends the sequence the command runs in; later releases of it do not go on.</summary>
         void Stop(ICommand command);
@@ -79,14 +46,10 @@ namespace strange.extensions.command.api
         object key { get; }
         IList<Type> commands { get; }
         bool isSequence { get; }
-        bool isOneOff { get; }
-        bool isPooled { get; }
         ICommandBinding To<T>();
         ICommandBinding To(Type command);
         ICommandBinding InSequence();
         ICommandBinding InParallel();
-        ICommandBinding Once();
-        ICommandBinding Pooled();
     }
 }
 
@@ -95,7 +58,6 @@ namespace strange.extensions.command.impl
     public abstract class Command : ICommand
     {
         public bool retain { get; private set; }
-        public bool failed { get; private set; }
         public object data { get; set; }
         public int sequenceId { get; set; }
         public ICommandBinder commandBinder { get; set; }
@@ -113,17 +75,7 @@ namespace strange.extensions.command.impl
             commandBinder?.ReleaseCommand(this);
         }
 
-        public void Fail()
-        {
-            failed = true;
-            commandBinder?.Stop(this);
-        }
-
-        public virtual void Restore()
-        {
-            retain = false;
-            failed = false;
-        }
+        public void Fail() => commandBinder?.Stop(this);
     }
 
     public class CommandBinding : ICommandBinding
@@ -135,15 +87,11 @@ namespace strange.extensions.command.impl
         public object key { get; }
         public IList<Type> commands => list;
         public bool isSequence { get; private set; }
-        public bool isOneOff { get; private set; }
-        public bool isPooled { get; private set; }
 
         public ICommandBinding To<T>() => To(typeof(T));
         public ICommandBinding To(Type command) { list.Add(command); return this; }
         public ICommandBinding InSequence() { isSequence = true; return this; }
         public ICommandBinding InParallel() { isSequence = false; return this; }
-        public ICommandBinding Once() { isOneOff = true; return this; }
-        public ICommandBinding Pooled() { isPooled = true; return this; }
     }
 
     /// <summary>Binds keys to commands. A key that is a signal type is taken from the injection binder
@@ -179,10 +127,6 @@ namespace strange.extensions.command.impl
             return binding;
         }
 
-        public ICommandBinding GetBinding(object key) => bindings.TryGetValue(key, out var b) ? b : null;
-
-        public void Unbind<T>() => Unbind(typeof(T));
-
         public virtual void Unbind(object key)
         {
             bindings.Remove(key);
@@ -210,17 +154,12 @@ namespace strange.extensions.command.impl
                 executeCommand(command);
                 ReleaseCommand(command);
             }
-            if (binding.isOneOff) Unbind(key);
         }
 
         /// <summary>Runs the sequence's command at <paramref name="depth"/>, or ends the sequence past its last one.</summary>
         protected virtual void next(ICommandBinding binding, object data, int depth)
         {
-            if (depth >= binding.commands.Count)
-            {
-                if (binding.isOneOff) Unbind(binding.key);
-                return;
-            }
+            if (depth >= binding.commands.Count) return;
             var command = createCommand(binding.commands[depth], binding, data, depth);
             activeSequences[command] = binding;
             executeCommand(command);
@@ -238,8 +177,6 @@ namespace strange.extensions.command.impl
         public virtual void ReleaseCommand(ICommand command)
         {
             if (command.retain) return;
-            var type = command.GetType();
-            if (usePooling && pools.ContainsKey(type)) pools[type].ReturnInstance(command);
             if (activeCommands.Remove(command)) return;
             if (activeSequences.TryGetValue(command, out var binding))
             {
@@ -265,19 +202,7 @@ namespace strange.extensions.command.impl
                 for (int i = 0; i < types.Count && i < args.Length; i++)
                     if (!extras.ContainsKey(types[i])) extras[types[i]] = args[i];
             }
-            var injector = (Injector)injectionBinder.injector;
-            ICommand command = null;
-            if (usePooling && binding.isPooled)
-            {
-                if (!pools.TryGetValue(type, out var pool)) pools[type] = pool = new Pool();
-                command = (ICommand)pool.GetInstance();
-            }
-            if (command == null) command = (ICommand)injector.Instantiate(type, null, extras);
-            else
-            {
-                command.Restore();
-                injector.Inject(command, extras);
-            }
+            var command = (ICommand)((Injector)injectionBinder.injector).Instantiate(type, null, extras);
             command.commandBinder = this;
             command.data = data;
             command.sequenceId = depth;

@@ -1,5 +1,5 @@
 // Stand-in for StrangeIoC (strange.extensions.context): contexts that own an injection binder, a
-// command binder, a mediation binder and an implicit binder. The first context made is the shared one:
+// command binder and an implicit binder. The first context made is the shared one:
 // later contexts also see the bindings marked CrossContext, in whichever context they were made.
 using System;
 using System.Collections.Generic;
@@ -16,32 +16,24 @@ using UnityEngine;
 
 namespace strange.extensions.context.api
 {
-    /// <summary>AUTOMATIC maps and launches in the constructor; MANUAL_MAPPING waits for Start;
-    /// MANUAL_LAUNCH makes Start stop before Launch.</summary>
-    [Flags]
-    public enum ContextStartupFlags { AUTOMATIC = 0, MANUAL_MAPPING = 1, MANUAL_LAUNCH = 2 }
+    /// <summary>MANUAL_MAPPING: the context maps its bindings and launches on Start, not in its constructor.</summary>
+    public enum ContextStartupFlags { MANUAL_MAPPING }
 
     public interface IContext
     {
         object contextView { get; }
         IContext Start();
-        void Launch();
-        /// <summary>Injects the view (and makes its mediators); before Start it waits until the bindings exist.</summary>
+        /// <summary>Injects the view; before Start it waits until the bindings exist.</summary>
         void AddView(object view);
         void RemoveView(object view);
         /// <summary>The context's view is gone: its command bindings stop listening.</summary>
         void OnRemove();
     }
-
-    public interface IContextView
-    {
-        IContext context { get; set; }
-    }
 }
 
 namespace strange.extensions.context.impl
 {
-    public class ContextView : MonoBehaviour, IContextView
+    public class ContextView : MonoBehaviour
     {
         public IContext context { get; set; }
 
@@ -56,18 +48,12 @@ namespace strange.extensions.context.impl
         /// <summary>The first context made (while it lives); it holds the cross-context bindings.</summary>
         public static IContext firstContext;
 
-        protected readonly ContextStartupFlags startupFlags;
-
         public Context(object view, ContextStartupFlags flags)
         {
             if (firstContext == null || (firstContext.contextView is UnityEngine.Object o && !o)) firstContext = this;
             contextView = view;
-            startupFlags = flags;
             addCoreComponents();
-            if ((flags & ContextStartupFlags.MANUAL_MAPPING) == 0) Start();
         }
-
-        public Context(object view) : this(view, ContextStartupFlags.AUTOMATIC) { }
 
         public object contextView { get; set; }
 
@@ -76,7 +62,7 @@ namespace strange.extensions.context.impl
             instantiateCoreComponents();
             mapBindings();
             postBindings();
-            if ((startupFlags & ContextStartupFlags.MANUAL_LAUNCH) == 0) Launch();
+            Launch();
             return this;
         }
 
@@ -97,7 +83,6 @@ namespace strange.extensions.context.impl
     public class CrossContext : Context
     {
         public CrossContext(object view, ContextStartupFlags flags) : base(view, flags) { }
-        public CrossContext(object view) : base(view) { }
 
         public IInjectionBinder injectionBinder { get; set; }
 
@@ -123,10 +108,8 @@ namespace strange.extensions.context.impl
         private bool bound;
 
         public MVCSContext(object view, ContextStartupFlags flags) : base(view, flags) { }
-        public MVCSContext(object view) : base(view) { }
 
         public ICommandBinder commandBinder => injectionBinder.GetInstance<ICommandBinder>();
-        public IMediationBinder mediationBinder => injectionBinder.GetInstance<IMediationBinder>();
         public IImplicitBinder implicitBinder => injectionBinder.GetInstance<IImplicitBinder>();
 
         protected override void addCoreComponents()
@@ -134,7 +117,6 @@ namespace strange.extensions.context.impl
             base.addCoreComponents();
             injectionBinder.Bind<IContext>().ToValue(this);
             injectionBinder.Bind<ICommandBinder>().To<SignalCommandBinder>().ToSingleton();
-            injectionBinder.Bind<IMediationBinder>().To<MediationBinder>().ToSingleton();
             injectionBinder.Bind<IImplicitBinder>().To<ImplicitBinder>().ToSingleton();
         }
 
@@ -152,14 +134,9 @@ namespace strange.extensions.context.impl
         {
             if (!bound) { pendingViews.Add(view); return; }
             injectionBinder.injector.Inject(view, false);
-            if (view is IView v) mediationBinder.Register(v);
         }
 
-        public override void RemoveView(object view)
-        {
-            pendingViews.Remove(view);
-            if (bound && view is IView v) mediationBinder.Remove(v);
-        }
+        public override void RemoveView(object view) => pendingViews.Remove(view);
 
         public override void OnRemove()
         {

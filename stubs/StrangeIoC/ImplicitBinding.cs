@@ -1,5 +1,5 @@
 // Stand-in for StrangeIoC (strange.extensions.implicitBind): binds the classes marked [Implements]
-// (and interfaces marked [ImplementedBy]) found under given namespaces, as singletons of the context.
+// found under given namespaces, as singletons of the context.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,21 +27,9 @@ namespace strange.extensions.implicitBind.impl
         public void ScanForAnnotatedClasses(params string[] usingNamespaces)
         {
             var types = Assemblies().SelectMany(LoadableTypes)
-                .Where(t => usingNamespaces.Any(ns => ns == "" || t.Namespace == ns || (t.Namespace ?? "").StartsWith(ns + ".")))
-                .ToList();
-            var bound = new HashSet<Type>();
-            foreach (var type in types.Where(t => t.IsClass && !t.IsAbstract))
-            {
-                var keys = type.GetCustomAttributes<ImplementsAttribute>(false).Select(a => a.DefaultInterface ?? type).Distinct().ToList();
-                if (keys.Count == 0) continue;
-                var binding = injectionBinder.Bind(keys[0]);
-                foreach (var key in keys.Skip(1)) binding.Bind(key);
-                binding.To(type).ToSingleton();
-                bound.UnionWith(keys);
-            }
-            foreach (var type in types.Where(t => t.IsInterface && !bound.Contains(t)))
-                if (type.GetCustomAttribute<ImplementedByAttribute>(false) is ImplementedByAttribute by)
-                    injectionBinder.Bind(type).To(by.DefaultType).ToSingleton();
+                .Where(t => usingNamespaces.Any(ns => ns == "" || t.Namespace == ns || (t.Namespace ?? "").StartsWith(ns + ".")));
+            foreach (var type in types.Where(t => t.IsClass && !t.IsAbstract && t.IsDefined(typeof(ImplementsAttribute), false)))
+                injectionBinder.Bind(type).To(type).ToSingleton();
         }
 
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)

@@ -18,7 +18,6 @@ namespace strange.extensions.injector.api
         IInjectionBinding GetBinding<T>(object name = null);
         IInjectionBinding GetBinding(Type key, object name = null);
         void Unbind<T>(object name = null);
-        void Unbind(Type key, object name = null);
         T GetInstance<T>();
         T GetInstance<T>(object name);
         object GetInstance(Type key);
@@ -27,10 +26,7 @@ namespace strange.extensions.injector.api
 
     public interface IInjectionBinding
     {
-        object name { get; }
-        bool isCrossContext { get; }
         IInjectionBinding Bind<T>();
-        IInjectionBinding Bind(Type key);
         IInjectionBinding To<T>();
         /// <summary>A Type binds that class; any other object (null included) binds that value.</summary>
         IInjectionBinding To(object o);
@@ -139,7 +135,6 @@ namespace strange.extensions.injector.impl
 
         public object name { get; private set; }
         public bool isCrossContext { get; private set; }
-        public IReadOnlyList<Type> Keys => keys;
 
         public IInjectionBinding Bind<T>() => Bind(typeof(T));
         public IInjectionBinding Bind(Type key)

@@ -34,8 +34,6 @@ namespace strange.extensions.signal.impl
 
         public void AddSignalListener(Action<IBaseSignal, object[]> listener) => Add(listener, false);
         public void RemoveSignalListener(Action<IBaseSignal, object[]> listener) => Remove(listener);
-        /// <summary>Drops the typed listeners; the command binder's own listener stays.</summary>
-        public void RemoveAllListeners() => entries.RemoveAll(x => !(x.listener is Action<IBaseSignal, object[]>));
 
         protected void Add(Delegate listener, bool once)
         {
@@ -64,7 +62,6 @@ namespace strange.extensions.signal.impl
     {
         public void AddListener(Action listener) => Add(listener, false);
         public void AddOnce(Action listener) => Add(listener, true);
-        public void TryAddListener(Action listener) => Add(listener, false);
         public void RemoveListener(Action listener) => Remove(listener);
         public void Dispatch() => Invoke(d => ((Action)d)());
     }
@@ -81,8 +78,6 @@ namespace strange.extensions.signal.impl
     public class Signal<T, U> : BaseSignal
     {
         public void AddListener(Action<T, U> listener) => Add(listener, false);
-        public void AddOnce(Action<T, U> listener) => Add(listener, true);
-        public void TryAddListener(Action<T, U> listener) => Add(listener, false);
         public void RemoveListener(Action<T, U> listener) => Remove(listener);
         public void Dispatch(T a, U b) => Invoke(d => ((Action<T, U>)d)(a, b), a, b);
     }
@@ -90,8 +85,6 @@ namespace strange.extensions.signal.impl
     public class Signal<T, U, V> : BaseSignal
     {
         public void AddListener(Action<T, U, V> listener) => Add(listener, false);
-        public void AddOnce(Action<T, U, V> listener) => Add(listener, true);
-        public void TryAddListener(Action<T, U, V> listener) => Add(listener, false);
         public void RemoveListener(Action<T, U, V> listener) => Remove(listener);
         public void Dispatch(T a, U b, V c) => Invoke(d => ((Action<T, U, V>)d)(a, b, c), a, b, c);
     }
@@ -99,8 +92,6 @@ namespace strange.extensions.signal.impl
     public class Signal<T, U, V, W> : BaseSignal
     {
         public void AddListener(Action<T, U, V, W> listener) => Add(listener, false);
-        public void AddOnce(Action<T, U, V, W> listener) => Add(listener, true);
-        public void TryAddListener(Action<T, U, V, W> listener) => Add(listener, false);
         public void RemoveListener(Action<T, U, V, W> listener) => Remove(listener);
         public void Dispatch(T a, U b, V c, W d) => Invoke(x => ((Action<T, U, V, W>)x)(a, b, c, d), a, b, c, d);
     }

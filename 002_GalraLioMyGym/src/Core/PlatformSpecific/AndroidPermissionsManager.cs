@@ -1,8 +1,6 @@
-// Stand-in for the Android runtime-permission service: there is no OS to ask here, so a permission
-// is granted only when a test grants it, and a request answers each permission at once, granted or
-// denied by that record.
+// Stand-in for the Android runtime-permission service: there is no OS to ask here, so no permission
+// is granted, and a request answers each permission at once as denied.
 using System;
-using System.Collections.Generic;
 
 namespace GalraLio.MyGym.Core.PlatformSpecific
 {
@@ -11,43 +9,24 @@ namespace GalraLio.MyGym.Core.PlatformSpecific
     /// </summary>
     public class AndroidPermissionCallback
     {
-        private readonly Action<string> onGranted;
         private readonly Action<string> onDenied;
 
         public AndroidPermissionCallback(Action<string> onGranted, Action<string> onDenied)
         {
-            this.onGranted = onGranted;
             this.onDenied = onDenied;
         }
 
-        public void OnPermissionGranted(string permissionName) => onGranted?.Invoke(permissionName);
         public void OnPermissionDenied(string permissionName) => onDenied?.Invoke(permissionName);
     }
 
     public static class AndroidPermissionsManager
     {
-        private static readonly HashSet<string> granted = new HashSet<string>();
-
-        /// <summary>Test hook: the user grants (true) or withholds (false) the permission.</summary>
-        public static void SetTestGranted(string permissionName, bool isGranted)
-        {
-            if (isGranted)
-                granted.Add(permissionName);
-            else
-                granted.Remove(permissionName);
-        }
-
-        public static bool IsPermissionGranted(string permissionName) => granted.Contains(permissionName);
+        public static bool IsPermissionGranted(string permissionName) => false;
 
         public static void RequestPermission(string[] permissionNames, AndroidPermissionCallback callback)
         {
             foreach (var name in permissionNames)
-            {
-                if (IsPermissionGranted(name))
-                    callback.OnPermissionGranted(name);
-                else
-                    callback.OnPermissionDenied(name);
-            }
+                callback.OnPermissionDenied(name);
         }
     }
 }
