@@ -2,22 +2,17 @@
 // moves straight to its destination at its speed with the frame loop, so movement completes.
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public enum NavMeshPathStatus { PathComplete }
 
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public bool hit { get; set; }
-        public int mask { get; set; }
     }
 
     public struct OffMeshLinkData
     {
         public bool valid { get; set; }
-        public bool activated { get; set; }
-        public Vector3 startPos { get; set; }
         public Vector3 endPos { get; set; }
     }
 
@@ -28,7 +23,7 @@ namespace UnityEngine.AI
         /// <summary>Every point is on the (flat, unbounded) navmesh.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true, mask = areaMask };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }
@@ -41,11 +36,8 @@ namespace UnityEngine.AI
 
         public float speed { get; set; } = 3.5f;
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
         public float baseOffset { get; set; }
         public float stoppingDistance { get; set; }
-        public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public int avoidancePriority { get; set; } = 50;
         public int areaMask { get; set; } = NavMesh.AllAreas;
         public bool autoTraverseOffMeshLink { get; set; } = true;
@@ -60,8 +52,6 @@ namespace UnityEngine.AI
         public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
         public OffMeshLinkData currentOffMeshLinkData => default;
         public Vector3 velocity { get; set; }
-        public Vector3 nextPosition { get; set; }
-        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, destinationValue) : 0f;
         public Vector3 destination { get => destinationValue; set => SetDestination(value); }
 
         public bool SetDestination(Vector3 target)
@@ -72,7 +62,7 @@ namespace UnityEngine.AI
         }
 
         public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; nextPosition = newPosition; ResetPath(); return true; }
+        public bool Warp(Vector3 newPosition) { transform.position = newPosition; ResetPath(); return true; }
         public void CompleteOffMeshLink() { }
         /// <summary>With no navmesh the path is a straight line, so the next corner is the destination.</summary>
         public Vector3 steeringTarget => hasPath ? destinationValue : transform.position;
@@ -83,7 +73,6 @@ namespace UnityEngine.AI
             var position = transform.position;
             var next = Vector3.MoveTowards(position, destinationValue, speed * Time.deltaTime);
             velocity = Time.deltaTime > 0 ? (next - position) / Time.deltaTime : Vector3.zero;
-            nextPosition = next;
             if (updatePosition) transform.position = next;
             if (Vector3.Distance(next, destinationValue) <= Mathf.Max(stoppingDistance, 0.001f)) velocity = Vector3.zero;
         }

@@ -29,21 +29,10 @@ namespace UnityEngine
         internal int hash;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
-        public float speed { get; internal set; }
         public bool loop { get; internal set; }
-        public int fullPathHash => hash;
-        public int shortNameHash => hash;
-        public int tagHash => 0;
-        public bool IsName(string name) => Animator.StringToHash(name) == hash;
-        public bool IsTag(string tag) => false;
     }
 
     public class Avatar : Object { }
-
-    public class AnimationClip : Object
-    {
-        public float length { get; set; } = 1f;
-    }
 
     /// <summary>A call to a method of the animated object's behaviours at a time of the state's cycle:
     /// in every state, or (parameter set) only in a state entered by setting that bool to true or that trigger.</summary>
@@ -63,7 +52,6 @@ namespace UnityEngine
         public List<AnimationEvent> events = new List<AnimationEvent>();
         public float stateLength = 1f;
         public bool loopStates = true;
-        public AnimationClip[] animationClips => new AnimationClip[0];
 
         internal override Object CloneObject(Transform parent, Placement placement = default)
         {
@@ -75,10 +63,7 @@ namespace UnityEngine
         }
     }
 
-    public class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-    }
+    public class AnimatorOverrideController : RuntimeAnimatorController { }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
@@ -101,9 +86,7 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public Avatar avatar { get; set; }
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
         public bool isInitialized => runtimeAnimatorController != null;
-        public int layerCount => 1;
 
         /// <summary>A stable hash of a state or parameter name (FNV-1a).</summary>
         public static int StringToHash(string name)
@@ -153,28 +136,18 @@ namespace UnityEngine
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public void SetFloat(int id, float value) => Set(id, value, false);
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) => SetFloat(id, value);
         public int GetInteger(int id) => Get<int>(id);
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
         public void SetInteger(int id, int value) => Set(id, value, true);
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public bool GetBool(int id) => Get<bool>(id);
-        public bool GetBool(string name) => GetBool(StringToHash(name));
         public void SetBool(int id, bool value) => Set(id, value, true);
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetTrigger(int id) { triggers.Add(id); Set(id, true, true); }
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void ResetTrigger(int id) { triggers.Add(id); values[id] = false; }
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
 
         public bool IsInTransition(int layerIndex) => false;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Play(StringToHash(stateName), layer, normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { nextState = stateNameHash; nextCause = null; startTime = normalizedTime; }
-        public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
-        public void CrossFade(int stateNameHash, float transitionDuration) => Play(stateNameHash);
 
         /// <summary>Back to the default state with parameters at their defaults.</summary>
         public void Rebind()
@@ -184,9 +157,6 @@ namespace UnityEngine
             nextState = 0;
             nextCause = null;
         }
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => GetBehaviours<T>().FirstOrDefault();
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => runtimeAnimatorController?.behaviours.OfType<T>().ToArray() ?? new T[0];
 
         private IEnumerable<StateMachineBehaviour> Behaviours => runtimeAnimatorController?.behaviours.Where(b => b).ToArray() ?? Enumerable.Empty<StateMachineBehaviour>();
         private void Exit() { inState = false; foreach (var b in Behaviours) b.OnStateExit(this, state, 0); }
@@ -200,7 +170,7 @@ namespace UnityEngine
                 if (inState) Exit();
                 foreach (var t in triggers) values[t] = false;
                 var length = Mathf.Max(runtimeAnimatorController.stateLength, 0.0001f);
-                state = new AnimatorStateInfo { hash = nextState ?? 0, length = length, speed = speed, loop = runtimeAnimatorController.loopStates, normalizedTime = startTime };
+                state = new AnimatorStateInfo { hash = nextState ?? 0, length = length, loop = runtimeAnimatorController.loopStates, normalizedTime = startTime };
                 nextState = null; inState = true; startTime = 0f;
                 cause = nextCause; nextCause = null;
                 foreach (var b in Behaviours) b.OnStateEnter(this, state, 0);
@@ -209,7 +179,6 @@ namespace UnityEngine
             var before = state.normalizedTime;
             var time = before + deltaTime * speed / state.length;
             state.normalizedTime = state.loop ? time : Mathf.Min(time, 1f);
-            state.speed = speed;
             foreach (var b in Behaviours) b.OnStateUpdate(this, state, 0);
             SendEvents(before, state.normalizedTime);
         }

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
@@ -14,10 +12,7 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = Color.black;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
@@ -51,7 +46,6 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position) =>
             ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
         public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-        public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
 
         public Ray ViewportPointToRay(Vector3 position)
         {

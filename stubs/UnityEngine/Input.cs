@@ -19,12 +19,10 @@ namespace UnityEngine
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
 
-        /// <summary>Feeds a key press (held until ReleaseKey).</summary>
+        /// <summary>Feeds a key press (held from then on).</summary>
         public static void PressKey(KeyCode key) => Press(key);
-        public static void ReleaseKey(KeyCode key) => Release(key);
-        /// <summary>Feeds a virtual button press such as "Cancel" (held until ReleaseButton).</summary>
+        /// <summary>Feeds a virtual button press such as "Cancel" (held from then on).</summary>
         public static void PressButton(string name) => Press(name);
-        public static void ReleaseButton(string name) => Release(name);
         public static void PressMouseButton(int button) => Press(KeyCode.Mouse0 + button);
         public static void ReleaseMouseButton(int button) => Release(KeyCode.Mouse0 + button);
         /// <summary>Sets the touches seen from now on (none when called without arguments).</summary>
@@ -57,29 +55,16 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
-        UpArrow, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
-    }
+    /// <summary>The keys the game asks for; mouse button n is Mouse0 + n (so Mouse0 comes last).</summary>
+    public enum KeyCode { None, Return, Escape, Space, O, Keypad0, KeypadEnter, Mouse0 }
 }

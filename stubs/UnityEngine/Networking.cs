@@ -10,7 +10,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         public byte[] data { get; internal set; }
-        public string text => data == null ? null : System.Text.Encoding.UTF8.GetString(data);
     }
 
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
@@ -18,15 +17,11 @@ namespace UnityEngine.Networking
         public static AssetBundle GetContent(UnityWebRequest www) => www.isDone && www.error == null ? new AssetBundle() : null;
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient client = new HttpClient();
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public string url { get; set; }
@@ -34,15 +29,13 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public Result result { get; private set; }
         public bool isDone { get; private set; }
 
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? string.Empty).Replace("%20", "+");
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new UnityWebRequestAsyncOperation();
             Task.Run(async () =>
             {
                 try
@@ -51,11 +44,10 @@ namespace UnityEngine.Networking
                     {
                         responseCode = (long)response.StatusCode;
                         downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
-                        result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
                         if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
                     }
                 }
-                catch (Exception e) { result = Result.ConnectionError; error = e.Message; }
+                catch (Exception e) { error = e.Message; }
                 PlayerLoop.Post(() => { isDone = true; op.Complete(); });
             });
             return op;
@@ -95,20 +87,19 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static bool raiseExceptions = true;
+        public static bool raiseExceptions;
     }
 }
 
+
 namespace UnityEngine.Profiling
 {
-    public static class Profiler
-    {
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
-    }
+    /// <summary>The tree imports this namespace; nothing in it is called.</summary>
+    public static class Profiler { }
 }
 
 namespace UnityEngine.SocialPlatforms
 {
-    public enum UserScope { Global, FriendsOnly }
+    /// <summary>The tree imports this namespace; nothing in it is called.</summary>
+    public enum UserScope { }
 }

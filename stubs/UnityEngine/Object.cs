@@ -42,13 +42,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) PlayerLoop.ScheduleDestroy(obj, t); }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
-        /// <summary>Moves the object's root out of the scenes, so unloading a scene keeps it.</summary>
-        public static void DontDestroyOnLoad(Object target)
-        {
-            var go = (target as GameObject) ?? (target as Component)?.gameObject;
-            if (go) go.transform.root.gameObject.sceneHandle = SceneManagement.SceneManager.DontDestroyOnLoadHandle;
-        }
-
         internal virtual void DestroyNow() => destroyed = true;
 
         public static T Instantiate<T>(T original) where T : Object => (T)original.CloneObject(null);
@@ -57,7 +50,6 @@ namespace UnityEngine
             (T)original.CloneObject(parent, new Placement { worldPositionStays = worldPositionStays });
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)original.CloneObject(null, new Placement { position = position, rotation = rotation });
-        public static Object Instantiate(Object original) => original.CloneObject(null);
 
         /// <summary>Where Instantiate puts a copied GameObject before its behaviours awake.</summary>
         internal struct Placement { public bool worldPositionStays; public Vector3? position; public Quaternion? rotation; }
@@ -72,7 +64,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
@@ -88,7 +79,7 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { DontSaveInEditor = 1, NotEditable = 2, DontSaveInBuild = 4 }
 
     public class ScriptableObject : Object
     {

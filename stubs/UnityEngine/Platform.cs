@@ -12,7 +12,6 @@ namespace UnityEngine
         private sealed class Store
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -34,15 +33,13 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; }
-        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; }
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; }
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
+        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key);
         public static void DeleteKey(string key) => Remove(key);
         public static void DeleteAll() => store = new Store();
-        private static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
+        private static void Remove(string key) { Data.ints.Remove(key); Data.strings.Remove(key); }
 
         internal static void SaveIfLoaded() { if (store != null) Save(); }
 
@@ -89,11 +86,9 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        public static int asyncUploadTimeSlice { get; set; } = 2;
+        public static int asyncUploadTimeSlice { get; set; }
         public static int vSyncCount { get; set; }
-        public static int qualityLevel { get; private set; }
-        public static void SetQualityLevel(int index) => qualityLevel = index;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => qualityLevel = index;
+        public static void SetQualityLevel(int index) { }
     }
 
     [Serializable]
@@ -118,8 +113,6 @@ namespace UnityEngine
                 return names.Count - 1;
             }
         }
-        public static string LayerToName(int layer) { lock (names) return layer >= 0 && layer < names.Count ? names[layer] ?? "" : ""; }
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { var l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
     public static class SortingLayer
@@ -142,7 +135,7 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        public static Color color { get; set; } = Color.white;
+        public static Color color { get; set; }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
@@ -163,11 +156,7 @@ namespace UnityEngine
     {
         public AndroidJavaObject(string className, params object[] args) { }
         public T GetStatic<T>(string fieldName) => default;
-        public T Get<T>(string fieldName) => default;
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => default;
         public void Dispose() { }
     }
 

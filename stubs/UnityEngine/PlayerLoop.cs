@@ -26,7 +26,7 @@ namespace UnityEngine
         /// <summary>Installs the loop's synchronization context on the calling thread.</summary>
         public static void Install() => SynchronizationContext.SetSynchronizationContext(syncContext);
 
-        private sealed class InvokeEntry { public MonoBehaviour target; public string method; public float time; public float repeat; }
+        private sealed class InvokeEntry { public MonoBehaviour target; public string method; public float time; }
 
         private static readonly Dictionary<(Type, string, Type), MethodInfo> messageMethods = new Dictionary<(Type, string, Type), MethodInfo>();
 
@@ -106,7 +106,7 @@ namespace UnityEngine
                 Call(b, "OnDestroy");
             }
             StopAllCoroutines(b as MonoBehaviour);
-            CancelInvoke(b as MonoBehaviour, null);
+            CancelInvoke(b as MonoBehaviour);
             behaviours.Remove(b);
             awoken.Remove(b);
             started.Remove(b);
@@ -135,14 +135,13 @@ namespace UnityEngine
         public static void StopCoroutine(MonoBehaviour owner, IEnumerator routine) => coroutines.Where(c => c.owner == owner && c.Root == routine).ToList().ForEach(StopCoroutine);
         public static void StopAllCoroutines(MonoBehaviour owner) { if (owner != null) coroutines.Where(c => c.owner == owner).ToList().ForEach(StopCoroutine); }
 
-        internal static void Invoke(MonoBehaviour target, string method, float delay, float repeat) =>
-            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + delay, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour target, string method)
+        internal static void Invoke(MonoBehaviour target, string method, float delay) =>
+            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + delay });
+        private static void CancelInvoke(MonoBehaviour target)
         {
             if (target == null) return;
-            invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
+            invokes.RemoveAll(i => i.target == target);
         }
-        internal static bool IsInvoking(MonoBehaviour target, string method) => invokes.Any(i => i.target == target && i.method == method);
 
         /// <summary>Runs one frame: Start for new behaviours, Update, coroutines, Invoke,
         /// posted continuations, LateUpdate, then end-of-frame coroutines and destruction.</summary>
@@ -166,7 +165,7 @@ namespace UnityEngine
             {
                 if (!inv.target) { invokes.Remove(inv); continue; }
                 if (inv.time > Time.time) continue;
-                if (inv.repeat >= 0f) inv.time += Math.Max(inv.repeat, 0.0001f); else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Call(inv.target, inv.method);
             }
             foreach (var (time, obj) in DelayedDestroy.ToArray())
@@ -182,9 +181,6 @@ namespace UnityEngine
 
         /// <summary>Runs the action on the loop thread at the next frame (from any thread).</summary>
         internal static void Post(Action action) => syncContext.Post(_ => action(), null);
-
-        /// <summary>Runs continuations posted to the loop's context without advancing a frame.</summary>
-        public static void RunPendingContinuations() => syncContext.RunPending();
 
         /// <summary>Sends an application message (OnApplicationPause, OnApplicationFocus, OnApplicationQuit) to every behaviour.</summary>
         public static void SendApplicationMessage(string message, params object[] args)
@@ -282,7 +278,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -336,7 +331,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         private Action<AsyncOperation> completedHandlers;
         /// <summary>A handler added after completion is called at once.</summary>
         public event Action<AsyncOperation> completed

@@ -6,12 +6,11 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        public static Shader Find(string name) => new Shader { name = name };
         public static int PropertyToID(string name) => name.GetHashCode();
     }
 
     public class Texture : Object { public int width { get; set; } public int height { get; set; } }
-    public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } public static Texture2D whiteTexture => new Texture2D(1, 1); }
+    public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
 
     public static class ImageConversion
     {
@@ -29,11 +28,9 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
         private Material() { } // for a material written in place in prefab data
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; renderQueue = source.renderQueue; CopyPropertiesFromMaterial(source); name = source.name; }
         public Shader shader { get; set; }
         public int renderQueue { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         private T Get<T>(string n) => properties.TryGetValue(n, out var v) && v is T t ? t : default;
@@ -72,9 +69,7 @@ namespace UnityEngine
         public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
         public Material sharedMaterial { get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null; set => sharedMaterials = new[] { value }; }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
         private readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
@@ -88,15 +83,11 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
-        public int[] triangles { get; set; } = new int[0];
     }
 
     [Serializable]
     public class GUIStyle
     {
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle other) { name = other.name; fontSize = other.fontSize; alignment = other.alignment; normal = new GUIStyleState { textColor = other.normal.textColor }; }
-        public string name { get; set; }
         public int fontSize { get; set; }
         public TextAnchor alignment { get; set; }
         public GUIStyleState normal { get; set; } = new GUIStyleState();
@@ -108,7 +99,6 @@ namespace UnityEngine
     /// <summary>Immediate-mode drawing: nothing is drawn.</summary>
     public static class GUI
     {
-        public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
     }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -20,23 +20,12 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void Break() { }
         public static bool isDebugBuild => false;
     }
 
@@ -47,12 +36,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float timeSinceLevelLoad => time;
         public static float realtimeSinceStartup => (float)((DateTime.UtcNow - startup).TotalSeconds + backgroundSeconds);
         /// <summary>Seconds the app spent in the background (PlayerLoop.PauseApplication): real time that ran on.</summary>
         private static double backgroundSeconds;
@@ -68,33 +53,28 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
+    public enum RuntimePlatform { Android, LinuxPlayer }
+    /// <summary>The game reads the system language by name (English here).</summary>
+    public enum SystemLanguage { English }
 
     public static class Application
     {
         public static bool isPlaying { get; set; } = true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.example.gym";
         public static string productName { get; set; } = "Gym";
         public static string companyName { get; set; } = "Company";
-        public static string unityVersion => "stand-in";
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
+        public static int targetFrameRate { get; set; }
         /// <summary>Folders the start program names; never the user's real folders.</summary>
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "gym-standin", "persistent");
         public static string temporaryCachePath { get; set; } = Path.Combine(Path.GetTempPath(), "gym-standin", "cache");
         public static string dataPath { get; set; } = Path.Combine(Path.GetTempPath(), "gym-standin", "data");
-        public static string streamingAssetsPath { get; set; } = Path.Combine(Path.GetTempPath(), "gym-standin", "streaming");
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static event Action quitting;
-        public static event LogCallback logMessageReceived;
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static void Quit()
         {
@@ -104,11 +84,10 @@ namespace UnityEngine
             quitting?.Invoke();
             PlayerPrefs.SaveIfLoaded();
         }
-        public static void Quit(int exitCode) => Quit();
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public class TextAsset : Object
     {
@@ -169,7 +148,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             if (Root == null) return Array.Empty<Object>();

@@ -8,7 +8,8 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    /// <summary>The game loads its scenes beside the boot scene only.</summary>
+    public enum LoadSceneMode { Additive }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -17,11 +18,8 @@ namespace UnityEngine.SceneManagement
         private SceneManager.SceneData Data => SceneManager.Find(handle);
 
         public string name => Data?.name;
-        public string path => Data == null ? null : "Scenes/" + Data.name + ".unity";
-        public int buildIndex => -1;
         public bool isLoaded => Data?.loaded ?? false;
         public bool IsValid() => Data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             var h = handle;
@@ -46,7 +44,6 @@ namespace UnityEngine.SceneManagement
         private static readonly List<Func<bool>> operations = new List<Func<bool>>();
         private static int nextHandle = 2;
         private static int activeHandle = 1;
-        internal const int DontDestroyOnLoadHandle = -1;
         /// <summary>The scene new objects go to: the one whose sceneLoaded is running, else the active one.</summary>
         internal static int CreationHandle => loadingHandle ?? activeHandle;
         private static int? loadingHandle;
@@ -70,10 +67,6 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
@@ -83,12 +76,9 @@ namespace UnityEngine.SceneManagement
                 frames++;
                 op.progress = Math.Min(0.9f, 0.9f * frames / Math.Max(1, FramesPerOperation));
                 if (frames < FramesPerOperation || !op.allowSceneActivation) return false;
-                if (mode == LoadSceneMode.Single)
-                    foreach (var s in scenes.ToArray()) Unload(s);
                 var data = new SceneData { handle = nextHandle++, name = sceneName, loaded = true };
                 scenes.Add(data);
                 var scene = new Scene(data.handle);
-                if (mode == LoadSceneMode.Single) SetActiveScene(scene);
                 loadingHandle = data.handle;
                 try { sceneLoaded?.Invoke(scene, mode); }
                 catch (Exception e) { Debug.LogException(e); }

@@ -30,11 +30,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public virtual void Select()
-        {
-            if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
-        }
-
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && EventSystem.current != null)
@@ -137,8 +132,6 @@ namespace UnityEngine.UI
         public void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
         public void UnregisterToggle(Toggle toggle) => toggles.Remove(toggle);
         public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-        public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
 
         public void SetAllTogglesOff(bool sendCallback = true)
         {
@@ -168,13 +161,7 @@ namespace UnityEngine.UI
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value);
-            set => this.value = minValue + (maxValue - minValue) * Mathf.Clamp01(value);
-        }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback = true)
         {
@@ -189,26 +176,23 @@ namespace UnityEngine.UI
     /// <summary>Moves its content inside the viewport; the normalized positions are computed from both
     /// rectangles (0 = left/bottom edge, 1 = right/top edge). Dragging moves the content, kept inside.</summary>
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Unrestricted, Elastic }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] private RectTransform m_Content;
-        [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         private Vector2 pointerStart, contentStart;
         private bool dragging;
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
-        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        protected RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
+        protected RectTransform viewRect => transform as RectTransform;
 
         /// <summary>The content's rectangle in the viewport's local space (min and size).</summary>
         private bool ContentBounds(out Vector2 min, out Vector2 size)
@@ -276,16 +260,6 @@ namespace UnityEngine.UI
 
         public virtual void OnEndDrag(PointerEventData eventData) => dragging = false;
 
-        public virtual void OnScroll(PointerEventData eventData)
-        {
-            if (!IsActive() || m_Content == null) return;
-            var d = eventData.scrollDelta;
-            d.y *= -1;
-            if (vertical && !horizontal && Mathf.Abs(d.x) > Mathf.Abs(d.y)) d.y = d.x;
-            if (horizontal && !vertical && Mathf.Abs(d.y) > Mathf.Abs(d.x)) d.x = d.y;
-            MoveContentTo(m_Content.anchoredPosition + d * scrollSensitivity);
-        }
-
         private void MoveContentTo(Vector2 position)
         {
             var old = m_Content.anchoredPosition;
@@ -302,34 +276,26 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>Text entry: setting text raises onValueChanged; ending the edit (deselect, submit or
-    /// DeactivateInputField) raises onEndEdit with the text.</summary>
+    /// <summary>Text entry: ending the edit (deselect, submit or DeactivateInputField) raises onEndEdit
+    /// with the text.</summary>
     public class InputField : Selectable, ISubmitHandler
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private Text m_TextComponent;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-        public Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
         public Graphic placeholder { get; set; }
         public bool isFocused { get; private set; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
+        public string text { get => m_Text; set => SetText(value); }
 
-        private void SetText(string value, bool sendCallback)
+        private void SetText(string value)
         {
             value ??= string.Empty;
             if (m_Text == value) return;
             m_Text = value;
-            if (m_TextComponent != null) m_TextComponent.text = value;
             if (placeholder != null) placeholder.enabled = value.Length == 0;
-            if (sendCallback) m_OnValueChanged.Invoke(value);
         }
 
         public void ActivateInputField() { if (IsActive() && IsInteractable()) isFocused = true; }
@@ -356,7 +322,6 @@ namespace UnityEngine.UI
             [SerializeField] private Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
             public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get => m_Text; set => m_Text = value; }
             public Sprite image { get => m_Image; set => m_Image = value; }
@@ -372,15 +337,14 @@ namespace UnityEngine.UI
         public bool expanded { get; private set; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
+        public int value { get => m_Value; set => Set(value); }
 
-        private void Set(int input, bool sendCallback)
+        private void Set(int input)
         {
             if (input == m_Value || m_Options.Count == 0) return;
             m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
             RefreshShownValue();
-            if (sendCallback) m_OnValueChanged.Invoke(m_Value);
+            m_OnValueChanged.Invoke(m_Value);
         }
 
         public void RefreshShownValue()
@@ -391,8 +355,6 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
-        public void AddOptions(List<Sprite> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         public void Show() { if (IsActive() && IsInteractable()) expanded = true; }

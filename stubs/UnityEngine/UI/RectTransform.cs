@@ -64,16 +64,6 @@ namespace UnityEngine
             get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
             set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-            set { var d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
-            set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-        }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
@@ -128,23 +118,19 @@ namespace UnityEngine
             ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
     }
 
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 
-    /// <summary>A root canvas that is not in world space covers the screen: an overlay one is centred on
-    /// the screen in pixels, a camera one stands planeDistance in front of its camera filling its view.</summary>
+    /// <summary>A root canvas that is not in world space covers the screen, centred on it in pixels.</summary>
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public float scaleFactor { get; set; } = 1f;
-        public float planeDistance { get; set; } = 100f;
         public bool overrideSorting { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas => isRootCanvas ? this : transform.parent.GetComponentsInParent<Canvas>().Last();
-        public static void ForceUpdateCanvases() { foreach (var c in Object.FindObjectsOfType<Canvas>()) c.Place(); }
 
         private void Awake() => Place();
         private void LateUpdate() => Place();
@@ -156,18 +142,9 @@ namespace UnityEngine
             rt.anchorMin = rt.anchorMax = Vector2.zero;
             rt.pivot = new Vector2(0.5f, 0.5f);
             rt.sizeDelta = new Vector2(Screen.width / s, Screen.height / s);
-            var cam = worldCamera;
-            if (renderMode == RenderMode.ScreenSpaceOverlay || cam == null)
-            {
-                rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-                rt.rotation = Quaternion.identity;
-                rt.localScale = Vector3.one * s;
-                return;
-            }
-            var worldHeight = cam.orthographic ? 2f * cam.orthographicSize : 2f * planeDistance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
-            rt.position = cam.transform.position + cam.transform.forward * planeDistance;
-            rt.rotation = cam.transform.rotation;
-            rt.localScale = Vector3.one * (worldHeight / rt.sizeDelta.y);
+            rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            rt.rotation = Quaternion.identity;
+            rt.localScale = Vector3.one * s;
         }
     }
 
@@ -182,9 +159,7 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-        private float alpha = 1f;
-        public float GetAlpha() => alpha;
-        public void SetAlpha(float value) => alpha = value;
+        public void SetAlpha(float value) { }
     }
 
     public enum SpriteAlignment { Center, TopLeft, TopCenter, TopRight, LeftCenter, RightCenter, BottomLeft, BottomCenter, BottomRight, Custom }
@@ -196,17 +171,6 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-
-        /// <summary>Local bounds in world units, centred according to the pivot.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-                var center = new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f);
-                return new Bounds(center, size);
-            }
-        }
 
         /// <summary>pivot is given normalized (0..1 of the rectangle), as callers pass it.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
@@ -222,16 +186,13 @@ namespace UnityEngine
     public class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     [Serializable]
     public class RectOffset
     {
-        public int left, right, top, bottom;
+        public int left, right, top;
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 }
