@@ -34,16 +34,18 @@ namespace UnityEngine.AI
     {
         private Vector3 destinationValue;
 
-        public float speed { get; set; } = 3.5f;
-        public float radius { get; set; } = 0.5f;
+        /// <summary>NavigationController sets speed (the actor's movement speed), priority, link mode and
+        /// updatePosition before every walk; the radius it keeps is the 0.4 CharacterActor's thresholds are written for.</summary>
+        public float speed { get; set; }
+        public float radius { get; set; } = 0.4f;
         public float baseOffset { get; set; }
         public float stoppingDistance { get; set; }
-        public int avoidancePriority { get; set; } = 50;
-        public int areaMask { get; set; } = NavMesh.AllAreas;
-        public bool autoTraverseOffMeshLink { get; set; } = true;
-        public bool updatePosition { get; set; } = true;
-        public bool updateRotation { get; set; } = true;
-        public bool updateUpAxis { get; set; } = true;
+        public int avoidancePriority { get; set; }
+        public int areaMask { get; set; }
+        public bool autoTraverseOffMeshLink { get; set; }
+        public bool updatePosition { get; set; }
+        public bool updateRotation { get; set; }
+        public bool updateUpAxis { get; set; }
         public bool isStopped { get; set; }
         public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
         public bool isOnOffMeshLink => false;

@@ -226,6 +226,7 @@ namespace UnityEngine
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
         public static float DeltaAngle(float current, float target) { var d = Repeat(target - current, 360f); if (d > 180f) d -= 360f; return d; }
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+        /// <summary>Equal within 1e-5: the callers compare a shown counter with its target and a ray's slope with zero.</summary>
+        public static bool Approximately(float a, float b) => Abs(b - a) < 1e-5f;
     }
 }

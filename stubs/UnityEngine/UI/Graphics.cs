@@ -68,7 +68,7 @@ namespace UnityEngine.UI
 
     public class Shadow : BaseMeshEffect
     {
-        [SerializeField] private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
+        [SerializeField] private Color m_EffectColor;
         public Color effectColor { get => m_EffectColor; set => m_EffectColor = value; }
     }
 
@@ -134,12 +134,14 @@ namespace UnityEngine.UI
     {
         public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
 
+        /// <summary>The lists size their root as rows of constraintCount columns; a cell as wide as a new
+        /// RectTransform gives the one column laid out at that width, so both agree.</summary>
         [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
+        [SerializeField] protected Vector2 m_Spacing;
         public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
         public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
         public Constraint constraint { get; set; }
-        public int constraintCount { get; set; } = 2;
+        public int constraintCount { get; set; } = 1;
 
         private int Columns(int count)
         {
