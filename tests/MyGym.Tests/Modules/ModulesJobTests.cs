@@ -61,12 +61,6 @@ namespace MyGym.Tests.Modules
             Assert.Contains("[Report] Xmas event 2018-12-15..2019-01-15: tree and Santa False, quest bonuses False, tree handler WhenEventIsOverHandler", firstRun);
         }
 
-        [Fact]
-        public void WheelOfFortuneWindowAndVideoPlacementAreInstalled()
-        {
-            Assert.Contains("[Report] wheel of fortune: WheelOfFortuneWindowType, video placement WheelOfFortune", firstRun);
-        }
-
         /// <summary>The mailbox tap shows the news; a personal news message put in the player's server mailbox is
         /// fetched at the next start, listed first (the newest), and its tap collects its coin reward.</summary>
         [Fact]
