@@ -32,6 +32,7 @@ namespace HutongGames.PlayMaker
     public class FsmArray : NamedVariable
     {
         public object[] Values { get; set; } = new object[0];
+        public void Resize(int newLength) { var v = Values; Array.Resize(ref v, newLength); Values = v; }
     }
 
     /// <summary>The variables of one Fsm, by name.</summary>

@@ -21,8 +21,10 @@ namespace UnityEngine
 
         /// <summary>Feeds a key press (held from then on).</summary>
         public static void PressKey(KeyCode key) => Press(key);
+        public static void ReleaseKey(KeyCode key) => Release(key);
         /// <summary>Feeds a virtual button press such as "Cancel" (held from then on).</summary>
         public static void PressButton(string name) => Press(name);
+        public static void ReleaseButton(string name) => Release(name);
         public static void PressMouseButton(int button) => Press(KeyCode.Mouse0 + button);
         public static void ReleaseMouseButton(int button) => Release(KeyCode.Mouse0 + button);
         /// <summary>Sets the touches seen from now on (none when called without arguments).</summary>
