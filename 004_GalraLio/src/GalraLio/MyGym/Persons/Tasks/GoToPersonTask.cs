@@ -190,7 +190,6 @@ namespace GalraLio.MyGym.Persons.Tasks
 
 	                if (!failed)
 	                {
-	                    PerformStopMovement();
 	                    ReportMovementCompleteResult(MovementResult.Completed, onMovementComplete);
 	                }
 	                else
