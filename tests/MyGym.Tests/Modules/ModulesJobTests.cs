@@ -81,7 +81,8 @@ namespace MyGym.Tests.Modules
 
         /// <summary>Job 22 on the result's lootbox: its tap opens the box in the opening window, whose animation
         /// events reveal the rewards; the tap after the reveal pays the small box's 15 coins (and the careerist's 8 XP).
-        /// Then job 46's uncollected mini game reward is restored at the next start.</summary>
+        /// Then job 46's uncollected mini game reward is restored at the next start, and a training programme given in the careerist
+        /// window is trained and completed.</summary>
         [Fact]
         public void HotKeysSpawnACareeristTrainItAndShowTheMiniGameResultWhoseLootboxPaysOut()
         {
@@ -106,6 +107,32 @@ namespace MyGym.Tests.Modules
             Assert.Contains("[DevToDev] event LootboxOpened (Source=Minigame, Type=Big, PlayerLevel=1, Resources=0, Coins=50", restored);
             Assert.Matches(@"\[Report\] careerist \w+: level 1, experience 41, energy", restored);
             Assert.DoesNotContain(".mvo", File.ReadAllText(prefsFile));
+
+            // From level 5 (the career's start) the tapped careerist's card opens its window, whose programme gets a
+            // treadmill's exercise: paid in energy, the careerist walks to the treadmill and trains on it.
+            var name = Regex.Match(log, @"\[Report\] careerist (\w+):").Groups[1].Value;
+            var cardio = 0;
+            game.EditSave(save =>
+            {
+                cardio = (int)save["Personas"]["personas"][0]["data"]["stats"]["Cardio"];
+                save["PlayerProfile"]["data"]["level"] = 5;
+                save["TutorialSave"]["finishedTutorials"] = new JArray(GameRun.Tutorials);
+                ((JArray)save["Equipment"]["equipmentData"]).Add(JObject.Parse("{\"id\":3,\"estateType\":1,\"placement\":{\"Position\":{\"x\":1,\"y\":1},\"Heading\":2}," +
+                                                                               "\"roomName\":\"Gym1\",\"editable\":true,\"occupantCharacterId\":-1,\"health\":80}"));
+            });
+            var training = game.Run($"--frames 1400 --click \"900:{name} (Careerist),1000:btnDetails,1150:btnStart\" --press 1100:item/draggable --release 1110:slot0");
+            Assert.Contains("event SportsmanProgramStart (SportsmanId=Careerist_1, SportsmanLevel=1, TotalEnergyCost=1)", training);
+            Assert.Contains("[Report] equipment 3 equipTreadmill in Club at 1:1: Working", training);
+
+            // Its time passed (the saved start a minute back), the programme is complete at the next start; the tap on the
+            // careerist collects it: its Cardio grows (the treadmill's first effect) and the player gets 10 XP.
+            JToken careerist = null;
+            game.EditSave(save => save["Personas"]["personas"][0]["data"]["sequence"]["time"] = ((DateTime)save["Personas"]["personas"][0]["data"]["sequence"]["time"]).AddMinutes(-1));
+            var completed = game.Run($"--frames 1000 --click \"900:{name} (Careerist)\"");
+            Assert.Contains("[Report] level 5, experience 10,", completed);
+            game.EditSave(save => careerist = save["Personas"]["personas"][0]["data"]);
+            Assert.True((int)careerist["stats"]["Cardio"] > cardio, $"Cardio {cardio} -> {careerist["stats"]["Cardio"]}");
+            Assert.Null(careerist["sequence"]);
         }
     }
 }
