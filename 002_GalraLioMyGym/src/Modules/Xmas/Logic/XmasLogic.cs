@@ -93,6 +93,13 @@ namespace GalraLio.MyGym.Modules.Xmas.Logic
 			if (!Game.IsInMainMode)
 				return;
 
+			// Read a frame later: LogicTutorial starts after this component and loads its pending
+			// tutorials in its own OnGameStarted; until then it counts every tutorial as finished.
+			DelayedInvoke(RestoreFriendsGiftsTutorialStage);
+		}
+
+		private void RestoreFriendsGiftsTutorialStage()
+		{
 			// Tutorial stage is advanced only from BeforeCreateGift; the Lina check runs second,
 			// so when both tutorials are finished DemoModePartComplete wins.
 			if (XMasTutorialSharedState.FriendsGiftsTutorialStage != FriendsGiftsTutorialStage.BeforeCreateGift)
