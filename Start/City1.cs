@@ -891,7 +891,11 @@ namespace MyGym.Start
             equipment.repairPrefabs = new RepairPrefab[0];
             equipment.deliveryPrefabs = new DeliveryPrefab[0];
             equipment.prefabsList = new GameObjectsList[0];
-            characters.enabled = equipment.enabled = false;
+            // the tutorials' arrows: one over a UI element, one over a place in the world (blank)
+            var tutorial = go.AddComponent<PresentationTutorial>();
+            Set(tutorial, "tutorialArrowPrefab", Prefab("TutorialArrow", "Image"));
+            Set(tutorial, "overheadIconArrowPrefab", Prefab("TutorialOverheadArrow", "OverheadUIIcon"));
+            characters.enabled = equipment.enabled = tutorial.enabled = false;
             go.AddComponent<PresenterSpawner>();
             go.SetActive(true);
         }
