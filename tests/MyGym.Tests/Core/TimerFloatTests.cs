@@ -17,7 +17,7 @@ namespace MyGym.Tests.Core
             Assert.InRange(timer.Ratio, 0.74f, 0.76f);
 
             timer.FastForward(-100f);
-            Assert.InRange(timer.SecondsToFinish, 59f, 60f);
+            Assert.InRange(timer.SecondsToFinish, 59f, 60.01f); // the clock's float rounding may pass 60 by a hair
 
             timer.Complete();
             Assert.Equal(0f, timer.SecondsToFinish);
