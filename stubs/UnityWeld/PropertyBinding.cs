@@ -116,8 +116,9 @@ namespace UnityWeld.Binding
 
     /// <summary>
     /// viewModelPropertyName "Full.ViewModel.Type.Property" (the view model is the component of that type on this object
-    /// or its parents) is written into viewPropertyName "Full.Component.Type.member" of a component on this object
-    /// (through viewModelAdapterTypeName, if set) when the binding awakes and at each change of the property.
+    /// or its parents, or a template's element) is written into viewPropertyName "Full.Component.Type.member" of a
+    /// component on this object (through viewModelAdapterTypeName, if set) when the binding awakes and at each change
+    /// of the property.
     /// </summary>
     public class OneWayPropertyBinding : MonoBehaviour
     {
@@ -128,7 +129,8 @@ namespace UnityWeld.Binding
         private void Awake()
         {
             var split = viewModelPropertyName.LastIndexOf('.');
-            var viewModel = GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().FullName == viewModelPropertyName.Substring(0, split));
+            var viewModel = GetComponentsInParent<MonoBehaviour>().Cast<object>().Concat(GetComponentsInParent<Template>().Select(t => t.GetViewModel()))
+                .FirstOrDefault(m => m?.GetType().FullName == viewModelPropertyName.Substring(0, split));
             var property = viewModel?.GetType().GetProperty(viewModelPropertyName.Substring(split + 1));
             var viewSplit = viewPropertyName.LastIndexOf('.');
             var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewPropertyName.Substring(0, viewSplit));

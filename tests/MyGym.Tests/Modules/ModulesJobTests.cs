@@ -79,7 +79,7 @@ namespace MyGym.Tests.Modules
                     + "\",\"Message\":[{\"Language\":\"English\",\"Text\":\"Gym week\"}],\"CurrenciesReward\":[{\"type\":\"Coins\",\"amount\":70}]}"));
                 File.WriteAllText(file, profile.ToString());
             });
-            log = game.Run("--frames 1100 --click 1000:mailbox,1050:news0");
+            log = game.Run("--frames 1100 --click 1000:mailbox,1050:news0,1080:news0"); // the second tap finds the reward collected
             Assert.Contains("Got private messages from server", log);
             Assert.Contains("[Report] level 1, experience 0, coins 270, bucks 10", log);
         }
