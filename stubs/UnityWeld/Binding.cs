@@ -31,7 +31,7 @@ namespace UnityWeld.Binding
     /// <summary>
     /// Calls a view-model method when an event of a view component fires, as a button's onClick.
     /// viewModelMethodName is "Full.ViewModel.Type.Method"; viewEventName is "Full.Component.Type.eventMember".
-    /// The view model is the component of that type on this object or its parents.
+    /// The view model is the component of that type on this object or its parents, or the element of the template it belongs to.
     /// </summary>
     public class EventBinding : MonoBehaviour
     {
@@ -41,8 +41,7 @@ namespace UnityWeld.Binding
         private void Start()
         {
             var split = viewModelMethodName.LastIndexOf('.');
-            var viewModel = GetComponentsInParent<MonoBehaviour>().Cast<object>().Concat(GetComponentsInParent<Template>().Select(t => t.GetViewModel()))
-                .FirstOrDefault(m => m?.GetType().FullName == viewModelMethodName.Substring(0, split)); // a template's element counts too
+            var viewModel = Template.FindViewModel(this, viewModelMethodName.Substring(0, split));
             var method = viewModel?.GetType().GetMethod(viewModelMethodName.Substring(split + 1), Type.EmptyTypes);
             var eventSplit = viewEventName.LastIndexOf('.');
             var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewEventName.Substring(0, eventSplit));
@@ -70,8 +69,7 @@ namespace UnityWeld.Binding
         private void Start()
         {
             var split = viewModelEventName.LastIndexOf('.');
-            var viewModel = GetComponentsInParent<MonoBehaviour>().Cast<object>().Concat(GetComponentsInParent<Template>().Select(t => t.GetViewModel()))
-                .FirstOrDefault(m => m?.GetType().FullName == viewModelEventName.Substring(0, split));
+            var viewModel = Template.FindViewModel(this, viewModelEventName.Substring(0, split));
             var modelEvent = viewModel?.GetType().GetEvent(viewModelEventName.Substring(split + 1));
             var methodSplit = viewMethodName.LastIndexOf('.');
             var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewMethodName.Substring(0, methodSplit));
@@ -97,5 +95,11 @@ namespace UnityWeld.Binding
 
         /// <summary>Binds the template to the view model of its collection element.</summary>
         public void InitChildBindings(object model) => viewModel = model;
+
+        /// <summary>The view model of the given type that a binding on <paramref name="from"/> reaches: a component on it
+        /// or its parents, or the element of a template it belongs to.</summary>
+        internal static object FindViewModel(Component from, string typeName)
+            => from.GetComponentsInParent<MonoBehaviour>().Cast<object>().Concat(from.GetComponentsInParent<Template>().Select(t => t.GetViewModel()))
+                .FirstOrDefault(m => m?.GetType().FullName == typeName);
     }
 }

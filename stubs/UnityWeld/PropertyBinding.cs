@@ -129,8 +129,7 @@ namespace UnityWeld.Binding
         private void Awake()
         {
             var split = viewModelPropertyName.LastIndexOf('.');
-            var viewModel = GetComponentsInParent<MonoBehaviour>().Cast<object>().Concat(GetComponentsInParent<Template>().Select(t => t.GetViewModel()))
-                .FirstOrDefault(m => m?.GetType().FullName == viewModelPropertyName.Substring(0, split));
+            var viewModel = Template.FindViewModel(this, viewModelPropertyName.Substring(0, split));
             var property = viewModel?.GetType().GetProperty(viewModelPropertyName.Substring(split + 1));
             var viewSplit = viewPropertyName.LastIndexOf('.');
             var view = GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == viewPropertyName.Substring(0, viewSplit));
