@@ -63,5 +63,23 @@ namespace MyGym.Tests.Juice
             Assert.Contains("juice orders 1 of 3 slots", log);
             Assert.Matches(@"\[Report\] storage 8/50: .* Apple=3 Banana=3", log);
         }
+
+        /// <summary>A juicer saved waiting on the stool goes on with its exercise after a restart: selected by
+        /// tapping it, it is served the order dragged onto it and drinks.</summary>
+        [Fact]
+        public void JuicerSavedOnTheStoolIsServedAfterARestart()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 850 --click " + GameRun.AcceptLegal);
+            Raise(game);
+            var juicer = System.Text.RegularExpressions.Regex.Match(game.Run("--frames 400"), @"person PersonJuicer (\d+) '([^']+)' \[Workout\]");
+            Assert.True(juicer.Success);
+
+            var log = game.Run($"--frames 300 --click \"150:C:{juicer.Groups[1]} {juicer.Groups[2]}\" --press 200:JuicerOrderIcon(Clone)/drag"
+                + " --release 210:JuicerOrderIcon(Clone)/drop");
+            Assert.DoesNotContain("juicer can't drink", log);
+            Assert.Contains("[DevToDev] event Switch Exercise (Exercise Name=exDrinkJuice)", log);
+            Assert.Matches(@"\[Report\] storage 1/50: (AppleJuice|BananaJuice)=1\r?\n", log);
+        }
     }
 }

@@ -160,6 +160,23 @@ namespace MyGym.Tests.Monet
             Assert.Contains("[Report] level 1, experience 0, coins 245, bucks 10", log);
         }
 
+        /// <summary>A reward left in its window when the game ends is kept in the save with its amount and paid once
+        /// at the next start.</summary>
+        [Fact]
+        public void OfferwallRewardLeftInItsWindowIsPaidAtTheNextStart()
+        {
+            using var game = new GameRun();
+            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
+            var prefsFile = Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
+            var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(prefsFile));
+            prefs["strings"]["OfferWallReward"] = "{\"Coins\": 37}";
+            File.WriteAllText(prefsFile, prefs.ToString());
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.OfferWallReward", game.Run("--frames 1000"));
+
+            Assert.Contains("[Report] level 1, experience 0, coins 237, bucks 10", game.Run("--frames 300"));
+            Assert.Contains("[Report] level 1, experience 0, coins 237, bucks 10", game.Run("--frames 300"));
+        }
+
         [Fact]
         public void AnalyticsGetTheWindowsOpenedAndTheStartupCommandTimings()
         {

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using GalraLio.MyGym.Data.PlayerProfile;
 
 namespace GalraLio.MyGym.Logic.Currencies
@@ -12,7 +13,7 @@ namespace GalraLio.MyGym.Logic.Currencies
         public abstract CurrencyType Type { get; }
         public abstract float BucksExchangeRate { get; }
 
-        public int Amount { get; private set; }
+        [JsonProperty] public int Amount { get; private set; }
         protected Currency() {}
         protected Currency(int amount) : this() { this.Amount = amount; }
         /// <summary>

@@ -111,7 +111,8 @@ namespace GalraLio.MyGym.Logic.Persons
 
         /// <summary>
         /// A queued juicer gets its quest only on entering the room, through EnterRoom, so the
-        /// setup is skipped while it is InQueue.
+        /// setup is skipped while it is InQueue. As for any person, a saved exercise goes on and
+        /// a walk in cut short counts as entered.
         /// </summary>
         public override void OnLoaded()
         {
@@ -119,7 +120,7 @@ namespace GalraLio.MyGym.Logic.Persons
             {
                 SetupJuiceQuest();
             }
-            SetTask(new TaskIdle());
+            base.OnLoaded();
         }
 
         /// <summary>
@@ -306,12 +307,15 @@ namespace GalraLio.MyGym.Logic.Persons
         /// <summary>
         /// Takes the first usable, level-unlocked equipment in this juicer's room with its first
         /// exercise; without one the juicer leaves. The search is deferred a frame from the state
-        /// change.
+        /// change, and is dropped if the juicer is no longer idle by then (a load that counts a
+        /// walk in as entered asks twice).
         /// </summary>
         void TryToSitOnStool()
         {
             Coroutiner.DelayedInvoke(() =>
             {
+                if (state != PersonState.Idle)
+                    return;
                 var equipment = EquipmentManager.Equipments.Values.FirstOrDefault(x => x.roomName == roomType && x.isUsable && x.meetsLevelRequirement);
                 if (equipment != null)
                 {

@@ -78,11 +78,11 @@ namespace GalraLio.MyGym.Logic.Quests.Juicer {
         }
         
         /// <summary>
-        /// Only juicer persons change the selection; selecting anyone else leaves lastSelectedQuest
-        /// as it was.
+        /// Only selecting a juicer changes the selection; deselecting it (its order icon is hidden
+        /// by then) or selecting anyone else leaves lastSelectedQuest as it was.
         /// </summary>
         private void OnSetSelectionEvent(Person person, bool selected, bool focus) {
-            if (person is PersonJuicer) {
+            if (person is PersonJuicer && selected) {
                 lastSelectedQuest = GetQuest(person.id);
                 if (lastSelectedQuest != null) {
                     presenter.UpdateOrder(lastSelectedQuest );
