@@ -56,10 +56,12 @@ namespace UnityEngine.AI
         public Vector3 velocity { get; set; }
         public Vector3 destination { get => destinationValue; set => SetDestination(value); }
 
+        /// <summary>A destination the agent already stands on (equal within Vector3's tolerance, as the same point
+        /// recomputed with float rounding is) leaves no path to walk, so the walk ends at once as complete.</summary>
         public bool SetDestination(Vector3 target)
         {
             destinationValue = target;
-            hasPath = true;
+            hasPath = target != transform.position;
             return true;
         }
 
