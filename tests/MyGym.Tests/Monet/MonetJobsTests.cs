@@ -145,15 +145,22 @@ namespace MyGym.Tests.Monet
             Assert.Contains("[Start] nothing to click at HUD/offerWall", log);
         }
 
-        [Fact]
-        public void StoredOfferwallRewardIsCreditedInItsRewardWindow()
+        /// <summary>A first run, then an offerwall reward in coins stored as one that came while collection was blocked.</summary>
+        private static GameRun NewPlayerWithOfferwallReward(int coins)
         {
-            using var game = new GameRun();
+            var game = new GameRun();
             game.Run("--frames 800 --click " + GameRun.AcceptLegal);
             var prefsFile = Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
             var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(prefsFile));
-            prefs["strings"]["OfferWallReward"] = "{\"Coins\": 45}"; // a reward that came while collection was blocked
+            prefs["strings"]["OfferWallReward"] = "{\"Coins\": " + coins + "}";
             File.WriteAllText(prefsFile, prefs.ToString());
+            return game;
+        }
+
+        [Fact]
+        public void StoredOfferwallRewardIsCreditedInItsRewardWindow()
+        {
+            using var game = NewPlayerWithOfferwallReward(45);
             var log = game.Run("--frames 2200 --keys 2000:Escape"); // the rewarder hands it out after 30 s of game time
 
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.OfferWallReward", log);
@@ -165,12 +172,7 @@ namespace MyGym.Tests.Monet
         [Fact]
         public void OfferwallRewardLeftInItsWindowIsPaidAtTheNextStart()
         {
-            using var game = new GameRun();
-            game.Run("--frames 800 --click " + GameRun.AcceptLegal);
-            var prefsFile = Path.Combine(game.Client, "persistent", "PlayerPrefs.json");
-            var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(prefsFile));
-            prefs["strings"]["OfferWallReward"] = "{\"Coins\": 37}";
-            File.WriteAllText(prefsFile, prefs.ToString());
+            using var game = NewPlayerWithOfferwallReward(37);
             Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes.OfferWallReward", game.Run("--frames 1000"));
 
             Assert.Contains("[Report] level 1, experience 0, coins 237, bucks 10", game.Run("--frames 300"));
