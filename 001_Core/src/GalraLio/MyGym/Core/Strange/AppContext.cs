@@ -48,6 +48,7 @@ using GalraLio.MyGym.Logic.Core.Saves.Parsers;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Rooms;
+using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Logic.UserReport.api;
@@ -359,6 +360,7 @@ namespace GalraLio.MyGym.Core.Strange {
                 MissingMemberHandling   = MissingMemberHandling.Ignore,
                 TypeNameHandling        = TypeNameHandling.Auto,
                 TypeNameAssemblyFormat  = FormatterAssemblyStyle.Simple,
+                Binder                  = new GameTypesBinder(),
                 Culture                 = System.Globalization.CultureInfo.InvariantCulture,
                 FloatParseHandling      = FloatParseHandling.Double,
                 DateFormatHandling      = DateFormatHandling.IsoDateFormat,
