@@ -229,12 +229,13 @@ namespace GalraLio.MyGym.Core.Advertisements
 			
 			var result = currentNetwork.ShowRewardedVideo((showResult, i, s, d) => {
 				callback(showResult, i, s, d);
+				Sound.instance?.UnMute();
 				// The achievement event is sent for every show result, not only completed views.
 				StaticEvent<GalraLio.MyGym.Logic.Achievements.WatchAd.Delegate>.Send();
 			}, placement);
 			
 			if (result) {
-				// The sound is muted only when a show actually starts; OnVideoWatched unmutes it.
+				// The sound is muted only when a show actually starts; any show result unmutes it.
 				Sound.instance?.Mute();
 			}
 			return result;
