@@ -1,6 +1,7 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): no ad is ever ready (no fill); showing one reports
-// Failed to the caller's callback.
+// Failed to the caller's callback. Metadata given to it (the player's consent) is kept by category.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
@@ -13,8 +14,22 @@ namespace UnityEngine.Advertisements
         public Action<ShowResult> resultCallback { get; set; }
     }
 
+    public class MetaData
+    {
+        internal readonly string category;
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public MetaData(string category) => this.category = category;
+
+        public void Set(string key, object value) => values[key] = value;
+    }
+
     public static class Advertisement
     {
+        private static readonly Dictionary<string, MetaData> metaDataByCategory = new Dictionary<string, MetaData>();
+
+        public static void SetMetaData(MetaData metaData) => metaDataByCategory[metaData.category] = metaData;
+
         public static bool isSupported => true;
         public static bool isInitialized { get; private set; }
 

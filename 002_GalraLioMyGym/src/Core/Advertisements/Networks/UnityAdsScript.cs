@@ -41,6 +41,10 @@ namespace GalraLio.MyGym.Core.Advertisements.Networks
 
         public void Init(bool canUsePersonalData)
         {
+            var gdprMetaData = new MetaData("gdpr");
+            gdprMetaData.Set("consent", canUsePersonalData ? "true" : "false");
+            Advertisement.SetMetaData(gdprMetaData);
+
             // Skipped on unsupported platforms and when the SDK is already initialized.
             if (!Advertisement.isSupported || Advertisement.isInitialized)
             {
