@@ -146,7 +146,7 @@ namespace GalraLio.MyGym.Core.Custom
             // calls add to it.
             if (!modules.TryGetValue(identifier, out _currentModule))
             {
-                _currentModule = new FlowModule(identifier, TypeFactory.CreateType(identifier, genericType, "Module"), flowId);         
+                _currentModule = new FlowModule(identifier, null, flowId);         
                 // Both keys point to the same module. CustomFlowCommand tells start from release
                 // by comparing the key it receives with StartKey.
                 register.Add(_currentModule.StartKey, _currentModule);
@@ -178,6 +178,7 @@ namespace GalraLio.MyGym.Core.Custom
 
             foreach (var keyValue in modules)
             {
+                keyValue.Value.Emitter = TypeFactory.CreateType(keyValue.Key, genericType, "Module");
                 keyValue.Value.Join(modulesType,commandBinder);
             }
 
@@ -285,7 +286,7 @@ namespace GalraLio.MyGym.Core.Custom
 
             foreach (var nextModule in nexts)
             {
-                if (FlowBinder.Modules.Any(entry => nextModule.Value.IsSet(entry.Value.Id) && entry.Value.Ready))
+                if (!FlowBinder.Modules.Any(entry => nextModule.Value.IsSet(entry.Value.Id) && !entry.Value.Ready))
                 {
                     nextModule.Value.HasStart = true;
                     (injectionBinder.GetInstance(nextModule.Value.Emitter) as Signal)?.Dispatch();
