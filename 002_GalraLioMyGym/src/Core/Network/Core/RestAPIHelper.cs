@@ -149,8 +149,8 @@ namespace GalraLio.MyGym.Core.Network.Core
             }
 
             // check that data format is as expected
-            if ((rh.contentType != null) && request.Response.GetHeaderValues("Content-Type")
-                                                   .All(s => !s.Contains(rh.contentType)))
+            if ((rh.contentType != null) && (request.Response.GetHeaderValues("Content-Type")
+                                                   ?.All(s => !s.Contains(rh.contentType)) ?? true))
             {
                 Debug.LogError($"REST request {requestInfo}. Wrong response Content-Type header. Response code: {request.Response.StatusCode}. " +
                                $"Expected Content-Type: '{rh.contentType}', server returned: '{request.Response.GetFirstHeaderValue("Content-Type")}'.");
@@ -208,8 +208,9 @@ namespace GalraLio.MyGym.Core.Network.Core
             {
                 try
                 {
-                    // Primitives are parsed from the body text with the current culture.
-                    responseData = Convert.ChangeType(request.Response.DataAsText, responseDataType);
+                    // Primitives are parsed from the body text with the invariant culture.
+                    responseData = Convert.ChangeType(request.Response.DataAsText, responseDataType,
+                        System.Globalization.CultureInfo.InvariantCulture);
                     desiredStatus = (TStatus)(object)rhStatusCode;
                 }
                 catch (Exception e)
