@@ -140,7 +140,7 @@ namespace GalraLio.MyGym.Core.Social.Networks
 
 		public override async Task<UserData> GetUserDataAsync()
 		{
-			// User data is cached for the object's lifetime and survives SignOut.
+			// User data is cached until SignOut.
 			if (userData != null)
 			{
 				return userData;
@@ -208,6 +208,7 @@ namespace GalraLio.MyGym.Core.Social.Networks
 		public override void SignOut()
 		{
 			FB.LogOut();
+			userData = null;
 		}
 
 		[Pure]
