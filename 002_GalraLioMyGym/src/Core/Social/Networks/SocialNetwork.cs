@@ -162,6 +162,12 @@ namespace GalraLio.MyGym.Core.Social.Networks
 			// The account belongs to another profile: the save is fetched again with the flag set
 			// to true and passed to the conflict solver.
 			var unlockedSaveToApply = await ServerApi.GetSocialStatus(Type, idInNetwork, true);
+			if (!unlockedSaveToApply.IsOk)
+			{
+				Debug.LogWarning($"Failed to sync {Type} with server, aborting");
+				State = SocialNetworkState.LoggedIn;
+				return;
+			}
 			await SocialConflictSolver.SolveSocialConflict(Type, unlockedSaveToApply.Result.RawSave, idInNetwork);
 			
 			CompleteSyncing();
