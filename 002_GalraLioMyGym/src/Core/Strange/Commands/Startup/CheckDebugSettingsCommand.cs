@@ -62,6 +62,8 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
             // Retain holds the sequence while the profile id is converted to a client id.
             Retain();
 
+            InitAdminKey();
+
             // Passes the adminKey field, which is only set through the DEBUG-only InitAdminKey.
             ApiResponse<GenericResponseStatus, GetClientIdResponseData> resp = 
                 await ServerApi.GetCidAsync(camSettingsData.ProfileId, adminKey);
