@@ -16,10 +16,19 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Technical
             // Retain holds the command sequence until InitAsync completes.
             Retain();
 
-            await AnalyticsManager.InitAsync();
-
-            // If InitAsync throws, this line is not reached and the command stays retained.
-            Release();
+            try
+            {
+                await AnalyticsManager.InitAsync();
+            }
+            catch (System.Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
+            }
+            finally
+            {
+                // Release runs whether InitAsync completes or throws.
+                Release();
+            }
         }
     }
 }
