@@ -84,6 +84,8 @@ namespace GalraLio.MyGym.Core.Strange.Commands
 
         private static object _lockingObject = new object();
 
+        private static readonly System.Threading.SemaphoreSlim _writeSemaphore = new System.Threading.SemaphoreSlim(1, 1);
+
         public async override void Execute()
         {
 
@@ -101,7 +103,8 @@ namespace GalraLio.MyGym.Core.Strange.Commands
             var raw = await Task.Run(() => GetRawSave(jsonSave));
             bool locked = false;
             // The static lock serializes local writes across every instance of the command.
-            System.Threading.Monitor.Enter(_lockingObject, ref locked);
+            await _writeSemaphore.WaitAsync();
+            locked = true;
             if(locked == false)
             {
                 Transaction.CompleteSuccessfuly();
@@ -124,7 +127,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands
             finally
             {
                 // The lock is released even when the local write throws.
-                System.Threading.Monitor.Exit(_lockingObject);
+                _writeSemaphore.Release();
             }
 
             // Runs after the transaction has completed, so a remote failure does not change the
