@@ -53,8 +53,8 @@ namespace GalraLio.MyGym.Core
 			// After replacement strArray holds five zeros, so this logs 0.
 			Debug.Log("Should be empty: " + strArray[0]);
 
-			// SomeClasses is still null here, so indexing it throws before the second replacement.
-			Debug.Log("Should be null:" + SomeClasses[0]);
+			// SomeClasses is still null here, so the null-conditional index logs nothing after the label.
+			Debug.Log("Should be null:" + SomeClasses?[0]);
 			var propInfo2 = type.GetProperty("SomeClasses",
 				  BindingFlags.Public |
 				  BindingFlags.Instance);
