@@ -89,6 +89,8 @@ namespace GalraLio.MyGym.CoreInteraction{
                 interactionHub = handler.interactionHub;
                 Selector = handler.Selector;
                 shouldBeSelected = viewPerson;
+                Priority = handler.Priority;
+                Predicates.AddRange(handler.Predicates);
                 // The selection guard is added alongside any guards on the new handler's own list.
                 Predicates.Add(() => Selector.IsSelected(shouldBeSelected));
             }
