@@ -510,10 +510,14 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 
 					//load parameter from table
 	                var data = DataTables.instance.rankAchievements;
+					bool exact = false;
 	                foreach (var item in data)
 	                {
-						if (item.rank == this.data.currentRank && item.type == taskData.task.type)
+						if (!exact && item.rank == this.data.currentRank && item.type == taskData.task.type)
+						{
 							task.parameter = item.parameter;
+							exact = item.id == taskData.task.id && item.goal == taskData.task.goal;
+						}
 	                }
 				}
 			}
