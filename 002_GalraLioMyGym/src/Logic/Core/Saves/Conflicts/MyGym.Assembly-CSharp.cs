@@ -263,6 +263,13 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
                 }
             }
 
+            // Without a conflicted save there is nothing to restore, so the device account is kept.
+            if(this.conflictedSaveModel == null)
+            {
+                this.OnUseDevice();
+                return await this.tcs.Task;
+            }
+
             var conflictedSaveMeta = this.conflictedSaveModel.Meta();
 
             // In the first session the cloud save is taken without asking the player.
