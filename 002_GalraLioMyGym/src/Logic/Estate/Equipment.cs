@@ -425,7 +425,7 @@ namespace GalraLio.MyGym.Logic.Estate
 			if (data.state == EquipmentState.WorkPending)
 			{
 				ChangeState(EquipmentState.Idle);
-				StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Equipment>.Send(this);
+				StaticEvent<EquipmentCancelPendingExerciseEvent.Delegate, Equipment>.Send(this);
 				return true;
 			}
 
