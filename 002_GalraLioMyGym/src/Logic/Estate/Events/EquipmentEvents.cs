@@ -51,7 +51,7 @@ namespace GalraLio.MyGym.Logic.Estate.Events
         public delegate void Delegate(Equipment equipment);
     }
 
-    public class EquipmentCancelPendingExerciseEvent : StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Equipment>
+    public class EquipmentCancelPendingExerciseEvent : StaticEvent<EquipmentCancelPendingExerciseEvent.Delegate, Equipment>
     {
         public delegate void Delegate(Equipment equipment);
     }
