@@ -484,7 +484,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                 }
                 // The price is at least 1, so a found item never sells for zero through this path.
                 amount = Mathf.Max(1, amount);
-                switch (currency.Type)
+                switch (currency?.Type)
                 {
                     case CurrencyType.Coins:
                         return amount.Of<Coins>();
