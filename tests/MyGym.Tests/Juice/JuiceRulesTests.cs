@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Collections.Generic;
+using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.JuiceBar;
@@ -74,6 +75,23 @@ namespace MyGym.Tests.Juice
             var apples = Assert.Single(asked.Resources);
             Assert.Equal("Fruit_01", apples.Type.Id);
             Assert.Equal(2, apples.Amount);
+        }
+
+        /// <summary>
+        /// A regrowth timer made again with progress carried over (as after a collection mid-regrowth) gives
+        /// the next fruit once the countdown to it is over, not a whole period after the timer was made.
+        /// </summary>
+        [Fact]
+        public void AFruitRegrowingFromCarriedProgressArrivesWhenItsCountdownEnds()
+        {
+            var tree = new FruitTree { unlocked = true, numFruits = 1, maxFruitsRegenTimer = new TimerFloat(90f) };
+            var logic = new FruitTreeLogic(tree, new FruitTreeDefinition { maxFruits = 3, regenTime = TimeSpan.FromSeconds(60) });
+            Assert.InRange(logic.RegenNextTimeLeft, 29f, 30f);
+
+            tree.maxFruitsRegenTimer.FastForward(30f);
+
+            Assert.True(logic.UpdateTimerAndFruits());
+            Assert.Equal(2, logic.NumFruits);
         }
 
         /// <summary>

@@ -265,7 +265,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar
 
             if (Definition.regenTime > TimeSpan.Zero)
             {
-                float regened = Math.Min(Definition.maxFruits - data.numFruits, data.maxFruitsRegenTimer.SecondsPassed / (float) Definition.regenTime.TotalSeconds);
+                float regened = Math.Min(Definition.maxFruits - data.numFruits, ((Definition.maxFruits - data.numFruits) * (float) Definition.regenTime.TotalSeconds - data.maxFruitsRegenTimer.SecondsToFinish) / (float) Definition.regenTime.TotalSeconds);
                 int regenedRoundedDown = Math.Min(Definition.maxFruits - data.numFruits, Mathf.FloorToInt(regened));
                 if (regenedRoundedDown > 0)
                 {
