@@ -46,7 +46,7 @@ namespace GalraLio.MyGym.Logic.Persons
         /// True only while the drink exercise or its completion exercise is running; KickRequest
         /// refuses once this is true.
         /// </summary>
-        public bool drinkStarted => state == PersonState.Workout && (workoutExercise.id == juiceQuest.ExerciseId ||
+        public bool drinkStarted => state == PersonState.Workout && juiceQuest != null && (workoutExercise.id == juiceQuest.ExerciseId ||
                     workoutExercise.id == juiceQuest.ExerciseCompleteId);
 
         public JuiceQuestLogic juiceQuest { get; protected set; }
