@@ -741,9 +741,11 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
             {
                 if (retryLeft <= 0f)
                 {
-                    if (numRetriesLeft > 0)
-                        numRetriesLeft--;
+                    int retries = numRetriesLeft;
+                    if (retries > 0)
+                        retries--;
                     Prepare();
+                    numRetriesLeft = retries;
                     SendCharacter();
                 }
                 else
