@@ -187,9 +187,9 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade
 					if (shortage > 0)
 					{
 						// With no ignoredShortage, any shortage at all blocks the claim. Otherwise
-						// it blocks only when this sportsman type is listed and the listed count
+						// it blocks when this sportsman type is not listed or the listed count
 						// covers less than the gap, e.g. gap 3 with count 2 throws.
-						if (ignoredShortage == null || ignoredShortage.Any(x => x.sportsmanType == objective.sportsmanType) && shortage > ignoredShortage.First(x => x.sportsmanType == objective.sportsmanType).count)
+						if (ignoredShortage == null || !ignoredShortage.Any(x => x.sportsmanType == objective.sportsmanType) || shortage > ignoredShortage.First(x => x.sportsmanType == objective.sportsmanType).count)
 						{
 							throw new NeedMoreSportsmensException();
 						}
