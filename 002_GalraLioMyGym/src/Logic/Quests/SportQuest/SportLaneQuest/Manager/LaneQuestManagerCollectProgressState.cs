@@ -84,6 +84,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Manager
 
         public override void Release()
         {
+            QuestClaimed.RemoveListener(OnQuestClaim);
             StopAllCoroutines();
         }
 
