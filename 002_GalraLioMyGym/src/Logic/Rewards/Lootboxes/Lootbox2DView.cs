@@ -43,7 +43,7 @@ namespace GalraLio.MyGym.Logic.Rewards.Lootboxes {
 			// counts as full.
 			get {
 				if (IsReadyToCollect) {
-					var dq = LogicQuests.DailyQuests.Quests.First(quest =>
+					var dq = LogicQuests.DailyQuests.Quests.FirstOrDefault(quest =>
 						quest.DailyQuestType.Equals(DailyQuestType.BackPack));
 					var rewardAmount = dq?.RewardResource.Sum(entry => entry.Value);
 					var freeSpaceInStorage = Storage.Capacity - Storage.CountTotal;
