@@ -27,6 +27,9 @@ namespace GalraLio.MyGym.Logic.Rewards.Types {
 		}
 
 		protected override void GiveInternal() {
+			if (Currency == null) {
+				return;
+			}
 			Wallet.Add(Currency);
 			// Only coins not from in-app purchases count towards the coin-earning achievement.
 			if (!IsInApp && CurrencyType == CurrencyType.Coins) {
