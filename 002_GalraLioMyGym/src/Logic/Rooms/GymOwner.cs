@@ -14,10 +14,10 @@ namespace GalraLio.MyGym.Logic.Rooms
         Friends.Player currentOwner;
 
         /// <summary>
-        /// HasOwner is true exactly in main mode, yet Owner throws in that mode. An owner can only
+        /// HasOwner is true exactly outside main mode, since Owner throws in main mode. An owner can only
         /// be read outside main mode.
         /// </summary>
-        public bool HasOwner { get { return Game.IsInMainMode; } }
+        public bool HasOwner { get { return !Game.IsInMainMode; } }
 
         public Friends.Player Owner
         {
