@@ -25,6 +25,7 @@ namespace GalraLio.MyGym.Logic.Rooms
 
         global::GalraLio.MyGym.Core.Timer.TimerFloat expandUnlockTimer;
         SkipLogic.Settings.ISkipSettings customSkipSettings;
+        readonly List<RoomCoordinates> pendingBlocks = new List<RoomCoordinates>();
 
         public Data.Room.IRoomSetupDataInfo SetupData { get; }
 
@@ -289,7 +290,7 @@ namespace GalraLio.MyGym.Logic.Rooms
                 }
 
                 // A block already in the save is refused before any money is spent.
-                if (Blocks.Any(block => block.Coordinates == coordinates))
+                if (Blocks.Any(block => block.Coordinates == coordinates) || pendingBlocks.Any(pending => pending == coordinates))
                 {
                     Debug.LogError($"Cannot expand room {Name}, block is already unlocked!!! Probable data corruption.");
                     return false;
@@ -308,6 +309,7 @@ namespace GalraLio.MyGym.Logic.Rooms
 
                 // Not awaited: the call returns true while block resources still load, and Blocks,
                 // ExpandLevel and the event change only after loading ends.
+                pendingBlocks.Add(coordinates);
                 Unblock(coordinates);
 
                 return true;                
@@ -321,10 +323,18 @@ namespace GalraLio.MyGym.Logic.Rooms
         private async Task Unblock(RoomCoordinates coordinates)
         {
             var roomBlock = new Data.Room.RoomBlock(coordinates, RoomCoordinates.One * SetupData.FloorTilesCount);
-            await roomBlock.PrepareResources(ResourcesProvider);
+            try
+            {
+                await roomBlock.PrepareResources(ResourcesProvider);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError($"Failed to prepare resources of block {coordinates} in room {Name}: {e}");
+            }
+            pendingBlocks.RemoveAll(pending => pending == coordinates);
             
-            // The block is added only after its resources are ready, so listeners of the event see
-            // a prepared block.
+            // The block is added only after its resource loading ends, so listeners of the event
+            // see a prepared block unless loading failed; the paid-for block is added either way.
             Blocks.Add(roomBlock);
             ExpandLevel++;
             OnExpandOrUnlockComplete?.Invoke(this);
