@@ -10,7 +10,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 		[Inject]
 		public IResourcesProvider ResourcesProvider { get; set; }
 
-		public override ShopItemType Type => ShopItemType.Floor;
+		public override ShopItemType Type => ShopItemType.Walls;
 
 		public override string Name => $"Wall#{Id}";
 
