@@ -75,13 +75,14 @@ namespace GalraLio.MyGym.Logic.SpecialOffers
         {
             get
             {
-                // Contents are matched to in-app ids by the count of ids found, so a store miss
-                // shifts later ids onto earlier contents.
+                // Contents are matched to in-app ids by position in the id list, so a store miss
+                // skips only its own content.
                 var i = 0;
                 foreach (var id in info.InAppIds)
                 {
                     if (IapStore.GetProductInfo(id, out var productInfo))
-                        yield return new OfferShopItem(this, productInfo, id, info.Contents[i++]);
+                        yield return new OfferShopItem(this, productInfo, id, info.Contents[i]);
+                    i++;
                 }
             }
         }
