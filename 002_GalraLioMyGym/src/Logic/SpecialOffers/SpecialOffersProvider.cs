@@ -33,7 +33,7 @@ namespace GalraLio.MyGym.Logic.SpecialOffers
         /// </summary>
         public IOffer GetOfferByInApp(string id, bool activated = false)
         {
-            var offer = offers.FirstOrDefault(item => item.ShopItem.InAppId.Equals(id));
+            var offer = offers.FirstOrDefault(item => item.ShopItem != null && item.ShopItem.InAppId.Equals(id));
             if (activated && offer != null && offer.State == SpecialOfferState.Waiting)
             {
                 offer.ActivationRequested += OnOfferActivationRequested;
