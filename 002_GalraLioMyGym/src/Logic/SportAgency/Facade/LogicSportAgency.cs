@@ -317,10 +317,11 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
         #region Serialization
         public bool Deserialize(SportAgencySaveModel obj)
         {
-            // Null data is kept as is and reported as a failed load; the timer job still starts
-            // and refreshes at once with that data.
+            // Null data is kept as is and reported as a failed load; the timer job starts only
+            // when data is present.
             data = obj;
-			UpdateTimerCoroutine();
+			if (data != null)
+				UpdateTimerCoroutine();
             return data != null;
         }
 
