@@ -56,6 +56,7 @@ namespace MyGym.Tests.Estate
             Assert.True(storage.AddResource(brick, 10, false, SpendingInfo.Empty));
             Assert.True(storage.IsFull);
             Assert.False(storage.AddResource(brick, 1, false, SpendingInfo.Empty));
+            Assert.False(storage.CanAcceptResourcesCompletely(new Dictionary<StorableType, int> { [brick] = 1 }));
             Assert.Equal(10, storage.GetResourcesCount(brick));
 
             Assert.True(storage.SpendResource(brick, SpendingInfo.Empty, 4));

@@ -86,11 +86,11 @@ namespace GalraLio.MyGym.Logic.Storables
             }
 
             int requiredResourceCapacity = 0;
-            // When the storage cannot collect, this returns true before any capacity check is
+            // When the storage cannot collect, this returns false before any capacity check is
             // made.
             if (!CanCollect)
             {
-                return true;
+                return false;
             }
 
             foreach (KeyValuePair<StorableType, int> pair in requiredResources)
