@@ -195,10 +195,14 @@ namespace GalraLio.MyGym.Logic.Trainers.Facade
                     if (PlayerProfile.SpendMoney(HireCost.ToItemPrice(), info)) 
                     {
                         BuyTrainer(trainerId);
+                        success?.Invoke();
                     }
-                    // Success is reported even if this second spend fails, and in that case saving
-                    // is not turned back on.
-                    success?.Invoke();
+                    else
+                    {
+                        // The second spend failed: saving is turned back on and failure is reported.
+                        ChangeSave(SaveBehaviour.SaveEnabled);
+                        fail?.Invoke();
+                    }
                 }, () =>
                 {
                     ChangeSave(SaveBehaviour.SaveEnabled);
