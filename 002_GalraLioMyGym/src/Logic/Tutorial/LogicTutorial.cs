@@ -99,7 +99,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
         /// </summary>
         public void StartNeededSequences()
         {
-            if (!TutorialsEnabled)
+            if (!TutorialsEnabled || ForceBlockTutorialsStart || currentTutorial != null)
             {
                 return;
             }
