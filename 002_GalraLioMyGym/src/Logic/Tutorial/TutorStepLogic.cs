@@ -47,6 +47,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
 
         private bool complete;
         private bool subscribed;
+        private bool started;
+        private bool destroyed;
 
         public virtual void Start()
         {
@@ -61,8 +63,15 @@ namespace GalraLio.MyGym.Logic.Tutorial
         /// </summary>
         public void Destroy()
         {
+            destroyed = true;
             if (!complete)
             {
+                complete = true;
+                if (started && completeActions != null)
+                {
+                    completeActions();
+                }
+
                 TrySubscribe();
                 TryUnsubscribe();
             }
@@ -76,7 +85,11 @@ namespace GalraLio.MyGym.Logic.Tutorial
             if (startDelay > 0)
                 yield return new WaitForSeconds(startDelay);
 
+            if (destroyed)
+                yield break;
+
             TrySubscribe();
+            started = true;
 
             if (startActions != null)
             {
@@ -105,7 +118,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
                     // true.
                     yield return new WaitUntil(() =>
                     {
-                        return untilFuncs();
+                        return destroyed || untilFuncs();
                     });
                     
                     Complete(false);
