@@ -12,12 +12,22 @@ namespace GalraLio.MyGym.Modules.Xmas.Gifts
     public class GiftRemover : View
     {
         [Inject] public GiftRemoved GiftRemoved { get; set; }
+
+        private System.Action<GiftBox> onGiftRemoved;
+
+        protected override void OnDestroy()
+        {
+            // The signal outlives this view, so its listener goes with the view.
+            if (onGiftRemoved != null)
+                GiftRemoved.RemoveListener(onGiftRemoved);
+            base.OnDestroy();
+        }
         
         protected override void Start()
         {
             base.Start();
 
-            GiftRemoved.AddListener(box =>
+            GiftRemoved.AddListener(onGiftRemoved = box =>
             {
                 // Matches by exact world position against the saved box position, and includes
                 // this object's own transform in the search.
