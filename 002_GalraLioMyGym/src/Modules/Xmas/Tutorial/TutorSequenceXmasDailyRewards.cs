@@ -10,6 +10,7 @@ using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.Utils;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
+using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.Friends;
 using UnityEngine;
@@ -100,7 +101,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                     }
                     Debug.Log($"@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@ {projectedAnchorPos}");
                 })
-                .MoveCamera(projectedAnchorPos, true , result => {
+                .MoveCamera(() => new FixedWorldPositionProvider(projectedAnchorPos), true , result => {
                     cameraMovementComplete.Invoke();
                 })
                 .Until(cameraMovementComplete);
