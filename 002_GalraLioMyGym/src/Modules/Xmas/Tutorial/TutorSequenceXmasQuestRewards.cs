@@ -36,12 +36,12 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         public override string ID { get { return "TutorSequenceXmasQuestRewards_2018"; } }
 
         /// <summary>
-        /// Always false, so this sequence is not picked up by the normal needed check;
+        /// True only while a selected visitor with Xmas quest rewards is tracked;
         /// OnSetSelectionEvent starts the needed sequences once a matching visitor is selected.
         /// </summary>
         public override bool IsNeeded
         {
-            get { return false; }
+            get { return visitorWithReward != null && IsVisitorWithXmasQuestRewards(visitorWithReward); }
         }
 
         public override bool NeedBlockGameSave { get { return true; } }
