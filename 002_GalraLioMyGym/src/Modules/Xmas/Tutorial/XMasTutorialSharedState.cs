@@ -7,7 +7,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
 {
     public class XMasTutorialSharedState
     {
-        private static readonly string santaTutorialMessagePortraitResourcePath = @"Xmas\UI\SantaAvatar";
+        private static readonly string santaTutorialMessagePortraitResourcePath = "Xmas/UI/SantaAvatar";
 
         /// <summary>
         /// Static, so the stage is kept across instances and scene loads for the whole session.
