@@ -208,9 +208,9 @@ namespace GalraLio.MyGym.Presentation.Base
             var myView = GetView();
             if (myView != null)
             {
-                // The listener is removed from this presenter's view so it fires only once per
-                // registration.
-                myView.OnHideHandler.RemoveListener(GoBackToMyView);
+                // The listener is removed from the agency window it was added to, so it fires
+                // only once per registration.
+                gui.sportsmenAgency.OnHideHandler.RemoveListener(GoBackToMyView);
                 logicFacade.DelayedInvoke(() =>
                 {
                     // If some other window opened in the meantime, the view stays hidden rather
@@ -336,7 +336,7 @@ namespace GalraLio.MyGym.Presentation.Base
             var myView = GetView();
             if (myView != null)
             {
-                myView.OnHideHandler.RemoveListener(GoBackToMyView);
+                gui.sportsmenAgency.OnHideHandler.RemoveListener(GoBackToMyView);
                 logicFacade.DelayedInvoke(() =>
                 {
                     // Same rule as the other variant: the view is shown only when no window is
