@@ -384,10 +384,11 @@ namespace GalraLio.MyGym.Presentation.Facades
 				
 				if (equipment.Count > 0)
 				{
-					staticEquipment = equipment.ToDictionary(x => x.Key, x => x.Value);
+					staticEquipment = equipment.GroupBy(x => x.Key).ToDictionary(g => g.Key, g => g.First().Value);
 				}
 			}
 			
+			if (staticEquipment == null) return new Dictionary<StaticEquipmentID, StaticEquipmentInfo>();
 			// Returns a fresh snapshot built from the actors' authored settings, so callers cannot
 			// change the cache.
 			return staticEquipment.ToDictionary(x => x.Key, x => new StaticEquipmentInfo(x.Value.estateType, x.Value.placement, x.Value.showAtLevel, x.Value.initiallyLocked, x.Value.editable));
