@@ -1124,9 +1124,9 @@ namespace GalraLio.MyGym.Presentation.Facades
                     var currentPos = editingEquipment.localPosition;
                     
                     // The start delta is subtracted so the grab point stays under the finger
-                    // rather than the equipment origin jumping to it. The result is then mapped
-                    // through the room transform before it is snapped to room coordinates.
-                    var worldPoint = roomConductor.roomObject.transform.TransformPoint(eventData.pointerCurrentRaycast.worldPosition - editingStartDelta);
+                    // rather than the equipment origin jumping to it. The result is then converted
+                    // into the room's local space before it is snapped to room coordinates.
+                    var worldPoint = roomConductor.roomObject.transform.InverseTransformPoint(eventData.pointerCurrentRaycast.worldPosition - editingStartDelta);
 
                     // Only re-snap once the pointer has moved a full cell or more on x or z from
                     // the current local position. With a cell size of 1, a drag from x 2.0 to 2.6
