@@ -154,10 +154,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             StaticEvent<CharacterEnteredRoomEvent.Delegate, Person>.Event += OnCharacterEnteredRoomEvent;
             StaticEvent<CharacterLeavingRoomEvent.Delegate, Person, bool>.Event += OnCharacterLeavingRoomEvent;
 
-            logic.OnExerciseFinish += () => {
-                UpdateBoardPlanks();
-                UpdateOverheadUI();
-            };
+            logic.OnExerciseFinish += OnLogicExerciseFinish;
             // The logic may only finish a cooldown by itself while the quest screen is visible.
             logic.SetAutoFinishCooldownCondition(() => gui.sportLaneQuest.isVisible);
 
@@ -214,7 +211,18 @@ namespace GalraLio.MyGym.Presentation.Facades
             StaticEvent<CharacterEnteredRoomEvent.Delegate, Person>.Event -= OnCharacterEnteredRoomEvent;
             StaticEvent<CharacterLeavingRoomEvent.Delegate, Person, bool>.Event -= OnCharacterLeavingRoomEvent;
 
+            if (logic != null)
+            {
+                logic.OnExerciseFinish -= OnLogicExerciseFinish;
+            }
+
             base.OnDestroy();
+        }
+
+        private void OnLogicExerciseFinish()
+        {
+            UpdateBoardPlanks();
+            UpdateOverheadUI();
         }
 
         #endregion Base
