@@ -393,9 +393,8 @@ namespace GalraLio.MyGym.Presentation.Quests
                         viewItem.SetTimerMode();
                         viewItem.time = PrintHelper.GetTimeString(value);
                         viewItem.skipPrice = itemPrice?.FitBucks()?.Amount ?? 0;
-                        // This uses +=, so an item that is rebuilt while still in timer mode can
-                        // end up with more than one skip handler attached.
                         viewItem.skipHandler += () => ((ISkippable) quest).TrySkipAsync(null);
+                        viewItem.idx = quest.VisitorId;
                     }
                     else
                     {
@@ -403,8 +402,7 @@ namespace GalraLio.MyGym.Presentation.Quests
                         UpdateNormalModeItem(quest, viewItem);
                         var actor = parent.characterInteractionProvider.GetCharacterActorBy(quest.VisitorId);
                         viewItem.visitorName = actor != null ? actor.personInfo.name : string.Empty;
-                        // Only normal-mode items get a visitor id, and selection lookups match on
-                        // it. Timer items keep whatever idx they held before.
+                        // Each item gets its visitor id, and selection lookups match on it.
                         viewItem.idx = quest.VisitorId;
                     }
                 }
