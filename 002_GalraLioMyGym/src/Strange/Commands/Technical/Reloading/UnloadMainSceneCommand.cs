@@ -32,7 +32,10 @@ namespace GalraLio.MyGym.Strange.Commands.Technical.Reloading {
             // Running tweens are cancelled before unload so none of them touch destroyed objects.
             LeanTween.cancelAll();
 
-            await SceneManager.UnloadSceneAsync("City1");
+            AsyncOperation unloadOperation = SceneManager.UnloadSceneAsync(AppSettings.Data.MainSceneName);
+            if (unloadOperation != null) {
+                await unloadOperation;
+            }
 
             Release();
         }
