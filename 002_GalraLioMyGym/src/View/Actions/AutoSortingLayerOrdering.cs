@@ -24,8 +24,9 @@ namespace GalraLio.MyGym.View.Actions {
 		void SetOrdering() {
 			if(orderedRenderers != null && orderedRenderers.Length > 0) {
 				// For example, instance id -7 with 3 renderers gives orders 21, 22, 23. Large ids
-				// can overflow the sorting order range.
-				var orderIndex = Mathf.Abs(gameObject.GetInstanceID());
+				// are wrapped so the orders stay within the sorting order range.
+				var maxIndex = Mathf.Max(1, short.MaxValue / orderedRenderers.Length);
+				var orderIndex = Mathf.Abs(gameObject.GetInstanceID() % maxIndex);
 				for(int i = 0; i < orderedRenderers.Length; i++) {
 					var renderer = orderedRenderers[i];
 					renderer.sortingLayerID = sortinglLayer;
