@@ -741,7 +741,21 @@ namespace GalraLio.MyGym.View.Actors
 
             var equipment = equipmentInteractionProvider.GetEquipmentActor(equipmentId);
             if (equipment == null)
+            {
+                if (runningExercise)
+                {
+                    if (shadowRenderer != null)
+                        shadowRenderer.gameObject.SetActive(true);
+                    if (navMeshObstacle != null)
+                        navMeshObstacle.enabled = false;
+                    eventRedirectionTarget = null;
+                    SetIdle();
+                    if (navMeshAgent != null)
+                        navMeshAgent.enabled = true;
+                    runningExercise = false;
+                }
                 yield break;
+            }
 
             // Returns without restoring the agent if no exercise is running.
             if (!runningExercise)
@@ -905,7 +919,10 @@ namespace GalraLio.MyGym.View.Actors
             yield return null;
 
             if (runningExercise)
+            {
+                onComplete?.Invoke();
                 yield break;
+            }
 
             if (animator != null)
             {
