@@ -156,7 +156,7 @@ namespace GalraLio.MyGym.View.AnimatorHelpers.StateMachineBehaviours
 							SetParameter( thisAnimator, childAnimator );
 					}
 
-					if( deep && depth < objectPaths.Length - 1 )
+					if( depth < objectPaths.Length - 1 )
 						SetOnChilds( thisAnimator, ignore, child, depth + 1, deep );
 				}
 			}
