@@ -207,7 +207,8 @@ namespace GalraLio.MyGym.View.CameraHelpers
 
         private void OnDestroy()
         {
-            instance = null;
+            if (instance == (IGameCamera)this)
+                instance = null;
         }
 
         Plane groundPlane = new Plane(Vector3.up, Vector3.zero);
