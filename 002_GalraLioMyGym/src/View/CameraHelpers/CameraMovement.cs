@@ -91,8 +91,7 @@ namespace GalraLio.MyGym.View.CameraHelpers
                 // Distance over speed capped at MaxDuration, e.g. 3 units at 5 per second gives
                 // 0.6 s and 10 units gives 1 s.
                 var posDuration = Mathf.Clamp(move / SpeedUnitsPerSecond, 0f, MaxDuration);
-                if (Rotation.HasValue || Zoom.HasValue)
-                    return Mathf.Max(posDuration, 0.5f);
+                return Mathf.Max(posDuration, 0.5f);
             }
             if (Duration.HasValue)
                 return Duration.Value;
