@@ -17,6 +17,7 @@ namespace GalraLio.MyGym.View
 		private AudioSource source;
 		
 		private bool isPlaying;
+		private Coroutine playRoutine;
         private List<AudioClip> randomized;
 
 		private void Awake()
@@ -29,7 +30,7 @@ namespace GalraLio.MyGym.View
 		public void ShufflePlay()
 		{
 			isPlaying = true;
-            StartCoroutine(Play());
+            playRoutine = StartCoroutine(Play());
 		}
         
 		private System.Collections.IEnumerator Play() {
@@ -43,7 +44,11 @@ namespace GalraLio.MyGym.View
 
 		public void Stop()
 		{
-			StopCoroutine(Play());
+			if (playRoutine != null)
+			{
+				StopCoroutine(playRoutine);
+				playRoutine = null;
+			}
 			isPlaying = false;
 			source.DOFade(0f, 0.3f);
 		}
