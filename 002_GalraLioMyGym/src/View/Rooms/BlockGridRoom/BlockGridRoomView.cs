@@ -168,7 +168,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom {
             base.Start();
 
             // Replaces any _Blocks child left in the scene, so blocks from an editor build are not
-            // duplicated. This expects that child to exist.
+            // duplicated. It also works when that child does not exist.
             CleanupBlocksRoot();
 
             this.RoomConductor.ResetUnlockedCellsMap();
@@ -265,9 +265,9 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom {
         private void CleanupBlocksRoot() {
             const string blocksName = "_Blocks";
             blocksRoot = transform.Find(blocksName);
-            if (Application.isPlaying) {
+            if (blocksRoot != null && Application.isPlaying) {
                 Destroy(blocksRoot.gameObject);
-            } else {
+            } else if (blocksRoot != null) {
                 DestroyImmediate(blocksRoot.gameObject);
             }
             blocksRoot = new GameObject(blocksName).transform;
@@ -372,6 +372,15 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom {
                             }
                         }
                     }
+                }
+            }
+
+            // Blocks that are not rebuilt keep their existing expand sign.
+            foreach (var newBlock in newBlocksRuntimeData) {
+                if (!diff.AddedBlocks.Contains(newBlock)) {
+                    newBlock.UnblockableCell = blocksRuntimeData.First(data => {
+                        return data.blockCoords == newBlock.blockCoords;
+                    }).UnblockableCell;
                 }
             }
 
