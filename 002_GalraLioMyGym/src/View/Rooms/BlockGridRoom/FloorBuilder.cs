@@ -141,7 +141,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
         {
             // Steps with no previous sprite are skipped, so tiles that were blank before staging
             // keep their new sprite.
-            foreach (var step in stage.Where(step => step.From != null))
+            foreach (var step in Enumerable.Reverse(stage).Where(step => step.From != null))
             {
                 PaintTile(step.Coordinates, new Identifiable<Sprite>(step.From), false, false);
             }
