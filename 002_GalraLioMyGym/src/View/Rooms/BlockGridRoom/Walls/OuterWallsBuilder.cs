@@ -95,7 +95,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls
         {
             // As on the floor, sectors that had no sprite before staging are not cleared by
             // revert.
-            foreach (var step in stage.Where(step => step.From != null))
+            foreach (var step in Enumerable.Reverse(stage).Where(step => step.From != null))
             {
                 Paint(step.Sector, new Identifiable<Sprite>(step.From), false, false);
             }
@@ -234,9 +234,14 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls
         {
             foreach (var sector in wallsToRemove)
             {
-                // Throws if no WallPart has this border, so allBorders and walls must stay in
-                // step.
-                var wall = walls.First(part => part.Sector == sector);
+                // Borders skipped at build time have no WallPart and are passed over.
+                var wall = walls.FirstOrDefault(part => part.Sector == sector);
+
+                if (wall == null)
+                {
+                    continue;
+                }
+
                 walls.Remove(wall);
 
                 if (animate)
