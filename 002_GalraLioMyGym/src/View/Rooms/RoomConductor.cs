@@ -342,21 +342,21 @@ namespace GalraLio.MyGym.View.Rooms
 				// is test point valid?
 				if (testOrigin.IsValid)
 				{
-					// When rotation is allowed this branch always runs and tries only the
-					// unrotated footprint. The rotated branch below runs only when NoRotate is set
-					// and the heading is odd.
+					// When rotation is allowed this branch always runs and tries the unrotated
+					// footprint first. The rotated branch below runs when that footprint does not
+					// fit here, or when NoRotate is set and the heading is odd.
 					if (!placementOptions.NoRotate || (placementOptions.InitialHeading % 2 == 0))
 					{
 						if ((testOrigin.x + size.x <= currentSize.x && testOrigin.y + size.y <= currentSize.y) &&
 							(placementOptions.NoObjectsCollisions || !occupationMap.IsAnyOccupied(testOrigin.x, testOrigin.y, size.x, size.y)) &&
 							!unlockedCellsMap.IsAnyOccupied(testOrigin.x, testOrigin.y, size.x, size.y))
 						{
-							// Heading 0 is the unrotated orientation and heading 2 is the rotated
+							// Heading 0 is the unrotated orientation and heading 1 is the rotated
 							// one. With NoRotate, the requested heading is kept.
 							placement = new EquipmentPlacement(testOrigin, placementOptions.NoRotate ? placementOptions.InitialHeading : 0);
 						}
 					}
-					else if (placementOptions.NoRotate ? placementOptions.InitialHeading % 2 != 0 : size.x != size.y)
+					if (!placement.IsValid() && (placementOptions.NoRotate ? placementOptions.InitialHeading % 2 != 0 : size.x != size.y))
 					{
 						// size is non-square and we have a choice for rotation
 						RoomCoordinates orientedSize = size.SizeRotated;
@@ -367,7 +367,7 @@ namespace GalraLio.MyGym.View.Rooms
 							{
 								if (!unlockedCellsMap.IsAnyOccupied(testOrigin.x, testOrigin.y, orientedSize.x, orientedSize.y))
 								{
-									placement = new EquipmentPlacement(testOrigin, placementOptions.NoRotate ? placementOptions.InitialHeading : 2);
+									placement = new EquipmentPlacement(testOrigin, placementOptions.NoRotate ? placementOptions.InitialHeading : 1);
 								}
 							}
 						}
