@@ -206,7 +206,7 @@ namespace GalraLio.MyGym.View.Rooms
       }
 
       // Rescans children because resizing can add floor routers and auto-hiders. Routers found on
-      // an earlier scan are subscribed again, so their handlers can fire more than once per tap.
+      // an earlier scan are detached before subscribing, so each handler is attached only once.
       FindAllObjects();
       this.expandLevel = expandLevel;
 
@@ -679,6 +679,9 @@ namespace GalraLio.MyGym.View.Rooms
         {
           if ( floorRouter.gameObject.CompareTag( roomFloorTag ) )
           {
+            floorRouter.onPointerClick -= OnFloorPointerClick;
+            floorRouter.onPointerDown -= OnFloorPointerDown;
+            floorRouter.onPointerUp -= OnFloorPointerUp;
             floorRouter.onPointerClick += OnFloorPointerClick;
             floorRouter.onPointerDown += OnFloorPointerDown;
             floorRouter.onPointerUp += OnFloorPointerUp;
