@@ -49,8 +49,12 @@ namespace GalraLio.MyGym.View.UI.Base
             base.Awake();
             // Falls back to a child Image. If there is no Image at all, image is null and the next
             // line throws.
-            var image   = GetComponent<Image>() ?? GetComponentInChildren<Image>();
-            var trigger = image.GetComponent<EventTrigger>() ?? image.gameObject.AddComponent<EventTrigger>();
+            var image   = GetComponent<Image>();
+            if (image == null)
+                image = GetComponentInChildren<Image>();
+            var trigger = image.GetComponent<EventTrigger>();
+            if (trigger == null)
+                trigger = image.gameObject.AddComponent<EventTrigger>();
 
             // Entries are added on every Awake, so an EventTrigger already present on the object
             // keeps its existing entries as well.
