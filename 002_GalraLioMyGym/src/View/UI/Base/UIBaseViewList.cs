@@ -137,9 +137,9 @@ namespace GalraLio.MyGym.View.UI.Base
 
             private void SetSelected(UIBaseViewListItem item)
             {
-                // Only active items are updated. Pooled hidden items keep whatever selected flag
-                // they had before.
-                foreach (var temp in items)
+                // Every pooled item is updated, hidden ones included, so none keeps a stale
+                // selected flag.
+                foreach (var temp in itemsAll)
                     temp.selected = temp == item;
             }
 
