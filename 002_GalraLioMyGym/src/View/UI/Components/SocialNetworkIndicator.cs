@@ -14,8 +14,8 @@ namespace GalraLio.MyGym.View.UI.Components
 {
     /// <summary>
     /// Shows one social network's link state as a toggle. A network that is missing or
-    /// uninitialized hides the whole object, and switching the toggle on from the logged-out state
-    /// starts login and sync.
+    /// uninitialized hides the whole object, and switching the toggle on from the logged-out or
+    /// logged-in-but-not-synced state starts login and sync.
     /// </summary>
     public class SocialNetworkIndicator : strange.extensions.mediation.impl.View
     {
@@ -102,9 +102,9 @@ namespace GalraLio.MyGym.View.UI.Components
                 return;
             }
 
-            // Login is started only from the logged-out state. A click in any other state just
-            // flips the toggle without starting anything.
-            if (network.State != SocialNetworkState.LoggedOut)
+            // Login and sync are started only from the logged-out or logged-in-but-not-synced state.
+            // A click in any other state just flips the toggle without starting anything.
+            if (network.State != SocialNetworkState.LoggedOut && network.State != SocialNetworkState.LoggedIn)
             {
                 return;
             }
