@@ -494,9 +494,8 @@ namespace GalraLio.MyGym.View.UI
         
         private void Update()
         {
-            // GetKey is true every frame the key is held, so this can fire repeatedly; after the
-            // first call the handlers are null and later calls only hide.
-            if (Input.GetKey(KeyCode.Escape))
+            // GetKeyDown is true only on the frame the key is pressed, so holding it cancels once.
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 OnCancelClick();
             }
