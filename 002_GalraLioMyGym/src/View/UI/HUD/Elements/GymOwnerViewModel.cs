@@ -280,7 +280,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
         /// </summary>
         private void OnFollowerChanged(Player player)
         {
-            if (player.NetworkId == Player.NetworkId)
+            if (Player != null && player.NetworkId == Player.NetworkId)
             {
                 SetPlayerType(player.Type);
             }
@@ -298,6 +298,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
         {
             IsLoading = false;
 
+            IsSocialNetworksFriend = type == PlayerType.Friend;
             if (type == PlayerType.Friend)
             {
                 IsSocialNetworksFriend = true;
