@@ -333,7 +333,7 @@ namespace GalraLio.MyGym.View.UI.HUD
             if (transform.parent != null)
             {
                 // GetComponentsInChildren also returns this panel, which Show skips by reference.
-                siblings = transform.parent.gameObject.GetComponentsInChildren<SlidingPanel>();
+                siblings = transform.parent.gameObject.GetComponentsInChildren<SlidingPanel>(true);
             }
         }
 
