@@ -63,7 +63,8 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
 			{
 				UnityEngine.Debug.LogFormat("Some icons are still active! Count: {0}.", _icons.Count);
 			}
-			instance = null;
+			if (instance == this)
+				instance = null;
 		}
 		
 		private void Update()
