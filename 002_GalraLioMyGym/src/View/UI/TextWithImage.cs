@@ -53,7 +53,7 @@ namespace GalraLio.MyGym.View.UI {
 		}
 
 		private void Reset() {
-			foreach (Transform t in txtTemplate.transform) {
+			foreach (Transform t in containerRect) {
 				Destroy (t.gameObject);
 			}
 
@@ -123,7 +123,7 @@ namespace GalraLio.MyGym.View.UI {
 				}
 			}
 
-			if (startPos < txtTemplate.text.Length - 1) {
+			if (startPos < txtTemplate.text.Length) {
 				PrintText(txtTemplate.text.Substring(startPos), containerRect);
 			}
 
