@@ -56,8 +56,8 @@ namespace GalraLio.MyGym.View.UI
         public void SetGuiRoot(GUIRoot gui_) => gui = gui_;
 
         /// <summary>
-        /// Registered windows come first. Otherwise the first prefab-made window is returned, which
-        /// may not be of curType.
+        /// Registered windows come first. Otherwise the latest prefab-made window of curType is
+        /// returned, or the first prefab-made window when none is of curType (a closed dialog's).
         /// </summary>
         public UIBaseView CurrentWindow
         {
@@ -72,7 +72,7 @@ namespace GalraLio.MyGym.View.UI
                 if (!openWindowsFromResources.Any())
                     return null;
                 
-                return openWindowsFromResources.First();
+                return openWindowsFromResources.LastOrDefault(w => w.Type.Equals(curType)) ?? openWindowsFromResources.First();
             }
         }
         
@@ -303,8 +303,9 @@ namespace GalraLio.MyGym.View.UI
         public void OnShowDefault()
         {
             // OnShow(null) would also call CloseWindows. The call here destroys them before the
-            // HUD flags are reset.
-            CloseWindows();
+            // HUD flags are reset. While OnShow is running, it decides which windows stay.
+            if (!recursionShowGuard)
+                CloseWindows();
             OnShow(null);
             hud.RequestUpdateHUD();
         }
