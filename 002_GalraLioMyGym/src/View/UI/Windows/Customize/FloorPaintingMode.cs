@@ -183,7 +183,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize
         private RoomCoordinates GetFloorTileCoordinates(Vector3 floorPoint)
         {
             // Negative infinity marks a point that missed the floor.
-            if(floorPoint == Vector3.negativeInfinity) return RoomCoordinates.InvalidPosition;
+            if(floorPoint.Equals(Vector3.negativeInfinity)) return RoomCoordinates.InvalidPosition;
             
             var tileCoords = RoomView.GetFloorCoordinates(floorPoint);
             var block = RoomView.GetBlockIndex(tileCoords);
