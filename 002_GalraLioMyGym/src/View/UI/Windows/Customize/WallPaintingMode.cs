@@ -111,7 +111,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize
 			foreach (var wall in walls)
 			{
 				// Walls hit before the selected one in the same raycast stay unpainted; order
-				// follows RaycastAll.
+				// is nearest first along the ray.
 				if(wall == builder.SelectedSector) ItemHitSelectedTile = true;
 				if (ItemHitSelectedTile)
 				{
@@ -137,7 +137,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize
 		{
 			// Every collider along the ray is kept, not just the nearest, so walls behind the hit
 			// are returned as well.
-			return Physics.RaycastAll(Camera.main.ScreenPointToRay(screenPoint)).Select(hit => hit.transform.GetComponent<WallSector>())
+			return Physics.RaycastAll(Camera.main.ScreenPointToRay(screenPoint)).OrderBy(hit => hit.distance).Select(hit => hit.transform.GetComponent<WallSector>())
 				.Where(comp => comp != null).ToList();
 		}
 
