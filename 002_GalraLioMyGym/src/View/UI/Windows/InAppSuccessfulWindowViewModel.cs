@@ -194,6 +194,8 @@ namespace GalraLio.MyGym.View.UI.Windows
                 }
             }
 
+            base.OnDestroy();
+
             // Listeners exist only after WaitForTransactionEnd, so without it there is nothing to
             // remove.
             if (!_isSubscribed)
