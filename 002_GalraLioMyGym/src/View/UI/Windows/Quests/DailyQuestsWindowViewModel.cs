@@ -217,6 +217,9 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
                 $"{BackpackQuest.IterationsDone}/{BackpackQuest.IterationsGoal}";
             BackpackGrade =
                 $"{BackpackQuest.Grade + 1}/{DataTables.instance.DailyQuestSettings.GetConfig(DailyQuestType.BackPack).maxGrade}";
+            OnPropertyChanged(nameof(BackPackQuestIsCompleted));
+            OnPropertyChanged(nameof(BackPackQuestInProgress));
+            OnPropertyChanged(nameof(StorageIsFull));
         }
         
         private void OnDailyQuestClaimed(DailyQuest dailyQuest)
