@@ -20,6 +20,7 @@ namespace GalraLio.MyGym.View.UI.Windows
         private bool _hasInteriorUpdates;
         private int _customizeStartLevel;
         private IEnumerable<ShopCategoryViewModel> _categoryModels;
+        private Coroutine _updateCurrentItemsRoutine;
 
         [Inject]
         public IEquipmentManager EquipmentManager { get; set; }
@@ -155,16 +156,15 @@ namespace GalraLio.MyGym.View.UI.Windows
         {
             base.OnDisable();
 
-            // This passes a fresh iterator, not the one started in OnEnable, so the running loop
-            // is not stopped by this call.
-            StopCoroutine(UpdateCurrentItems());
+            // Stops the polling loop started in OnEnable.
+            StopCoroutine(_updateCurrentItemsRoutine);
         }
 
         protected override void OnEnable()
         {
             base.OnEnable();
 
-            StartCoroutine(UpdateCurrentItems());
+            _updateCurrentItemsRoutine = StartCoroutine(UpdateCurrentItems());
         }
 
         private IEnumerator UpdateCurrentItems()
