@@ -120,9 +120,10 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
 					// Waypoint transforms moved since the last check, so the walker may now be off
 					// the line between them.
 					if (prevWaypoint != null && targWaypoint != null &&
-					    prevWaypoint.transform.hasChanged || targWaypoint.transform.hasChanged)
+					    (prevWaypoint.transform != null && prevWaypoint.transform.hasChanged ||
+					     targWaypoint.transform != null && targWaypoint.transform.hasChanged))
 					{
-						if (Vector3.Distance(targWaypoint.transform.position, this.transform.position) > Mathf.Epsilon)
+						if (Vector3.Distance(targWaypoint.position, this.transform.position) > Mathf.Epsilon)
 						{
 						    Vector3 currPosition = this.transform.position;
 						    
@@ -145,7 +146,9 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
 						// Clears the flags so the same move does not rebuild the leg on every
 						// frame.
 						foreach (var waypoint in routes[currentRoute_].waypointsList) {
-							waypoint.transform.hasChanged = false;
+							if (waypoint.transform != null) {
+								waypoint.transform.hasChanged = false;
+							}
 						}
 					}
 				}
@@ -208,9 +211,8 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
                     targetWaypointIndex_ = 1;
                 } else {
                     previousWaypointIndex_ = 0;
-                    // A one-point route gets a target index equal to the list length, which lies
-                    // past its end.
-                    targetWaypointIndex_ = routes[currentRoute_].waypointsList.Length;
+                    // A one-point route targets its only point.
+                    targetWaypointIndex_ = 0;
                 }
 
 			    return true;
@@ -221,10 +223,12 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
 
 		private void SetToStartWaypoint() {
 			// Places the walker at the first point and turns it to match the target's facing.
-			this.transform.position = routes[currentRoute_].waypointsList[previousWaypointIndex_].transform.position;
-			this.transform.rotation = routes[currentRoute_].waypointsList[targetWaypointIndex_].transform.rotation;
+			this.transform.position = routes[currentRoute_].waypointsList[previousWaypointIndex_].position;
+			this.transform.rotation = routes[currentRoute_].waypointsList[targetWaypointIndex_].rotation;
 			foreach (var waypoint in routes[currentRoute_].waypointsList) {
-				waypoint.transform.hasChanged = false;
+				if (waypoint.transform != null) {
+					waypoint.transform.hasChanged = false;
+				}
 			}
 		}
 
