@@ -61,15 +61,17 @@ namespace GalraLio.MyGym.Modules.Career.Persons
 
             if (result == SkipResult.Skipped)
             {
+                var timeLeft = TimeLeft;
+                var skipCost = SkipCost.FitBucks().Amount;
                 // The sequence is sped up first: every slot but the last is marked complete, and
                 // the end moves to two seconds from now.
                 TrainingSequence.SpeedUp();
                 ExerciseTask?.SpeedUpExercise(2f);
-                // TimeLeft and SkipCost are evaluated after SpeedUp has moved EndTime.
+                // TimeLeft and SkipCost are taken before SpeedUp has moved EndTime.
                 TrainingProgramSkipped.Dispatch(new SkipPerformedData()
                 {
-                    DurationSecondsLeft = (int)TimeLeft,                 
-                    SkipCost = SkipCost.FitBucks().Amount
+                    DurationSecondsLeft = (int)timeLeft,
+                    SkipCost = skipCost
                 });
             }
 
