@@ -24,6 +24,8 @@ namespace GalraLio.MyGym.View.Actions
         /// </summary>
         private readonly Dictionary<int, Material[]> originalSharedMaterialsCache = new Dictionary<int, Material[]>(64);
 
+        private readonly List<Material> createdMaterials = new List<Material>();
+
         public void ReplaceMaterials(string policyTagName, MaterialsReplacementPolicy policy = null)
         {
             var targetPolicy = policy != null ? policy : customPolicy;
@@ -162,6 +164,8 @@ namespace GalraLio.MyGym.View.Actions
                             substitution = new Material(originalMat);
                             substitution.shader = subst.substituteShader;
                         }
+
+                        createdMaterials.Add(substitution);
                     }
                     else
                     {
@@ -198,6 +202,16 @@ namespace GalraLio.MyGym.View.Actions
 
             RevertMaterialsOnRenderers(gameObject.GetComponentsInChildren<Renderer>(true));
             originalSharedMaterialsCache.Clear();
+
+            foreach (var m in createdMaterials)
+            {
+                if (m != null)
+                {
+                    Destroy(m);
+                }
+            }
+
+            createdMaterials.Clear();
         }
 
         private void RevertMaterialsOnRenderers(Renderer[] renderers)
