@@ -214,6 +214,7 @@ namespace GalraLio.MyGym.View.NavigationHelpers
                 if(!navMeshAgent.isOnNavMesh)
                 {
                     Debug.LogErrorFormat("Name: {0}. Failed to set destination. Destination: {1}, Priority delta: {2}. Not on NavMesh!", name, destination, priorityDelta);
+                    StopMovement();
                     return NavigationResult.NoNavMesh;
                 }
 
