@@ -20,6 +20,9 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
     [Inject]
     public PerformingLoadingStep PerformingLoadingStep { get; set; }
 
+    [Inject]
+    public AppSettings AppSettings { get; set; }
+
     /// <summary>
     /// async void and not retained, so the sequence does not wait for the scene to finish loading
     /// here.
@@ -33,7 +36,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
       Splash.ShowProgress();
       
       // Loaded additively so the scene already open, which holds the splash, stays.
-      var op = SceneManager.LoadSceneAsync("City1", LoadSceneMode.Additive);
+      var op = SceneManager.LoadSceneAsync(AppSettings.Data.MainSceneName, LoadSceneMode.Additive);
       while (!op.isDone)
       {
         // AsyncOperation.progress runs from 0 to 1; it is polled every 100 ms.
