@@ -72,14 +72,15 @@ namespace GalraLio.MyGym.Modules.Career.Persons
 
             if (result == SkipResult.Skipped)
             {
+                var timeLeft = TimeLeft;
+                var skipCost = SkipCost.FitBucks().Amount;
                 // The exercise is sped up and analytics are sent only after a successful skip.
                 ExerciseTask.SpeedUpExercise(2f);
-                // TimeLeft and SkipCost are evaluated here, after SpeedUpExercise, so they are
-                // computed from the state after the speed-up.
+                // TimeLeft and SkipCost are taken before SpeedUpExercise has moved EndTime.
                 SingleExerciseSkipped.Dispatch(new SkipPerformedData()
                 {
-                    DurationSecondsLeft = (int)TimeLeft,                 
-                    SkipCost = SkipCost.FitBucks().Amount
+                    DurationSecondsLeft = (int)timeLeft,
+                    SkipCost = skipCost
                 });
             }
 
