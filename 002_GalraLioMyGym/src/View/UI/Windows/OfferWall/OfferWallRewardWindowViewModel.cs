@@ -167,6 +167,8 @@ namespace GalraLio.MyGym.View.UI.Windows.OfferWall
 				Rewarder.TryGiveDelayReward(rewardId, !IsClosed);
 			}
 
+			base.OnDestroy();
+
 			// Listeners exist only if WaitForTransactionEnd ran. A window opened with an item
 			// never subscribed.
 			if (!_isSubscribed) return;
