@@ -41,7 +41,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Parsers
 				Context = context
 			});
 
-			result.Binder = new SaveGameSerializationBinder ( result.Binder, GalraLio.MyGym.Data.Serialization.saveGameTypeMapping );
+			result.Binder = new SaveGameSerializationBinder ( new GameTypesBinder (), GalraLio.MyGym.Data.Serialization.saveGameTypeMapping );
 			result.ReferenceResolver = new SimpleReferenceResolver ();
 
 			result.Converters.Add(new SaveModelConverter () );
