@@ -30,8 +30,8 @@ namespace GalraLio.MyGym.View.UI.HUD.Skip
         [UsedImplicitly]
         void Update()
         {
-            // GetKey is true on every frame the key is held; Hide is a no-op after the first call.
-            if (Input.GetKey(KeyCode.Escape) && !ignoreEscapeButtonPress)
+            // GetKeyDown is true only on the frame the key is pressed, so holding it hides once.
+            if (Input.GetKeyDown(KeyCode.Escape) && !ignoreEscapeButtonPress)
             {
                 Hide();
             }
