@@ -77,7 +77,7 @@ namespace MyGym.Start
             BuildPresenters(context);
             Child<GalraLio.MyGym.View.UI.Utils.CancelButtonHandler>(context, "CancelButtonHandler"); // after GUIRoot, whose windows it reads
             // HUD buttons of the window jobs:
-            // the shaking overhead icon of a juicer whose order the storage can fill, tapped by button btnShakingIcon (job 23)
+            // the shaking overhead icon of a juicer whose order the storage can fill, tapped by button btnShakingIcon
             {
                 var c = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerBase>();
                 var icon = Prefab("ShakingIcon", "OverheadUIIcon+SingleActionAnimatedIcon", "btnShakingIcon:Button")
@@ -85,7 +85,7 @@ namespace MyGym.Start
                 icon.button = Part<Button>(icon, "btnShakingIcon");
                 Set(c, "CharacterOverheadAnimatedIconPrefab", icon);
             }
-            // the juicer's order bubble: its reward view, which the order fills in (job 23)
+            // the juicer's order bubble: its reward view, which the order fills in
             {
                 var c = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerGame>();
                 if (c != null)
@@ -97,7 +97,7 @@ namespace MyGym.Start
                 }
             }
             // the UI's camera: the canvas is centred on its view, a UI unit a pixel; a dragged interior item's point is read
-            // through it (job 29)
+            // through it
             {
                 var go = new GameObject("UI Camera");
                 go.transform.SetParent(context.transform, false);
@@ -108,7 +108,7 @@ namespace MyGym.Start
                 Set(UnityEngine.Object.FindObjectOfType<CameraController>(), "uiCamera", cam);
                 Part<GUIRoot>(context.transform, "_GUIRoot").UICamera = cam;
             }
-            // the shop's interior button: paints the gym's floor and walls (job 29)
+            // the shop's interior button: paints the gym's floor and walls
             {
                 var w = UnityEngine.Object.FindObjectOfType<ShopWindow>();
                 Parts(w.gameObject, "btnCustomize:Button+EventBinding");
@@ -118,7 +118,7 @@ namespace MyGym.Start
             }
             // the sport club's sportsmen button: opens the list of own sportsmen by grade (a tap on item_N selects the next one
             // of that grade, a training one shows its skip panel; the camera centres it at the HUD's focus point a quarter from
-            // the right) (job 25)
+            // the right)
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 Parts(hud.gameObject, "sportsmen:Button+SimpleHudWindowOpener");
@@ -131,7 +131,7 @@ namespace MyGym.Start
                     "Button+UIGenericView+SportsmenViewItem", "selected", "txtName:Text", "timeIcon", "icon:Image");
             }
             // the juice bar's stool: placed in the scene, where a juicer sits and orders, and its tray point (named as the
-            // stool) where the served drink stands (job 23)
+            // stool) where the served drink stands
             {
                 var go = new GameObject("JuiceStool_static");
                 go.SetActive(false);
@@ -150,7 +150,7 @@ namespace MyGym.Start
                 new GameObject(go.name).transform.SetParent(trays.transform, false);
             }
             // the juice bar's zones where juicers appear (beside the stool), enter, walk and leave, and its fill-up with juicers
-            // while a stool is free, as the scene's room setup does (job 23)
+            // while a stool is free, as the scene's room setup does
             {
                 var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar");
                 Set(room.RoomSetupDataInfo, "autoFillUpRoomLimit", 1);
@@ -163,7 +163,7 @@ namespace MyGym.Start
             // the Club's block-grid parts: the blocks' root, the floor canvas (tiles painted on it) with the floor and wall
             // selection borders, the expand sign on a locked block beside the open ones (a tap asks to expand there), the floor
             // collider of an open block, and the wall piece of a border with one paintable sector, each as big as a block
-            // (0.3: 3 cells of 0.1) (art absent) (jobs 28, 29)
+            // (0.3: 3 cells of 0.1) (art absent)
             {
                 var club = UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>().First(r => r.name == "Club");
                 new GameObject("_Blocks").transform.SetParent(club.transform, false);
@@ -200,10 +200,10 @@ namespace MyGym.Start
                     Set(club, field, value);
                 }
             }
-            // the buy window's header of a gym expansion: the new size and the style it adds (job 28)
+            // the buy window's header of a gym expansion: the new size and the style it adds
             Parts(context.transform.Find("_GUIRoot/BuyWithResourcesView").gameObject, "expandGym:UIGenericView", "expandGym/newSize:Text",
                 "expandGym/newStyle:Text", "expandGym/expandNewGymSize:Text", "expandGym/expandStyleReward:Text");
-            // the icon over equipment a friend has fixed: the helper's avatar, tapped by button btnFixed to confirm the fix (job 16)
+            // the icon over equipment a friend has fixed: the helper's avatar, tapped by button btnFixed to confirm the fix
             {
                 var icon = Prefab("FixedEquipIcon", "OverheadUIIcon+FixedEquipIcon", "btnFixed:Button", "avatar:Image")
                     .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.FixedEquipIcon>();
@@ -211,10 +211,10 @@ namespace MyGym.Start
                 icon.avatarImage = Part<Image>(icon, "avatar");
                 Set(context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerBase>(), "fixedEquipIconPrefab", icon);
             }
-            // the repair progress over a friend's equipment that asked for help, shown while visiting (job 16)
+            // the repair progress over a friend's equipment that asked for help, shown while visiting
             Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "friendRepair:FriendRepairPanelViewModel+FriendRepairPanel");
             // the camera centring on a selected sport machine enters the sport club's zone trigger (physics' part): the sport
-            // club becomes the active room (job 25)
+            // club becomes the active room
             ((GalraLio.MyGym.Presentation.Providers.IEquipmentInteractionProvider)UnityEngine.Object
                 .FindObjectOfType<GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase>()).onEquipmentSelected += (id, info) =>
             {
@@ -223,18 +223,18 @@ namespace MyGym.Start
                     UnityEngine.Object.FindObjectsOfType<RoomView>().First(r => r.name == "SportClub").RoomZoneTriggerEnter();
                 }
             };
-            // the HUD's focus point at a quarter from the left: the camera centres a selected sport machine there (job 25)
+            // the HUD's focus point at a quarter from the left: the camera centres a selected sport machine there
             {
                 var hud = Part<HUD>(context.transform, "_GUIRoot/HUD");
                 hud.focusPointLeft025 = Child<RectTransform>(hud.gameObject, "focusPointLeft025");
             }
-            // the lane quest board in the sport club (tagged as the presenter looks it up): a tap opens the lane quests (job 26)
+            // the lane quest board in the sport club (tagged as the presenter looks it up): a tap opens the lane quests
             {
                 var b = Child<Button>(context, "sportLaneQuestBoard");
                 b.gameObject.tag = "SportLaneQuestBoard";
                 b.onClick.AddListener(Part<SportLaneQuestView>(context.transform, "_GUIRoot/SportLaneQuestView").ShowByCityClick);
             }
-            // the Club's trainer zones: where a new trainer arrives, leaves and first stands (job 27)
+            // the Club's trainer zones: where a new trainer arrives, leaves and first stands
             {
                 var club = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club");
                 club.zones = (club.zones ?? new RoomZone[0])
@@ -243,7 +243,7 @@ namespace MyGym.Start
                             position = new Vector2(i == 2 ? 3 : 0, i == 2 ? 3 : 8), size = new Vector2(1, 1) }))
                     .ToArray();
             }
-            // the sport club's sportsman zones: spawn, quick spawn, despawn, lobby, idle (jobs 24, 25)
+            // the sport club's sportsman zones: spawn, quick spawn, despawn, lobby, idle
             {
                 var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "SportClub");
                 room.zones = (room.zones ?? new RoomZone[0])
@@ -252,7 +252,7 @@ namespace MyGym.Start
                     .ToArray();
             }
             // the agency's lists: own sportsmen (tap sends one to a sell slot), sell slots (btnSell, btnClaim, btnUnlock), buy
-            // slots (btnBuy) (job 24)
+            // slots (btnBuy)
             {
                 var v = Part<SportsmenAgencyView>(context.transform, "_GUIRoot/SportsmenAgencyView");
                 v.itemPrefab = Prefab("AgencySportsman", "Button+UIGenericView+SportsmenViewItem", "selected", "txtName:Text", "timeIcon", "icon:Image");
@@ -263,7 +263,7 @@ namespace MyGym.Start
                 Part<SportsmenAgencyViewListBuy>(v, "buy").itemPrefab = Prefab("AgencyBuySlot", "UIGenericView+SportsmenAgencyViewItemBuy", "icon:Image",
                     "name:Text", "count:Text", "buyCoinsIcon", "buyBucksIcon", "price:Text", "sold", "btnBuy:Button");
             }
-            // the sport agency building: a tap opens the agency (or its locked window) (job 24)
+            // the sport agency building: a tap opens the agency (or its locked window)
             {
                 var go = new GameObject("sportAgency");
                 go.SetActive(false);
@@ -273,7 +273,7 @@ namespace MyGym.Start
                 go.SetActive(true);
             }
             // the level-up window: its level, reward row, video label, the scroll lock, and the unlock/reward cell (expand,
-            // capacity, coins, resources, icon, wall/floor) (job 21)
+            // capacity, coins, resources, icon, wall/floor)
             {
                 var v = Part<LevelUpView>(context.transform, "_GUIRoot/LevelUpView");
                 Parts(v.gameObject, ":ScrollListLocker", "level:Text", "btnDouble/text:Text", "rewards");
@@ -302,7 +302,7 @@ namespace MyGym.Start
             }
             // the juice bar: its fruit trees (blank actors named as in fruitTrees), the spot of its ready-juice cloud, and its
             // presenter placed with its settings after the rooms' one it reads on waking (tree icon tapped by button
-            // btnFruitTree, the cloud by btnJuiceCloud; no drink art) (job 23)
+            // btnFruitTree, the cloud by btnJuiceCloud; no drink art)
             {
                 var presenters = context.transform.Find("Presenters").gameObject;
                 var room = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "JuiceBar");
@@ -331,7 +331,7 @@ namespace MyGym.Start
                     presenters.SetActive(true);
                 }
             }
-            // the home button of a visit, shown only there (so not in the element list below): back to the own gym (job 43)
+            // the home button of a visit, shown only there (so not in the element list below): back to the own gym
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 Parts(hud.gameObject, "back:Button+BackHudButton", "back/usual:Image", "back/home:Image");
@@ -341,7 +341,7 @@ namespace MyGym.Start
                 Set(b, "gameModes", GameMode.Room);
                 Set(b, "hudModes", HUDMode.Club);
             }
-            // the trainers' HUD button and the roster's slot (hire, info, four client slots) (job 27)
+            // the trainers' HUD button and the roster's slot (hire, info, four client slots)
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 Parts(hud.gameObject, "trainers:Button+TrainersHudButton");
@@ -367,7 +367,7 @@ namespace MyGym.Start
                 parts.Add("items/item:UIGenericView+TrainersViewItem");
                 Parts(view.gameObject, parts.ToArray());
             }
-            // the four shortage slots of the pay-with-bucks dialog (job 37)
+            // the four shortage slots of the pay-with-bucks dialog
             {
                 var c = context.transform.Find("_GUIRoot/ConfirmWithBucks").gameObject;
                 for (var i = 0; i < 4; i++)
@@ -375,7 +375,7 @@ namespace MyGym.Start
                     Parts(c, $"res{i}", $"res{i}/res{i}_icon:Image", $"res{i}/res{i}_text:Text");
                 }
             }
-            // the offerwall HUD button, shown while its placement has content (job 39)
+            // the offerwall HUD button, shown while its placement has content
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 Parts(hud.gameObject, "offerWall:Button+OfferWallHudButton");
@@ -418,7 +418,7 @@ namespace MyGym.Start
                 }
             }
             // the visited gym owner's panel, shown (and its likes read) only in a visit, so not in the element list below:
-            // follow / unfollow, like (jobs 42, 43)
+            // follow / unfollow, like
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 var go = UiObject(hud.gameObject, "gymOwner");
@@ -441,7 +441,6 @@ namespace MyGym.Start
                 }
             }
             // the camera's tuning (half zoom, 20 from the ground), the player's gestures on it, and the global view from 25 on
-            // (job 31)
             {
                 var c = UnityEngine.Object.FindObjectOfType<CameraController>();
                 c.cameraMove.smoothness = 10;
@@ -452,7 +451,7 @@ namespace MyGym.Start
                 c.gameObject.AddComponent<CameraTouchInput>();
                 Set(c.gameObject.AddComponent<GlobalViewSwitcher>(), "distanceToEnableGlobalView", 25f);
             }
-            // the gym's sign in the global view, tapped by button gymSign: the camera flies to the gym (job 31)
+            // the gym's sign in the global view, tapped by button gymSign: the camera flies to the gym
             {
                 const string gv = "GalraLio.MyGym.View.UI.GlobalView.";
                 var sign = Prefab("GymZoneSign", "OverheadUIIcon+ZoneSignViewModel+ZoneSign", "gymSign:Button+EventBinding");
@@ -473,7 +472,7 @@ namespace MyGym.Start
                 Set(a, "gameZone", GalraLio.MyGym.View.UI.GlobalView.GameZone.Gym);
                 go.SetActive(true);
             }
-            // the special offers window's generic offer view: buy and close (job 36)
+            // the special offers window's generic offer view: buy and close
             {
                 const string vm = "GalraLio.MyGym.View.UI.Windows.Offers.OfferViewModel.";
                 var offer = Prefab("GenericOffer", "OfferViewModel", "btnBuy:Button+EventBinding", "btnClose:Button+EventBinding");
@@ -487,13 +486,13 @@ namespace MyGym.Start
                 Set(window, "genericOfferPrefab", offer.GetComponent<OfferViewModel>());
                 Set(window, "customOfferPrefabs", new System.Collections.Generic.List<strange.extensions.mediation.impl.View>());
             }
-            // the special offers HUD button, shown while a generic offer is active (job 36)
+            // the special offers HUD button, shown while a generic offer is active
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 Parts(hud.gameObject, "offers:Button+SpecialOfferHudButton", "offers/timer:Text");
                 Set(Part<HudElement>(hud, "offers"), "timer", Part<Text>(hud, "offers/timer"));
             }
-            // the Club's zones where visitors appear, queue, wait, walk about and leave (job 17)
+            // the Club's zones where visitors appear, queue, wait, walk about and leave
             {
                 var club = UnityEngine.Object.FindObjectsOfType<RoomConductor>().First(r => r.name == "Club");
                 RoomZone Zone(string name, float x, float y, float size) =>
@@ -507,13 +506,13 @@ namespace MyGym.Start
                     .Concat(club.zones != null && club.zones.Any(z => z.name == "visitor_lobby") ? new RoomZone[0] : new[] { Zone("visitor_lobby", 2, 2, 2) })
                     .ToArray();
             }
-            // the juice bar's locked window text (job 23)
+            // the juice bar's locked window text
             {
                 var w = Part<JuiceBarLockedWindow>(context.transform, "_GUIRoot/JuiceBarLockedWindow");
                 Parts(w.gameObject, "description:Text");
                 Set(w, "description", Part<Text>(w, "description"));
             }
-            // the HQ building: a tap opens the HQ window (job 32); the rank achievements' list item with its claim button, the
+            // the HQ building: a tap opens the HQ window; the rank achievements' list item with its claim button, the
             // list's scroll
             {
                 var go = new GameObject("hq");
@@ -535,14 +534,14 @@ namespace MyGym.Start
                     v.GetComponentInChildren<ScrollRect>().content = (RectTransform)v.transform.Find("items");
                 }
             }
-            // the juice bar in the city: a tap opens the juice window, or its locked window (job 23)
+            // the juice bar in the city: a tap opens the juice window, or its locked window
             {
                 var b = Child<Button>(context, "juiceBarCity");
                 b.onClick.AddListener(Part<MakeJuiceView>(context.transform, "_GUIRoot/MakeJuiceView").ShowByCityClick);
                 b.onClick.AddListener(Part<JuiceBarLockedWindow>(context.transform, "_GUIRoot/JuiceBarLockedWindow").ShowByCityClick);
             }
             // blank character actors (art absent): trainers, and every other person; their overhead icons, tapped by button
-            // btnVisitorIcon/btnClientIcon, their hints and the selection cursor (jobs 17, 24, 25, 27)
+            // btnVisitorIcon/btnClientIcon, their hints and the selection cursor
             {
                 var characters = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerBase>();
                 var set = ScriptableObject.CreateInstance<CharactersSetupDataSet>();
@@ -590,7 +589,7 @@ namespace MyGym.Start
                 }
             }
             // the icon over a trainer that refuses (no free equipment for its client), tapped by button btnTrainerIcon to try
-            // again (job 27)
+            // again
             {
                 var icon = Prefab("TrainerIcon", "OverheadUIIcon+SingleActionIcon", "btnTrainerIcon:Button")
                     .GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>();
@@ -610,16 +609,16 @@ namespace MyGym.Start
                     }
                 }
             }
-            // the running scenarios' root sits in the gameplay context, which injects the tutorials run under it (job 33)
+            // the running scenarios' root sits in the gameplay context, which injects the tutorials run under it
             GameObject.Find("Active Scenarios").transform.SetParent(context.transform, false);
-            // the rooms' zones: the Club's visitor lobby, where careerists are spawned (jobs 46, 54)
+            // the rooms' zones: the Club's visitor lobby, where careerists are spawned
             foreach (var c in UnityEngine.Object.FindObjectsOfType<RoomConductor>())
             {
                 c.zones = c.zones ?? (c.name == "Club"
                     ? new[] { new RoomZone { name = "visitor_lobby", type = RoomZone.ZoneType.Rect, position = new Vector2(2, 2), size = new Vector2(2, 2) } }
                     : new RoomZone[0]);
             }
-            // the mailbox city object: a tap opens the news (job 34)
+            // the mailbox city object: a tap opens the news
             {
                 var go = new GameObject("mailbox");
                 go.SetActive(false);
@@ -691,7 +690,7 @@ namespace MyGym.Start
                 }
             }
             // the placement icon's sell button (edited equipment that may be sold), the long press's spinner, and the camera's
-            // raycaster that finds equipment under the pointer (job 14)
+            // raycaster that finds equipment under the pointer
             if (context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerGame>() is PresentationEquipmentManagerGame gamePresenter)
             {
                 var icon = gamePresenter.equipmentPlacementIcon.prefab;
@@ -750,33 +749,33 @@ namespace MyGym.Start
                 Set(b, "slider", Part<Slider>(b, "slider"));
             }
             // The presenters stand first in the scene, so a reload for a visit or a return destroys them while the GUI
-            // they unhook from in OnDestroy is still there (job 43)
+            // they unhook from in OnDestroy is still there
             context.transform.Find("Presenters").SetAsFirstSibling();
             // The HUD's skip and exercise panels hide through their onHide event, as the scene has it; the game
-            // presenters clear that event when a visit unloads the gym (job 43)
+            // presenters clear that event when a visit unloads the gym
             foreach (var panel in new SlidingPanel[]
                 { UnityEngine.Object.FindObjectOfType<HUD>().skipPanel, UnityEngine.Object.FindObjectOfType<HUD>().exerciseSelectorPanel })
             {
                 panel.onHide = new UnityEngine.Events.UnityEvent();
                 panel.onHide.AddListener(() => panel.gameObject.SetActive(false));
             }
-            // the placement icon's left cancel, shown while a new purchase is previewed: a tap drops the preview (job 11)
+            // the placement icon's left cancel, shown while a new purchase is previewed: a tap drops the preview
             if (context.transform.Find("Presenters").GetComponent<PresentationEquipmentManagerGame>() is PresentationEquipmentManagerGame placing)
             {
                 var icon = placing.equipmentPlacementIcon.prefab;
                 Parts(icon.gameObject, "left/placementCancel:Button");
                 icon.leftCancelButton = Part<Button>(icon, "left/placementCancel");
             }
-            // the upgrade button's stars: their view, which shows one star for each tier the equipment has (job 15)
+            // the upgrade button's stars: their view, which shows one star for each tier the equipment has
             Parts(UnityEngine.Object.FindObjectOfType<HUD>().gameObject, "exerciseSelector/UpgradeButton/Stars:UIGenericView",
                 "exerciseSelector/UpgradeButton/Stars/Star1", "exerciseSelector/UpgradeButton/Stars/Star2", "exerciseSelector/UpgradeButton/Stars/Star3");
-            // the sport agency's locked window text (job 28)
+            // the sport agency's locked window text
             {
                 var w = Part<SportAgencyLockedWindow>(context.transform, "_GUIRoot/SportAgencyLockedWindow");
                 Parts(w.gameObject, "description:Text");
                 Set(w, "description", Part<Text>(w, "description"));
             }
-            // the visitor quests' HUD button with its count: it opens their list, whose style prompt opens the style window (job 29)
+            // the visitor quests' HUD button with its count: it opens their list, whose style prompt opens the style window
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 Parts(hud.gameObject, "visitorQuests:Button+VisitorQuestsHudButton", "visitorQuests/count:Text");
@@ -785,17 +784,17 @@ namespace MyGym.Start
                 Parts(Part<VisitorQuestsView>(context.transform, "_GUIRoot/VisitorQuestsView").itemPrefab, ":Image",
                     "NormalTask1BgIcon:Image", "NormalTask2BgIcon:Image", "NormalTask3BgIcon:Image", "NormalTask1Icon", "NormalTask2Icon", "NormalTask3Icon");
             }
-            // the camera's rotation speed: a two-finger twist turns it by as many degrees (job 31)
+            // the camera's rotation speed: a two-finger twist turns it by as many degrees
             UnityEngine.Object.FindObjectOfType<CameraController>().cameraRotation.rotationSpeed = 1;
-            // The Xmas tree and Santa in the city, shown while the event's timeline has them (job 47)
+            // The Xmas tree and Santa in the city, shown while the event's timeline has them
             BuildXmas(context);
-            // The buy window's header of the sportsmen capacity step: the capacity it gives and its description (job 25)
+            // The buy window's header of the sportsmen capacity step: the capacity it gives and its description
             Parts(context.transform.Find("_GUIRoot/BuyWithResourcesView").gameObject, "expandSportsmenLimit:UIGenericView",
                 "expandSportsmenLimit/newSize:Text", "expandSportsmenLimit/sportsmansDescription:Text");
             // The lane quest window's hide event, serialized (empty) in the scene: a claim that buys the missing sportsmen
-            // shows the window again through it (job 26)
+            // shows the window again through it
             Part<SportLaneQuestView>(context.transform, "_GUIRoot/SportLaneQuestView").OnHideHandler = new UnityEngine.Events.UnityEvent();
-            // The skip-all HUD button and its cost: skips the exercises of all visitors for bucks (job 18)
+            // The skip-all HUD button and its cost: skips the exercises of all visitors for bucks
             {
                 var hud = UnityEngine.Object.FindObjectOfType<HUD>();
                 Parts(hud.gameObject, "skipAll:Button+SkipAllHudButton", "skipAll/value:Text");
@@ -803,7 +802,7 @@ namespace MyGym.Start
                 Set(b, "value", Part<Text>(b, "value"));
             }
             // The juice bar's block above sets the presenters' object inactive a moment, which stops the job the characters'
-            // presenter starts on waking: it shows the tappable timer icon over a visitor whose exercise can be skipped (job 18)
+            // presenter starts on waking: it shows the tappable timer icon over a visitor whose exercise can be skipped
             {
                 var characters = context.transform.Find("Presenters").GetComponent<PresentationCharacterManagerGame>();
                 if (characters != null)
@@ -834,7 +833,7 @@ namespace MyGym.Start
         }
 
         /// <summary>
-        /// The Xmas tree and Santa (job 47), each with its tappable overhead icon over an anchor. The tree's gift
+        /// The Xmas tree and Santa, each with its tappable overhead icon over an anchor. The tree's gift
         /// spawner keeps a gift collected from the tree (saved at its place) and shows one given to a friend; its
         /// restorer holds the places of the collected gifts (XmasConfig.GiftsLimit of them).
         /// </summary>

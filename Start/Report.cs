@@ -33,12 +33,12 @@ namespace MyGym.Start
             log.WriteLine($"[Report] level {profile.level}, experience {profile.experience}, " +
                 $"coins {wallet.GetAmountOf(CurrencyType.Coins)}, bucks {wallet.GetAmountOf(CurrencyType.FitBucks)}");
             // Further lines of the jobs' state:
-            // the sport club's sportsmen: grade and state (job 25)
+            // the sport club's sportsmen: grade and state
             foreach (var s in binder.GetInstance<GalraLio.MyGym.Logic.Persons.IPersonManager>().GetSportsmen())
             {
                 log.WriteLine($"[Report] sportsman {s.id} {s.sportsmanType} [{s.state}]");
             }
-            // the juicers' orders (job 23)
+            // the juicers' orders
             if (binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().juiceQuests != null)
             {
                 log.WriteLine("[Report] juice quests:" + string.Concat(System.Linq.Enumerable.Select(
@@ -47,7 +47,7 @@ namespace MyGym.Start
                         string.Join("+", System.Linq.Enumerable.Select(q.Objectives, o => $"{o.Juice}x{o.Amount}")) +
                         $" ({q.QuestStage})")));
             }
-            // the gym's open blocks, the cells they add, and each block's saved floor tiles and painted wall sectors (jobs 28, 29)
+            // the gym's open blocks, the cells they add, and each block's saved floor tiles and painted wall sectors
             {
                 var club = binder.GetInstance<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(GalraLio.MyGym.Data.Room.RoomType.Club);
                 log.WriteLine($"[Report] Club blocks {club.Blocks.Count}, {club.SizeInCells} cells:" +
@@ -57,7 +57,7 @@ namespace MyGym.Start
                                 w => $"{w.Key}={w.Value}")) +
                             "];")));
             }
-            // the repair progress on a friend's equipment while visiting (job 16)
+            // the repair progress on a friend's equipment while visiting
             {
                 var fr = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.HUD.Repair.FriendRepairPanelViewModel>();
                 if (fr != null)
@@ -65,7 +65,7 @@ namespace MyGym.Start
                     log.WriteLine($"[Report] friend repair panel: equipment {fr.EquipId}, {fr.Percents}%, repaired {fr.Repaired}");
                 }
             }
-            // the lane quests: each quest's sportsmen done/goal, claimed (job 26)
+            // the lane quests: each quest's sportsmen done/goal, claimed
             {
                 var lq = game.IsInMainMode
                     ? binder.GetInstance<GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade.SportLaneQuestLogic>().CurrentLaneQuest
@@ -78,13 +78,13 @@ namespace MyGym.Start
                             (q.Claimed ? " claimed" : q.Completed ? " completed" : ""))));
                 }
             }
-            // trainers, their client slots and the clients' progress (job 27)
+            // trainers, their client slots and the clients' progress
             foreach (var t in binder.GetInstance<GalraLio.MyGym.Logic.Trainers.Facade.LogicTrainers>().Trainers)
             {
                 log.WriteLine($"[Report] trainer '{t.name}' level {t.level}, experience {t.expTxt}, clients " +
                     string.Join(", ", System.Linq.Enumerable.Select(t.clients, c => $"{c} {c.state} {c.iterationsDone}/{c.iterationsGoal}")));
             }
-            // the agency's buy and sell slots (job 24)
+            // the agency's buy and sell slots
             {
                 var a = binder.GetInstance<GalraLio.MyGym.Logic.SportAgency.Facade.LogicSportAgency>();
                 log.WriteLine(a.CanUseMyFeature.CanUse
@@ -95,7 +95,7 @@ namespace MyGym.Start
                             c => $" {c.state} {c.sportsmanType}{(c.timer != null ? " selling" : "")}{(c.complete ? " complete" : "")}"))
                     : $"[Report] sport agency: {a.CanUseMyFeature.Type}");
             }
-            // the daily quests and the backpack as the daily quests window shows it (job 19)
+            // the daily quests and the backpack as the daily quests window shows it
             {
                 var dq = binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().DailyQuests;
                 var w = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Quests.DailyQuestsWindowViewModel>();
@@ -107,7 +107,7 @@ namespace MyGym.Start
                         (w != null ? $"; window backpack {w.BackpackProgress}" : ""));
                 }
             }
-            // the last level-up window's level, unlock cells and reward cells (job 21)
+            // the last level-up window's level, unlock cells and reward cells
             {
                 var lu = GalraLio.MyGym.View.UI.GUIRoot.instance?.levelUp;
                 string Cell(UnityEngine.Transform t) => string.Join("+", System.Linq.Enumerable.Select(
@@ -122,7 +122,7 @@ namespace MyGym.Start
                             System.Linq.Enumerable.Cast<UnityEngine.Transform>(lu.transform.Find("rewards")), Cell)) + "]");
                 }
             }
-            // the juice bar's fruit trees as their scene actors show them, and its orders (job 23)
+            // the juice bar's fruit trees as their scene actors show them, and its orders
             {
                 var jb = binder.GetInstance<GalraLio.MyGym.Logic.JuiceBar.Facade.LogicJuiceBar>();
                 log.WriteLine("[Report] juice bar trees:" +
@@ -130,7 +130,7 @@ namespace MyGym.Start
                         t => $" {t.name} {(t.unlocked ? "unlocked" : "locked")} (level {t.unlockLevel}, fruits {t.numFruits}/{t.maxFruits})")) +
                     $"; juice orders {jb.Orders.Count} of {jb.orderSlotsAvailable} slots, ready {jb.UncollectedJuices.Count}");
             }
-            // the daily bonus calendar and the rank achievements (jobs 20, 32)
+            // the daily bonus calendar and the rank achievements
             if (game.IsInMainMode)
             {
                 var q = binder.GetInstance<GalraLio.MyGym.Logic.Quests.Facade.LogicQuests>().DailyBonus;
@@ -138,14 +138,14 @@ namespace MyGym.Start
                 log.WriteLine($"[Report] daily bonus: day {q.currentDay + 1}, claimed today {q.accepedByUser}; " +
                     $"rank achievements: {System.Linq.Enumerable.Count(ra.tasks, t => t.claimed)} of {ra.tasks.Count} claimed");
             }
-            // the ads network's fill (job 38)
+            // the ads network's fill
             {
                 var ads = binder.GetInstance<GalraLio.MyGym.Logic.Shop.Facade.LogicAdvertisements>();
                 var tv = GalraLio.MyGym.Data.DataTables.instance.RewardedVideosPlacements.TvBox.PlacementStr;
                 log.WriteLine($"[Report] ads: rewarded video {tv} available {ads.IsRewardedVideoAvailable(tv)}, " +
                     $"interstitial available {ads.IsInterstitialAvailable(tv)}");
             }
-            // the camera, the global view and the selection (job 31)
+            // the camera, the global view and the selection
             {
                 var cam = GalraLio.MyGym.View.CameraHelpers.CameraController.instance as GalraLio.MyGym.View.CameraHelpers.CameraController;
                 var eq = (GalraLio.MyGym.Presentation.Providers.IEquipmentInteractionProvider)UnityEngine.Object
@@ -157,7 +157,7 @@ namespace MyGym.Start
                     $"HUD mode {GalraLio.MyGym.View.UI.GUIRoot.instance?.hud?.Mode}; " +
                     $"selected equipment {eq?.selectedEquipmentId}, character {ch?.selectedCharacterId}");
             }
-            // the leaderboard page shown (job 45)
+            // the leaderboard page shown
             {
                 var lb = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.LeaderboardWindowViewModel>();
                 if (lb != null)
@@ -166,7 +166,7 @@ namespace MyGym.Start
                         $"my place {lb.MyRecord.PlayerPlace}");
                 }
             }
-            // the friends window's list and all its tabs' players (job 42)
+            // the friends window's list and all its tabs' players
             {
                 var fw = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Friends.FriendsWindowViewModel>();
                 if (fw != null)
@@ -177,11 +177,11 @@ namespace MyGym.Start
                         string.Concat(System.Linq.Enumerable.Select(fw.AllFriends, f => $" {f.Name ?? f.Player.ProfileId} ({f.Player.Type})")));
                 }
             }
-            // whose gym is shown (job 43)
+            // whose gym is shown
             log.WriteLine(game.IsInMainMode
                 ? "[Report] gym: own"
                 : $"[Report] gym: visiting {binder.GetInstance<GalraLio.MyGym.Logic.Rooms.GymOwner>().Owner?.ProfileId}");
-            // visitors, trainers, sportsmen (jobs 17, 24, 25, 27)
+            // visitors, trainers, sportsmen
             foreach (var p in binder.GetInstance<GalraLio.MyGym.Logic.Persons.IPersonManager>().persons.Values)
             {
                 log.WriteLine($"[Report] person {p} in {p.roomType}: quest " +
@@ -191,55 +191,55 @@ namespace MyGym.Start
                         : "-") +
                     $", exercise {p.workoutExercise?.locNameId}");
             }
-            // tutorials and cut scenes (job 33)
+            // tutorials and cut scenes
             log.WriteLine("[Report] scenarios running: " +
                 string.Join(",", System.Linq.Enumerable.Select(UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.Logic.Scenarios.Scenario>(), s => s.Id)));
-            // careerists (jobs 46, 54)
+            // careerists
             foreach (var c in binder.GetInstance<GalraLio.MyGym.Persons.IPersonaManager>().GetAll<GalraLio.MyGym.Modules.Career.Persons.Careerist>())
             {
                 log.WriteLine($"[Report] careerist {c.Person.Name}: level {c.ExpLevel.Level}, experience {c.ExpLevel.Experience}, " +
                     $"energy {c.Energy.Value}/{c.Energy.Maximum}");
             }
-            // the Xmas event (job 47)
+            // the Xmas event
             {
                 var x = binder.GetInstance<GalraLio.MyGym.Modules.Xmas.XmasTimeline>();
                 log.WriteLine($"[Report] Xmas event {x.Config.StartOfChristmasEvent:yyyy-MM-dd}..{x.Config.HardEndOfEvent:yyyy-MM-dd}: " +
                     $"tree and Santa {x.ItsTimeToShowXmasTreeAndSanta}, quest bonuses {x.ItsTimeToModifyQuestsRewards}, " +
                     $"tree handler {binder.GetInstance<GalraLio.MyGym.Modules.Xmas.Tree.TreeHandlerProvider>().GetHandler().GetType().Name}");
             }
-            // the wheel's window type and placement (job 48)
+            // the wheel's window type and placement
             log.WriteLine("[Report] wheel of fortune: " +
                 GalraLio.MyGym.View.UI.PlayMakerWindowsHelper.ToRealType(GalraLio.MyGym.View.UI.PlayMakerWindowType.WheelOfFortneView).GetType().Name +
                 ", video placement " +
                 (binder.GetBinding<GalraLio.MyGym.Data.WheelOfFortune>() == null
                     ? "none"
                     : binder.GetInstance<GalraLio.MyGym.Data.WheelOfFortune>().PlacementStr));
-            // the juice bar's state (job 23)
+            // the juice bar's state
             log.WriteLine($"[Report] juice bar: {binder.GetInstance<GalraLio.MyGym.Logic.JuiceBar.Facade.LogicJuiceBar>().CanUseMyFeature.Type}");
-            // the mailbox messages applied (job 44)
+            // the mailbox messages applied
             log.WriteLine("[Report] server messages:" + string.Concat(System.Linq.Enumerable.Select(
                 binder.GetInstance<GalraLio.MyGym.Network.Messages.Messaging>().Queue?.Messages ??
                     new System.Collections.Generic.List<GalraLio.MyGym.Network.Messages.Message>(),
                 m => $" {m.GetType().Name} ({m})")));
-            // storage contents (jobs 13, 30)
+            // storage contents
             {
                 var storage = binder.GetInstance<GalraLio.MyGym.Logic.Storables.IStorage>();
                 log.WriteLine($"[Report] storage {storage.CountTotal}/{storage.Capacity}:" +
                     string.Concat(System.Linq.Enumerable.Select(storage.Storables, s => $" {s.Key.GetType().Name}={s.Value}")));
             }
-            // the equipment (jobs 11-16)
+            // the equipment
             foreach (var e in binder.GetInstance<GalraLio.MyGym.Logic.Estate.Facade.IEquipmentManager>().Equipments.Values)
             {
                 log.WriteLine($"[Report] {(e.isStatic ? "static " : "")}equipment {e.id} {e.estateType.locNameId} in {e.roomName} at {e.placement.Position}: " +
                     $"{e.state}, tier {e.upgradeLevel}, hp {e.health}");
             }
-            // the gym's style (jobs 14, 29)
+            // the gym's style
             {
                 var capacity = binder.GetInstance<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().RoomCapacity;
                 var style = capacity.GetTotalStylePoints(GalraLio.MyGym.Data.Room.RoomType.Club);
                 log.WriteLine($"[Report] Club style {style} points, style level {capacity.GetStyleLevel(style)}");
             }
-            // the HUD's style bar (job 29)
+            // the HUD's style bar
             {
                 var bar = GalraLio.MyGym.View.UI.GUIRoot.instance?.hud?.transform.Find("style");
                 if (bar != null)
@@ -248,12 +248,12 @@ namespace MyGym.Start
                         $"points {bar.Find("representation").GetComponent<UnityEngine.UI.Text>().text}");
                 }
             }
-            // rooms (job 28)
+            // rooms
             foreach (var r in binder.GetInstance<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().AllRooms)
             {
                 log.WriteLine($"[Report] room {r.Name}: expand level {r.ExpandLevel}, size {r.CurrentSize}");
             }
-            // The legal text pop-up shown over the settings or the terms window: its title and the length of its text (job 10)
+            // The legal text pop-up shown over the settings or the terms window: its title and the length of its text
             foreach (var legal in UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.Core.Legal.Views.LegalTextPopUpViewModel>())
             {
                 if (legal.GetComponent<UnityEngine.CanvasGroup>().alpha > 0f)

@@ -28,7 +28,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job11_37_ShopChargesTheEquipmentAndPlacesItInTheClubCoveringMissingCoinsWithBucks()
+        public void ShopChargesTheEquipmentAndPlacesItInTheClubCoveringMissingCoinsWithBucks()
         {
             // The treadmill (100 coins) is paid in coins; the bench (120) finds 20 coins missing,
             // bought for 1 buck once the player confirms.
@@ -41,7 +41,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job14_29_EquipmentSoldAndMovedByLongPressAndDecorAssemblyConfirmedRaisesTheStyleBar()
+        public void EquipmentSoldAndMovedByLongPressAndDecorAssemblyConfirmedRaisesTheStyleBar()
         {
             // The plant (30 coins) assembles in 5 s of real time: at least 1000 frames later (each frame sleeps
             // 5 ms) its "complete" icon stands over it, and a tap on it confirms the assembly. Meanwhile a
@@ -61,7 +61,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job15_UpgradeFromTheExerciseSelectorPaysAndRaisesTheTier()
+        public void UpgradeFromTheExerciseSelectorPaysAndRaisesTheTier()
         {
             var log = Run($"--frames 1500 --click \"{BuyTreadmill},1300:E:3 equipTreadmill,1350:skipPanel/SkipBtn," +
                           "1400:exerciseSelector/UpgradeButton/Button,1450:UpgradeEquipmentView/btnUpgrade\"");
@@ -71,7 +71,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job28_SportClubUnlocksThroughTheUnlockWindowAndItsTimerIsSkipped()
+        public void SportClubUnlocksThroughTheUnlockWindowAndItsTimerIsSkipped()
         {
             var log = Run("--frames 1200 --click " + UnlockSportClub);
             Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.Unlock", log);
@@ -81,7 +81,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job12_SportEquipmentBoughtUnlocksTheSportClubsRowingMachine()
+        public void SportEquipmentBoughtUnlocksTheSportClubsRowingMachine()
         {
             var log = Run("--frames 1550 --click " + UnlockSportClub + ",1200:shop,1300:btnSportEquipment,1400:item0/btnBuySport,1500:placementConfirm");
             Assert.Contains("coins 50, bucks 10", log);
@@ -89,7 +89,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job13_SportResourceBoughtAndItsDeliverySkippedLandsInStorage()
+        public void SportResourceBoughtAndItsDeliverySkippedLandsInStorage()
         {
             // The 30 s delivery has no free skip: each paid skip (1 buck) halves the time left, so after three
             // about 3.5 s are left, run out well before frame 2600 (each frame sleeps 5 ms) where the next is bought.
@@ -101,7 +101,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job30_StorageUpgradePaysTheMissingResourcesInBucks()
+        public void StorageUpgradePaysTheMissingResourcesInBucks()
         {
             var log = Run("--frames 1050 --click " + GameRun.AcceptLegal + ",900:storage,950:btnUpgrade,1000:btnBuy");
             Assert.Contains("on show GalraLio.MyGym.View.UI.WindowTypes.BuyWithResources", log);
@@ -110,7 +110,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job30_AResourceSoldFromTheStorageListPaysItsSellPrice()
+        public void AResourceSoldFromTheStorageListPaysItsSellPrice()
         {
             // A returning player holds two bricks; the sell button of the storage list's first item sells one
             // for 7.5% of its worth in coins (15).
@@ -123,7 +123,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job16_AFriendOnAVisitRepairsTheTreadmillThatAskedForHelpAndTheOwnerConfirmsTheFix()
+        public void AFriendOnAVisitRepairsTheTreadmillThatAskedForHelpAndTheOwnerConfirmsTheFix()
         {
             using var game = new GameRun();
             var http = new HttpClient();
@@ -173,7 +173,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job16_TheOwnerRepairsTheBrokenTreadmillForAWrenchAndItIsRepairedWhenTheRepairTimeHasPassed()
+        public void TheOwnerRepairsTheBrokenTreadmillForAWrenchAndItIsRepairedWhenTheRepairTimeHasPassed()
         {
             // A first run's save raised as a long play leaves it: level 3, a wrench in storage, a worn-out
             // treadmill (hp 0) broken. The machine tapped asks to repair it; the repair (30 min) takes the wrench.
@@ -201,7 +201,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job28_TheClubExpandsByTheBlockWhoseExpandSignIsTappedForTheTablesPrice()
+        public void TheClubExpandsByTheBlockWhoseExpandSignIsTappedForTheTablesPrice()
         {
             // The Club opens with its 2x2 blocks of the 3x3 grid; its next expand level opens at player level 2
             // for 500 coins and a brick (expand table). A first run's save is raised to level 2 with 600 coins and
@@ -225,7 +225,7 @@ namespace MyGym.Tests.Estate
         }
 
         [Fact]
-        public void Job29_AFloorAndAWallDraggedOntoTheSelectedOnesAreBoughtAndThePaintedBlocksSaved()
+        public void AFloorAndAWallDraggedOntoTheSelectedOnesAreBoughtAndThePaintedBlocksSaved()
         {
             // From the shop's interior button the gym's customization opens on the floors, the tile at the view's
             // centre selected (block 0:0, a floor tile a block): floor 1 (50 coins) is dragged there and the player

@@ -4,7 +4,7 @@ using Xunit;
 namespace MyGym.Tests.Juice
 {
     /// <summary>
-    /// Job 23 from the program's start (see GameRun).
+    /// The juice bar from the program's start (see GameRun).
     /// </summary>
     public class JuiceJobTests
     {

@@ -35,7 +35,7 @@ namespace MyGym.Tests.Modules
             Assert.Matches(@"\[Report\] scenarios running: \r?\n", firstRun);
         }
 
-        /// <summary>Job 33's later tutorials: a save raised to level 4 starts the career's first-come tutorial
+        /// <summary>The later tutorials: a save raised to level 4 starts the career's first-come tutorial
         /// (its module's folder), whose step brings the first careerist; it ends and the save lists it as finished.</summary>
         [Fact]
         public void ALaterTutorialStartsAtItsLevelRunsItsStepAndIsSavedAsFinished()
@@ -94,9 +94,9 @@ namespace MyGym.Tests.Modules
             Assert.Contains("[Report] juice bar: LockedNeededLevel", log);
         }
 
-        /// <summary>Job 22 on the result's lootbox: its tap opens the box in the opening window, whose animation
+        /// <summary>The result's lootbox: its tap opens the box in the opening window, whose animation
         /// events reveal the rewards; the tap after the reveal pays the small box's 15 coins (and the careerist's 8 XP).
-        /// Then job 46's uncollected mini game reward is restored at the next start, and a training programme given in the careerist
+        /// Then the uncollected mini game reward is restored at the next start, and a training programme given in the careerist
         /// window is trained and completed.</summary>
         [Fact]
         public void HotKeysSpawnACareeristTrainItAndShowTheMiniGameResultWhoseLootboxPaysOut()
@@ -110,7 +110,7 @@ namespace MyGym.Tests.Modules
             Assert.Contains("[DevToDev] event LootboxOpened (Source=, Type=Small, PlayerLevel=1, Resources=0, Coins=15, FitBucks=0)", log);
             Assert.Contains("[Report] level 1, experience 0, coins 215, bucks 10", log);
 
-            // Job 46's restore: a mini game's reward the player left uncollected (kept per profile in the prefs, as
+            // The restore: a mini game's reward the player left uncollected (kept per profile in the prefs, as
             // SaveMiniGameRewardCommand keeps it) comes back at the next start, for the first place a big box.
             var profile = Regex.Match(log, @"Profile \(User\) ID assigned: (\w+)").Groups[1].Value;
             var prefsFile = Path.Combine(game.Client, "persistent", "PlayerPrefs.json");

@@ -9,7 +9,7 @@ namespace MyGym.Tests.Persons
     public class PersonsJobsTests
     {
         /// <summary>
-        /// Job 17: a visitor comes with a quest from the tables; the player buys the equipment it
+        /// A visitor comes with a quest from the tables; the player buys the equipment it
         /// wants (shop order: treadmill, bench, dumbbells), confirms the assembly, taps the visitor and
         /// the equipment and its exercise; after the exercise's time the visitor's tap pays coins and
         /// experience and it leaves.
@@ -37,7 +37,7 @@ namespace MyGym.Tests.Persons
         }
 
         /// <summary>
-        /// Job 27 (as far as the tree goes): the trainers' HUD button opens the roster and its hire slot
+        /// The trainers' HUD button opens the roster and its hire slot
         /// pays the first trainer's price; the trainer arrives through the NewTrainer cut scene, whose step runs
         /// the legacy new-trainer sequence: the trainer is created outside (room Unknown, the club), walks in
         /// and the sequence ends. Then the visitor's panel assigns the visitor to the trainer as a client; with the

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace MyGym.Tests.Profile
 {
-    /// <summary>Job 19, daily quests: a generated quest fulfilled the game's way and claimed from the window.</summary>
+    /// <summary>Daily quests: a generated quest fulfilled the game's way and claimed from the window.</summary>
     public class DailyQuestJobTests
     {
         [Fact]

@@ -25,7 +25,7 @@ namespace MyGym.Tests.Profile
             });
         }
 
-        /// <summary>Jobs 21 and 40: level 4's reward (200 coins) is given on the level-up window's collect tap, and the
+        /// <summary>Level 4's reward (200 coins) is given on the level-up window's collect tap, and the
         /// collected level-up is followed by rate-us, whose rate button opens the store page and reports the rating.</summary>
         [Fact]
         public void RateUsFollowsTheLevelUpAndItsRateButtonOpensTheStore()

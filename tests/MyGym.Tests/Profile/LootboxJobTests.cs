@@ -3,7 +3,7 @@ using Xunit;
 namespace MyGym.Tests.Profile
 {
     /// <summary>
-    /// Job 22's rule (the paying run is the hot-key run in Modules/ModulesJobTests): the opening window claims the
+    /// The lootbox's rule (the paying run is the hot-key run in Modules/ModulesJobTests): the opening window claims the
     /// box only after its open clip's event has revealed the rewards (and 1.5 s more), so an earlier tap pays nothing.
     /// </summary>
     public class LootboxJobTests

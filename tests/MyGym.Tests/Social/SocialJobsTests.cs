@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MyGym.Tests.Social
 {
-    /// <summary>Jobs 41-45 from the program's start: friends, social login, visits, server messages, leaderboard.</summary>
+    /// <summary>From the program's start: friends, social login, visits, server messages, leaderboard.</summary>
     public class SocialJobsTests
     {
         private static readonly HttpClient Http = new HttpClient();

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace MyGym.Tests.Sport
 {
-    /// <summary>Jobs 24-26 from the program's start: the sport agency, the sport club's training, the lane quests.</summary>
+    /// <summary>From the program's start: the sport agency, the sport club's training, the lane quests.</summary>
     public class SportJobsTests
     {
         /// <summary>A first run makes the player; its save is then raised as a long-played one: level 5, the
@@ -41,7 +41,7 @@ namespace MyGym.Tests.Sport
             Assert.Contains($"[Report] level 5, experience 0, coins {2000 - price}", log);
         }
 
-        /// <summary>Job 25: the rowing machine's first exercise (a Primary trainee to a Sportsman_0) with no trainee and
+        /// <summary>The rowing machine's first exercise (a Primary trainee to a Sportsman_0) with no trainee and
         /// no Sport_01: the dialogs buy the trainee for its price (sportsmen.csv, 1 buck), then the resource (2 bucks).</summary>
         [Fact]
         public void MissingTraineeIsBoughtForItsPrice()
@@ -55,7 +55,7 @@ namespace MyGym.Tests.Sport
             Assert.Contains("[Report] level 5, experience 0, coins 2000, bucks 7", log);
         }
 
-        /// <summary>Job 26: the board's tutorial quest claimed with its Sportsman_1 missing: the claim buys it for its
+        /// <summary>The board's tutorial quest claimed with its Sportsman_1 missing: the claim buys it for its
         /// price (2 bucks) and pays the quest (250 coins, 31 XP, 5 bucks).</summary>
         [Fact]
         public void LaneQuestClaimBuysTheMissingSportsmen()
@@ -69,7 +69,7 @@ namespace MyGym.Tests.Sport
             Assert.Contains("[Report] level 5, experience 31, coins 2250, bucks 13", log);
         }
 
-        /// <summary>Job 25 to the training's end, then job 26: a bought Sportsman_0 put on the rowing machine
+        /// <summary>To the training's end, then the lane quest: a bought Sportsman_0 put on the rowing machine
         /// (exercise 2: Sportsman_0 to Sportsman_1) is selected from the sportsmen list and its training skipped
         /// (paid "Skip 50%" taps until the free rest); the Sportsman_1 fills the lane quest board's tutorial quest,
         /// whose claim hands the sportsman over for the quest's coins, experience, bucks and one resource.</summary>
