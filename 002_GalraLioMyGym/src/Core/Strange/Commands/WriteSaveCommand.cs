@@ -82,8 +82,6 @@ namespace GalraLio.MyGym.Core.Strange.Commands
             set;
         }
 
-        private static object _lockingObject = new object();
-
         private static readonly System.Threading.SemaphoreSlim _writeSemaphore = new System.Threading.SemaphoreSlim(1, 1);
 
         public async override void Execute()
@@ -101,15 +99,8 @@ namespace GalraLio.MyGym.Core.Strange.Commands
             var jsonSave = SaveParser.ToJson(SaveData.Result);
 
             var raw = await Task.Run(() => GetRawSave(jsonSave));
-            bool locked = false;
             // The static lock serializes local writes across every instance of the command.
             await _writeSemaphore.WaitAsync();
-            locked = true;
-            if(locked == false)
-            {
-                Transaction.CompleteSuccessfuly();
-                return;
-            }
 
             try
             {
