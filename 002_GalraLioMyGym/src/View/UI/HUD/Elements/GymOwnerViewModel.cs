@@ -301,7 +301,6 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
             IsSocialNetworksFriend = type == PlayerType.Friend;
             if (type == PlayerType.Friend)
             {
-                IsSocialNetworksFriend = true;
                 return;
             }
 
