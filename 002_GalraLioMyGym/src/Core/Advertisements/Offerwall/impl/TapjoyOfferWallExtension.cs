@@ -318,7 +318,7 @@ namespace GalraLio.MyGym.Core.Advertisements.Offerwall.impl
 
     private void DispatchRewardToHandlers(string item, int amount)
     {
-      // Zero or negative amounts are neither dispatched nor spent.
+      // Zero or negative amounts are not dispatched.
       if (amount <= 0)
         return;
 
@@ -334,12 +334,11 @@ namespace GalraLio.MyGym.Core.Advertisements.Offerwall.impl
         }
       });
 
-      // For Coins the same amount is spent again after handlers ran; other currencies only log a
-      // warning.
+      // The amount was already spent on Tapjoy before the spend response brought it here; other
+      // currencies than Coins only log a warning.
       switch (item)
       {
         case "Coins":
-          Tapjoy.SpendCurrency(amount);
           return;
       }
       Debug.LogWarning($"[{this}] unsupported currency {item}");
