@@ -102,10 +102,11 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
               },
               Loc.Get("idSupport"), null, "");
 
-          // Retained with no matching Release in this command, so after a corrupted load the
-          // sequence stays paused while the error window is up.
+          // Retained with no matching Release in this command; it is the sequence's last
+          // command, so nothing waits on it.
           Retain();
-          // The solver's result is still stored so the holder is not left empty.
+          // The solver gives no save here, so the holder stays empty and the launch waits while
+          // the error window is up.
           SaveHolder.SetSave(solveResult.Result);
           break;
 
