@@ -168,7 +168,11 @@ namespace GalraLio.MyGym.Core.Social.Networks
 				State = SocialNetworkState.LoggedIn;
 				return;
 			}
-			await SocialConflictSolver.SolveSocialConflict(Type, unlockedSaveToApply.Result.RawSave, idInNetwork);
+			if (!await SocialConflictSolver.SolveSocialConflict(Type, unlockedSaveToApply.Result.RawSave, idInNetwork))
+			{
+				State = SocialNetworkState.LoggedIn;
+				return;
+			}
 			
 			CompleteSyncing();
 		}

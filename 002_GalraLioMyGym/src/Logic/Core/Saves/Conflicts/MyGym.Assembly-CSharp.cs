@@ -318,8 +318,8 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
         }
 
         /// <summary>
-        /// async void because it is a view callback. On a failed response it returns without
-        /// completing the task.
+        /// async void because it is a view callback. On a failed response the task completes with
+        /// false and nothing is restored.
         /// </summary>
         private async void OnUseCloud()
         {
@@ -327,6 +327,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
 
             if(!response.IsOk)
             {
+                this.tcs.SetResult(false);
                 return;
             }
 
