@@ -53,11 +53,12 @@ namespace GalraLio.MyGym.Strange.Commands.Technical
 						using(new AutoStopWatch("Auto login to socials")) {
 							await AutoLoginToSocialNetworks();
 						}
-						Release();
+						if (retain) Release();
 						break;
 					}
-					// Release runs on every failed attempt as well as on success.
-					Release();
+					// The first failed attempt releases the command, so the sequence goes on while
+					// the retries run; it is released once, whichever attempt comes first.
+					if (retain) Release();
 					await Task.Delay(5000);
 				}
 			}
