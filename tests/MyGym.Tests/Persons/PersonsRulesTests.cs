@@ -14,6 +14,8 @@ using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Characters;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.Quests.Visitor;
+using GalraLio.MyGym.View.AnimatorHelpers;
+using GalraLio.MyGym.View.AnimatorHelpers.StateMachineBehaviours;
 using Xunit;
 
 namespace MyGym.Tests.Persons
@@ -168,6 +170,28 @@ namespace MyGym.Tests.Persons
             {
                 finishing -= onFinishing;
             }
+        }
+
+        /// <summary>
+        /// An emote waits for a count of completed loops: a state's first cycle, ended in update, counts as one,
+        /// as it does when it is signalled on exit.
+        /// </summary>
+        [Fact]
+        public void AnimationStateCountsItsFirstFinishedCycleAsOneLoop()
+        {
+            var actor = new UnityEngine.GameObject("actor");
+            var router = actor.AddComponent<AnimationCompleteRouter>();
+            var animator = actor.AddComponent<UnityEngine.Animator>();
+            animator.runtimeAnimatorController = new UnityEngine.RuntimeAnimatorController();
+            animator.runtimeAnimatorController.behaviours.Add(UnityEngine.ScriptableObject.CreateInstance<AnimationCompleteStateBehaviour>());
+            var loops = new List<int>();
+            router.animationCompleteEvent.AddListener(loops.Add);
+
+            animator.Update(0f);
+            animator.Update(1f);
+            animator.Update(1f);
+
+            Assert.Equal(new[] { 1, 2 }, loops);
         }
     }
 }

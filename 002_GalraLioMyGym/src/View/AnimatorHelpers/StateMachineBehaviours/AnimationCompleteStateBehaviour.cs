@@ -32,8 +32,8 @@ namespace GalraLio.MyGym.View.AnimatorHelpers.StateMachineBehaviours
 			if( !signalOnUpdate || ( !stateInfo.loop && lastLoop != 0 ) || stateInfo.normalizedTime < lastLoop + 1f - Mathf.Epsilon)
 				return;
 
-			lastLoop++;
 			SendSignal( animator );
+			lastLoop++;
 		}
 
 		void SendSignal( Animator animator )
