@@ -97,8 +97,8 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Manager
             // A remaining time of one second or less is treated as expired here.
             if (persistentData.questStateTimer.SecondsToFinish <= 1f)
             {
-                // Only a phase resumed from a save is marked failed and reported to analytics; for
-                // a fresh phase the failure flag stays as it was.
+                // The phase is marked failed; only one resumed from a save is reported to
+                // analytics.
                 if (isStateRestored)
                 {
                     Debug.Log("LaneQuests: state progress accumulation failed by timer...");
@@ -109,6 +109,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Manager
                 }
                 else
                 {
+                    persistentData.isLastProgressAccumulationFailed = true;
                     onStateCompleted.Invoke();  
                 }
             }
