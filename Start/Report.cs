@@ -166,7 +166,7 @@ namespace MyGym.Start
                         $"my place {lb.MyRecord.PlayerPlace}");
                 }
             }
-            // the friends window's list and all its tabs' players
+            // the friends window's list (and whether it still shows loading) and all its tabs' players
             {
                 var fw = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Friends.FriendsWindowViewModel>();
                 if (fw != null)
@@ -174,7 +174,8 @@ namespace MyGym.Start
                     log.WriteLine($"[Report] friends window: tab {fw.CurrentTab}, rows:" +
                         string.Concat(System.Linq.Enumerable.Select(fw.VisibleItems, f => $" {f.Name ?? f.Player.ProfileId} ({f.Player.Type})")) +
                         "; of all:" +
-                        string.Concat(System.Linq.Enumerable.Select(fw.AllFriends, f => $" {f.Name ?? f.Player.ProfileId} ({f.Player.Type})")));
+                        string.Concat(System.Linq.Enumerable.Select(fw.AllFriends, f => $" {f.Name ?? f.Player.ProfileId} ({f.Player.Type})")) +
+                        (fw.IsLoading ? "; loading" : ""));
                 }
             }
             // whose gym is shown

@@ -95,6 +95,8 @@ namespace MyGym.Tests.Social
             Assert.Contains("Trying to login to Facebook", log);
             Assert.Contains("Failed to login to Facebook, aborting", log);
             Assert.Equal(0, Profile(game, cid).GetProperty("Networks").GetArrayLength());
+            Assert.Contains("[Report] friends window: tab", log);
+            Assert.DoesNotContain("; loading", log); // the failed connect leaves the window out of its loading state
         }
 
         [Fact]

@@ -379,11 +379,10 @@ namespace GalraLio.MyGym.View.UI.Windows.Friends
 			IsLoading = true;
 			var fb = SocialManager.Get<FacebookNetwork>();
 			await fb.LoginAndSync(UserLegal);
-			// IsLoading is cleared only on success; any other resulting state leaves the loading
-			// flag set.
+			// IsLoading is cleared whatever the result; only a synced login marks Facebook connected.
+			IsLoading = false;
 			if (fb.State == SocialNetworkState.LoggedInAndSynced)
 			{
-				IsLoading = false;
 				IsFacebookConnected = true;
 			}
 		}
