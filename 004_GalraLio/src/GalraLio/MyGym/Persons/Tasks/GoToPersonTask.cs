@@ -16,7 +16,8 @@ namespace GalraLio.MyGym.Persons.Tasks
 {
 	/// <summary>
 	/// Task that walks a person to a destination resolved to a world point when the task starts,
-	/// and completes when the navigation controller reports Complete.
+	/// and completes when the navigation controller reports Complete or the target is too close
+	/// to walk to.
 	/// </summary>
 	public class GoToPersonTask : PersonTask
 	{
@@ -36,8 +37,8 @@ namespace GalraLio.MyGym.Persons.Tasks
 	    public IWorldPositionGetter WorldPositionGetter { get; set; }
 
 	    /// <summary>
-	    /// Failed and AlreadyAtDestination restart the movement job rather than ending the task, so
-	    /// the task only completes on a Complete result.
+	    /// Failed and AlreadyAtDestination restart the movement job rather than ending the task; a
+	    /// restarted job that finds the target too close completes it through OnMovementComplete.
 	    /// </summary>
 	    private void OnNavigationComplete(NavigationController.NavigationResult obj)
 	    {
@@ -54,8 +55,8 @@ namespace GalraLio.MyGym.Persons.Tasks
 	    }
 
 	    /// <summary>
-	    /// The result is set only by the navigation callback, so this keeps returning Running until
-	    /// that callback arrives.
+	    /// The result is set only by the navigation or movement callback, so this keeps returning
+	    /// Running until one of them completes the task.
 	    /// </summary>
 	    public override UpdateResult OnUpdate(float dt)
 	    {
@@ -96,9 +97,14 @@ namespace GalraLio.MyGym.Persons.Tasks
 	        Coroutiner.StartCoroutine(startMovementJob);
 	    }
 
+	    /// <summary>
+	    /// A target too close to navigate to raises no navigation event, so it completes the task
+	    /// here.
+	    /// </summary>
 	    private void OnMovementComplete(int arg1, MovementResult arg2)
 	    {
             Debug.Log($"Movement Complete! {arg1}, {arg2} {PersonView.gameObject.name}");
+            if (arg2 == MovementResult.TargetTooClose) updateResult = UpdateResult.Complete;
 
         }
 
