@@ -68,8 +68,9 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
         private void OnEquipmentBirth(Equipment equipment, bool restored)
         {
             // Restored equipment, such as equipment loaded from a save, and other estate types are
-            // ignored, so only newly placed equipment of type 3 starts the tutorial.
-            if (restored || equipment.estateType.id != 3)
+            // ignored, so only newly placed equipment of type 3 starts the tutorial; once the
+            // tutorial is over or while tutorials are off, nothing is changed.
+            if (restored || equipment.estateType.id != 3 || !Logic.TutorialsEnabled || Logic.IsTutorialFinished<SkipDeliveryTutorialSequence>())
                 return;
 
             // Copies the free skip threshold and ratio from the assembly settings, turns off
