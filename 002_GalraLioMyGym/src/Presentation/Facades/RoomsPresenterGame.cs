@@ -496,6 +496,13 @@ namespace GalraLio.MyGym.Presentation.Facades
 			var roomExpandMode = roomView.RoomConductor.RoomSetupDataInfo.roomExpandMode;
 			
 			var room = logic.Get(type);
+			int currentLvl = room.ExpandLevel;
+			// A negative stage asks for the next one. For example, currentLvl 2 becomes stage 3.
+			if (desiredExpandStage < 0)
+			{
+				desiredExpandStage = currentLvl + 1;
+			}
+
 			int nextLvlUnlock = room.GetNextExpandLevel();
 			if (nextLvlUnlock < 0)
 			{
@@ -503,13 +510,6 @@ namespace GalraLio.MyGym.Presentation.Facades
 				// requested stage.
 				gui.confirmWnd.OnCustom(Loc.Get($"unlock{roomName}Room{desiredExpandStage}Header"), Loc.Get($"unlock{roomName}Room{desiredExpandStage}InavailableMessage", room.GetExpandUnlockLevel(desiredExpandStage)));
 				return;
-			}
-			
-			int currentLvl = room.ExpandLevel;
-			// A negative stage asks for the next one. For example, currentLvl 2 becomes stage 3.
-			if (desiredExpandStage < 0)
-			{
-				desiredExpandStage = currentLvl + 1;
 			}
 
 			// Only the next stage can be bought. Later stages, or a player level that is too low,
