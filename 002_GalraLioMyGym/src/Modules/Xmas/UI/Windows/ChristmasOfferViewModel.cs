@@ -48,8 +48,10 @@ namespace GalraLio.MyGym.Modules.Xmas.UI.Windows
 
         protected override void Init(SpecialOffer offer, OfferShopItem shopItem)
         {
-            // Only the price is taken from the shop item on init.
+            // The price and one reward line per currency of the shop item are taken on init.
             Price = shopItem.LocalizedPriceString;
+            foreach (var currency in shopItem.Currencies)
+                ItemViewModels.Add(new ChristmasOfferItemViewModel(currency.Type, currency.Amount));
         }
     }
 }
